@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DodgeBoostEffectScript : AnimatedBadgeEffectScript
+{
+
+    protected override void setupBadge()
+    {
+        effectName = "DodgeBoostEffect";
+        soundName = "blip";
+    }
+}

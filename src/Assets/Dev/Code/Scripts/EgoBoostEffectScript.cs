@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class EgoBoostEffectScript : PerkScript
+{
+    // Use this for initialization
+    void Start()
+    {
+        characterController.egoBoostActiveCounter++;
+    }
+
+    void OnDestroy()
+    {
+        characterController.egoBoostActiveCounter--;
+    }
+    
+}

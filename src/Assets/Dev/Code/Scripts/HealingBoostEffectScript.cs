@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HealingBoostEffectScript : AnimatedBadgeEffectScript
+{
+    protected override void setupBadge()
+    {
+        effectName = "HealingBoostEffect";
+        soundName = "blip";
+
+    }
+}

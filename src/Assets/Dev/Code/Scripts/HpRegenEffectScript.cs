@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class HpRegenEffectScript : PerkScript
+{
+    // Use this for initialization
+    void Start()
+    {
+        characterController.hpRegenActiveCounter++;
+    }
+
+    void OnDestroy()
+    {
+        characterController.hpRegenActiveCounter--;
+    }
+    
+}

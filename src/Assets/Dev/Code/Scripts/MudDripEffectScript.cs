@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class MudDripEffectScript : PerkScript
+{
+    // Use this for initialization
+    void Start()
+    {
+        characterController.mudDripActiveCounter++;
+    }
+
+    void OnDestroy()
+    {
+        characterController.mudDripActiveCounter--;
+
+    }
+    
+}

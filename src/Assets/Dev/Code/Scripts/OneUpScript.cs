@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class OneUpScript : PerkScript
+{
+    // Use this for initialization
+    void Start()
+    {
+        Gameplay.lives += 1;
+    }
+    
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class StartThrowWrapper : MonoBehaviour
+{
+    public GameObject target;
+
+    public void startThrow()
+    {
+        target.GetComponent<CharacterController>().startThrow();
+    }
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+
+public class ParticleEffect : MonoBehaviour {
+
+	EffectRecycler myRecycler;
+	public bool recycleWhenFinished;
+	public ParticleSystem particleSystemComp;
+
+
+	// Use this for initialization
+	void Start () {
+		PooledObjectControllerBehaviour pooledObjectController = GetComponent<PooledObjectControllerBehaviour>();
+		if ( pooledObjectController == null )
+			pooledObjectController = transform.parent.GetComponent<PooledObjectControllerBehaviour>();
+		
+		if ( pooledObjectController == null )
+			return;
+		
+		pooledObjectController.onActivation += onObjectActivated;
+		pooledObjectController.onDeactivation += onObjectDeactivated;
+		
+		myRecycler = GetComponent<EffectRecycler>();
+		if ( particleSystemComp == null )
+			particleSystemComp = GetComponent<ParticleSystem>();
+	}
+	
+	void onObjectActivated( PooledObjectControllerBehaviour myself ) {
+		particleSystemComp.Play();
+	}
+	
+	void onObjectDeactivated( PooledObjectControllerBehaviour myself ) {
+		particleSystemComp.Stop();
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		if ( GamePlayManager.gamePaused ) {
+			if ( !particleSystemComp.isPaused )
+				particleSystemComp.Pause();
+			return;
+		}
+		
+		if ( particleSystemComp.isPaused )
+			particleSystemComp.Play();
+		
+		if ( particleSystemComp.isStopped && recycleWhenFinished ) {
+			myRecycler.recycleMe();
+		}
+	}
+}

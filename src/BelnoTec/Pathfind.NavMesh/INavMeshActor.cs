@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using BelnoTec.Utils;
+
+namespace BelnoTec.Pathfind.NavMesh
+{
+    public interface IPathfindActor
+    {
+        float getMaterialWeightMul(int material);
+    }
+}

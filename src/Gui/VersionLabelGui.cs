@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VersionLabelGui : MonoBehaviour
+{
+	void Start()
+	{
+		GetComponent<UILabel>().text = "BUILD " + GameOptions.buildVersion;
+	}
+}

@@ -1,0 +1,56 @@
+using System;
+
+[Serializable]
+public class LEProbe : LEGraphElement
+{
+    public LESocket inoutSocket;
+
+    public ProbeMode mode;
+
+    public LEProbe(string stateName, ProbeMode _mode, Type socketValueType)
+    {
+        this.active = false;
+        this.name = stateName;
+        this.inoutSocket = new LESocket();
+        bool flag = _mode == ProbeMode.InputProbe;
+        if (flag)
+        {
+            this.inoutSocket.mode = LESocketMode.Out;
+        }
+        else
+        {
+            this.inoutSocket.mode = LESocketMode.In;
+        }
+        this.inoutSocket.type = LESocketType.Multiple;
+        this.inoutSocket.name = stateName;
+        this.inoutSocket.parentElement = this;
+        this.inoutSocket.valueType = socketValueType;
+        this.mode = _mode;
+    }
+
+    public override void onActivate()
+    {
+    }
+
+    public override void onDeactivate()
+    {
+    }
+
+    public override void reset()
+    {
+        this.active = false;
+    }
+
+    public override void unload()
+    {
+        foreach (LESocket lESocket in this.inoutSocket.parentSockets)
+        {
+            bool flag = lESocket.parentElement.GetType() == typeof(LELinkGraph);
+            if (flag)
+            {
+                ((LELinkGraph)lESocket.parentElement).removeSocket(lESocket);
+            }
+        }
+        this.inoutSocket.disconnect();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class NetworkGameUpdater : MonoBehaviour {
+	NetworkGame ng;
+	void Start() {
+		ng = GetComponent<NetworkGame>();
+	}
+	void Update () {
+		ng.updateMessageQeueue();
+	}
+}

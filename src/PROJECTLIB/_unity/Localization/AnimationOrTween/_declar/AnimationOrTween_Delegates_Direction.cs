@@ -1,0 +1,10 @@
+namespace AnimationOrTween
+{
+    // Direction that the tween should animate in
+    public enum Direction
+    {
+        Reverse = -1,
+        Toggle = 0,
+        Forward = 1,
+    }
+}

@@ -1,0 +1,4 @@
+namespace UniLua
+{
+    public delegate void LuaHookDelegate(ILuaState lua, LuaDebug ar);
+}

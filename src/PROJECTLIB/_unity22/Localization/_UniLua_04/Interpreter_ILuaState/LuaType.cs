@@ -1,0 +1,8 @@
+namespace UniLua
+{
+    public enum ClosureType
+    {
+        LUA = 0,
+        CSHARP
+    }
+}

@@ -1,0 +1,8 @@
+namespace UniLua
+{
+    public interface ILoadInfo
+    {
+        int ReadByte();
+        int PeekByte();
+    }
+}

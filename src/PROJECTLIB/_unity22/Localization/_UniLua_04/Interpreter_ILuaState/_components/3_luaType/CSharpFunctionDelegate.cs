@@ -1,0 +1,4 @@
+namespace UniLua
+{
+    public delegate int CSharpFunctionDelegate(ILuaState state);
+}

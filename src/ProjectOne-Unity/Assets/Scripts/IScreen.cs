@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IScreen
+{
+    void Process(MenuStack stack);
+}

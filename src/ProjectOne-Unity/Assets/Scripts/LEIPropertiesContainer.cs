@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface LEIPropertiesContainer
+{
+    void onPropertyValueChange(string name);
+    string[] getPropertyOptions(string name);
+}

@@ -1,0 +1,8 @@
+public class AccuracyBoostEffectScript : AnimatedBadgeEffectScript {
+
+	protected override void setupBadge() {
+		effectName = "AccuracyBoostEffect";
+		soundName = "blip";
+	}
+
+}

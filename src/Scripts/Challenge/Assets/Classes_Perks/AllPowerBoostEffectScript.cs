@@ -1,0 +1,8 @@
+public class AllPowerBoostEffectScript : AnimatedBadgeEffectScript {
+
+	protected override void setupBadge() {
+		effectName = "AllPowerBoostEffect";
+		soundName = "blip";
+	}
+
+}

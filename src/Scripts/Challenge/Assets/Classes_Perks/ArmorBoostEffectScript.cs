@@ -1,0 +1,8 @@
+public class ArmorBoostEffectScript : AnimatedBadgeEffectScript {
+
+	protected override void setupBadge() {
+		effectName = "ArmorBoostEffect";
+		soundName = "blip";
+	}
+
+}

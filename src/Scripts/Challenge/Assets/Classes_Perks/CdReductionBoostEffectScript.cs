@@ -1,0 +1,8 @@
+public class CdReductionBoostEffectScript : AnimatedBadgeEffectScript {
+
+	protected override void setupBadge() {
+		effectName = "CdReductionBoostEffect";
+		soundName = "blip";
+	}
+
+}

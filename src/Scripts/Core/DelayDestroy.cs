@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DelayDestroy : MonoBehaviour {
+
+    public float delay;
+
+    void Start()
+    {
+        Destroy(gameObject, delay);
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DestroyOnBuild : MonoBehaviour
+{
+
+    void Start()
+    {
+        Destroy(gameObject);
+    }
+
+}

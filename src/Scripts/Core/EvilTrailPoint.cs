@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EvilTrailPoint : MonoBehaviour
+{
+
+    public AnimationCurve convergenceCurve;
+    public float deltaY;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class WikiObject {
+    public string objectTemplateFile;
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+[LogicEngineClass]
+public class ParticleSystemBehaviour : MonoBehaviour {
+
+	[LogicEngineMethod]
+	public void emit (bool emit, LEBCallMethod.MessageCallback callback) {
+		if (emit) {
+			GetComponent<ParticleSystem>().Play ();
+		} else {
+			GetComponent<ParticleSystem>().Stop ();
+		}
+	}
+}

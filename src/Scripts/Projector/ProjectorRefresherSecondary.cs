@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ProjectorRefresherSecondary : MonoBehaviour {
+    Projector proj;
+
+    void Start() {
+        proj = GetComponent<Projector>();
+    }
+
+    void Update() {
+        proj.enabled = false;
+        proj.enabled = true;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DisableOnXboxOne : MonoBehaviour {
+
+	void Start () {
+		if (GameOptions.Self.getBuildPlatform () == GameOptions.BuildPlatform.XBOXONE) {
+			gameObject.SetActive (false);
+		}
+	}
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GamePrefab : SceneObject
+{
+    public GameUnit gameUnit;
+    public bool save = true;
+}
