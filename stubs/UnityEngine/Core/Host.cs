@@ -6,6 +6,8 @@ namespace UnityEngine
 	{
 		public static void RunFrame()
 		{
+			Input.BeginFrame();
+			Physics.FixedStep(0.02f);
 		}
 	}
 }
