@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using FullSerializer;
 
 public class LoadingGui : MonoBehaviour
 {

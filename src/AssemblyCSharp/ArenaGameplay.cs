@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Prime31;
 using Rewired;
 using UnityEngine;
 

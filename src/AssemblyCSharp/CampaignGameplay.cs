@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Prime31;
 using Rewired;
 using System.Linq;
 

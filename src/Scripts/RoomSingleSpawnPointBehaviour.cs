@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LEBCallMethod;
-using LEBCallMethod.Condition;
 using UnityEngine;
 
 [LogicEngineClass]

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using LEBCallMethod.Condition;
-using LEBCallMethod;
 using UnityEngine;
 
 public abstract class RoomSpawnPointBehaviour : MonoBehaviour

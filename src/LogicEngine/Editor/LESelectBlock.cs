@@ -1,4 +1,3 @@
-using LogicEngine;
 using UnityEngine;
 
 public class LESelectBlock

@@ -1,6 +1,4 @@
 using UnityEngine;
-using pumpkin.events;
-using pumpkin.display;
 
 [LogicEngineClass]
 public class Elevator : MonoBehaviour

@@ -1,11 +1,205 @@
-// Stands in for Unity's engine (UnityEngine.Input): skeleton, filled in by the platform part of the stand-in.
+// Stands in for Unity's engine (UnityEngine.Input, Touch, TouchPhase): real: key, button, axis, mouse, touch and
+// typed-text state that a driver (the host, the tests) sets between frames; BeginFrame, called by the player loop at
+// the start of each frame, takes that state for the frame and works out the Down/Up edges against the frame before.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
 namespace UnityEngine
 {
+	public enum TouchPhase
+	{
+		Began,
+		Moved,
+		Stationary,
+		Ended,
+		Canceled
+	}
+
+	public struct Touch
+	{
+		public int fingerId;
+		public Vector2 position;
+		public Vector2 deltaPosition;
+		public float deltaTime;
+		public int tapCount;
+		public TouchPhase phase;
+	}
+
 	public static partial class Input
 	{
+		// Held state with edges: the driver sets what is held (or taps it for one frame), BeginFrame moves it on.
+		private class Edges<T>
+		{
+			public readonly HashSet<T> driver = new HashSet<T>();
+			public readonly HashSet<T> taps = new HashSet<T>();
+			public HashSet<T> now = new HashSet<T>();
+			public HashSet<T> before = new HashSet<T>();
+
+			public void Set(T id, bool held)
+			{
+				if (held)
+					driver.Add(id);
+				else
+					driver.Remove(id);
+			}
+
+			public void Step()
+			{
+				HashSet<T> old = before;
+				before = now;
+				now = old;
+				now.Clear();
+				now.UnionWith(driver);
+				now.UnionWith(taps);
+				taps.Clear();
+			}
+
+			public bool Held(T id) { return now.Contains(id); }
+			public bool Down(T id) { return now.Contains(id) && !before.Contains(id); }
+			public bool Up(T id) { return !now.Contains(id) && before.Contains(id); }
+
+			public bool AnyDown()
+			{
+				foreach (T id in now)
+					if (!before.Contains(id))
+						return true;
+				return false;
+			}
+		}
+
+		private static readonly Edges<KeyCode> keys = new Edges<KeyCode>();
+		private static readonly Edges<string> buttons = new Edges<string>();
+		private static readonly Dictionary<string, float> driverAxes = new Dictionary<string, float>();
+		private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		private static readonly StringBuilder typed = new StringBuilder();
+		private static Vector3 driverMouse, lastMouse;
+		private static Vector2 driverScroll;
+		private static Touch[] driverTouches = new Touch[0];
+		private static string[] joystickNames = new string[0];
+
+		// ---- Driver API: the host and the tests call these between frames; the next BeginFrame takes them. ----
+
+		public static void SetKey(KeyCode key, bool held) { keys.Set(key, held); }
+
+		// Holds the key for exactly the next frame (a press and release between two frames).
+		public static void TapKey(KeyCode key) { keys.taps.Add(key); }
+
+		public static void SetMouseButton(int button, bool held) { keys.Set(KeyCode.Mouse0 + button, held); }
+
+		public static void SetButton(string buttonName, bool held) { buttons.Set(buttonName, held); }
+
+		public static void TapButton(string buttonName) { buttons.taps.Add(buttonName); }
+
+		// Keeps the axis at this value until set again; "Mouse X", "Mouse Y" and "Mouse ScrollWheel" follow the
+		// mouse unless set here.
+		public static void SetAxis(string axisName, float value) { driverAxes[axisName] = value; }
+
+		public static void SetMousePosition(Vector3 position) { driverMouse = position; }
+
+		// The wheel movement of the next frame only.
+		public static void SetMouseScrollDelta(Vector2 delta) { driverScroll = delta; }
+
+		// Text typed before the next frame: it becomes that frame's inputString.
+		public static void AddInputString(string text) { typed.Append(text); }
+
+		public static void SetTouches(params Touch[] list) { driverTouches = list ?? new Touch[0]; }
+
+		public static void SetJoystickNames(params string[] names) { joystickNames = names ?? new string[0]; }
+
 		// Called by the player loop at the start of each frame: takes the state the driver fed in for this frame.
 		internal static void BeginFrame()
 		{
+			keys.Step();
+			buttons.Step();
+			inputString = typed.ToString();
+			typed.Clear();
+			mouseScrollDelta = driverScroll;
+			driverScroll = default(Vector2);
+			Vector3 last = lastMouse;
+			mousePosition = lastMouse = driverMouse;
+			axes.Clear();
+			axes["Mouse X"] = (mousePosition.x - last.x) * 0.1f;
+			axes["Mouse Y"] = (mousePosition.y - last.y) * 0.1f;
+			axes["Mouse ScrollWheel"] = mouseScrollDelta.y * 0.1f;
+			foreach (KeyValuePair<string, float> a in driverAxes)
+				axes[a.Key] = a.Value;
+			touches = (Touch[])driverTouches.Clone();
+		}
+
+		// ---- What the game reads ----
+
+		public static Vector3 mousePosition { get; private set; }
+		public static Vector2 mouseScrollDelta { get; private set; }
+		public static string inputString { get; private set; } = "";
+		public static bool mousePresent { get { return true; } }
+		public static bool touchSupported { get { return false; } }
+		public static bool multiTouchEnabled { get; set; }
+		public static Touch[] touches { get; private set; } = new Touch[0];
+		public static int touchCount { get { return touches.Length; } }
+
+		public static bool anyKey { get { return keys.now.Count > 0 || buttons.now.Count > 0; } }
+		public static bool anyKeyDown { get { return keys.AnyDown() || buttons.AnyDown(); } }
+
+		public static bool GetKey(KeyCode key) { return keys.Held(key); }
+		public static bool GetKeyDown(KeyCode key) { return keys.Down(key); }
+		public static bool GetKeyUp(KeyCode key) { return keys.Up(key); }
+		public static bool GetKey(string name) { return keys.Held(KeyFromName(name)); }
+		public static bool GetKeyDown(string name) { return keys.Down(KeyFromName(name)); }
+		public static bool GetKeyUp(string name) { return keys.Up(KeyFromName(name)); }
+
+		public static bool GetMouseButton(int button) { return keys.Held(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButtonDown(int button) { return keys.Down(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButtonUp(int button) { return keys.Up(KeyCode.Mouse0 + button); }
+
+		public static bool GetButton(string buttonName) { return buttons.Held(buttonName); }
+		public static bool GetButtonDown(string buttonName) { return buttons.Down(buttonName); }
+		public static bool GetButtonUp(string buttonName) { return buttons.Up(buttonName); }
+
+		public static float GetAxis(string axisName)
+		{
+			float v;
+			return axes.TryGetValue(axisName, out v) ? v : 0f;
+		}
+
+		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+
+		public static Touch GetTouch(int index) { return touches[index]; }
+
+		public static string[] GetJoystickNames() { return (string[])joystickNames.Clone(); }
+
+		// Clears this frame's axes and held keys, as after a focus change.
+		public static void ResetInputAxes()
+		{
+			axes.Clear();
+			keys.now.Clear();
+			buttons.now.Clear();
+		}
+
+		private static readonly Dictionary<string, KeyCode> keyNames = new Dictionary<string, KeyCode>
+		{
+			{ "up", KeyCode.UpArrow }, { "down", KeyCode.DownArrow }, { "left", KeyCode.LeftArrow }, { "right", KeyCode.RightArrow },
+			{ "left ctrl", KeyCode.LeftControl }, { "right ctrl", KeyCode.RightControl },
+			{ "left cmd", KeyCode.LeftCommand }, { "right cmd", KeyCode.RightCommand }, { "enter", KeyCode.KeypadEnter },
+			{ "[.]", KeyCode.KeypadPeriod }, { "[/]", KeyCode.KeypadDivide }, { "[*]", KeyCode.KeypadMultiply },
+			{ "[-]", KeyCode.KeypadMinus }, { "[+]", KeyCode.KeypadPlus }, { "[=]", KeyCode.KeypadEquals }
+		};
+
+		// Unity's key names: "a", "1", "space", "left shift", "page up", "[1]", "mouse 0", "joystick 1 button 2", ...
+		private static KeyCode KeyFromName(string name)
+		{
+			string n = (name ?? "").ToLowerInvariant();
+			KeyCode key;
+			if (n.Length == 1 && n[0] > ' ' && n[0] < 127)
+				return (KeyCode)n[0];
+			if (n.Length == 3 && n[0] == '[' && n[2] == ']' && char.IsDigit(n[1]))
+				return KeyCode.Keypad0 + (n[1] - '0');
+			if (keyNames.TryGetValue(n, out key))
+				return key;
+			n = n.Replace(" ", "");
+			if (n.Length > 0 && !char.IsDigit(n[0]) && Enum.TryParse(n, true, out key))
+				return key;
+			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using i2n;
 
 public class ControlsMenuGui : MonoBehaviour
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Rewired;
-using LogicEngine.Nodes;
-using LogicEngine.Library;
 
 [LogicEngineClass]
 public class NPCController : CharacterController

@@ -1,7 +1,4 @@
 using UnityEngine;
-using KnowYourCode;
-using CodeBase;
-using BehaviorDesigner.Runtime;
 
 [LogicEngineClass]
 public class BossEncounterBehaviour : MonoBehaviour

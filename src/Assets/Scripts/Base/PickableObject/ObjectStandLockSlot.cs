@@ -1,5 +1,4 @@
 using UnityEngine;
-using DoozyUtility;
 using System.Collections.Generic;
 
 public class ObjectStandLockSlot : MonoBehaviour

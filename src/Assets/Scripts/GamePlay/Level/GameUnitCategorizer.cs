@@ -1,4 +1,3 @@
-using SMU.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

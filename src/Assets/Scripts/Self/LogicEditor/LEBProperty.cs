@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RPGEngine;
 using System;
 using System.Runtime.Serialization;
 

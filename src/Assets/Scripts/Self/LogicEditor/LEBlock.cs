@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using RPGEngine;
 
 [System.Serializable]
 public class LEBlock : LEIPropertiesContainer {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Basement;
-using HumanAPI;
-using InfoSystem;
 using UnityEngine.EventSystems;
 
 /// <summary>

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Basement;
-using HumanAPI;
-using InfoSystem;
 
 /// <summary>
 /// Action that fires three forward bullets with increasing range

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Basement;
-using HumanAPI;
-using InfoSystem;
 
 /// <summary>
 /// Triple forward bullet action performed as a heavy melee swing

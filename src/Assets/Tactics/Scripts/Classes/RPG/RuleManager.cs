@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Assertions.Must;
-using Resolver;
 
 public class RuleManager {
    

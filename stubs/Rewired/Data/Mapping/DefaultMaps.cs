@@ -1,0 +1,67 @@
+// Stands in for Rewired's editor asset (the Rewired Input Manager's data): the actions the game's scripts name, and the
+// default keyboard and mouse bindings of every player. Joystick maps are not here: joysticks are never attached.
+using System;
+using UnityEngine;
+
+namespace Rewired.Data.Mapping
+{
+	internal static class DefaultMaps
+	{
+		// An action's id is its place in this list.
+		internal static readonly string[] actions =
+		{
+			"Move Horizontal", "Move Vertical", "Aim Horizontal", "Aim Vertical", "Strike", "Throw", "Pickup", "Eat",
+			"Drop Item", "Equip Item", "Special Ability", "Panic", "Swap Item Left", "Swap Item Right", "Open Interface",
+			"Open Inventory", "Open Map", "Open Beliefs", "Open Journal", "Open Menu", "Start", "Confirm", "Cancel", "Skip",
+			"Menu Horizontal", "Menu Vertical", "Menu Pages Left", "Menu Pages Right", "Menu Interfaces Left",
+			"Menu Interfaces Right", "Menu Auxiliary"
+		};
+
+		// The first twelve are the keys the controls menu resets to (ControlsMenuGuiRewired.resetKeyboardLayout).
+		internal static readonly (string action, Pole pole, KeyCode key)[] keyboard =
+		{
+			("Move Vertical", Pole.Positive, KeyCode.W),
+			("Move Vertical", Pole.Negative, KeyCode.S),
+			("Move Horizontal", Pole.Positive, KeyCode.D),
+			("Move Horizontal", Pole.Negative, KeyCode.A),
+			("Special Ability", Pole.Positive, KeyCode.Space),
+			("Open Inventory", Pole.Positive, KeyCode.I),
+			("Open Map", Pole.Positive, KeyCode.M),
+			("Open Beliefs", Pole.Positive, KeyCode.B),
+			("Open Journal", Pole.Positive, KeyCode.J),
+			("Panic", Pole.Positive, KeyCode.P),
+			("Swap Item Left", Pole.Positive, KeyCode.Q),
+			("Swap Item Right", Pole.Positive, KeyCode.E),
+			("Pickup", Pole.Positive, KeyCode.F),
+			("Eat", Pole.Positive, KeyCode.F),
+			("Drop Item", Pole.Positive, KeyCode.G),
+			("Equip Item", Pole.Positive, KeyCode.Return),
+			("Open Menu", Pole.Positive, KeyCode.Escape),
+			("Confirm", Pole.Positive, KeyCode.Return),
+			("Cancel", Pole.Positive, KeyCode.Backspace),
+			("Skip", Pole.Positive, KeyCode.Return),
+			("Menu Horizontal", Pole.Positive, KeyCode.RightArrow),
+			("Menu Horizontal", Pole.Negative, KeyCode.LeftArrow),
+			("Menu Horizontal", Pole.Positive, KeyCode.D),
+			("Menu Horizontal", Pole.Negative, KeyCode.A),
+			("Menu Vertical", Pole.Positive, KeyCode.UpArrow),
+			("Menu Vertical", Pole.Negative, KeyCode.DownArrow),
+			("Menu Vertical", Pole.Positive, KeyCode.W),
+			("Menu Vertical", Pole.Negative, KeyCode.S),
+			("Menu Pages Left", Pole.Positive, KeyCode.Q),
+			("Menu Pages Right", Pole.Positive, KeyCode.E),
+			("Menu Auxiliary", Pole.Positive, KeyCode.Tab)
+		};
+
+		internal static readonly (string action, Pole pole, KeyCode key)[] mouse =
+		{
+			("Strike", Pole.Positive, KeyCode.Mouse0),
+			("Throw", Pole.Positive, KeyCode.Mouse1)
+		};
+
+		internal static int actionId(string name)
+		{
+			return Array.IndexOf(actions, name);
+		}
+	}
+}

@@ -1,0 +1,128 @@
+// Stands in for UniLua's LuaState: real: a Lua state on MoonSharp. The value stack is kept here as in Lua's C API
+// (index 1 is the bottom, -1 the top); globals, calls and chunks are MoonSharp's.
+using System.Collections.Generic;
+using MoonSharp.Interpreter;
+using MoonSharp.Interpreter.Interop;
+
+namespace UniLua
+{
+	public class LuaState : ILuaState
+	{
+		public const int LUA_MULTRET = -1;
+
+		Script script = new Script(CoreModules.None);
+		List<DynValue> stack = new List<DynValue>();
+
+		public void L_OpenLibs()
+		{
+			script.Globals.RegisterCoreModules(CoreModules.Preset_Complete);
+		}
+
+		// Runs a chunk: pushes its results, or its error message and returns the error's status.
+		public ThreadStatus L_DoString(string s)
+		{
+			try
+			{
+				PushResults(script.DoString(s), LUA_MULTRET);
+				return ThreadStatus.LUA_OK;
+			}
+			catch (SyntaxErrorException e)
+			{
+				PushString(e.DecoratedMessage ?? e.Message);
+				return ThreadStatus.LUA_ERRSYNTAX;
+			}
+			catch (InterpreterException e)
+			{
+				PushString(e.DecoratedMessage ?? e.Message);
+				return ThreadStatus.LUA_ERRRUN;
+			}
+		}
+
+		public void GetGlobal(string name)
+		{
+			stack.Add(script.Globals.Get(name));
+		}
+
+		public bool IsFunction(int index)
+		{
+			DynValue v = At(index);
+			return v != null && (v.Type == DataType.Function || v.Type == DataType.ClrFunction);
+		}
+
+		public void PushInteger(int n)
+		{
+			stack.Add(DynValue.NewNumber(n));
+		}
+
+		public void PushBoolean(bool b)
+		{
+			stack.Add(DynValue.NewBoolean(b));
+		}
+
+		public void PushNumber(double n)
+		{
+			stack.Add(DynValue.NewNumber(n));
+		}
+
+		public void PushString(string s)
+		{
+			stack.Add(s == null ? DynValue.Nil : DynValue.NewString(s));
+		}
+
+		// Light userdata: the object itself, opaque to the scripts (no fields, no methods).
+		public void PushLightUserData(object o)
+		{
+			stack.Add(o == null ? DynValue.Nil : UserData.Create(o, LightUserData.Self));
+		}
+
+		// Pops the function and its arguments, calls it, pushes numResults results (all with LUA_MULTRET).
+		// An error in the call is thrown, as UniLua throws outside a protected call.
+		public void Call(int numArgs, int numResults)
+		{
+			int fn = stack.Count - numArgs - 1;
+			DynValue f = stack[fn];
+			DynValue[] args = stack.GetRange(fn + 1, numArgs).ToArray();
+			stack.RemoveRange(fn, numArgs + 1);
+			PushResults(script.Call(f, args), numResults);
+		}
+
+		// Pops n values; popping past the bottom leaves the stack empty.
+		public void Pop(int n)
+		{
+			stack.RemoveRange(System.Math.Max(0, stack.Count - n), System.Math.Min(n, stack.Count));
+		}
+
+		// The string or number at index as a string; null for any other value.
+		public string ToString(int index)
+		{
+			DynValue v = At(index);
+			return v == null ? null : v.CastToString();
+		}
+
+		DynValue At(int index)
+		{
+			int i = index > 0 ? index - 1 : stack.Count + index;
+			return i >= 0 && i < stack.Count ? stack[i] : null;
+		}
+
+		void PushResults(DynValue r, int numResults)
+		{
+			DynValue[] values = r.Type == DataType.Tuple ? r.Tuple : (r.Type == DataType.Void ? new DynValue[0] : new DynValue[] { r });
+			int n = numResults == LUA_MULTRET ? values.Length : numResults;
+			for (int i = 0; i < n; i++) stack.Add(i < values.Length ? values[i] : DynValue.Nil);
+		}
+
+		class LightUserData : IUserDataDescriptor
+		{
+			public static readonly LightUserData Self = new LightUserData();
+
+			public string Name { get { return "userdata"; } }
+			public System.Type Type { get { return typeof(object); } }
+			public DynValue Index(Script script, object obj, DynValue index, bool isDirectIndexing) { return null; }
+			public bool SetIndex(Script script, object obj, DynValue index, DynValue value, bool isDirectIndexing) { return false; }
+			public string AsString(object obj) { return "userdata"; }
+			public DynValue MetaIndex(Script script, object obj, string metaname) { return null; }
+			public bool IsTypeCompatible(System.Type type, object obj) { return type.IsInstanceOfType(obj); }
+		}
+	}
+}

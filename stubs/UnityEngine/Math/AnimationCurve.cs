@@ -1,0 +1,104 @@
+// Stands in for Unity's engine (UnityEngine.AnimationCurve, Keyframe): real: keys joined by Hermite segments,
+// held at the end values outside the keys.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public partial struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f)
+		{
+		}
+
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+		{
+			this.time = time;
+			this.value = value;
+			this.inTangent = inTangent;
+			this.outTangent = outTangent;
+		}
+	}
+
+	[Serializable]
+	public partial class AnimationCurve
+	{
+		Keyframe[] m_Keys;
+
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			this.keys = keys;
+		}
+
+		public AnimationCurve() : this(new Keyframe[0])
+		{
+		}
+
+		// A copy, sorted by time.
+		public Keyframe[] keys
+		{
+			get { return (Keyframe[])m_Keys.Clone(); }
+			set
+			{
+				m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
+				Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
+			}
+		}
+
+		public int length { get { return m_Keys.Length; } }
+
+		public Keyframe this[int index] { get { return m_Keys[index]; } }
+
+		// The index of the new key, or -1 when a key already stands at that time.
+		public int AddKey(Keyframe key)
+		{
+			foreach (Keyframe k in m_Keys)
+				if (k.time == key.time)
+					return -1;
+			Keyframe[] all = new Keyframe[m_Keys.Length + 1];
+			m_Keys.CopyTo(all, 0);
+			all[m_Keys.Length] = key;
+			keys = all;
+			return Array.FindIndex(m_Keys, k => k.time == key.time);
+		}
+
+		public int AddKey(float time, float value)
+		{
+			return AddKey(new Keyframe(time, value));
+		}
+
+		public float Evaluate(float time)
+		{
+			int n = m_Keys.Length;
+			if (n == 0)
+				return 0f;
+			if (time <= m_Keys[0].time)
+				return m_Keys[0].value;
+			if (time >= m_Keys[n - 1].time)
+				return m_Keys[n - 1].value;
+			int i = 1;
+			while (m_Keys[i].time < time)
+				i++;
+			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+			float dt = k1.time - k0.time;
+			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent) || dt <= 0f)
+				return k0.value;
+			float s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
+			return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * dt * k0.outTangent
+				+ (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
+		}
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
+		}
+
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+		}
+	}
+}

@@ -1,0 +1,57 @@
+// Stands in for Unity's engine (UnityEngine.LayerMask): real: a table of the 32 layer names, with Unity's
+// built-in layers at their usual indices; any other name takes the first free slot from 8 up when first used.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public partial struct LayerMask
+	{
+		int m_Mask;
+
+		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
+			"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
+
+		public int value { get { return m_Mask; } set { m_Mask = value; } }
+
+		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+
+		public static implicit operator LayerMask(int intVal)
+		{
+			LayerMask m;
+			m.m_Mask = intVal;
+			return m;
+		}
+
+		public static string LayerToName(int layer)
+		{
+			return layer >= 0 && layer < 32 ? names[layer] : "";
+		}
+
+		// -1 for an empty name, or when all 32 slots are taken.
+		public static int NameToLayer(string layerName)
+		{
+			if (string.IsNullOrEmpty(layerName))
+				return -1;
+			int i = Array.IndexOf(names, layerName);
+			if (i >= 0)
+				return i;
+			i = Array.IndexOf(names, "", 8);
+			if (i >= 0)
+				names[i] = layerName;
+			return i;
+		}
+
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (string n in layerNames)
+			{
+				int layer = NameToLayer(n);
+				if (layer >= 0)
+					mask |= 1 << layer;
+			}
+			return mask;
+		}
+	}
+}

@@ -1,0 +1,100 @@
+// Stands in for Unity's engine (UnityEngine.Ray, Plane): real maths.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public partial struct Ray
+	{
+		Vector3 m_Origin, m_Direction;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			m_Origin = origin;
+			m_Direction = direction.normalized;
+		}
+
+		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+
+		public Vector3 GetPoint(float distance)
+		{
+			return m_Origin + m_Direction * distance;
+		}
+
+		public override string ToString()
+		{
+			return "Origin: " + m_Origin + ", Dir: " + m_Direction;
+		}
+	}
+
+	// The points p with Dot(normal, p) + distance == 0.
+	[Serializable]
+	public partial struct Plane
+	{
+		Vector3 m_Normal;
+		float m_Distance;
+
+		public Plane(Vector3 inNormal, Vector3 inPoint)
+		{
+			m_Normal = inNormal.normalized;
+			m_Distance = -Vector3.Dot(m_Normal, inPoint);
+		}
+
+		public Plane(Vector3 inNormal, float d)
+		{
+			m_Normal = inNormal.normalized;
+			m_Distance = d;
+		}
+
+		public Plane(Vector3 a, Vector3 b, Vector3 c) : this(Vector3.Cross(b - a, c - a), a)
+		{
+		}
+
+		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
+		public float distance { get { return m_Distance; } set { m_Distance = value; } }
+
+		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
+		{
+			this = new Plane(inNormal, inPoint);
+		}
+
+		public float GetDistanceToPoint(Vector3 point)
+		{
+			return Vector3.Dot(m_Normal, point) + m_Distance;
+		}
+
+		public bool GetSide(Vector3 point)
+		{
+			return GetDistanceToPoint(point) > 0f;
+		}
+
+		public bool SameSide(Vector3 a, Vector3 b)
+		{
+			return GetSide(a) == GetSide(b);
+		}
+
+		public Vector3 ClosestPointOnPlane(Vector3 point)
+		{
+			return point - m_Normal * GetDistanceToPoint(point);
+		}
+
+		// enter is the distance along the ray; false when the ray runs parallel or points away.
+		public bool Raycast(Ray ray, out float enter)
+		{
+			float along = Vector3.Dot(ray.direction, m_Normal);
+			if (Mathf.Approximately(along, 0f))
+			{
+				enter = 0f;
+				return false;
+			}
+			enter = -GetDistanceToPoint(ray.origin) / along;
+			return enter > 0f;
+		}
+
+		public override string ToString()
+		{
+			return "(normal:" + m_Normal + ", distance:" + m_Distance.ToString("F1") + ")";
+		}
+	}
+}

@@ -1,0 +1,41 @@
+// Stands in for Unity's engine (UnityEngine.AsyncOperation): real: a coroutine that yields one waits until it is
+// done (it is an enumerator that runs while not done). The engine's loaders call Complete() when the work is over.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+	public class AsyncOperation : IEnumerator
+	{
+		private Action<AsyncOperation> _completed;
+
+		public bool isDone { get; private set; }
+		public float progress { get; internal set; }
+		public bool allowSceneActivation { get; set; } = true;
+		public int priority { get; set; }
+
+		// Raised when done; a handler added afterwards runs at once.
+		public event Action<AsyncOperation> completed
+		{
+			add
+			{
+				if (isDone)
+					value(this);
+				else
+					_completed += value;
+			}
+			remove { _completed -= value; }
+		}
+
+		internal void Complete()
+		{
+			isDone = true;
+			progress = 1f;
+			_completed?.Invoke(this);
+		}
+
+		object IEnumerator.Current { get { return null; } }
+		bool IEnumerator.MoveNext() { return !isDone; }
+		void IEnumerator.Reset() { }
+	}
+}
