@@ -147,7 +147,7 @@ namespace UnityEngine
 				return;
 			}
 			Host.Retire(this);
-			owner.components.Remove(this);
+			RemoveExact(owner.components, this);
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace UnityEngine
 		// Builds the objects of a scene when SceneManager.LoadScene loads it (set by the start).
 		public static Action<string> sceneBuilder;
 
-		// every GameObject and component made in the scene (assets included until they are told apart)
+		// every GameObject and component made outside an asset; destroyed ones leave at the end of the frame
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();

@@ -48,7 +48,7 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			return o != null ? this == o : other == null && !this;
+			return (object)o != null ? this == o : other == null && !this;
 		}
 
 		public static bool operator ==(Object a, Object b)
@@ -93,6 +93,16 @@ namespace UnityEngine
 		internal virtual void DestroyNow()
 		{
 			destroyed = true;
+		}
+
+		// List.Remove compares with Equals, which holds every destroyed object equal: this compares references.
+		internal static void RemoveExact<T>(List<T> list, T item) where T : class
+		{
+			int i = list.FindIndex(x => ReferenceEquals(x, item));
+			if (i >= 0)
+			{
+				list.RemoveAt(i);
+			}
 		}
 
 		public static void DontDestroyOnLoad(Object target)

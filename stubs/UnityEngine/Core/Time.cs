@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
-		public static float maximumDeltaTime = 0.3333333f;
 
 		public static int frameCount { get; internal set; }
 		public static float unscaledTime { get; internal set; }
@@ -50,7 +49,7 @@ namespace UnityEngine
 		// The length of the coming frame in game time.
 		internal static void BeginFrame()
 		{
-			frameDelta = System.Math.Min(Host.frameLength, maximumDeltaTime) * timeScale;
+			frameDelta = Host.frameLength * timeScale;
 		}
 
 		internal static void EndFrame()

@@ -15,9 +15,9 @@ namespace UnityEngine
 	{
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentTransform;
-		internal Vector3 localPositionValue = V(0, 0, 0);
-		internal Quaternion localRotationValue = new Quaternion { w = 1 };
-		internal Vector3 localScaleValue = V(1, 1, 1);
+		internal Vector3 localPositionValue = Vector3.zero;
+		internal Quaternion localRotationValue = Quaternion.identity;
+		internal Vector3 localScaleValue = Vector3.one;
 
 		internal Transform()
 		{
@@ -46,8 +46,8 @@ namespace UnityEngine
 			{
 				this.position = position;
 				this.rotation = rotation;
-				Vector3 parentScale = parent != null ? parent.lossyScale : V(1, 1, 1);
-				localScaleValue = V(Divide(scale.x, parentScale.x), Divide(scale.y, parentScale.y), Divide(scale.z, parentScale.z));
+				Vector3 parentScale = parent != null ? parent.lossyScale : Vector3.one;
+				localScaleValue = new Vector3(Divide(scale.x, parentScale.x), Divide(scale.y, parentScale.y), Divide(scale.z, parentScale.z));
 			}
 			if (!wasActive && gameObject.activeInHierarchy)
 			{
@@ -69,7 +69,7 @@ namespace UnityEngine
 		{
 			if (parentTransform != null)
 			{
-				parentTransform.children.Remove(this);
+				RemoveExact(parentTransform.children, this);
 			}
 			parentTransform = parent;
 			if (parent != null)
@@ -157,6 +157,12 @@ namespace UnityEngine
 			set { localScaleValue = value; }
 		}
 
+		public Vector3 localEulerAngles
+		{
+			get { return localRotationValue.eulerAngles; }
+			set { localRotationValue = Quaternion.Euler(value); }
+		}
+
 		public Vector3 position
 		{
 			get { return parentTransform != null ? parentTransform.TransformPoint(localPositionValue) : localPositionValue; }
@@ -165,54 +171,166 @@ namespace UnityEngine
 
 		public Quaternion rotation
 		{
-			get { return parentTransform != null ? Mul(parentTransform.rotation, localRotationValue) : localRotationValue; }
-			set { localRotationValue = parentTransform != null ? Mul(Inv(parentTransform.rotation), value) : value; }
+			get { return parentTransform != null ? parentTransform.rotation * localRotationValue : localRotationValue; }
+			set { localRotationValue = parentTransform != null ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 lossyScale
 		{
-			get { return parentTransform != null ? Scale(parentTransform.lossyScale, localScaleValue) : localScaleValue; }
+			get { return parentTransform != null ? Vector3.Scale(parentTransform.lossyScale, localScaleValue) : localScaleValue; }
+		}
+
+		public Vector3 right
+		{
+			get { return rotation * Vector3.right; }
+			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
+		}
+
+		public Vector3 up
+		{
+			get { return rotation * Vector3.up; }
+			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
+		}
+
+		public Vector3 forward
+		{
+			get { return rotation * Vector3.forward; }
+			set { rotation = Quaternion.LookRotation(value); }
+		}
+
+		public Matrix4x4 localToWorldMatrix
+		{
+			get
+			{
+				Matrix4x4 local = Matrix4x4.TRS(localPositionValue, localRotationValue, localScaleValue);
+				return parentTransform != null ? parentTransform.localToWorldMatrix * local : local;
+			}
 		}
 
 		// ---- conversions ----
 
 		public Vector3 TransformPoint(Vector3 position)
 		{
-			Vector3 p = Add(localPositionValue, Rot(localRotationValue, Scale(localScaleValue, position)));
+			Vector3 p = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, position);
 			return parentTransform != null ? parentTransform.TransformPoint(p) : p;
+		}
+
+		public Vector3 TransformPoint(float x, float y, float z)
+		{
+			return TransformPoint(new Vector3(x, y, z));
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = parentTransform != null ? parentTransform.InverseTransformPoint(position) : position;
-			p = Rot(Inv(localRotationValue), Sub(p, localPositionValue));
-			return V(Divide(p.x, localScaleValue.x), Divide(p.y, localScaleValue.y), Divide(p.z, localScaleValue.z));
+			p = Quaternion.Inverse(localRotationValue) * (p - localPositionValue);
+			return new Vector3(Divide(p.x, localScaleValue.x), Divide(p.y, localScaleValue.y), Divide(p.z, localScaleValue.z));
+		}
+
+		public Vector3 InverseTransformPoint(float x, float y, float z)
+		{
+			return InverseTransformPoint(new Vector3(x, y, z));
 		}
 
 		public Vector3 TransformDirection(Vector3 direction)
 		{
-			return Rot(rotation, direction);
+			return rotation * direction;
+		}
+
+		public Vector3 TransformDirection(float x, float y, float z)
+		{
+			return TransformDirection(new Vector3(x, y, z));
 		}
 
 		public Vector3 InverseTransformDirection(Vector3 direction)
 		{
-			return Rot(Inv(rotation), direction);
+			return Quaternion.Inverse(rotation) * direction;
 		}
 
-		// interim maths until the maths part lands
-		static Vector3 V(float x, float y, float z) { return new Vector3 { x = x, y = y, z = z }; }
-		static Vector3 Add(Vector3 a, Vector3 b) { return V(a.x + b.x, a.y + b.y, a.z + b.z); }
-		static Vector3 Sub(Vector3 a, Vector3 b) { return V(a.x - b.x, a.y - b.y, a.z - b.z); }
-		static Vector3 Scale(Vector3 a, Vector3 b) { return V(a.x * b.x, a.y * b.y, a.z * b.z); }
-		static Quaternion Inv(Quaternion q) { return new Quaternion { x = -q.x, y = -q.y, z = -q.z, w = q.w }; }
-		static Quaternion Mul(Quaternion a, Quaternion b)
+		public Vector3 InverseTransformDirection(float x, float y, float z)
 		{
-			return new Quaternion { w = a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z, x = a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, y = a.w * b.y - a.x * b.z + a.y * b.w + a.z * b.x, z = a.w * b.z + a.x * b.y - a.y * b.x + a.z * b.w };
+			return InverseTransformDirection(new Vector3(x, y, z));
 		}
-		static Vector3 Rot(Quaternion q, Vector3 v)
+
+		// ---- moves ----
+
+		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
 		{
-			Quaternion r = Mul(Mul(q, new Quaternion { x = v.x, y = v.y, z = v.z }), Inv(q));
-			return V(r.x, r.y, r.z);
+			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+		}
+
+		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
+		{
+			Translate(new Vector3(x, y, z), relativeTo);
+		}
+
+		public void Translate(Vector3 translation, Transform relativeTo)
+		{
+			position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
+		}
+
+		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+		{
+			Turn(Quaternion.Euler(eulers), relativeTo);
+		}
+
+		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
+		{
+			Turn(Quaternion.Euler(xAngle, yAngle, zAngle), relativeTo);
+		}
+
+		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+		{
+			Turn(Quaternion.AngleAxis(angle, axis), relativeTo);
+		}
+
+		void Turn(Quaternion turn, Space relativeTo)
+		{
+			if (relativeTo == Space.Self)
+			{
+				localRotationValue = localRotationValue * turn;
+			}
+			else
+			{
+				rotation = turn * rotation;
+			}
+		}
+
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion turn = Quaternion.AngleAxis(angle, axis);
+			position = point + turn * (position - point);
+			rotation = turn * rotation;
+		}
+
+		public void LookAt(Transform target)
+		{
+			LookAt(target.position, Vector3.up);
+		}
+
+		public void LookAt(Transform target, Vector3 worldUp)
+		{
+			LookAt(target.position, worldUp);
+		}
+
+		public void LookAt(Vector3 worldPosition)
+		{
+			LookAt(worldPosition, Vector3.up);
+		}
+
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 direction = worldPosition - position;
+			if (direction != Vector3.zero)
+			{
+				rotation = Quaternion.LookRotation(direction, worldUp);
+			}
 		}
 	}
 }

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -115,10 +116,21 @@ namespace UnityEngine
 			}
 			if (!type.IsAssignableFrom(made))
 				return null;
-			o = made == typeof(TextAsset) ? new TextAsset(File.ReadAllBytes(file)) : (Object)Activator.CreateInstance(made, true);
+			o = made == typeof(TextAsset) ? new TextAsset(File.ReadAllBytes(file)) : Blank(made);
 			o.name = Path.GetFileNameWithoutExtension(file);
 			loaded[file] = o;
 			return o;
+		}
+
+		// A placeholder of the type: its parameterless constructor, else its shortest one (a copy constructor last) with
+		// blank arguments, numbers 1 (a texture is 1x1).
+		private static Object Blank(Type type)
+		{
+			ConstructorInfo ctor = type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+				.OrderBy(c => c.GetParameters().Length).ThenBy(c => c.GetParameters().Any(p => p.ParameterType == type) ? 1 : 0).First();
+			object[] args = ctor.GetParameters().Select(p => p.ParameterType.IsPrimitive && p.ParameterType != typeof(bool)
+				? Convert.ChangeType(1, p.ParameterType) : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+			return (Object)ctor.Invoke(args);
 		}
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
