@@ -401,6 +401,16 @@ namespace UnityEngine
 				}
 				return copy;
 			}
+			// An engine component's own state kept in a dictionary (an Animator's parameters, ...) is copied too.
+			if (engine && value is IDictionary && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+			{
+				IDictionary copy = (IDictionary)Activator.CreateInstance(t);
+				foreach (DictionaryEntry e in (IDictionary)value)
+				{
+					copy[e.Key] = CopyValue(e.Value, map, engine, depth + 1);
+				}
+				return copy;
+			}
 			bool engineType = t.Assembly == typeof(Object).Assembly;
 			if (engineType ? t.IsValueType || !IsSerializable(t) : engine || !IsSerializable(t))
 			{

@@ -1,3 +1,4 @@
+using UnityEngine;
 public class CharacterActionAnimated : CharacterActionWarned
 {
     float startTime;

@@ -1,3 +1,4 @@
+using UnityEngine;
 public class CharacterActionDeployItem : CharacterActionAnimated
 {
     public string itemName;

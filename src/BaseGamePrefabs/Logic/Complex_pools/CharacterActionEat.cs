@@ -1,3 +1,4 @@
+using UnityEngine;
 public class CharacterActionEat : CharacterController.Action
 {
     float startTime;

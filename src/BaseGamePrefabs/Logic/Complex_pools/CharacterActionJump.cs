@@ -1,3 +1,4 @@
+using UnityEngine;
 public class CharacterActionJump : CharacterController.Action
 {
     int stunPower = 101;

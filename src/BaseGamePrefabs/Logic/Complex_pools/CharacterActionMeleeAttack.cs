@@ -1,3 +1,4 @@
+using UnityEngine;
 public class CharacterActionMeleeAttack : CharacterActionAnimated
 {
 	protected string attackType

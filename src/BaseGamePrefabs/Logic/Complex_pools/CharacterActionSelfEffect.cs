@@ -1,3 +1,4 @@
+using UnityEngine;
 public class CharacterActionSelfEffect : CharacterActionAnimated
 {
     public int impactPower = 0;
