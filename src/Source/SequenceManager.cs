@@ -1,7 +1,5 @@
 using UnityEngine;
 
-public delegate void sequenceEndReached();
-public delegate void sequenceDelegate();
 
 public class SequenceManager {
     public SequenceStateManager states;

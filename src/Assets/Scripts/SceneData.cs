@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using UnityEngine;
+using GenericUtilities;
 
 [Serializable]
 public class SceneData : ISerializable {

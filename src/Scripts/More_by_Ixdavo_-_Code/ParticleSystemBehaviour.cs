@@ -3,7 +3,7 @@ using UnityEngine;
 [LogicEngineClass]
 public class ParticleSystemBehaviour : MonoBehaviour {
 
-	[LogicEngineMethod]
+	[LogicEngineMethod(typeof(void))]
 	public void emit (bool emit, LEBCallMethod.MessageCallback callback) {
 		if (emit) {
 			GetComponent<ParticleSystem>().Play ();

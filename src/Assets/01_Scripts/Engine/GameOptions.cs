@@ -168,7 +168,7 @@ public class GameOptions : MonoBehaviour
 	public float minimumStopTime = 0.1f;
 	public float defaultStunTime = 2f;
 	public float cumulativeStunTimeWindow = 3f;
-	public float characterBodyStunPower = 1f;
+	public int characterBodyStunPower = 1;
 	public float playerSuperGraceTime = 2f;
 	public float floorDamageTickInSeconds = 1f;
 	public float friendlyFireMultiplier = 0.5f;
@@ -258,7 +258,7 @@ public class GameOptions : MonoBehaviour
 	public float infoSizeMult = 1f;
 	public float infoDropAccel = 0f;
 	public float infoQueueDelay = 0.3f;
-	public float infoQueueSpeed = 1f;
+	public Vector2 infoQueueSpeed = new Vector2(0f, 1f);
 	public Vector2 infoQueueFixedOffset = new Vector2(0f, 0.5f);
 	public Vector2 infoQueueRandomOffset = new Vector2(0.1f, 0.1f);
 	public float auxSizeMult = 1f;
@@ -266,7 +266,7 @@ public class GameOptions : MonoBehaviour
 	public float auxLifetime = 1f;
 	public float auxAngleZ = 0f;
 	public float auxQueueDelay = 0.3f;
-	public float auxQueueSpeed = 1f;
+	public Vector2 auxQueueSpeed = new Vector2(0f, 1f);
 	public Vector2 auxQueueFixedOffset = new Vector2(0f, 0.5f);
 	public Vector2 auxQueueRandomOffset = new Vector2(0.1f, 0.1f);
 	public Color coinsPickedTextColor = Color.yellow;

@@ -1,3 +1,4 @@
+using GenericUtilities;
 [System.Serializable]
 public class SavedataProperty
 

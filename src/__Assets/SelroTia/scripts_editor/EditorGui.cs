@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using GenericUtilities;
 using System.IO;
 using System;
 using BelnoTec.Utils;

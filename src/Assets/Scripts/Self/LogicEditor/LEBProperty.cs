@@ -1,4 +1,5 @@
 using UnityEngine;
+using GenericUtilities;
 using System.Collections.Generic;
 using System;
 using System.Runtime.Serialization;

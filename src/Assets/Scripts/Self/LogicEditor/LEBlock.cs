@@ -1,4 +1,5 @@
 using UnityEngine;
+using GenericUtilities;
 using System.Collections.Generic;
 
 [System.Serializable]

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Marks a character that spawns others (a nest, a summoner): CharacterController keeps a reference to it.
+public class GenericSpawner : MonoBehaviour
+{
+}

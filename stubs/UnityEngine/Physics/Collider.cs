@@ -1,0 +1,98 @@
+// Stands in for Unity's engine (UnityEngine.Collider, BoxCollider, SphereCollider, CapsuleCollider): real:
+// each collider is a world-space box, sphere or capsule made from its transform (position, rotation, lossy
+// scale) and its own center/size/radius/height/direction; Physics finds and tests them.
+namespace UnityEngine
+{
+	public abstract partial class Collider : Component
+	{
+		public bool enabled = true;
+		public bool isTrigger;
+
+		// The rigidbody on this object or the nearest parent that has one.
+		public Rigidbody attachedRigidbody
+		{
+			get
+			{
+				for (Transform t = transform; t != null; t = t.parent)
+				{
+					Rigidbody body = t.GetComponent<Rigidbody>();
+					if (body != null)
+					{
+						return body;
+					}
+				}
+				return null;
+			}
+		}
+
+		public Bounds bounds
+		{
+			get { return shape.Bounds(); }
+		}
+
+		public Vector3 ClosestPoint(Vector3 position)
+		{
+			return shape.Closest(position);
+		}
+
+		internal abstract Shape shape { get; }
+
+		internal static float MaxAbs(float a, float b)
+		{
+			return Mathf.Max(Mathf.Abs(a), Mathf.Abs(b));
+		}
+	}
+
+	public partial class BoxCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public Vector3 size = Vector3.one;
+
+		internal override Shape shape
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale;
+				return Shape.Box(transform.TransformPoint(center), transform.rotation,
+					new Vector3(size.x * Mathf.Abs(s.x), size.y * Mathf.Abs(s.y), size.z * Mathf.Abs(s.z)) * 0.5f);
+			}
+		}
+	}
+
+	public partial class SphereCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public float radius = 0.5f;
+
+		internal override Shape shape
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale, c = transform.TransformPoint(center);
+				return Shape.Capsule(c, c, radius * MaxAbs(MaxAbs(s.x, s.y), s.z));
+			}
+		}
+	}
+
+	public partial class CapsuleCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public float radius = 0.5f;
+		public float height = 2;
+		public int direction = 1;	// 0: X, 1: Y, 2: Z
+
+		internal override Shape shape
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale, c = transform.TransformPoint(center);
+				Vector3 axis = direction == 0 ? Vector3.right : direction == 1 ? Vector3.up : Vector3.forward;
+				float along = direction == 0 ? s.x : direction == 1 ? s.y : s.z;
+				float across = direction == 0 ? MaxAbs(s.y, s.z) : direction == 1 ? MaxAbs(s.x, s.z) : MaxAbs(s.x, s.y);
+				float r = radius * across, half = Mathf.Max(height * Mathf.Abs(along) * 0.5f - r, 0);
+				axis = transform.rotation * axis * half;
+				return Shape.Capsule(c - axis, c + axis, r);
+			}
+		}
+	}
+}
