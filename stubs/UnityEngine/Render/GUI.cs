@@ -78,7 +78,6 @@ namespace UnityEngine
 
 	public static partial class GUILayout
 	{
-		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) { return screenRect; }
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
 		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(); }
