@@ -35,6 +35,7 @@ public class Easing
 	string curveName = string.Empty;
 
 	bool started;
+	bool backwards;
 	bool waiting;
 	int createdFrame;
 	internal bool removed;
@@ -231,7 +232,7 @@ public class Easing
 
 		elapsed += dt;
 		float t = easeTime > 0 ? Mathf.Clamp01(elapsed / easeTime) : 1f;
-		apply(evaluate(t));
+		apply(evaluate(backwards ? 1 - t : t));
 		if (elapsed < easeTime)
 			return true;
 		if (loopType == EasingLoopType.None)
@@ -239,11 +240,7 @@ public class Easing
 
 		elapsed = easeTime > 0 ? elapsed % easeTime : 0;
 		if (loopType == EasingLoopType.PingPong)
-		{
-			Vector3 v = from; from = to; to = v;
-			Quaternion q = fromRotation; fromRotation = toRotation; toRotation = q;
-			float n = startNode; startNode = endNode; endNode = n;
-		}
+			backwards = !backwards;
 		if (onComplete != null)
 			onComplete(this);
 		return true;
