@@ -1092,7 +1092,7 @@ public class EvilAudioManager : MonoBehaviour
 		myStopSFX(_group, _sfx, -1, _immediateStop, _fadeOUT);
 	}
 
-	public void StopSFXbyID(int _id, bool _immediateStop)
+	public void StopSFXbyID(int _id, bool _immediateStop = true)
 	{
 		myStopSFX(string.Empty, string.Empty, _id, _immediateStop, -1f);
 	}

@@ -12,7 +12,7 @@ public class LogoGui : MonoBehaviour
 	float lastTime = -100;
 	OnComplete onComplete;
 
-	public static LogoGui create(OnComplete onComplete)
+	public static LogoGui create(OnComplete onComplete = null)
 	{
 		GameObject go = NGUITools.AddChild (GameOptions.Self.GuiRoot, (GameObject)Resources.Load ("Gui/LogoGui"));
 		LogoGui rg = go.GetComponent<LogoGui> ();

@@ -396,7 +396,7 @@ public class TorletraProfileSavegame : ISerializable{
 		scheduleSave();
 	}
 
-	public static void resetBeliefsAndPoints(bool saveProfile, bool[] treesUnlockStatuses = null, bool managePlayerPerks = false)
+	public static void resetBeliefsAndPoints(bool saveProfile = true, bool[] treesUnlockStatuses = null, bool managePlayerPerks = false)
 	{
 		
 		if(managePlayerPerks)

@@ -241,7 +241,7 @@ public class BeliefTreeLeaf : MonoBehaviour
 	
 	public LeafState savedState;
 	
-	public void changeLeafState(LeafState newState, bool chainReaction, BeliefTreeLeaf sender = null)
+	public void changeLeafState(LeafState newState, bool chainReaction = true, BeliefTreeLeaf sender = null)
 	{
 		if(chainReaction)
 		{

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 public class BeliefTreeManager
 {
+	public enum Belief { BELIEF_CARAVAN, BELIEF_VAGABONDS, BELIEF_MARKSMEN, BELIEF_PEAKS, BELIEF_ANATOMISTS, BELIEF_TESLA, BELIEF_TREASURES }
 	private static Perk masterPerk;
 
 	public static int getRespecCost()

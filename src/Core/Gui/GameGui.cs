@@ -327,7 +327,7 @@ public class GameGui : MonoBehaviour {
 	}
 
 	#region t_lifebars
-	public LifeBarGui showLifeBar(NPCController controller, int initialDamage, bool smallBar){
+	public LifeBarGui showLifeBar(NPCController controller, int initialDamage, bool smallBar = false){
 		LifeBarGui newGui = LifeBarGui.create(controller, controller.characterPrefab.flyingNumbers, 20, initialDamage, smallBar);
 		lifeBars.Add(newGui);
 		return newGui;

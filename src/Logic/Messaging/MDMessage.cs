@@ -4,7 +4,7 @@ public class MDMessage
 	public string messageType;
 	public string messageDataString;
 	
-	public MDMessage (int _sender, string _messageType, string _messageDataString)
+	public MDMessage (int _sender, string _messageType = "", string _messageDataString = "")
 	{
 
 		sender = _sender;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Easing;
 
 [System.Serializable]
 public class LEBGameDialogChoice : LEBlockGameUnitOwned
@@ -105,7 +104,7 @@ public class LEBGameDialogChoice : LEBlockGameUnitOwned
         DialogCaption[] lines = captions.ToArray();
 
         int currentI = 0;
-        Easing.Easing easing = null;
+        Easing easing = null;
         float dur = float.PositiveInfinity;
 
         GameUnit npcTalkerGU = (this.parentState.parentGraph.myEngine as GameUnitConnector).gameUnit;
@@ -125,8 +124,8 @@ public class LEBGameDialogChoice : LEBlockGameUnitOwned
 
         for (int i = 0; i < lines.Length; i++)
         {
-            Easing.Easing prev = easing;
-            easing = Easing.Easing.easeFloat(0, 1, dur, EasingType.Linear, "dialogs", RenderTimerType.UnityUpdate)
+            Easing prev = easing;
+            easing = Easing.easeFloat(0, 1, dur, EasingType.Linear, "dialogs", RenderTimerType.UnityUpdate)
                 .setOnEasingProgressFloat((es, val) =>
                 {
                     if ((es.elapsed >= GameOptions.Self.dialogSkipMinTime) && GameDialog.currentDialog.ownerPlayerEntity.playerRewiredInput.GetButtonDown("Skip") && !GamePlayManager.gamePaused)
@@ -210,7 +209,7 @@ public class LEBGameDialogChoice : LEBlockGameUnitOwned
         float delay = this.getPropertyFloat("AfterCloseDelay");
         if (delay > 0.0)
         {
-            Easing.Easing.easeFloat(0, 1, delay, EasingType.Linear, "dialogs", RenderTimerType.UnityUpdate)
+            Easing.easeFloat(0, 1, delay, EasingType.Linear, "dialogs", RenderTimerType.UnityUpdate)
                 .setOnEasingComplete((es) =>
                 {
                     if (this.getPropertyBool("ManageDialogPause"))

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Easing;
 
 [System.Serializable]
 public class LEBGameDialogSay : LEBlockGameUnitOwned
@@ -110,7 +109,7 @@ public class LEBGameDialogSay : LEBlockGameUnitOwned
         DialogCaption[] lines = captions.ToArray();
 
         int currentI = 0;
-        Easing.Easing easing = null;
+        Easing easing = null;
         float dur = this.getPropertyFloat("Time");
         if (dur <= 0.0 || GameOptions.Self.clickToAdvanceDialogs)
             dur = float.PositiveInfinity;
@@ -132,8 +131,8 @@ public class LEBGameDialogSay : LEBlockGameUnitOwned
 
         for (int i = 0; i < lines.Length; i++)
         {
-            Easing.Easing prev = easing;
-            easing = Easing.Easing.easeFloat(0, 1, dur, EasingType.Linear, "dialogs", RenderTimerType.UnityUpdate)
+            Easing prev = easing;
+            easing = Easing.easeFloat(0, 1, dur, EasingType.Linear, "dialogs", RenderTimerType.UnityUpdate)
                 .setOnEasingProgressFloat((es, val) =>
                 {
                     if ((es.elapsed >= GameOptions.Self.dialogSkipMinTime) && GameDialog.currentDialog.ownerPlayerEntity.playerRewiredInput.GetButtonDown("Skip") && !GamePlayManager.gamePaused)
@@ -218,7 +217,7 @@ public class LEBGameDialogSay : LEBlockGameUnitOwned
         float delay = this.getPropertyFloat("AfterCloseDelay");
         if (delay > 0.0)
         {
-            Easing.Easing.easeFloat(0, 1, delay, EasingType.Linear, "dialogs", RenderTimerType.UnityUpdate)
+            Easing.easeFloat(0, 1, delay, EasingType.Linear, "dialogs", RenderTimerType.UnityUpdate)
                 .setOnEasingComplete((es) =>
                     {
                         if (this.getPropertyBool("ManageDialogPause"))

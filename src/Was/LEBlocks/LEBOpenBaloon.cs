@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Easing;
 
 [System.Serializable]
 public class LEBOpenBaloon : LEBlock
@@ -8,7 +7,7 @@ public class LEBOpenBaloon : LEBlock
 	public LEBOpenBaloon() {}
 
     [System.NonSerializedAttribute]
-    private Easing.Easing easing;
+    private Easing easing;
 
     public override void setup()
     {
@@ -49,7 +48,7 @@ public class LEBOpenBaloon : LEBlock
                 baloon = BaloonGui.createShopDouble(this.parentState.parentGraph.myEngine.transform, this.getPropertyCatalog("text"));
                 break;
         }
-        this.easing = Easing.Easing.easeFloat(0, 1, this.getPropertyFloat("time"), EasingType.Linear, RenderTimerType.UnityUpdate)
+        this.easing = Easing.easeFloat(0, 1, this.getPropertyFloat("time"), EasingType.Linear, RenderTimerType.UnityUpdate)
             .setOnEasingComplete((es) => {
                 baloon.closeAndRecycle();
                 this.propagate("Propagate", false, null);

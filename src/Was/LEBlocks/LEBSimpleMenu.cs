@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Easing;
 
 [System.Serializable]
 public class LEBClearSimpleMenu : LEBlock
@@ -16,7 +15,7 @@ public class LEBClearSimpleMenu : LEBlock
     public override bool onActivate()
     {
         SimpleGameMenu menu = this.parentState.parentGraph.getVariable("SimpleMenu") as SimpleGameMenu;
-        Easing.Easing ease = menu.clear();
+        Easing ease = menu.clear();
 
         ease.setOnEasingComplete((_es) =>
         {

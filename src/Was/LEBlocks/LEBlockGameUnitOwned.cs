@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Easing;
 
 [System.Serializable]
 public class LEBlockGameUnitOwned : LEBlock

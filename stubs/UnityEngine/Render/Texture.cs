@@ -92,6 +92,58 @@ namespace UnityEngine
 		// The pixels it keeps are the picture: no PNG is encoded, so the bytes are empty and loading them keeps
 		// the texture as it is.
 
+		// Nothing is drawn, so there is no screen to read: the pixels stay as they are.
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+		}
+
+		// Writes the kept pixels as a PNG file's bytes (8-bit RGBA, rows from the top).
+		public byte[] EncodeToPNG()
+		{
+			byte[] raw = new byte[height * (1 + width * 4)];
+			int n = 0;
+			for (int y = height - 1; y >= 0; y--)
+			{
+				raw[n++] = 0;
+				for (int x = 0; x < width; x++)
+				{
+					Color32 c = pixels[y * width + x];
+					raw[n++] = c.r; raw[n++] = c.g; raw[n++] = c.b; raw[n++] = c.a;
+				}
+			}
+			System.IO.MemoryStream zipped = new System.IO.MemoryStream();
+			using (System.IO.Compression.ZLibStream z = new System.IO.Compression.ZLibStream(zipped, System.IO.Compression.CompressionLevel.Optimal, true))
+				z.Write(raw, 0, raw.Length);
+			System.IO.MemoryStream png = new System.IO.MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			byte[] header = new byte[13];
+			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header, width);
+			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(new System.Span<byte>(header, 4, 4), height);
+			header[8] = 8;
+			header[9] = 6;
+			WriteChunk(png, "IHDR", header);
+			WriteChunk(png, "IDAT", zipped.ToArray());
+			WriteChunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		static void WriteChunk(System.IO.Stream png, string type, byte[] data)
+		{
+			byte[] chunk = new byte[data.Length + 12];
+			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(chunk, data.Length);
+			System.Text.Encoding.ASCII.GetBytes(type, 0, 4, chunk, 4);
+			data.CopyTo(chunk, 8);
+			uint crc = 0xFFFFFFFF;
+			for (int i = 4; i < chunk.Length - 4; i++)
+			{
+				crc ^= chunk[i];
+				for (int k = 0; k < 8; k++)
+					crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
+			}
+			System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(new System.Span<byte>(chunk, chunk.Length - 4, 4), ~crc);
+			png.Write(chunk, 0, chunk.Length);
+		}
+
 		public bool LoadImage(byte[] data)
 		{
 			return false;

@@ -11,7 +11,7 @@ public class SimpleGameMenu {
 
     public UISelectButtonWithKeys buttonSelector;
 
-    public SimpleGameMenu(string menuName, List<GameMenuButton> buttons, string buttonPrefab = "StandardMenuButton") {
+    public SimpleGameMenu(string menuName, List<GameMenuButton> buttons = null, string buttonPrefab = "StandardMenuButton") {
         this.name = menuName;
         this.menuButtons = buttons;
         buttonBlueprint = (GameObject)Resources.Load("SimpleGameMenu/" + buttonPrefab);

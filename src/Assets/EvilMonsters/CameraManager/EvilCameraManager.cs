@@ -218,7 +218,7 @@ public class EvilCameraManager : MonoBehaviour {
 	//************ CAMERA_FADE_IN SCREEN FADE EFFECTS *************//
     //*************************************************************//
     //assign a color and function to the color is working
-	public Easing FadeIn (float _time,EasingType _easingType,Color? color = null)
+	public Easing FadeIn (float _time,EasingType _easingType = EasingType.BackInCubic,Color? color = null)
 	{
         if (color!=null)
         {

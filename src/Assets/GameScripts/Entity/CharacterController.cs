@@ -1778,7 +1778,7 @@ public abstract class CharacterController : GenericController,IPathfindActor
         return stunResult;
     }
 
-    public void unstun(bool selfRecovered)
+    public void unstun(bool selfRecovered = false)
     {
         if (onUnstunned != null)
             onUnstunned();
@@ -3296,7 +3296,7 @@ public abstract class CharacterController : GenericController,IPathfindActor
         {
         }
 
-        public void finishAction(bool actionFulfilled)
+        public void finishAction(bool actionFulfilled = true)
         {
             if(!hasActionBeenPayed)
                 payActionActivationPrice();

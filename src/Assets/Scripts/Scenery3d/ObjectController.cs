@@ -242,7 +242,7 @@ public class ObjectController : GenericController
         item.type=(UnlockableItemsManager.Item.Type)System.Enum.Parse(typeof(UnlockableItemsManager.Item.Type), type);
         item.cost=unlockCost;
 
-        if(item.type==UnlockableItemsManager.Item.Type.Helmet)
+        if(item.type==UnlockableItemsManager.Item.Type.character)
         {
             item.storeIcon=CharacterPresetManager.Self.getPreset(gameUnit).head;
         }

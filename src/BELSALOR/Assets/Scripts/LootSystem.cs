@@ -526,7 +526,7 @@
       return rolledLoots;
     }
 
-    public static List<GameUnit> rollAndDropLoot(GameUnitConnector connector, CharacterController spawnedNpcOwner, int forceMagicLevel=-1) {
+    public static List<GameUnit> rollAndDropLoot(GameUnitConnector connector, CharacterController spawnedNpcOwner = null, int forceMagicLevel=-1) {
       return rollAndDropLoot(connector["Fixed"]["dropLootCategory"].asString, connector.transform.position, spawnedNpcOwner,
         BelsalorGameplay.Self.activeLevel.levelConfiguration.signatureTagset,connector["Fixed"]["Tier"].asInt,forceMagicLevel);
     }

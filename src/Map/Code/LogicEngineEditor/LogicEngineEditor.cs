@@ -516,7 +516,7 @@ public class LogicEngineEditor
         {
             num3 = 8;
         }
-        LineGuiHelper.DrawBez(list[0], list[3], list[1], list[2], num3, col, (float)thickness, dotted);
+        LineGuiHelper.DrawBez(list[0], list[3], list[1], list[2], num3, col, thickness, dotted);
     }
 
     public Vector2 getSockedMidpoint(LESocket sk)

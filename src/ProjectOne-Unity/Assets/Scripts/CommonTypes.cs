@@ -16,7 +16,7 @@ public enum BeliefTreeState { Unknown, Known};
 public enum DoorDirection {up, down, left, right};
 public enum DoorType {doorIn=1, doorOut};
 
-public enum ResourceType {Coins, DogCookies};
+public enum ResourceType {Coins, DogCookies, Coin = Coins};
 
 public enum GameInterfaceTypes { Inventory = 0, Map, Beliefs, Journal, Null };
 
@@ -55,7 +55,7 @@ public enum EasingType {Custom,
 
 public enum EasingLoopType {None=0, Loop=1, PingPong=2 };
 
-public enum DamageOutcome { Absorbed = 0, Avoided=1, Dodged=2, CriticalHit=3, Hit = 4, CriticalKilled = 5, Killed=6, Error = 7, ExternalDeny = 8, MustBeManaged=9};
+public enum DamageOutcome { Absorbed = 0, Avoided=1, Dodged=2, CriticalHit=3, Hit = 4, CriticalKilled = 5, Killed=6, Error = 7, ExternalDeny = 8, MustBeManaged=9, Immune=10};
 public enum DamageDealerTypes { Throwable = 0, Explosion = 1, Bullet = 2, Trap = 3, Logic=4, Self=5, AreaEffect=6, FloorLiquid = 7, Slam = 8, TickingOverTime=9 };
 
 public enum AudioCategory { SFX, MUSIC};
@@ -63,7 +63,7 @@ public enum AudioCategory { SFX, MUSIC};
 public enum DialogBoxAlign {left, right};
 public enum TrapState { Ready, Triggered, Active, Reloading, GettingReady, Exhausted};
 public enum GroundTrapType { Triggered, Timed };
-public enum AreaTrapType { Ticking, OnEnter };
+public enum AreaTrapType { Ticking, OnEnter, Damage = Ticking };
 public enum MasterTag { npc, equipment, throwable, doorMechanism};
 
 public enum ThrowTypes { Frontal, FrontalShuriken, Parabolic, Boomerang };

@@ -22,7 +22,7 @@ public class DroppedBulletBehaviour : BulletBehaviour
 
 	private float startTime;
 
-	public static DroppedBulletBehaviour create(string bulletName, CharacterController bulletOwner, Vector3 pos, int impactPower, int stunPower, string onHitPerks,  string[] hitTags = null, float randomSymmetricRotationDeg = 0)
+	public static DroppedBulletBehaviour create(string bulletName, CharacterController bulletOwner, Vector3 pos, int impactPower, int stunPower = 0, string onHitPerks = "",  string[] hitTags = null, float randomSymmetricRotationDeg = 0)
 	{
 		DroppedBulletBehaviour component = SceneManager.Self.AddGamePrefab("StaticObjects/Bullets/" + bulletName, pos, billboardedRotation, null).GetComponent<DroppedBulletBehaviour>();
 		if (!StringExt.IsNullOrEmpty(component.dropStartSfx))

@@ -104,7 +104,7 @@ public class MoneyBehaviour : MonoBehaviour
     {
         if (collision) return;
         if (gracePeriod > 0) return;
-        GameObject parent = SceneManager.Self.GetRootGameObject(coll.transform);
+        GameObject parent = SceneManager.Self.GetRootGameObject(coll.transform).gameObject;
         PlayerController player = parent.GetComponent<PlayerController>();
         if (player != null)
         {

@@ -135,7 +135,7 @@ public class LEOptionsWindow
 
         if (Application.isPlaying && GUILayout.Button("Link"))
         {
-            LogicEngine.GUISceneGameUnitSelector.open(string.Empty, string.Empty, onNewLink, null, true).skin = GUI.skin;
+            GUISceneGameUnitSelector.open(string.Empty, string.Empty, onNewLink, null, true).skin = GUI.skin;
         }
 
         GUILayout.EndHorizontal();

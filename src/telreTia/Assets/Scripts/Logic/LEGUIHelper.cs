@@ -201,7 +201,7 @@ public class LEGUIHelper
 			vtype = sep[sep.Length - 1];
 		}
 
-		if(sk.mode == SocketMode.INPUT)
+		if(sk.mode == LESocketMode.In)
 		{
 					
 			Rect pos = new Rect(xpos, ypos, 16, 16);

@@ -6,7 +6,7 @@ using System.Reflection;
 [System.Serializable]
 public class LEBCallMethod : LEBlock 
 {
-	public delegate void MessageCallback(string socket, object value);
+	public delegate void MessageCallback(string socket, object value = null);
 	
 	[System.NonSerialized]
 	private string[] metodsName;

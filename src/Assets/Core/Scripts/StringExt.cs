@@ -1,0 +1,7 @@
+public static class StringExt
+{
+	public static bool IsNullOrEmpty(string value)
+	{
+		return string.IsNullOrEmpty(value);
+	}
+}
