@@ -87,9 +87,11 @@ public class GlobalVariablesManager
 		groups = (Dictionary<string, Dictionary<string, LEBProperty>>)formatter().Deserialize(new MemoryStream(data));
 	}
 
-	public void load(string path)
+	// The values of a .gvars file at path. (The path comes as an object so that load(null) still means a profile
+	// without values.)
+	public void load(object path)
 	{
-		load(File.ReadAllBytes(path));
+		load(File.ReadAllBytes((string)path));
 	}
 
 	private byte[] toBytes()

@@ -82,6 +82,12 @@ namespace UnityEngine
 			}
 		}
 
+		// Unity's older name of Destroy.
+		public static void DestroyObject(Object obj, float t = 0f)
+		{
+			Destroy(obj, t);
+		}
+
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
 		{
 			if (obj)

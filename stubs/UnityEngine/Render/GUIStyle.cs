@@ -109,6 +109,10 @@ namespace UnityEngine
 			return new Vector2(longest * size * 0.5f + padding.left + padding.right, lines.Length * size * 1.2f + padding.top + padding.bottom);
 		}
 
+		public void Draw(Rect position, string text, bool isHover, bool isActive, bool on, bool hasKeyboardFocus)
+		{
+		}
+
 		public void Draw(Rect position, GUIContent content, bool isHover, bool isActive, bool on, bool hasKeyboardFocus)
 		{
 		}

@@ -83,7 +83,7 @@ namespace UnityEngine
 		{
 		}
 
-		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer)
+		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera = null, int submeshIndex = 0)
 		{
 		}
 

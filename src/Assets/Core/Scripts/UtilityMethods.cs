@@ -20,7 +20,7 @@ public static class UtilityMethods
 		return found;
 	}
 
-	public static float RoundToDigit(float value, int digits)
+	public static float RoundToDigit(this float value, int digits)
 	{
 		float power = Mathf.Pow(10f, digits);
 		return Mathf.Round(value * power) / power;
@@ -104,6 +104,13 @@ public static class UtilityMethods
 		for (int i = 0; i < children.Length; i++)
 			children[i] = parent.GetChild(i);
 		return children;
+	}
+
+	// Sets every one of the animator's bool parameters named to the same value.
+	public static void SetBool(this Animator animator, string[] names, bool value)
+	{
+		foreach (string name in names)
+			animator.SetBool(name, value);
 	}
 
 	// Appends text to a log file in the game's data folder.
