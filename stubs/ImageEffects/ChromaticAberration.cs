@@ -6,7 +6,6 @@ namespace Colorful
 	public class ChromaticAberration : MonoBehaviour
 	{
 		public float RedRefraction = 1f;
-		public float GreenRefraction = 1f;
 		public float BlueRefraction = 1f;
 	}
 }

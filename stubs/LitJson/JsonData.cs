@@ -23,7 +23,6 @@ namespace LitJson
 	// What JsonMapper.ToWrapper fills from JSON text and writes back: a list when an array, an ordered dictionary when an object.
 	public interface IJsonWrapper : IList, IOrderedDictionary
 	{
-		JsonType GetJsonType();
 		void SetJsonType(JsonType type);
 		void SetBoolean(bool value);
 		void SetInt(int value);
@@ -52,19 +51,10 @@ namespace LitJson
 		public static implicit operator JsonData(long value) { return new JsonData(value); }
 		public static implicit operator JsonData(double value) { return new JsonData(value); }
 		public static implicit operator JsonData(string value) { return new JsonData(value); }
-		public static explicit operator bool(JsonData data) { return (bool)data.Scalar(JsonType.Boolean); }
 		public static explicit operator int(JsonData data) { return Convert.ToInt32(data.Scalar(JsonType.Int)); }
-		public static explicit operator long(JsonData data) { return Convert.ToInt64(data.Scalar(JsonType.Long)); }
-		public static explicit operator double(JsonData data) { return Convert.ToDouble(data.Scalar(JsonType.Double)); }
-		public static explicit operator string(JsonData data) { return (string)data.Scalar(JsonType.String); }
 
 		public bool IsObject { get { return type == JsonType.Object; } }
 		public bool IsArray { get { return type == JsonType.Array; } }
-		public bool IsString { get { return type == JsonType.String; } }
-		public bool IsInt { get { return type == JsonType.Int; } }
-		public bool IsLong { get { return type == JsonType.Long; } }
-		public bool IsDouble { get { return type == JsonType.Double; } }
-		public bool IsBoolean { get { return type == JsonType.Boolean; } }
 
 		public int Count { get { return IsArray ? list.Count : Properties.Count; } }
 		public ICollection<string> Keys { get { return Properties.Select(p => p.Key).ToList(); } }
@@ -97,8 +87,6 @@ namespace LitJson
 			List.Add(ToData(value));
 			return list.Count - 1;
 		}
-
-		public JsonType GetJsonType() { return type; }
 
 		public void SetJsonType(JsonType type)
 		{

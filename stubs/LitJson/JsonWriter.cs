@@ -11,12 +11,6 @@ namespace LitJson
 
 		public TextWriter TextWriter { get; private set; }
 
-		public bool PrettyPrint
-		{
-			get { return writer.Formatting == NJ.Formatting.Indented; }
-			set { writer.Formatting = value ? NJ.Formatting.Indented : NJ.Formatting.None; }
-		}
-
 		public JsonWriter() : this(new StringBuilder())
 		{
 		}

@@ -21,8 +21,8 @@ public abstract class UIWidgetContainer : MonoBehaviour
 		Reposition();
 	}
 
-	// perLine items a line (0: one line); each item takes a cell, or its widget's size; a column is as wide as its widest cell, a row as tall as its tallest.
-	protected void place(int perLine, bool vertical, Vector2? cell, Vector2 padding)
+	// perLine items a row (0: one row); each item takes a cell, or its widget's size; a column is as wide as its widest cell, a row as tall as its tallest.
+	protected void place(int perLine, Vector2? cell)
 	{
 		List<Transform> items = new List<Transform>();
 		for (int i = 0; i < transform.childCount; i++)
@@ -35,14 +35,12 @@ public abstract class UIWidgetContainer : MonoBehaviour
 		float[] widths = new float[n + 1], heights = new float[n + 1];
 		for (int i = 0; i < n; i++)
 		{
-			int along = perLine > 0 ? i % perLine : i;
-			int across = perLine > 0 ? i / perLine : 0;
-			cols[i] = vertical ? across : along;
-			rows[i] = vertical ? along : across;
+			cols[i] = perLine > 0 ? i % perLine : i;
+			rows[i] = perLine > 0 ? i / perLine : 0;
 			UIWidget w = items[i].GetComponent<UIWidget>();
 			Vector2 size = cell ?? (w != null ? new Vector2(w.width, w.height) : Vector2.zero);
-			widths[cols[i] + 1] = Mathf.Max(widths[cols[i] + 1], size.x + 2 * padding.x);
-			heights[rows[i] + 1] = Mathf.Max(heights[rows[i] + 1], size.y + 2 * padding.y);
+			widths[cols[i] + 1] = Mathf.Max(widths[cols[i] + 1], size.x);
+			heights[rows[i] + 1] = Mathf.Max(heights[rows[i] + 1], size.y);
 		}
 		for (int i = 1; i <= n; i++)
 		{
@@ -52,37 +50,29 @@ public abstract class UIWidgetContainer : MonoBehaviour
 		for (int i = 0; i < n; i++)
 		{
 			float z = items[i].localPosition.z;
-			items[i].localPosition = new Vector3(widths[cols[i]] + padding.x, -heights[rows[i]] - padding.y, z);
+			items[i].localPosition = new Vector3(widths[cols[i]], -heights[rows[i]], z);
 		}
 	}
 }
 
 public class UIGrid : UIWidgetContainer
 {
-	public enum Arrangement
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public int maxPerLine;
 	public float cellWidth = 200f;
-	public float cellHeight = 200f;
 
+	// One row of cells cellWidth apart.
 	public override void Reposition()
 	{
-		place(maxPerLine, arrangement == Arrangement.Vertical, new Vector2(cellWidth, cellHeight), Vector2.zero);
+		place(0, new Vector2(cellWidth, 0f));
 	}
 }
 
 public class UITable : UIWidgetContainer
 {
+	// Items a row, as the scene or prefab sets it (0: one row); a list is one column.
 	public int columns;
-	public Vector2 padding = Vector2.zero;
 
 	public override void Reposition()
 	{
-		place(columns, false, null, padding);
+		place(columns, null);
 	}
 }

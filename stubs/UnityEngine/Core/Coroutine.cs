@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -116,12 +115,7 @@ namespace UnityEngine
 				return Time.time >= resumeAt;
 			}
 			Coroutine inner = waitFor as Coroutine;
-			if (inner != null)
-			{
-				return inner.done;
-			}
-			PropertyInfo isDone = waitFor?.GetType().GetProperty("isDone");
-			return isDone == null || (bool)isDone.GetValue(waitFor);
+			return inner == null || inner.done;
 		}
 
 		void Step()

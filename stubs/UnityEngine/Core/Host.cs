@@ -199,7 +199,6 @@ namespace UnityEngine
 				}
 			}
 			RunDestroys();
-			Time.levelLoadTime = Time.frameTime;
 		}
 
 		// ---- the loop ----

@@ -1,7 +1,5 @@
 // Stands in for Unity's engine (UnityEngine.SceneManagement): real: a scene load, at the end of the frame,
 // destroys every root object not kept by DontDestroyOnLoad and lets Host.sceneBuilder build the new scene.
-using System;
-
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
@@ -10,34 +8,14 @@ namespace UnityEngine.SceneManagement
 		Additive = 1
 	}
 
-	public struct Scene
-	{
-		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
-	}
-
 	public static class SceneManager
 	{
-		static Scene active = new Scene { name = "", buildIndex = 0 };
-		static Scene? pending;
+		static string pending;
 		static LoadSceneMode pendingMode;
-
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-
-		public static Scene GetActiveScene()
-		{
-			return active;
-		}
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
 		{
-			pending = new Scene { name = sceneName, buildIndex = -1 };
-			pendingMode = mode;
-		}
-
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-		{
-			pending = new Scene { name = sceneBuildIndex.ToString(), buildIndex = sceneBuildIndex };
+			pending = sceneName;
 			pendingMode = mode;
 		}
 
@@ -48,15 +26,13 @@ namespace UnityEngine.SceneManagement
 			{
 				return;
 			}
-			Scene scene = pending.Value;
+			string scene = pending;
 			pending = null;
 			if (pendingMode == LoadSceneMode.Single)
 			{
 				Host.UnloadScene();
-				active = scene;
 			}
-			Host.sceneBuilder?.Invoke(scene.name);
-			sceneLoaded?.Invoke(scene, pendingMode);
+			Host.sceneBuilder?.Invoke(scene);
 		}
 	}
 }

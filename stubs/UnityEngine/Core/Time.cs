@@ -6,7 +6,6 @@ namespace UnityEngine
 	{
 		static float frameDelta;
 		internal static bool inFixedStep;
-		internal static float levelLoadTime;
 		internal static float frameTime;
 
 		public static float timeScale = 1f;
@@ -26,24 +25,9 @@ namespace UnityEngine
 			get { return inFixedStep ? fixedDeltaTime : frameDelta; }
 		}
 
-		public static float unscaledDeltaTime
-		{
-			get { return Host.frameLength; }
-		}
-
-		public static float smoothDeltaTime
-		{
-			get { return frameDelta; }
-		}
-
 		public static float realtimeSinceStartup
 		{
 			get { return unscaledTime; }
-		}
-
-		public static float timeSinceLevelLoad
-		{
-			get { return frameTime - levelLoadTime; }
 		}
 
 		// The length of the coming frame in game time.
@@ -61,7 +45,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			frameTime = unscaledTime = fixedTime = levelLoadTime = 0f;
+			frameTime = unscaledTime = fixedTime = 0f;
 			frameCount = 0;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;

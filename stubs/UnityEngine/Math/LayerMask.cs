@@ -27,31 +27,5 @@ namespace UnityEngine
 		{
 			return layer >= 0 && layer < 32 ? names[layer] : "";
 		}
-
-		// -1 for an empty name, or when all 32 slots are taken.
-		public static int NameToLayer(string layerName)
-		{
-			if (string.IsNullOrEmpty(layerName))
-				return -1;
-			int i = Array.IndexOf(names, layerName);
-			if (i >= 0)
-				return i;
-			i = Array.IndexOf(names, "", 8);
-			if (i >= 0)
-				names[i] = layerName;
-			return i;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer >= 0)
-					mask |= 1 << layer;
-			}
-			return mask;
-		}
 	}
 }

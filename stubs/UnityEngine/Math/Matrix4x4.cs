@@ -61,12 +61,6 @@ namespace UnityEngine
 				this[i, index] = column[i];
 		}
 
-		public void SetRow(int index, Vector4 row)
-		{
-			for (int i = 0; i < 4; i++)
-				this[index, i] = row[i];
-		}
-
 		// Translation * rotation * scale.
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
@@ -81,49 +75,6 @@ namespace UnityEngine
 		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			this = TRS(pos, q, s);
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t = default(Matrix4x4);
-				for (int i = 0; i < 4; i++)
-					t.SetRow(i, GetColumn(i));
-				return t;
-			}
-		}
-
-		// Gauss-Jordan elimination; a singular matrix gives the zero matrix.
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				Matrix4x4 a = this, inv = identity;
-				for (int c = 0; c < 4; c++)
-				{
-					int p = c;
-					for (int r = c + 1; r < 4; r++)
-						if (Mathf.Abs(a[r, c]) > Mathf.Abs(a[p, c]))
-							p = r;
-					if (Mathf.Abs(a[p, c]) < 1e-12f)
-						return zero;
-					Vector4 t = a.GetRow(c); a.SetRow(c, a.GetRow(p)); a.SetRow(p, t);
-					t = inv.GetRow(c); inv.SetRow(c, inv.GetRow(p)); inv.SetRow(p, t);
-					float d = a[c, c];
-					a.SetRow(c, a.GetRow(c) / d);
-					inv.SetRow(c, inv.GetRow(c) / d);
-					for (int r = 0; r < 4; r++)
-					{
-						if (r == c)
-							continue;
-						float f = a[r, c];
-						a.SetRow(r, a.GetRow(r) - a.GetRow(c) * f);
-						inv.SetRow(r, inv.GetRow(r) - inv.GetRow(c) * f);
-					}
-				}
-				return inv;
-			}
 		}
 
 		public Vector3 MultiplyPoint(Vector3 p)

@@ -54,29 +54,9 @@ namespace UnityEngine
 		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
 		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-		{
-			this = new Plane(inNormal, inPoint);
-		}
-
 		public float GetDistanceToPoint(Vector3 point)
 		{
 			return Vector3.Dot(m_Normal, point) + m_Distance;
-		}
-
-		public bool GetSide(Vector3 point)
-		{
-			return GetDistanceToPoint(point) > 0f;
-		}
-
-		public bool SameSide(Vector3 a, Vector3 b)
-		{
-			return GetSide(a) == GetSide(b);
-		}
-
-		public Vector3 ClosestPointOnPlane(Vector3 point)
-		{
-			return point - m_Normal * GetDistanceToPoint(point);
 		}
 
 		// enter is the distance along the ray; false when the ray runs parallel or points away.

@@ -80,16 +80,6 @@ namespace UnityEngine
 			return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		}
 
-		public static float Magnitude(Vector3 v)
-		{
-			return v.magnitude;
-		}
-
-		public static float SqrMagnitude(Vector3 v)
-		{
-			return v.sqrMagnitude;
-		}
-
 		public static Vector3 Normalize(Vector3 v)
 		{
 			return v.normalized;
@@ -126,24 +116,6 @@ namespace UnityEngine
 			if (denominator < 1e-15f)
 				return 0f;
 			return Mathf.Acos(Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f)) * Mathf.Rad2Deg;
-		}
-
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqr = Dot(onNormal, onNormal);
-			if (sqr < Mathf.Epsilon)
-				return zero;
-			return onNormal * (Dot(vector, onNormal) / sqr);
-		}
-
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
-		}
-
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-		{
-			return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
 		}
 
 		public static Vector3 Min(Vector3 a, Vector3 b)
@@ -189,25 +161,6 @@ namespace UnityEngine
 				result = target;
 			}
 			return result;
-		}
-
-		// Turns the direction of current towards target by at most maxRadiansDelta, and moves its length by at most maxMagnitudeDelta.
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-		{
-			float cm = current.magnitude, tm = target.magnitude;
-			if (cm < 1e-5f || tm < 1e-5f)
-				return MoveTowards(current, target, maxMagnitudeDelta);
-			Vector3 cu = current / cm, tu = target / tm;
-			float angle = Mathf.Acos(Mathf.Clamp(Dot(cu, tu), -1f, 1f));
-			Vector3 dir = tu;
-			if (angle > maxRadiansDelta && angle > 1e-6f)
-			{
-				Vector3 axis = Cross(cu, tu);
-				if (axis.sqrMagnitude < 1e-12f)
-					axis = Cross(cu, Mathf.Abs(cu.x) < 0.9f ? right : up);
-				dir = Quaternion.AngleAxis(maxRadiansDelta * Mathf.Rad2Deg, axis) * cu;
-			}
-			return dir * Mathf.MoveTowards(cm, tm, maxMagnitudeDelta);
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }

@@ -30,11 +30,6 @@ namespace UnityEngine
 			get { return shape.Bounds(); }
 		}
 
-		public Vector3 ClosestPoint(Vector3 position)
-		{
-			return shape.Closest(position);
-		}
-
 		internal abstract Shape shape { get; }
 
 		internal static float MaxAbs(float a, float b)

@@ -32,15 +32,12 @@ namespace UnityEngine
 	{
 		public Vector3 point;
 		public Vector3 normal;	// points from the other collider towards this one
-		public Collider thisCollider;
-		public Collider otherCollider;
 	}
 
 	// A contact as one side sees it: collider and the rest name the other side.
 	public class Collision
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 relativeVelocity { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; }
 
 		public Rigidbody rigidbody

@@ -14,7 +14,7 @@ namespace UnityEngine
 		{
 			public Collider a, b;
 			public bool trigger;
-			public Vector3 point, normal, relativeVelocity;
+			public Vector3 point, normal;
 
 			public override bool Equals(object o)
 			{
@@ -139,8 +139,6 @@ namespace UnityEngine
 			}
 			n = n.sqrMagnitude > 1e-8f ? n.normalized : Vector3.up;
 			pair.normal = n;
-			Vector3 va = ra.velocity, vb = rb != null ? rb.velocity : Vector3.zero;
-			pair.relativeVelocity = va - vb;
 			float depth = Vector3.Dot(sb.Support(n) - sa.Support(-n), n);
 			bool movesA = !ra.isKinematic, movesB = rb != null && !rb.isKinematic;
 			if (depth > 0)
@@ -170,14 +168,14 @@ namespace UnityEngine
 				Deliver(pair.b, "OnTrigger" + when, pair.a);
 				return;
 			}
-			Deliver(pair.a, "OnCollision" + when, Seen(pair.a, pair.b, pair.normal, pair.relativeVelocity, pair));
-			Deliver(pair.b, "OnCollision" + when, Seen(pair.b, pair.a, -pair.normal, -pair.relativeVelocity, pair));
+			Deliver(pair.a, "OnCollision" + when, Seen(pair.b, pair.normal, pair));
+			Deliver(pair.b, "OnCollision" + when, Seen(pair.a, -pair.normal, pair));
 		}
 
-		static Collision Seen(Collider self, Collider other, Vector3 normal, Vector3 relativeVelocity, Pair pair)
+		static Collision Seen(Collider other, Vector3 normal, Pair pair)
 		{
-			ContactPoint contact = new ContactPoint { point = pair.point, normal = normal, thisCollider = self, otherCollider = other };
-			return new Collision { collider = other, relativeVelocity = relativeVelocity, contacts = new[] { contact } };
+			ContactPoint contact = new ContactPoint { point = pair.point, normal = normal };
+			return new Collision { collider = other, contacts = new[] { contact } };
 		}
 
 		// To the collider's object, and to its rigidbody's object when that is another one.

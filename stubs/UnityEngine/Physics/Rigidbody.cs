@@ -84,11 +84,6 @@ namespace UnityEngine
 			transform.position = position;
 		}
 
-		public void MoveRotation(Quaternion rotation)
-		{
-			transform.rotation = rotation;
-		}
-
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
 			Add(force, mode, ref acceleration, ref velocityChange);
@@ -132,11 +127,6 @@ namespace UnityEngine
 		{
 			sleeping = true;
 			_velocity = _angularVelocity = Vector3.zero;
-		}
-
-		public void WakeUp()
-		{
-			sleeping = false;
 		}
 
 		public bool IsSleeping()

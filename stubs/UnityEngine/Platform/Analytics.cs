@@ -1,18 +1,7 @@
-// Stands in for Unity's engine (UnityEngine.Analytics): plain: events are accepted and go nowhere.
-using System.Collections.Generic;
-
+// Stands in for Unity's engine (UnityEngine.Analytics): plain: the game's scripts only name the namespace in a using.
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult
-	{
-		Ok,
-		NotInitialized,
-		AnalyticsDisabled
-	}
-
 	public static class Analytics
 	{
-		public static AnalyticsResult CustomEvent(string customEventName) { return AnalyticsResult.Ok; }
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData) { return AnalyticsResult.Ok; }
 	}
 }

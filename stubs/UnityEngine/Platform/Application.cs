@@ -57,17 +57,13 @@ namespace UnityEngine
 			set { _persistentDataPath = value; }
 		}
 
-		public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), companyName, productName); } }
-
 		public static bool isEditor { get; set; }
 		public static bool isPlaying { get; set; } = true;
-		public static bool isMobilePlatform { get { return false; } }
 		public static RuntimePlatform platform
 		{
 			get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
 		}
 
-		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
 		public static string version { get; set; } = "1.0";
 		public static string productName { get; set; } = "SuperCaneMagicZERO";

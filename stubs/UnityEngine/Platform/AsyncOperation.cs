@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		public bool isDone { get; private set; }
 		public float progress { get; internal set; }
-		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 
 		// Raised when done; a handler added afterwards runs at once.

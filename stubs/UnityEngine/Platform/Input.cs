@@ -18,11 +18,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 	}
 
@@ -132,13 +129,8 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; private set; }
 		public static Vector2 mouseScrollDelta { get; private set; }
 		public static string inputString { get; private set; } = "";
-		public static bool mousePresent { get { return true; } }
-		public static bool touchSupported { get { return false; } }
-		public static bool multiTouchEnabled { get; set; }
 		public static Touch[] touches { get; private set; } = new Touch[0];
-		public static int touchCount { get { return touches.Length; } }
 
-		public static bool anyKey { get { return keys.now.Count > 0 || buttons.now.Count > 0; } }
 		public static bool anyKeyDown { get { return keys.AnyDown() || buttons.AnyDown(); } }
 
 		public static bool GetKey(KeyCode key) { return keys.Held(key); }
@@ -162,19 +154,7 @@ namespace UnityEngine
 			return axes.TryGetValue(axisName, out v) ? v : 0f;
 		}
 
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
-		public static Touch GetTouch(int index) { return touches[index]; }
-
 		public static string[] GetJoystickNames() { return (string[])joystickNames.Clone(); }
-
-		// Clears this frame's axes and held keys, as after a focus change.
-		public static void ResetInputAxes()
-		{
-			axes.Clear();
-			keys.now.Clear();
-			buttons.now.Clear();
-		}
 
 		private static readonly Dictionary<string, KeyCode> keyNames = new Dictionary<string, KeyCode>
 		{

@@ -56,18 +56,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 
-		public static void DeleteKey(string key)
-		{
-			if (Prefs.Remove(key))
-				Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Prefs.Clear();
-			Save();
-		}
-
 		public static void Save()
 		{
 			StringBuilder sb = new StringBuilder();

@@ -12,13 +12,6 @@ namespace UnityEngine
 		public static string processorType { get { return RuntimeInformation.ProcessArchitecture.ToString(); } }
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20); } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static string deviceModel { get { return "PC"; } }
-
-		public static string deviceUniqueIdentifier
-		{
-			get { return Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).ToLowerInvariant(); }
-		}
 
 		public static string graphicsDeviceName { get { return "Null Device"; } }
 		public static string graphicsDeviceVendor { get { return "None"; } }

@@ -7,19 +7,15 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public class WWW : IEnumerator, IDisposable
+	public class WWW : IEnumerator
 	{
-		public string url { get; private set; }
-		public byte[] bytes { get; private set; }
+		byte[] bytes;
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 
 		public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
 
 		public WWW(string url)
 		{
-			this.url = url;
 			if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
 				try
@@ -35,10 +31,6 @@ namespace UnityEngine
 				error = "Cannot connect to destination host: no network";
 			if (bytes == null)
 				bytes = new byte[0];
-		}
-
-		public void Dispose()
-		{
 		}
 
 		object IEnumerator.Current { get { return null; } }

@@ -56,12 +56,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool IsPlaying(string name)
-		{
-			AnimationState s;
-			return states.TryGetValue(name, out s) && s.enabled;
-		}
-
 		public bool Play()
 		{
 			return Play(clip != null ? clip.name : "");
@@ -74,11 +68,6 @@ namespace UnityEngine
 			s.enabled = true;
 			s.time = 0f;
 			return true;
-		}
-
-		public void CrossFade(string animation, float fadeLength = 0.3f)
-		{
-			Play(animation);
 		}
 
 		public void Stop()
@@ -102,11 +91,6 @@ namespace UnityEngine
 		internal string state;
 		public float normalizedTime;
 		public float length;
-
-		public bool IsName(string name)
-		{
-			return name == state;
-		}
 	}
 
 	public partial class Animator : Behaviour
@@ -128,29 +112,14 @@ namespace UnityEngine
 		}
 
 		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters[name] = false; }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public bool GetBool(string name) { return get(name) is bool b && b; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public float GetFloat(string name) { return get(name) is float f ? f : 0f; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { return get(name) is int i ? i : 0; }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
 		{
 			layerStates[layer < 0 ? 0 : layer] = stateName;
-		}
-
-		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0f)
-		{
-			Play(stateName, layer, normalizedTime);
-		}
-
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-		{
-			string state;
-			layerStates.TryGetValue(layerIndex, out state);
-			return new AnimatorStateInfo { state = state };
 		}
 	}
 }

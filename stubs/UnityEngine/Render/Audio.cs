@@ -19,11 +19,6 @@ namespace UnityEngine.Audio
 		{
 			return values.TryGetValue(name, out value);
 		}
-
-		public AudioMixerGroup[] FindMatchingGroups(string subPath)
-		{
-			return new AudioMixerGroup[0];
-		}
 	}
 
 	public partial class AudioMixerGroup : Object
@@ -55,7 +50,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public bool bypassReverbZones;
 		public int priority = 128;
@@ -98,16 +92,6 @@ namespace UnityEngine
 			startedAt = Time.unscaledTime;
 			playing = true;
 			paused = false;
-		}
-
-		public void PlayDelayed(float delay)
-		{
-			Play();
-			startedAt += delay;
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-		{
 		}
 
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)

@@ -20,7 +20,6 @@ namespace UnityEngine
 
 		public static Color color = Color.white;
 		public static Color backgroundColor = Color.white;
-		public static Color contentColor = Color.white;
 		public static int depth;
 		public static bool enabled = true;
 		public static bool changed;
@@ -160,5 +159,4 @@ namespace UnityEngine
 		public static void RotateAroundPivot(float angle, Vector2 pivotPoint) { }
 		public static void ScaleAroundPivot(Vector2 scale, Vector2 pivotPoint) { }
 	}
-
 }

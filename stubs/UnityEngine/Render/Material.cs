@@ -23,11 +23,6 @@ namespace UnityEngine
 			return id;
 		}
 
-		public bool isSupported
-		{
-			get { return true; }
-		}
-
 		internal static T Get<T>(Dictionary<int, object> from, int id)
 		{
 			object value;
@@ -68,18 +63,6 @@ namespace UnityEngine
 			set { SetTexture("_MainTex", value); }
 		}
 
-		public Vector2 mainTextureOffset
-		{
-			get { return GetTextureOffset("_MainTex"); }
-			set { SetTextureOffset("_MainTex", value); }
-		}
-
-		public Vector2 mainTextureScale
-		{
-			get { return GetTextureScale("_MainTex"); }
-			set { SetTextureScale("_MainTex", value); }
-		}
-
 		public bool HasProperty(string name) { return props.ContainsKey(Shader.PropertyToID(name)); }
 		public bool HasProperty(int id) { return props.ContainsKey(id); }
 
@@ -95,22 +78,13 @@ namespace UnityEngine
 
 		public void SetVector(string name, Vector4 value) { props[Shader.PropertyToID(name)] = value; }
 		public void SetVector(int id, Vector4 value) { props[id] = value; }
-		public Vector4 GetVector(string name) { return Shader.Get<Vector4>(props, Shader.PropertyToID(name)); }
-		public Vector4 GetVector(int id) { return Shader.Get<Vector4>(props, id); }
 
 		public void SetTexture(string name, Texture value) { props[Shader.PropertyToID(name)] = value; }
 		public void SetTexture(int id, Texture value) { props[id] = value; }
 		public Texture GetTexture(string name) { return Shader.Get<Texture>(props, Shader.PropertyToID(name)); }
-		public Texture GetTexture(int id) { return Shader.Get<Texture>(props, id); }
 
 		public void SetTextureOffset(string name, Vector2 value) { props[Shader.PropertyToID(name + "_ST.offset")] = value; }
 		public Vector2 GetTextureOffset(string name) { return Shader.Get<Vector2>(props, Shader.PropertyToID(name + "_ST.offset")); }
 		public void SetTextureScale(string name, Vector2 value) { props[Shader.PropertyToID(name + "_ST.scale")] = value; }
-
-		public Vector2 GetTextureScale(string name)
-		{
-			int id = Shader.PropertyToID(name + "_ST.scale");
-			return props.ContainsKey(id) ? Shader.Get<Vector2>(props, id) : Vector2.one;
-		}
 	}
 }

@@ -48,11 +48,6 @@ namespace UnityEngine
 			get { return new EmissionModule(this); }
 		}
 
-		public int particleCount
-		{
-			get { return isStopped ? 0 : count; }
-		}
-
 		// Playing time since the last Play, held while paused.
 		public float time
 		{
@@ -119,11 +114,6 @@ namespace UnityEngine
 		public void Clear(bool withChildren = true)
 		{
 			count = 0;
-		}
-
-		public void Emit(int n)
-		{
-			count += n;
 		}
 	}
 }

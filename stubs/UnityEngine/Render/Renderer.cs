@@ -16,7 +16,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
 		public bool receiveShadows = true;
-		public int sortingOrder;
 		Material[] shared = new Material[0];
 
 		public bool isVisible
@@ -92,11 +91,8 @@ namespace UnityEngine
 
 	public partial class LineRenderer : Renderer
 	{
-		public bool useWorldSpace = true;
 		public float startWidth = 1f;
 		public float endWidth = 1f;
-		public Color startColor = Color.white;
-		public Color endColor = Color.white;
 		Vector3[] points = new Vector3[0];
 
 		public int positionCount
@@ -119,12 +115,6 @@ namespace UnityEngine
 		{
 			startWidth = start;
 			endWidth = end;
-		}
-
-		public void SetColors(Color start, Color end)
-		{
-			startColor = start;
-			endColor = end;
 		}
 	}
 

@@ -42,43 +42,10 @@ namespace UnityEngine
 			pixels = new Color[width * height];
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, width - 1);
-			y = Mathf.Clamp(y, 0, height - 1);
-			return pixels[y * width + x];
-		}
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x >= 0 && y >= 0 && x < width && y < height)
 				pixels[y * width + x] = color;
-		}
-
-		public Color[] GetPixels()
-		{
-			return (Color[])pixels.Clone();
-		}
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] block = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					block[j * blockWidth + i] = GetPixel(x + i, y + j);
-			return block;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			SetPixels(0, 0, width, height, colors);
-		}
-
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
 		}
 
 		public void Apply()
@@ -160,15 +127,6 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 			this.depth = depth;
-		}
-
-		public static RenderTexture GetTemporary(int width, int height, int depth = 0)
-		{
-			return new RenderTexture(width, height, depth);
-		}
-
-		public static void ReleaseTemporary(RenderTexture texture)
-		{
 		}
 	}
 

@@ -9,17 +9,11 @@ namespace UnityEngine.Networking
 		private readonly Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
 
 		public NetworkConnection connection { get; private set; }
-		public string serverIp { get; private set; }
-		public int serverPort { get; private set; }
-		public bool isConnected { get { return connection != null && connection.isConnected; } }
 
 		public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
-		public void UnregisterHandler(short msgType) { handlers.Remove(msgType); }
 
 		public void Connect(string serverIp, int serverPort)
 		{
-			this.serverIp = serverIp;
-			this.serverPort = serverPort;
 			connection = new NetworkConnection { address = serverIp, handlers = handlers };
 			if (NetworkServer.Accept(connection, serverIp, serverPort))
 				connection.InvokeHandler(MsgType.Connect, new NetworkReader(), 0);

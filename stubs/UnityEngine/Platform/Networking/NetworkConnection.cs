@@ -7,15 +7,11 @@ namespace UnityEngine.Networking
 	public class NetworkConnection
 	{
 		public int connectionId;
-		public int hostId;
 		public string address;
-		public bool isReady;
 
 		// The other end, and the handlers of the end this connection belongs to.
 		internal NetworkConnection peer;
 		internal Dictionary<short, NetworkMessageDelegate> handlers;
-
-		public bool isConnected { get { return peer != null; } }
 
 		// Messages pending, messages buffered, bytes pending, buffered per second: nothing waits here.
 		public void GetStatsOut(out int numMsgs, out int numBufferedMsgs, out int numBytes, out int lastBufferedPerSecond)

@@ -14,7 +14,6 @@ namespace UnityEngine.Networking
 		public static List<NetworkConnection> connections { get; } = new List<NetworkConnection>();
 
 		public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
-		public static void UnregisterHandler(short msgType) { handlers.Remove(msgType); }
 
 		public static bool Listen(int serverPort)
 		{
@@ -33,27 +32,6 @@ namespace UnityEngine.Networking
 			connections.Add(conn);
 			conn.InvokeHandler(MsgType.Connect, new NetworkReader(), 0);
 			return true;
-		}
-
-		public static bool SendToAll(short msgType, MessageBase msg)
-		{
-			bool ok = true;
-			foreach (NetworkConnection conn in connections.ToArray())
-				ok &= conn.Send(msgType, msg);
-			return ok;
-		}
-
-		public static void DisconnectAll()
-		{
-			foreach (NetworkConnection conn in connections.ToArray())
-				conn.Disconnect();
-			connections.Clear();
-		}
-
-		public static void Shutdown()
-		{
-			DisconnectAll();
-			active = false;
 		}
 	}
 }

@@ -37,9 +37,6 @@ namespace UnityEngine.Networking
 		// A copy of the bytes written.
 		public byte[] ToArray() { return buffer.AsSpan(0, position).ToArray(); }
 
-		// The buffer itself.
-		public byte[] AsArray() { return buffer; }
-
 		public void StartMessage(short msgType)
 		{
 			SeekZero();
@@ -80,20 +77,6 @@ namespace UnityEngine.Networking
 
 		public void Write(byte[] buffer, int count) { Write(buffer, 0, count); }
 		public void Write(byte[] buffer, int offset, int count) { buffer.AsSpan(offset, count).CopyTo(Take(count)); }
-
-		// A ushort byte count (0xFFFF for null) and the bytes.
-		public void WriteBytesAndSize(byte[] buffer, int count)
-		{
-			if (buffer == null)
-			{
-				Write((ushort)0xFFFF);
-				return;
-			}
-			Write((ushort)count);
-			Write(buffer, 0, count);
-		}
-
-		public void WriteBytesFull(byte[] buffer) { WriteBytesAndSize(buffer, buffer == null ? 0 : buffer.Length); }
 
 		public void Write(MessageBase msg) { msg.Serialize(this); }
 	}
