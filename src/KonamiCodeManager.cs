@@ -10,12 +10,7 @@ public class KonamiCodeManager : MonoBehaviour
 
 	public static KonamiCodeManager Self
 	{
-		get
-		{
-			if (self == null)
-				self = UtilityMethods.findOrCreate<KonamiCodeManager>();
-			return self;
-		}
+		get { return UtilityMethods.findOrCreate(ref self); }
 	}
 
 	private static readonly KeyCode[] code = new KeyCode[] {
@@ -37,7 +32,7 @@ public class KonamiCodeManager : MonoBehaviour
 			return;
 		if (Input.GetKeyDown(code[entered]))
 			entered++;
-		else
+		else if (entered != 2 || !Input.GetKeyDown(code[0])) // after up up, a third up still leaves up up entered
 			entered = Input.GetKeyDown(code[0]) ? 1 : 0;
 
 		if (entered == code.Length)

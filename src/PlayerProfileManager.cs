@@ -25,12 +25,7 @@ public class PlayerProfileManager : MonoBehaviour
 
 	public static PlayerProfileManager Self
 	{
-		get
-		{
-			if (self == null)
-				self = UtilityMethods.findOrCreate<PlayerProfileManager>();
-			return self;
-		}
+		get { return UtilityMethods.findOrCreate(ref self); }
 	}
 
 	// The folder of the savegames, with a separator at its end.

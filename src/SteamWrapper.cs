@@ -11,12 +11,7 @@ public class SteamWrapper : MonoBehaviour
 
 	public static SteamWrapper Self
 	{
-		get
-		{
-			if (self == null)
-				self = UtilityMethods.findOrCreate<SteamWrapper>();
-			return self;
-		}
+		get { return UtilityMethods.findOrCreate(ref self); }
 	}
 
 	public bool initialized { get; private set; }

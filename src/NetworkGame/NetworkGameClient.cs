@@ -8,7 +8,8 @@ using UnityEngine.Networking;
 // A client joining gets the scene as it stands. Objects are known on both sides by the number the
 // server gives them.
 public class NetworkGameClient : ISceneManagerListener {
-	// server side: the numbers of the scene's objects; client side: the objects the server's numbers stand for
+	// server side: the numbers of the scene's objects, shared by every client and kept for good (a pooled object
+	// that comes back keeps its number); client side: the objects the server's numbers stand for
 	private static Dictionary<SceneObject, int> serverIds = new Dictionary<SceneObject, int>();
 	private static int nextServerId = 1;
 	private static Dictionary<int, SceneObject> clientObjects = new Dictionary<int, SceneObject>();
@@ -68,7 +69,6 @@ public class NetworkGameClient : ISceneManagerListener {
 
 	public void removeGamePrefab(GamePrefab gamePrefab) {
 		send(new RemoveGamePrefabMessage(serverId(gamePrefab)));
-		serverIds.Remove(gamePrefab);
 	}
 
 	public void addGameUnit(GameUnit gameUnit) {
@@ -77,7 +77,6 @@ public class NetworkGameClient : ISceneManagerListener {
 
 	public void removeGameUnit(GameUnit gameUnit) {
 		send(new RemoveGameUnitMessage(serverId(gameUnit.connector)));
-		serverIds.Remove(gameUnit.connector);
 	}
 
 	public void parentTo(SceneObject obj, GamePrefab parent) {

@@ -11,14 +11,6 @@ public struct HSBColor
 	public float b;
 	public float a;
 
-	public HSBColor(float h, float s, float b, float a)
-	{
-		this.h = h;
-		this.s = s;
-		this.b = b;
-		this.a = a;
-	}
-
 	public HSBColor(Color col)
 	{
 		float max = Math.Max(col.r, Math.Max(col.g, col.b));

@@ -27,6 +27,11 @@ public static class NGUITools
 		if (obj != null) Object.Destroy(obj);
 	}
 
+	public static void SetActive(GameObject go, bool state)
+	{
+		if (go != null) go.SetActive(state);
+	}
+
 	public static T FindInParents<T>(GameObject go) where T : Component
 	{
 		for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
@@ -35,5 +40,12 @@ public static class NGUITools
 			if (c != null) return c;
 		}
 		return null;
+	}
+
+	public static GameObject GetRoot(GameObject go)
+	{
+		Transform t = go.transform;
+		while (t.parent != null) t = t.parent;
+		return t.gameObject;
 	}
 }

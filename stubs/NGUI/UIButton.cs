@@ -9,6 +9,12 @@ public class UIButton : MonoBehaviour
 	public Color defaultColor = Color.white;
 	public GameObject tweenTarget;
 
+	public bool isEnabled
+	{
+		get { return enabled; }
+		set { enabled = value; }
+	}
+
 	void OnClick()
 	{
 		if (enabled) EventDelegate.Execute(onClick);

@@ -1,5 +1,5 @@
-// Stands in for NGUI (UICamera): real: delivers a player's click (hover, press, select, release, click) to a
-// GameObject as the messages NGUI sends, and keeps the hovered and selected objects.
+// Stands in for NGUI (UICamera): real: delivers the events of a player (hover, press, click, select, submit,
+// typing) to a GameObject as the messages NGUI sends, and keeps the hovered and selected objects.
 // No rays are cast: the caller (the host, a test) names the object the event reaches.
 using UnityEngine;
 
@@ -31,7 +31,7 @@ public class UICamera : MonoBehaviour
 	}
 
 	// Sends a message to an active object; objects without a receiver ignore it.
-	static void Notify(GameObject go, string funcName, object obj)
+	public static void Notify(GameObject go, string funcName, object obj)
 	{
 		if (go == null || !go.activeInHierarchy) return;
 		if (obj == null) go.SendMessage(funcName, SendMessageOptions.DontRequireReceiver);
@@ -46,5 +46,18 @@ public class UICamera : MonoBehaviour
 		selectedObject = go;
 		Notify(go, "OnPress", false);
 		Notify(go, "OnClick", null);
+	}
+
+	public static void Submit(GameObject go)
+	{
+		selectedObject = go;
+		Notify(go, "OnSubmit", null);
+	}
+
+	// Typed text ('\b' erases, '\n' submits) for the input on the object.
+	public static void Type(GameObject go, string text)
+	{
+		selectedObject = go;
+		Notify(go, "OnInput", text);
 	}
 }

@@ -3,9 +3,12 @@ using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour
 {
+	public GameObject centeredObject;
+
 	public void CenterOn(Transform target)
 	{
 		UIScrollView view = NGUITools.FindInParents<UIScrollView>(gameObject);
 		if (view != null) view.CenterOn(target);
+		centeredObject = target.gameObject;
 	}
 }

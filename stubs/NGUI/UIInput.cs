@@ -1,5 +1,5 @@
-// Stands in for NGUI (UIInput): real: the selected input takes typed text (Input.inputString), keeps it in value
-// (shown on its label) and calls onSubmit on Enter.
+// Stands in for NGUI (UIInput): real: the selected input takes typed text (Input.inputString, or UICamera.Type),
+// keeps it in value (shown on its label), calls onChange when it changes and onSubmit on Enter or OnSubmit.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,6 +7,7 @@ public class UIInput : MonoBehaviour
 {
 	public UILabel label;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	static UIInput selected;
 	string mValue = "";
@@ -36,12 +37,18 @@ public class UIInput : MonoBehaviour
 			if (value == mValue) return;
 			mValue = value;
 			if (label != null) label.text = value;
+			EventDelegate.Execute(onChange);
 		}
 	}
 
 	public void RemoveFocus()
 	{
 		isSelected = false;
+	}
+
+	public void Submit()
+	{
+		EventDelegate.Execute(onSubmit);
 	}
 
 	void Update()
@@ -55,6 +62,11 @@ public class UIInput : MonoBehaviour
 		else if (selected == this) selected = null;
 	}
 
+	void OnSubmit()
+	{
+		Submit();
+	}
+
 	void OnInput(string text)
 	{
 		char prev = ' ';
@@ -66,7 +78,7 @@ public class UIInput : MonoBehaviour
 			}
 			else if (c == '\r' || (c == '\n' && prev != '\r'))
 			{
-				EventDelegate.Execute(onSubmit);
+				Submit();
 			}
 			else if (c != '\n')
 			{

@@ -1,12 +1,26 @@
-// Stands in for NGUI (UIWidget): plain: a widget keeps its colour, alpha, depth, size, texture and material.
+// Stands in for NGUI (UIWidget): plain: a widget keeps its colour, alpha, depth, size, pivot, texture and material.
 using UnityEngine;
 
 public class UIWidget : UIRect
 {
+	public enum Pivot
+	{
+		TopLeft,
+		Top,
+		TopRight,
+		Left,
+		Center,
+		Right,
+		BottomLeft,
+		Bottom,
+		BottomRight,
+	}
+
 	public Color color = Color.white;
 	public int depth;
 	public int width = 100;
 	public int height = 100;
+	public Pivot pivot = Pivot.Center;
 	public Texture mainTexture { get; set; }
 	public Material material { get; set; }
 

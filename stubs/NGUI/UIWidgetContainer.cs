@@ -21,8 +21,8 @@ public abstract class UIWidgetContainer : MonoBehaviour
 		Reposition();
 	}
 
-	// perLine items a row (0: one row); each item takes a cell, or its widget's size; a column is as wide as its widest cell, a row as tall as its tallest.
-	protected void place(int perLine, Vector2? cell)
+	// perLine items a line (0: one line); each item takes a cell, or its widget's size; a column is as wide as its widest cell, a row as tall as its tallest.
+	protected void place(int perLine, bool vertical, Vector2? cell, Vector2 padding)
 	{
 		List<Transform> items = new List<Transform>();
 		for (int i = 0; i < transform.childCount; i++)
@@ -35,12 +35,14 @@ public abstract class UIWidgetContainer : MonoBehaviour
 		float[] widths = new float[n + 1], heights = new float[n + 1];
 		for (int i = 0; i < n; i++)
 		{
-			cols[i] = perLine > 0 ? i % perLine : i;
-			rows[i] = perLine > 0 ? i / perLine : 0;
+			int along = perLine > 0 ? i % perLine : i;
+			int across = perLine > 0 ? i / perLine : 0;
+			cols[i] = vertical ? across : along;
+			rows[i] = vertical ? along : across;
 			UIWidget w = items[i].GetComponent<UIWidget>();
 			Vector2 size = cell ?? (w != null ? new Vector2(w.width, w.height) : Vector2.zero);
-			widths[cols[i] + 1] = Mathf.Max(widths[cols[i] + 1], size.x);
-			heights[rows[i] + 1] = Mathf.Max(heights[rows[i] + 1], size.y);
+			widths[cols[i] + 1] = Mathf.Max(widths[cols[i] + 1], size.x + 2 * padding.x);
+			heights[rows[i] + 1] = Mathf.Max(heights[rows[i] + 1], size.y + 2 * padding.y);
 		}
 		for (int i = 1; i <= n; i++)
 		{
@@ -50,29 +52,37 @@ public abstract class UIWidgetContainer : MonoBehaviour
 		for (int i = 0; i < n; i++)
 		{
 			float z = items[i].localPosition.z;
-			items[i].localPosition = new Vector3(widths[cols[i]], -heights[rows[i]], z);
+			items[i].localPosition = new Vector3(widths[cols[i]] + padding.x, -heights[rows[i]] - padding.y, z);
 		}
 	}
 }
 
 public class UIGrid : UIWidgetContainer
 {
-	public float cellWidth = 200f;
+	public enum Arrangement
+	{
+		Horizontal,
+		Vertical,
+	}
 
-	// One row of cells cellWidth apart.
+	public Arrangement arrangement = Arrangement.Horizontal;
+	public int maxPerLine;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+
 	public override void Reposition()
 	{
-		place(0, new Vector2(cellWidth, 0f));
+		place(maxPerLine, arrangement == Arrangement.Vertical, new Vector2(cellWidth, cellHeight), Vector2.zero);
 	}
 }
 
 public class UITable : UIWidgetContainer
 {
-	// Items a row, as the scene or prefab sets it (0: one row); a list is one column.
 	public int columns;
+	public Vector2 padding = Vector2.zero;
 
 	public override void Reposition()
 	{
-		place(columns, null);
+		place(columns, false, null, padding);
 	}
 }

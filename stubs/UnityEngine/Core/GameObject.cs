@@ -425,6 +425,22 @@ namespace UnityEngine
 			return null;
 		}
 
+		public static GameObject FindWithTag(string tag)
+		{
+			GameObject[] found = FindGameObjectsWithTag(tag);
+			return found.Length > 0 ? found[0] : null;
+		}
+
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			return FindWithTag(tag);
+		}
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			return Host.objects.FindAll(go => !go.destroyed && go.activeInHierarchy && go.tagValue == tag).ToArray();
+		}
+
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			GameObject go = new GameObject(type.ToString());

@@ -30,6 +30,11 @@ namespace UnityEngine
 			objectName = value;
 		}
 
+		public int GetInstanceID()
+		{
+			return instanceId;
+		}
+
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";

@@ -52,15 +52,7 @@ public class GameOptions : MonoBehaviour
 
 	public static GameOptions Self
 	{
-		get
-		{
-			if (_self == null)
-			{
-				_self = FindObjectOfType(typeof(GameOptions)) as GameOptions;
-				if (_self == null) _self = new GameObject("GameOptions").AddComponent<GameOptions>();
-			}
-			return _self;
-		}
+		get { return UtilityMethods.findOrCreate(ref _self); }
 	}
 
 	//	VERSIONS

@@ -20,6 +20,14 @@ public static class UtilityMethods
 		return found;
 	}
 
+	// The singleton kept in cached; when there is none yet, the scene's object of type T (made where there is none).
+	public static T findOrCreate<T>(ref T cached) where T : MonoBehaviour
+	{
+		if (cached == null)
+			cached = findOrCreate<T>();
+		return cached;
+	}
+
 	public static float RoundToDigit(this float value, int digits)
 	{
 		float power = Mathf.Pow(10f, digits);

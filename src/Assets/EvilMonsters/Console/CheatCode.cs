@@ -10,12 +10,7 @@ public class CheatCode : MonoBehaviour
 
 	public static CheatCode Self
 	{
-		get
-		{
-			if (self == null)
-				self = UtilityMethods.findOrCreate<CheatCode>();
-			return self;
-		}
+		get { return UtilityMethods.findOrCreate(ref self); }
 	}
 
 	public string code = string.Empty;

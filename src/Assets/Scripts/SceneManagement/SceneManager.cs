@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
+using GenericUtilities;
 
 /// <summary>
 /// SceneManager keeps the scene's bookkeeping: the game units and game prefabs spawned in it, who is parented to whom,
@@ -286,8 +287,19 @@ public class SceneManager : MonoBehaviour {
 		loadingProcesses.Add(process);
 	}
 
+	//the data of the scene loaded; a scene not loaded from a file starts from the ambient and fog in force
 	public SceneData getLoadedSceneData() {
-		if (loadedSceneData == null) loadedSceneData = new SceneData();
+		if (loadedSceneData == null) {
+			loadedSceneData = new SceneData();
+			loadedSceneData.ambientLightColor.Set(RenderSettings.ambientLight);
+			loadedSceneData.fog = RenderSettings.fog;
+			loadedSceneData.fogColor = new SerializableColor();
+			loadedSceneData.fogColor.Set(RenderSettings.fogColor);
+			loadedSceneData.fogMode = RenderSettings.fogMode;
+			loadedSceneData.fogDensity = RenderSettings.fogDensity;
+			loadedSceneData.linearFogStart = RenderSettings.fogStartDistance;
+			loadedSceneData.linearFogEnd = RenderSettings.fogEndDistance;
+		}
 		return loadedSceneData;
 	}
 
@@ -352,12 +364,14 @@ public class SceneManager : MonoBehaviour {
 		}
 		data.gameObjectsParents = parents.ToArray();
 
-		data.fog = RenderSettings.fog;
-		if (data.fogColor != null) data.fogColor.Set(RenderSettings.fogColor);
-		data.fogMode = RenderSettings.fogMode;
-		data.fogDensity = RenderSettings.fogDensity;
-		data.linearFogStart = RenderSettings.fogStartDistance;
-		data.linearFogEnd = RenderSettings.fogEndDistance;
+		//the editor reopens the scene where its camera was
+		Transform editorCamera = CameraManager.Self != null ? CameraManager.Self.getCamera("EditorCamera") : null;
+		if (editorCamera != null) {
+			data.editorCameraPosition = new SerializableVector3();
+			data.editorCameraPosition.Set(editorCamera.position);
+			data.editorCameraRotation = new SerializableVector3();
+			data.editorCameraRotation.Set(editorCamera.rotation.eulerAngles);
+		}
 
 		string path = Application.streamingAssetsPath + "/" + sceneFile(file);
 		Directory.CreateDirectory(Path.GetDirectoryName(path));

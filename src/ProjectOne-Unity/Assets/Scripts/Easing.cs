@@ -15,14 +15,14 @@ public class Easing
 	public string group = string.Empty;
 	public RenderTimerType timerType = RenderTimerType.UnityUpdate;
 	public EasingType type = EasingType.Linear;
-	public EasingLoopType loopType = EasingLoopType.None;
+	EasingLoopType loopType = EasingLoopType.None;
 	// length of one run in seconds; setting it to 0 ends the easing at its next step
 	public float easeTime;
 	// seconds run since the easing started (after its delay)
 	public float elapsed;
-	public float delay;
+	float delay;
 	public object param;
-	public bool paused;
+	bool paused;
 
 	Target target = Target.Value;
 	Vector3 from, to;

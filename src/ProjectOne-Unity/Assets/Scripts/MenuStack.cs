@@ -1,25 +1,7 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// The stack of open screens: the one on top processes the input and may push or pop screens.
+/// The stack of open screens that IScreen.Process is handed. Nothing in the game implements IScreen or opens a
+/// screen, so nothing is ever pushed: the type is all that is used.
 /// </summary>
 public class MenuStack
 {
-    private Stack<IScreen> screens = new Stack<IScreen>();
-
-    public void Push(IScreen screen)
-    {
-        screens.Push(screen);
-    }
-
-    public IScreen Pop()
-    {
-        return screens.Count > 0 ? screens.Pop() : null;
-    }
-
-    public void Process()
-    {
-        if (screens.Count > 0)
-            screens.Peek().Process(this);
-    }
 }

@@ -26,13 +26,19 @@ public class TalkBalloonBehaviour : ProgressiveDepthGui
 		return freeTalkBalloonGuis.Count == allTalkBalloonGuis.Count;
 	}
 
+	private static TalkBalloonBehaviour makeTalkBalloonGui()
+	{
+		TalkBalloonBehaviour tGui = NGUITools.AddChild(GameOptions.Self.InfoBalloonsPanel, ResourceManager.loadGameObject(prefabPath)).GetComponent<TalkBalloonBehaviour>();
+		allTalkBalloonGuis.Add(tGui);
+		return tGui;
+	}
+
 	private static TalkBalloonBehaviour getFreeTalkBalloonGui()
 	{
 		TalkBalloonBehaviour tGui;
 		if (freeTalkBalloonGuis.Count == 0)
 		{
-			tGui = NGUITools.AddChild(GameOptions.Self.InfoBalloonsPanel, ResourceManager.loadGameObject(prefabPath)).GetComponent<TalkBalloonBehaviour>();
-			allTalkBalloonGuis.Add(tGui);
+			tGui = makeTalkBalloonGui();
 		}
 		else
 		{
@@ -46,11 +52,7 @@ public class TalkBalloonBehaviour : ProgressiveDepthGui
 	public static void cacheTalkBaloonGuis()
 	{
 		for (int i = 0; i < guisToCache; i++)
-		{
-			TalkBalloonBehaviour tGui = NGUITools.AddChild(GameOptions.Self.InfoBalloonsPanel, ResourceManager.loadGameObject(prefabPath)).GetComponent<TalkBalloonBehaviour>();
-			allTalkBalloonGuis.Add(tGui);
-			tGui.recycle();
-		}
+			makeTalkBalloonGui().recycle();
 	}
 
 	public static void clearAllTalkBalloonGuis()
