@@ -1,6 +1,7 @@
 // Stands in for Unity's engine (UnityEngine.Resources, ResourceRequest): real: reads the game's Resources/ folder.
 // A text file loads as a TextAsset; art (any other file) as a blank placeholder of the asked type (or of the type its
-// extension names when none is asked), named after the file. Prefabs (GameObjects) are not loaded yet: null.
+// extension names when none is asked), named after the file. A `.prefab` file loads as an asset GameObject (see
+// Prefab.cs), or its root's component when a component type is asked.
 // Paths are Unity's: relative to Resources/, without extension, any case. The same file gives the same object.
 using System;
 using System.Collections.Generic;
@@ -37,8 +38,8 @@ namespace UnityEngine
 			{ ".anim", "AnimationClip" }, { ".ttf", "Font" }, { ".otf", "Font" }, { ".fontsettings", "Font" }
 		};
 
-		// The Resources folder itself. Set by the host; else the first Resources/ found walking up from the working
-		// folder, then from the program's folder.
+		// The Resources folder itself. Set by the host; else the first Resources/ (or Assets/Resources/) found walking
+		// up from the working folder, then from the program's folder.
 		public static string root
 		{
 			get
@@ -62,8 +63,9 @@ namespace UnityEngine
 		private static string Find(string dir)
 		{
 			for (DirectoryInfo d = new DirectoryInfo(dir); d != null; d = d.Parent)
-				if (Directory.Exists(Path.Combine(d.FullName, "Resources")))
-					return Path.Combine(d.FullName, "Resources");
+				foreach (string found in new[] { Path.Combine(d.FullName, "Resources"), Path.Combine(d.FullName, "Assets", "Resources") })
+					if (Directory.Exists(found))
+						return found;
 			return null;
 		}
 
@@ -100,6 +102,12 @@ namespace UnityEngine
 		{
 			Object o;
 			string ext = Path.GetExtension(file).ToLowerInvariant();
+			if (ext == ".prefab")
+			{
+				if (!loaded.TryGetValue(file, out o))
+					loaded[file] = o = Prefab.Read(file);
+				return type.IsInstanceOfType(o) ? o : typeof(Component).IsAssignableFrom(type) ? ((GameObject)o).GetComponent(type) : null;
+			}
 			if (loaded.TryGetValue(file, out o))
 				return type.IsInstanceOfType(o) ? o : null;
 			Type made;
@@ -110,7 +118,7 @@ namespace UnityEngine
 				string artName;
 				Type art = artTypes.TryGetValue(ext, out artName) ? typeof(Object).Assembly.GetType("UnityEngine." + artName) : null;
 				made = art != null && type.IsAssignableFrom(art) ? art : type;
-				if (ext == ".prefab" || made == typeof(Object) || made == typeof(TextAsset) || made.IsAbstract
+				if (made == typeof(Object) || made == typeof(TextAsset) || made.IsAbstract
 					|| typeof(GameObject).IsAssignableFrom(made) || typeof(Component).IsAssignableFrom(made))
 					return null;
 			}
@@ -124,7 +132,7 @@ namespace UnityEngine
 
 		// A placeholder of the type: its parameterless constructor, else its shortest one (a copy constructor last) with
 		// blank arguments, numbers 1 (a texture is 1x1).
-		private static Object Blank(Type type)
+		internal static Object Blank(Type type)
 		{
 			ConstructorInfo ctor = type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
 				.OrderBy(c => c.GetParameters().Length).ThenBy(c => c.GetParameters().Any(p => p.ParameterType == type) ? 1 : 0).First();

@@ -1,0 +1,105 @@
+// The renderer's plain stand-in: nothing is drawn, so the screen is what a player would read: the game state's
+// name, then the text of the visible NGUI labels in scene order, buttons in brackets, the selected one marked `>`.
+// The game's log is the console's lines: NewLogLines hands on those written since it was last asked.
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace GameHost
+{
+	public static class Screen
+	{
+		// The name under which the current state was registered.
+		public static string StateName()
+		{
+			EvilGameManager manager = EvilGameManager.Self;
+			if (manager == null || manager.gameStates == null)
+			{
+				return "(booting)";
+			}
+			object current = typeof(StateManager).GetField("currentState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager.gameStates);
+			IDictionary<string, State> states = (IDictionary<string, State>)typeof(StateManager).GetField("registeredStates", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager.gameStates);
+			foreach (KeyValuePair<string, State> entry in states)
+			{
+				if (entry.Value == current)
+				{
+					return entry.Key;
+				}
+			}
+			return "(none)";
+		}
+
+		// A widget is seen when it and the widgets above it are active, enabled, in view and not transparent.
+		public static bool Visible(UIWidget widget)
+		{
+			if (widget == null || !widget.enabled || !widget.gameObject.activeInHierarchy)
+			{
+				return false;
+			}
+			// a panel moved a whole screen away from the GUI's origin is out of view (the console, closed)
+			UIPanel panel = widget.GetComponentInParent<UIPanel>();
+			if (panel != null && (Mathf.Abs(panel.transform.position.x) >= UnityEngine.Screen.width || Mathf.Abs(panel.transform.position.y) >= UnityEngine.Screen.height))
+			{
+				return false;
+			}
+			float alpha = 1f;
+			foreach (UIWidget w in widget.GetComponentsInParent<UIWidget>())
+			{
+				alpha *= w.alpha;
+			}
+			return alpha > 0.01f;
+		}
+
+		public static List<UILabel> VisibleLabels()
+		{
+			List<UILabel> seen = new List<UILabel>();
+			foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
+			{
+				if (Visible(label) && !string.IsNullOrEmpty(label.text) && label.text.Trim().Length > 0)
+				{
+					seen.Add(label);
+				}
+			}
+			return seen;
+		}
+
+		// The object that takes a click on the label: its nearest button.
+		public static GameObject ButtonOf(UILabel label)
+		{
+			UIButton button = label.GetComponentInParent<UIButton>();
+			return button != null ? button.gameObject : null;
+		}
+
+		static string lastLogLine;
+
+		public static IEnumerable<string> NewLogLines()
+		{
+			List<string> lines = (List<string>)typeof(Console).GetField("lines", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			int start = lines.FindLastIndex(l => ReferenceEquals(l, lastLogLine)) + 1;
+			List<string> added = lines.GetRange(start, lines.Count - start);
+			if (lines.Count > 0)
+			{
+				lastLogLine = lines[lines.Count - 1];
+			}
+			return added;
+		}
+
+		public static string Render()
+		{
+			StringBuilder text = new StringBuilder();
+			text.Append("== ").Append(StateName()).Append('\n');
+			foreach (UILabel label in VisibleLabels())
+			{
+				GameObject button = ButtonOf(label);
+				Transform selector = button != null ? button.transform.Find("SELECTOR") : null;
+				UIWidget shown = selector != null ? selector.GetComponent<UIWidget>() : null;
+				string mark = shown != null && shown.enabled && selector.gameObject.activeInHierarchy ? "> " : "  ";
+				string line = label.text.Trim().Replace("\n", "\n    ");
+				text.Append(mark).Append(button != null ? "[" + line + "]" : line).Append('\n');
+			}
+			return text.ToString();
+		}
+	}
+}
