@@ -1,9 +1,11 @@
 // Stands in for NGUI (EventDelegate): real: lists of delegates (or of a method named on a behaviour) that
-// widgets call when their event happens.
+// widgets call when their event happens. A target and method set in a prefab are serialized fields, as in NGUI, so
+// they survive Instantiate.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
@@ -11,8 +13,8 @@ public class EventDelegate
 	public bool oneShot;
 
 	Callback call;
-	MonoBehaviour mTarget;
-	string mMethodName;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 
 	public EventDelegate(Callback call)
 	{

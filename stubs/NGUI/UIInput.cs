@@ -1,5 +1,6 @@
 // Stands in for NGUI (UIInput): real: the selected input takes typed text (Input.inputString, or UICamera.Type),
-// keeps it in value (shown on its label), calls onChange when it changes and onSubmit on Enter or OnSubmit.
+// keeps it in value (shown on its label), calls onChange when it changes and onSubmit on Enter (typed or the Return
+// key while selected) or OnSubmit.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -54,6 +55,7 @@ public class UIInput : MonoBehaviour
 	void Update()
 	{
 		if (isSelected && !string.IsNullOrEmpty(Input.inputString)) OnInput(Input.inputString);
+		if (isSelected && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))) Submit();
 	}
 
 	void OnSelect(bool isSelected)

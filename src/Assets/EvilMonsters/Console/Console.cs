@@ -167,6 +167,7 @@ public class Console : MonoBehaviour
         {
             offsetY = lines.Count;
         }
+        changed = true;
     }
     public void downOnePage()
     {
@@ -175,6 +176,7 @@ public class Console : MonoBehaviour
         {
             offsetY = 0;
         }
+        changed = true;
 
     }
 
