@@ -17,6 +17,10 @@ namespace GameHost
 				return ImportCatalog(args[import + 1]);
 			}
 			Boot.Start(Array.IndexOf(args, "--editor") >= 0);
+			if (Array.IndexOf(args, "--demo") >= 0)
+			{
+				GameOptions.Self.demoMode = true;
+			}
 			UnityEngine.Host.RunFrame();
 			PrintLog();
 			string line;

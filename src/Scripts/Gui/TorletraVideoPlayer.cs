@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Plays the story and demo videos on its screen: it keeps the clip (the video material), tells the
 /// logic block that asked for it when the video starts and ends, and then goes on to the next scene
-/// or back to the main menu. A press of Confirm or Cancel skips the video.
+/// or back to the main menu. A press of Confirm or Cancel skips the video when the key is let go, so that the
+/// menu it goes back to does not take the same press.
 /// </summary>
 public class TorletraVideoPlayer : MonoBehaviour
 {
@@ -44,7 +45,7 @@ public class TorletraVideoPlayer : MonoBehaviour
 		if (!playing)
 			return;
 		Rewired.Player systemPlayer = Rewired.ReInput.players.SystemPlayer;
-		if (Time.time - startTime >= videoLength || systemPlayer.GetButtonDown("Confirm") || systemPlayer.GetButtonDown("Cancel"))
+		if (Time.time - startTime >= videoLength || systemPlayer.GetButtonUp("Confirm") || systemPlayer.GetButtonUp("Cancel"))
 			videoEnded();
 	}
 
