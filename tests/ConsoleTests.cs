@@ -8,11 +8,13 @@ using Xunit;
 
 public class ConsoleTests
 {
-	// The editor's boot scene with the console closed (its open state is a game static) and a scratch save folder.
+	// The editor's boot scene with the console closed and heard by this boot's objects only (game statics outlive the
+	// boots of earlier tests), and a scratch save folder.
 	static void bootInEditor()
 	{
 		Host.Reset();
 		Console._opened = false;
+		Console.onConsoleToggled = null;
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("scm-console").FullName;
 		Boot.Start(true);
 		Host.RunFrames(5);
