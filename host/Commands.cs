@@ -14,7 +14,8 @@ namespace GameHost
 			"hold KEY         the key stays down until release\n" +
 			"release KEY      lets a held key go\n" +
 			"type TEXT        types the text into the selected input, else as the keyboard's typed text\n" +
-			"click LABEL      clicks the visible button with that label\n" +
+			"click LABEL      clicks the visible button with that label (the front one); `click < LABEL` and\n" +
+			"                 `click LABEL >` click its left and right arrows (ButtonL, ButtonR), as the mouse does\n" +
 			"frames N         runs N frames (60 a second)\n" +
 			"screen           prints what the screen shows\n" +
 			"quit             ends the program\n" +
@@ -77,7 +78,13 @@ namespace GameHost
 						UnityEngine.Host.RunFrame();
 						break;
 					case "click":
-						GameObject button = FindButton(arg);
+						string arrow = arg.StartsWith("< ") ? "ButtonL" : arg.EndsWith(" >") ? "ButtonR" : null;
+						GameObject button = FindButton(arrow == null ? arg : arg.Trim('<', '>', ' '));
+						if (button != null && arrow != null)
+						{
+							Transform side = button.transform.Find(arrow);
+							button = side != null ? side.gameObject : null;
+						}
 						if (button == null)
 						{
 							output.WriteLine("no visible button \"" + arg + "\"");
@@ -115,17 +122,19 @@ namespace GameHost
 			return !Application.quitRequested;
 		}
 
+		// The last one drawn when two show the same label: a box drawn over a menu is in front of it.
 		public static GameObject FindButton(string label)
 		{
+			GameObject found = null;
 			foreach (UILabel seen in Screen.VisibleLabels())
 			{
 				GameObject button = Screen.ButtonOf(seen);
 				if (button != null && string.Equals(seen.text.Trim(), label, StringComparison.OrdinalIgnoreCase))
 				{
-					return button;
+					found = button;
 				}
 			}
-			return null;
+			return found;
 		}
 	}
 }

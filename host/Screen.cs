@@ -38,9 +38,10 @@ namespace GameHost
 			{
 				return false;
 			}
-			// a panel moved a whole screen away from the GUI's origin is out of view (the console, closed)
+			// a panel moved a whole screen away from the GUI's origin is out of view (the console, closed); the GUI is
+			// laid out on a 1280x720 screen that NGUI's root scales to the window, whatever resolution the player picks
 			UIPanel panel = widget.GetComponentInParent<UIPanel>();
-			if (panel != null && (Mathf.Abs(panel.transform.position.x) >= UnityEngine.Screen.width || Mathf.Abs(panel.transform.position.y) >= UnityEngine.Screen.height))
+			if (panel != null && (Mathf.Abs(panel.transform.position.x) >= 1280 || Mathf.Abs(panel.transform.position.y) >= 720))
 			{
 				return false;
 			}
@@ -97,7 +98,10 @@ namespace GameHost
 				UIWidget shown = selector != null ? selector.GetComponent<UIWidget>() : null;
 				string mark = shown != null && shown.enabled && selector.gameObject.activeInHierarchy ? "> " : "  ";
 				string line = label.text.Trim().Replace("\n", "\n    ");
-				text.Append(mark).Append(button != null ? "[" + line + "]" : line).Append('\n');
+				line = button != null ? "[" + line + "]" : line;
+				// a value with arrows either side (SimpleGameMenu's Operators button)
+				line = button != null && button.transform.Find("ButtonL") != null ? "< " + line + " >" : line;
+				text.Append(mark).Append(line).Append('\n');
 			}
 			return text.ToString();
 		}

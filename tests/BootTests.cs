@@ -11,6 +11,8 @@ public class BootTests
 	public void TheGameBootsThroughTheIntroToTheMainMenu()
 	{
 		Host.Reset();
+		// as in a new process (other tests may have booted): the player list is made from the new GamePlayManager
+		GamePlayManager.playerListIsDirty = true;
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("scm-boot").FullName;
 		Boot.Start(false);
 		Host.RunFrames(10);

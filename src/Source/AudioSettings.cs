@@ -3,14 +3,16 @@ using System.Globalization;
 
 /// <summary>
 /// The player's audio settings (master, music and effects volumes, music and effects mutes), kept in the
-/// preferences and applied to EvilAudioManager.
+/// preferences and applied to EvilAudioManager (full volumes, nothing muted, until the player changes them).
 /// </summary>
 public class AudioSettings
 {
 	public static void loadAndApply()
 	{
 		EvilAudioManager audio = EvilAudioManager.Self;
-		string[] data = EvilPlayerPrefs.GetString("AudioSettings").Split(',');
+		// nothing saved yet (first boot): full volumes, nothing muted
+		string saved = EvilPlayerPrefs.HasKey("AudioSettings") ? EvilPlayerPrefs.GetString("AudioSettings") : "1,1,1,False,False";
+		string[] data = saved.Split(',');
 		if (audio == null || data.Length < 5)
 			return;
 

@@ -1,5 +1,6 @@
 // Stands in for Unity's engine (UnityEngine.PlayerPrefs): real: ints, floats and strings by key, kept in the file
-// PlayerPrefs.txt under Application.persistentDataPath, read on first use and written on every change.
+// PlayerPrefs.txt under Application.persistentDataPath, read on first use (again when that folder changes) and written on
+// every change.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,6 +12,7 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		private static Dictionary<string, object> prefs;
+		private static string readFrom;
 
 		private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
 
@@ -19,8 +21,9 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (prefs != null)
+				if (prefs != null && readFrom == FilePath)
 					return prefs;
+				readFrom = FilePath;
 				prefs = new Dictionary<string, object>();
 				if (File.Exists(FilePath))
 					foreach (string line in File.ReadAllLines(FilePath))
