@@ -66,6 +66,7 @@ public class OptionsTests
 		Assert.Equal("MainMenu", GameHost.Screen.StateName());
 		BootToMainMenu(data);
 		Assert.Equal(new[] { "GIOCA", "OPZIONI", "RICONOSCIMENTI", "ESCI" }, Labels());
+		Directory.Delete(data, true);
 	}
 
 	// The rebinding's restart runs the start itself again, as a new process, on the same data folder.
@@ -116,6 +117,7 @@ public class OptionsTests
 		Assert.Equal(keys, Labels().SkipWhile(l => l != "W").Take(24).ToArray());
 		Run("click BACK");
 		Assert.Contains("1,Negative,S", PlayerPrefs.GetString("RewiredMap_9999999_Keyboard_Default_Default"));
+		Directory.Delete(data, true);
 	}
 
 	[Fact]
@@ -148,6 +150,7 @@ public class OptionsTests
 		Assert.Equal(0, QualitySettings.GetQualityLevel());
 		UnityEngine.Screen.SetResolution(1280, 720, false);
 		QualitySettings.SetQualityLevel(5);
+		Directory.Delete(data, true);
 	}
 
 	[Fact]
@@ -168,5 +171,6 @@ public class OptionsTests
 		Assert.True(EvilAudioManager.Self.mutedMusic);
 		Run("click OPTIONS", "frames 120", "click AUDIO", "frames 120");
 		Assert.Equal(new[] { "MASTER VOLUME 90", "MUSIC 95", "EFFECTS 95", "MUTE MUSIC ON", "MUTE EFFECTS OFF", "BACK" }, Labels());
+		Directory.Delete(data, true);
 	}
 }
