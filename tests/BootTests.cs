@@ -10,11 +10,7 @@ public class BootTests
 	[Fact]
 	public void TheGameBootsThroughTheIntroToTheMainMenu()
 	{
-		Host.Reset();
-		// as in a new process (other tests may have booted): the player list is made from the new GamePlayManager
-		GamePlayManager.playerListIsDirty = true;
-		Application.persistentDataPath = Directory.CreateTempSubdirectory("scm-boot").FullName;
-		Boot.Start(false);
+		TestBoot.Start(TestBoot.NewDataFolder("boot"));
 		Host.RunFrames(10);
 		Assert.Equal("Intro", GameHost.Screen.StateName());
 

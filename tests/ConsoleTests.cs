@@ -8,15 +8,10 @@ using Xunit;
 
 public class ConsoleTests
 {
-	// The editor's boot scene with the console closed and heard by this boot's objects only (game statics outlive the
-	// boots of earlier tests), and a scratch save folder.
+	// The editor's boot scene, with a scratch save folder.
 	static void bootInEditor()
 	{
-		Host.Reset();
-		Console._opened = false;
-		Console.onConsoleToggled = null;
-		Application.persistentDataPath = Directory.CreateTempSubdirectory("scm-console").FullName;
-		Boot.Start(true);
+		TestBoot.Start(TestBoot.NewDataFolder("console"), true);
 		Host.RunFrames(5);
 	}
 

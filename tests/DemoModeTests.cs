@@ -18,9 +18,7 @@ public class DemoModeTests
 			Directory.SetCurrentDirectory(demoFolder);
 			Directory.CreateDirectory("DemoConfig");
 			File.WriteAllText("DemoConfig/2.demo", "demo profile");
-			Host.Reset();
-			Application.persistentDataPath = Directory.CreateTempSubdirectory("scm-demo-saves").FullName;
-			Boot.Start(false);
+			TestBoot.Start(TestBoot.NewDataFolder("demo-saves"));
 			GameOptions.Self.demoMode = true;
 			Host.RunFrames(10);
 			Commands.Run("press Return", TextWriter.Null);

@@ -10,15 +10,9 @@ using Xunit;
 public class OptionsTests
 {
 	// Boots the start with the data folder, past the intro to the main menu (a restart when the folder was used).
-	// As in a new process: the new GamePlayManager's player list is made afresh, and the main menu's first entry checks
-	// the controls version (static flags of the game keep them from the boot before).
 	static void BootToMainMenu(string data)
 	{
-		Host.Reset();
-		GamePlayManager.playerListIsDirty = true;
-		typeof(State_MainMenu).GetField("firstTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
-		Application.persistentDataPath = data;
-		Boot.Start(false);
+		TestBoot.Start(data);
 		Host.RunFrames(10);
 		Run("press Return", "frames 300");
 	}

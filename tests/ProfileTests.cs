@@ -10,10 +10,8 @@ public class ProfileTests
 	// Boots with saves in a new scratch folder and goes past the intro, then PLAY: the three slots.
 	public static string ToLoadMenu()
 	{
-		Host.Reset();
-		string saves = Directory.CreateTempSubdirectory("scm-profiles").FullName;
-		Application.persistentDataPath = saves;
-		Boot.Start(false);
+		string saves = TestBoot.NewDataFolder("profiles");
+		TestBoot.Start(saves);
 		Host.RunFrames(10);
 		Run("press Return", 300);
 		Run("click PLAY", 120);

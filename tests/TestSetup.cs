@@ -1,2 +1,23 @@
 // The engine stand-in is one world per process: tests that run frames take turns.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// Boots the start as a new process of the game would, for tests that boot more than once in one process: the
+// engine's world emptied, the game's statics that a boot leaves behind set back, saves and prefs in the folder.
+public static class TestBoot
+{
+	public static string NewDataFolder(string name)
+	{
+		return System.IO.Directory.CreateTempSubdirectory("scm-" + name).FullName;
+	}
+
+	public static void Start(string data, bool editor = false)
+	{
+		UnityEngine.Host.Reset();
+		GamePlayManager.playerListIsDirty = true;
+		typeof(State_MainMenu).GetField("firstTime", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, true);
+		Console._opened = false;
+		Console.onConsoleToggled = null;
+		UnityEngine.Application.persistentDataPath = data;
+		GameHost.Boot.Start(editor);
+	}
+}
