@@ -1,4 +1,4 @@
-// Stands in for Unity's engine: the player loop. Host.RunFrame() runs one frame (input, Start, FixedUpdate and
+// Stands in for Unity's engine: the player loop. Host.RunFrame() runs one frame (input, network, Start, FixedUpdate and
 // physics, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, destroys, scene loads, time) for the
 // start and the tests to drive. Messages are found by name, private ones too, as Unity does; an exception in one
 // script's message is logged and the loop goes on.
@@ -39,6 +39,8 @@ namespace UnityEngine
 		{
 			Input.BeginFrame();
 			Time.BeginFrame();
+			Networking.NetworkServer.Poll();
+			Networking.NetworkClient.PollAll();
 			RunStarts();
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.frameTime)
 			{

@@ -580,6 +580,10 @@ public class GamePlayManager : MonoBehaviour {
 		
 		loading=true;
 		SceneManager.Create();
+		if(gameplay!=null && gameplay.networkMode!=NetworkGame.Mode.none && NetworkGame.Self==null){
+			NetworkGame.create();
+			if(gameplay.networkMode==NetworkGame.Mode.server) NetworkGame.Self.startServer(); else NetworkGame.Self.connectToServer();
+		}
 		onPreInitGame();
 		string scene=string.Empty;
 		if(gameplay!=null){

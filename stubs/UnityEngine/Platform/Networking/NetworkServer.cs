@@ -1,6 +1,9 @@
-// Stands in for Unity's engine (UnityEngine.Networking.NetworkServer, UNET): listens on a port of this process only:
-// NetworkClients in this process that connect to it get a loopback connection.
+// Stands in for Unity's engine (UnityEngine.Networking.NetworkServer, UNET): real: listens on a TCP port of this
+// machine (loopback); each frame the player loop accepts the clients that came (they hear Connect) and reads what
+// its connections received.
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 
 namespace UnityEngine.Networking
 {
@@ -8,6 +11,7 @@ namespace UnityEngine.Networking
 	{
 		private static readonly Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
 		private static int nextConnectionId = 1;
+		private static TcpListener listener;
 
 		public static bool active { get; private set; }
 		public static int listenPort { get; private set; }
@@ -17,21 +21,44 @@ namespace UnityEngine.Networking
 
 		public static bool Listen(int serverPort)
 		{
+			try
+			{
+				listener = new TcpListener(IPAddress.Loopback, serverPort);
+				listener.Start();
+			}
+			catch (SocketException e)
+			{
+				Debug.LogError("NetworkServer: can't listen on port " + serverPort + ": " + e.Message);
+				listener = null;
+				return false;
+			}
 			active = true;
 			listenPort = serverPort;
 			return true;
 		}
 
-		// A client of this process asks to connect: its connection gets a peer at the server, which hears Connect.
-		internal static bool Accept(NetworkConnection client, string address, int port)
+		public static void Shutdown()
 		{
-			if (!active || port != listenPort || !(address == "localhost" || address == "127.0.0.1" || address == "::1"))
-				return false;
-			NetworkConnection conn = new NetworkConnection { connectionId = nextConnectionId++, address = "localClient", handlers = handlers, peer = client };
-			client.peer = conn;
-			connections.Add(conn);
-			conn.InvokeHandler(MsgType.Connect, new NetworkReader(), 0);
-			return true;
+			foreach (NetworkConnection conn in connections.ToArray())
+				conn.Disconnect();
+			if (listener != null)
+				listener.Stop();
+			listener = null;
+			active = false;
+		}
+
+		internal static void Poll()
+		{
+			while (listener != null && listener.Pending())
+			{
+				Socket socket = listener.AcceptSocket();
+				socket.NoDelay = true;
+				NetworkConnection conn = new NetworkConnection { connectionId = nextConnectionId++, address = socket.RemoteEndPoint.ToString(), handlers = handlers, socket = socket };
+				connections.Add(conn);
+				conn.InvokeHandler(MsgType.Connect, new NetworkReader(), 0);
+			}
+			foreach (NetworkConnection conn in connections.ToArray())
+				conn.Poll();
 		}
 	}
 }
