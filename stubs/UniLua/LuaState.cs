@@ -1,5 +1,8 @@
 // Stands in for UniLua's LuaState: real: a Lua state on MoonSharp. The value stack is kept here as in Lua's C API
-// (index 1 is the bottom, -1 the top); globals, calls and chunks are MoonSharp's.
+// (index 1 is the bottom, -1 the top); globals, calls and chunks are MoonSharp's. What the scripts see of the game
+// is MoonSharp's interop: a pushed object is userdata with its public members, and a global name that Lua does not
+// define names the game's class of that name (its static members, `.__new(...)` makes one).
+using System;
 using System.Collections.Generic;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
@@ -13,9 +16,38 @@ namespace UniLua
 		Script script = new Script(CoreModules.None);
 		List<DynValue> stack = new List<DynValue>();
 
+		// The standard libraries, and the game's classes by name (looked up when a script first names one).
 		public void L_OpenLibs()
 		{
 			script.Globals.RegisterCoreModules(CoreModules.Preset_Complete);
+			UserData.RegistrationPolicy = InteropRegistrationPolicy.Automatic;
+			Table globalsMeta = new Table(script);
+			globalsMeta["__index"] = (Func<Table, DynValue, DynValue>)GameClass;
+			script.Globals.MetaTable = globalsMeta;
+		}
+
+		static Dictionary<string, Type> classes;
+
+		// A global Lua does not define: the game's class of that name (the game's assembly, then the engine's), kept
+		// as a global once found; else nil.
+		DynValue GameClass(Table globals, DynValue name)
+		{
+			if (classes == null)
+			{
+				classes = new Dictionary<string, Type>();
+				foreach (Type t in new[] { typeof(LuaState), typeof(UnityEngine.Object) })
+				{
+					foreach (Type c in t.Assembly.GetTypes())
+					{
+						if (!c.IsNested && !c.IsGenericTypeDefinition && !classes.ContainsKey(c.Name)) classes[c.Name] = c;
+					}
+				}
+			}
+			Type found;
+			if (name.Type != DataType.String || !classes.TryGetValue(name.String, out found)) return DynValue.Nil;
+			DynValue statics = UserData.CreateStatic(found);
+			globals.Set(name, statics);
+			return statics;
 		}
 
 		// Runs a chunk: pushes its results, or its error message and returns the error's status.
@@ -69,10 +101,10 @@ namespace UniLua
 			stack.Add(s == null ? DynValue.Nil : DynValue.NewString(s));
 		}
 
-		// Light userdata: the object itself, opaque to the scripts (no fields, no methods).
+		// The object as userdata: the scripts use its public fields, properties and methods (`obj:method(...)`).
 		public void PushLightUserData(object o)
 		{
-			stack.Add(o == null ? DynValue.Nil : UserData.Create(o, LightUserData.Self));
+			stack.Add(o == null ? DynValue.Nil : DynValue.FromObject(script, o));
 		}
 
 		// Pops the function and its arguments, calls it, pushes numResults results (all with LUA_MULTRET).
@@ -110,19 +142,6 @@ namespace UniLua
 			DynValue[] values = r.Type == DataType.Tuple ? r.Tuple : (r.Type == DataType.Void ? new DynValue[0] : new DynValue[] { r });
 			int n = numResults == LUA_MULTRET ? values.Length : numResults;
 			for (int i = 0; i < n; i++) stack.Add(i < values.Length ? values[i] : DynValue.Nil);
-		}
-
-		class LightUserData : IUserDataDescriptor
-		{
-			public static readonly LightUserData Self = new LightUserData();
-
-			public string Name { get { return "userdata"; } }
-			public System.Type Type { get { return typeof(object); } }
-			public DynValue Index(Script script, object obj, DynValue index, bool isDirectIndexing) { return null; }
-			public bool SetIndex(Script script, object obj, DynValue index, DynValue value, bool isDirectIndexing) { return false; }
-			public string AsString(object obj) { return "userdata"; }
-			public DynValue MetaIndex(Script script, object obj, string metaname) { return null; }
-			public bool IsTypeCompatible(System.Type type, object obj) { return type.IsInstanceOfType(obj); }
 		}
 	}
 }
