@@ -1,7 +1,7 @@
 -- The RPG engine's unit types, run at boot after the game startup (LuaManager.executeRPGStartupScripts).
 -- createStats_<type>(rpgUnit, stats) fills a new unit's stats (a StatsContainer: groups of stats) and inventory;
--- ruleStatCalculator<N>_<Generics.Type>(computed, object, rpgUnit) are the rules RPGUnit.calculateStats runs after
--- applying the perks of tier N (stat groups StatsTier<N>), until a tier has no rule.
+-- ruleStatCalculator<N>_<Generics.Type>(computed, object, rpgUnit) are the rules RPGUnit.calculateStats runs from N = 1,
+-- rule N after the perks of tier N-1 (tier 0: every group but StatsTier1, StatsTier2, ...), until N has no rule.
 
 -- Sets the stats of a group: numbers as values, text as strings.
 function setStats(stats, group, list)
@@ -126,13 +126,13 @@ function createStats_apple(unit, stats)
 	setStats(stats, "Eat", { feedingPoints = 20, element = "plant", perks = "" })
 end
 
--- The rules of the fighters. Tier 0: the regeneration by the second follows the per-minute stat. Tier 1 (after the
--- class powers' perks): a character's skill power, on which the super actions scale, is the sum of its powers.
-function ruleStatCalculator0_Player(computed, object, unit)
+-- The rules of the fighters. After tier 0: the regeneration by the second follows the per-minute stat. After tier 1
+-- (the class powers' perks): a character's skill power, on which the super actions scale, is the sum of its powers.
+function ruleStatCalculator1_Player(computed, object, unit)
 	computed["Cumulative_TIMEDMODIFIER"]["currentMana"].asFloat = computed["StatsTier0"]["manaRegenPerMinute"].asFloat / 60
 end
-function ruleStatCalculator1_Player(computed, object, unit)
+function ruleStatCalculator2_Player(computed, object, unit)
 	local powers = computed["StatsTier1"]
 	computed["StatsTier0"]["skillPower"].asFloat = powers["combatPower"].asFloat + powers["tacticalPower"].asFloat + powers["magicPower"].asFloat
 end
-ruleStatCalculator0_Enemy = ruleStatCalculator0_Player
+ruleStatCalculator1_Enemy = ruleStatCalculator1_Player
