@@ -14,6 +14,8 @@ namespace GameHost
 			"hold KEY         the key stays down until release\n" +
 			"release KEY      lets a held key go\n" +
 			"type TEXT        types the text into the selected input, else as the keyboard's typed text\n" +
+			"joystick         plugs in a gamepad: its buttons are keys Joystick1Button0 (A), 1 (B), ... 7 (Start)\n" +
+			"axis NAME VALUE  holds a gamepad axis (Joystick1Axis0 left stick x, Axis1 y; -1..1) until set again\n" +
 			"click LABEL      clicks the visible button with that label\n" +
 			"frames N         runs N frames (60 a second)\n" +
 			"screen           prints what the screen shows\n" +
@@ -84,6 +86,22 @@ namespace GameHost
 							break;
 						}
 						UICamera.Click(button);
+						UnityEngine.Host.RunFrame();
+						break;
+					case "joystick":
+						Rewired.Joystick joystick = Rewired.ReInput.controllers.AttachJoystick();
+						output.WriteLine("joystick " + (joystick.id + 1) + " attached");
+						UnityEngine.Host.RunFrame();
+						break;
+					case "axis":
+						string[] axis = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+						System.Text.RegularExpressions.Match name = System.Text.RegularExpressions.Regex.Match(axis.Length == 2 ? axis[0] : "", "^Joystick([0-9]+)Axis([0-9])$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+						Rewired.Joystick pad = name.Success ? (Rewired.Joystick)Rewired.ReInput.controllers.GetController(Rewired.ControllerType.Joystick, int.Parse(name.Groups[1].Value) - 1) : null;
+						if (pad == null)
+						{
+							throw new ArgumentException("axis JoystickNAxisA VALUE, of an attached joystick");
+						}
+						pad.SetAxis(int.Parse(name.Groups[2].Value), float.Parse(axis[1], CultureInfo.InvariantCulture));
 						UnityEngine.Host.RunFrame();
 						break;
 					case "frames":

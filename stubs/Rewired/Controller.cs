@@ -1,6 +1,7 @@
 // Stands in for Rewired (Rewired.Controller, Keyboard, Mouse, Joystick, ControllerPollingInfo,
-// ControllerStatusChangedEventArgs): the keyboard (controller 0) and the mouse are real, read from the engine's Input;
-// joysticks are never attached, so no Joystick is ever made and no controller event ever fires.
+// ControllerStatusChangedEventArgs): the keyboard (controller 0) and the mouse are real, read from the engine's Input.
+// A joystick is a plain gamepad the driver attaches (ReInput.controllers.AttachJoystick): its buttons are the engine's
+// keys Joystick<N>Button<b> (N = id + 1), its axes values the driver sets (SetAxis), held until set again.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -13,8 +14,9 @@ namespace Rewired
 		public ControllerType type { get; }
 		public string hardwareName { get; }
 
-		internal Controller(ControllerType type, string hardwareName)
+		internal Controller(ControllerType type, string hardwareName, int id = 0)
 		{
+			this.id = id;
 			this.type = type;
 			this.hardwareName = hardwareName;
 		}
@@ -52,8 +54,33 @@ namespace Rewired
 
 	public sealed class Joystick : Controller
 	{
-		private Joystick() : base(ControllerType.Joystick, "Joystick")
+		// Per axis: the value the driver set, the value before it, and the first frame that reads the new one.
+		private readonly float[] axes = new float[6], axesBefore = new float[6];
+		private readonly int[] axesFrom = new int[6];
+
+		internal Joystick(int id) : base(ControllerType.Joystick, "Joystick", id)
 		{
+		}
+
+		public KeyCode buttonKey(int button)
+		{
+			return KeyCode.Joystick1Button0 + 20 * id + button;
+		}
+
+		// The driver's, between frames: the axis (0 left stick x, 1 left stick y, 3 right stick x, 4 right stick y)
+		// holds this value from the next frame on.
+		public void SetAxis(int axis, float value)
+		{
+			axesBefore[axis] = GetAxis(axis, false);
+			axes[axis] = value;
+			axesFrom[axis] = Time.frameCount;
+		}
+
+		// The axis now, or in the frame before (a value set before the engine restarted counts as old).
+		public float GetAxis(int axis, bool previousFrame)
+		{
+			int frame = Time.frameCount - (previousFrame ? 1 : 0);
+			return frame >= axesFrom[axis] || axesFrom[axis] > Time.frameCount ? axes[axis] : axesBefore[axis];
 		}
 
 		public bool supportsVibration
@@ -87,5 +114,11 @@ namespace Rewired
 	{
 		public ControllerType controllerType { get; }
 		public int controllerId { get; }
+
+		internal ControllerStatusChangedEventArgs(ControllerType controllerType, int controllerId)
+		{
+			this.controllerType = controllerType;
+			this.controllerId = controllerId;
+		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stands in for Rewired (Rewired.InputAction, ControllerMap, KeyboardMap, ActionElementMap, ElementAssignment): real:
-// a map binds actions to keys (KeyCodes; the mouse map to KeyCode.Mouse0/Mouse1) and can be rebound.
+// a map binds actions to keys (KeyCodes; the mouse map to KeyCode.Mouse0/Mouse1; a joystick's map to its buttons and
+// axes) and can be rebound.
 using System.Collections.Generic;
 using Rewired.Data.Mapping;
 using UnityEngine;
@@ -20,7 +21,8 @@ namespace Rewired
 
 	public class ControllerMap
 	{
-		public bool enabled;
+		private bool on;
+		private int onSince;
 		internal readonly Controller controller;
 		// The keyboard and the mouse have one map each in every player, in category and layout "Default".
 		internal readonly string category = "Default";
@@ -33,6 +35,42 @@ namespace Rewired
 			foreach (var binding in bindings)
 			{
 				ReplaceOrCreateElementMap(new ElementAssignment(binding.key, ModifierKeyFlags.None, DefaultMaps.actionId(binding.action), binding.pole));
+			}
+		}
+
+		// A map turned on during a frame drives its player from the next frame.
+		public bool enabled
+		{
+			get { return on; }
+			set
+			{
+				if (value && !on)
+				{
+					onSince = Time.frameCount;
+				}
+				on = value;
+			}
+		}
+
+		// Whether the map drove its player in this frame (ago 0) or the one before (ago 1); a frame count from before the
+		// engine restarted is long ago.
+		internal bool drives(int ago)
+		{
+			return on && (onSince < Time.frameCount - ago || onSince > Time.frameCount);
+		}
+
+		internal ControllerMap(Joystick joystick, (string action, Pole pole, int button, int axis)[] bindings)
+		{
+			controller = joystick;
+			foreach (var binding in bindings)
+			{
+				ActionElementMap element = new ActionElementMap(this);
+				element.actionId = DefaultMaps.actionId(binding.action);
+				element.axisContribution = binding.pole;
+				element.keyCode = binding.button < 0 ? KeyCode.None : joystick.buttonKey(binding.button);
+				element.axis = binding.axis;
+				element.button = binding.button;
+				elements.Add(element);
 			}
 		}
 
@@ -111,6 +149,10 @@ namespace Rewired
 		public Pole axisContribution { get; internal set; }
 		public KeyCode keyCode { get; internal set; }
 		internal readonly ControllerMap controllerMap;
+		// A joystick's element: its button (else -1) or its axis (else -1).
+		internal int button = -1, axis = -1;
+		private static readonly string[] buttonNames = { "A", "B", "X", "Y", "Left Shoulder", "Right Shoulder", "Back", "Start" };
+		private static readonly string[] axisNames = { "Left Stick X", "Left Stick Y", "Triggers", "Right Stick X", "Right Stick Y" };
 
 		internal ActionElementMap(ControllerMap controllerMap)
 		{
@@ -121,6 +163,14 @@ namespace Rewired
 		{
 			get
 			{
+				if (axis >= 0)
+				{
+					return axisNames[axis];
+				}
+				if (button >= 0)
+				{
+					return buttonNames[button];
+				}
 				switch (keyCode)
 				{
 					case KeyCode.Mouse0:
@@ -133,9 +183,24 @@ namespace Rewired
 			}
 		}
 
-		// Whether the key is down now, or was down in the frame before.
+		// What the element gives its action now or in the frame before: a held key +1 (-1 on the negative pole), an axis
+		// its value.
+		internal float value(bool previousFrame)
+		{
+			if (axis >= 0)
+			{
+				return controllerMap.drives(previousFrame ? 1 : 0) ? ((Joystick)controllerMap.controller).GetAxis(axis, previousFrame) : 0f;
+			}
+			return isHeld(previousFrame) ? (axisContribution == Pole.Positive ? 1f : -1f) : 0f;
+		}
+
+		// Whether the key is down now, or was down in the frame before (an axis is no key).
 		internal bool isHeld(bool previousFrame)
 		{
+			if (axis >= 0 || !controllerMap.drives(previousFrame ? 1 : 0))
+			{
+				return false;
+			}
 			if (previousFrame)
 			{
 				return (Input.GetKey(keyCode) && !Input.GetKeyDown(keyCode)) || Input.GetKeyUp(keyCode);

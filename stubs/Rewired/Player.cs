@@ -1,5 +1,7 @@
-// Stands in for Rewired (Rewired.Player): real: answers buttons and axes from the bindings of its enabled keyboard map
-// and, while it has the mouse, its mouse map, reading the keys from the engine's Input.
+// Stands in for Rewired (Rewired.Player): real: answers buttons and axes from the bindings of its enabled keyboard map,
+// while it has the mouse its mouse map, and the maps of the joysticks given to it, reading the keys from the engine's
+// Input. As in Rewired, which reads the devices once at the start of each frame, a map enabled during a frame drives
+// the player from the next frame on.
 using System;
 using System.Collections.Generic;
 using Rewired.Data.Mapping;
@@ -59,16 +61,18 @@ namespace Rewired
 			return anyElement(e => !e.isHeld(false) && e.isHeld(true));
 		}
 
-		// The action's value now or in the frame before: +1 for each held key of the positive pole, -1 for the negative.
+		// The action's value now or in the frame before: +1 for each held key of the positive pole, -1 for the negative,
+		// plus the joystick axes bound to it.
 		private float value(string actionName, bool previousFrame)
 		{
 			int actionId = DefaultMaps.actionId(actionName);
 			float sum = 0f;
 			foreach (ActionElementMap element in activeElements())
 			{
-				if (element.actionId == actionId && element.isHeld(previousFrame))
+				float v = element.actionId == actionId ? element.value(previousFrame) : 0f;
+				if (v != 0f)
 				{
-					sum += element.axisContribution == Pole.Positive ? 1f : -1f;
+					sum += v;
 					if (!previousFrame)
 					{
 						controllers.lastActive = element.controllerMap.controller;
@@ -110,6 +114,7 @@ namespace Rewired
 			public bool hasMouse;
 			public MapHelper maps { get; }
 			internal Controller lastActive;
+			private readonly List<Joystick> joysticks = new List<Joystick>();
 
 			internal ControllerHelper(ReInput.ControllerHelper devices, bool mapsEnabled)
 			{
@@ -119,20 +124,52 @@ namespace Rewired
 
 			public IList<Joystick> Joysticks
 			{
-				get { return Array.Empty<Joystick>(); }
+				get { return joysticks.AsReadOnly(); }
 			}
 
-			// The keyboard and the mouse belong to every player and no joystick is ever attached: nothing to add or remove.
+			internal bool hasJoystick(int joystickId)
+			{
+				return joysticks.Exists(j => j.id == joystickId);
+			}
+
+			// The keyboard and the mouse belong to every player: only a joystick is given (with its map, on) or taken.
 			public void AddController(Controller controller, bool removeFromOtherPlayers)
 			{
+				Joystick joystick = controller as Joystick;
+				if (joystick == null || joysticks.Contains(joystick))
+				{
+					return;
+				}
+				if (removeFromOtherPlayers)
+				{
+					foreach (Player player in ReInput.players.AllPlayers)
+					{
+						player.controllers.RemoveController(joystick);
+					}
+				}
+				joysticks.Add(joystick);
+				maps.Add(new ControllerMap(joystick, DefaultMaps.joystick) { enabled = true });
 			}
 
 			public void RemoveController(Controller controller)
 			{
+				Joystick joystick = controller as Joystick;
+				if (joystick != null && joysticks.Remove(joystick))
+				{
+					maps.Remove(joystick);
+					if (lastActive == joystick)
+					{
+						lastActive = null;
+					}
+				}
 			}
 
 			public void ClearAllControllers()
 			{
+				foreach (Joystick joystick in joysticks.ToArray())
+				{
+					RemoveController(joystick);
+				}
 				hasMouse = false;
 				lastActive = null;
 			}
@@ -161,6 +198,16 @@ namespace Rewired
 			public IEnumerable<ControllerMap> GetAllMaps()
 			{
 				return all;
+			}
+
+			internal void Add(ControllerMap map)
+			{
+				all.Add(map);
+			}
+
+			internal void Remove(Controller controller)
+			{
+				all.RemoveAll(m => m.controller == controller);
 			}
 
 			public T GetMap<T>(int controllerId, string categoryName, string layoutName) where T : ControllerMap

@@ -1,6 +1,6 @@
 // Stands in for Rewired (Rewired.ReInput): real: four players and the system player, the keyboard (controller 0), the
-// mouse and the actions of Rewired.Data.Mapping.DefaultMaps. Joysticks are never attached: none is listed and the
-// controller events never fire.
+// mouse, the joysticks the driver attaches (AttachJoystick: the connected event fires, as when a pad is plugged in)
+// and the actions of Rewired.Data.Mapping.DefaultMaps. Joysticks are never unplugged: the disconnect events never fire.
 using System;
 using System.Collections.Generic;
 using Rewired.Data.Mapping;
@@ -13,11 +13,7 @@ namespace Rewired
 		public static readonly ControllerHelper controllers = new ControllerHelper();
 		public static readonly PlayerHelper players = new PlayerHelper(controllers);
 
-		public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent
-		{
-			add { }
-			remove { }
-		}
+		public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
 
 		public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent
 		{
@@ -69,15 +65,28 @@ namespace Rewired
 		{
 			public Keyboard Keyboard { get; } = new Keyboard();
 			public Mouse Mouse { get; } = new Mouse();
+			private readonly List<Joystick> joysticks = new List<Joystick>();
 
 			public IList<Joystick> Joysticks
 			{
-				get { return Array.Empty<Joystick>(); }
+				get { return joysticks.AsReadOnly(); }
 			}
 
 			public int joystickCount
 			{
-				get { return 0; }
+				get { return joysticks.Count; }
+			}
+
+			// The driver's: a plain gamepad is plugged in, with the next id.
+			public Joystick AttachJoystick()
+			{
+				Joystick joystick = new Joystick(joysticks.Count);
+				joysticks.Add(joystick);
+				if (ControllerConnectedEvent != null)
+				{
+					ControllerConnectedEvent(new ControllerStatusChangedEventArgs(ControllerType.Joystick, joystick.id));
+				}
+				return joystick;
 			}
 
 			public Controller GetController(ControllerType controllerType, int controllerId)
@@ -88,14 +97,21 @@ namespace Rewired
 						return Keyboard;
 					case ControllerType.Mouse:
 						return Mouse;
+					case ControllerType.Joystick:
+						return joysticks.Find(j => j.id == controllerId);
 					default:
 						return null;
 				}
 			}
 
-			// The keyboard and the mouse belong to every player; no joystick is ever attached.
+			// The keyboard and the mouse belong to every player; a joystick to the player it was given to.
 			public bool IsControllerAssignedToPlayer(ControllerType controllerType, int controllerId, int playerId)
 			{
+				if (controllerType == ControllerType.Joystick)
+				{
+					Player player = players.GetPlayer(playerId);
+					return player != null && player.controllers.hasJoystick(controllerId);
+				}
 				return controllerType == ControllerType.Keyboard || controllerType == ControllerType.Mouse;
 			}
 		}

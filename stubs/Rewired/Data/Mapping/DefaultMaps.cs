@@ -1,5 +1,5 @@
 // Stands in for Rewired's editor asset (the Rewired Input Manager's data): the actions the game's scripts name, and the
-// default keyboard and mouse bindings of every player. Joystick maps are not here: joysticks are never attached.
+// default keyboard, mouse and joystick (a plain gamepad) bindings of every player.
 using System;
 using UnityEngine;
 
@@ -57,6 +57,31 @@ namespace Rewired.Data.Mapping
 		{
 			("Strike", Pole.Positive, KeyCode.Mouse0),
 			("Throw", Pole.Positive, KeyCode.Mouse1)
+		};
+
+		// A gamepad's: (action, pole, button, axis); buttons 0 A, 1 B, 2 X, 3 Y, 4/5 shoulders, 6 Back, 7 Start; axes 0/1
+		// the left stick (x right, y up), 3/4 the right stick.
+		internal static readonly (string action, Pole pole, int button, int axis)[] joystick =
+		{
+			("Confirm", Pole.Positive, 0, -1),
+			("Skip", Pole.Positive, 0, -1),
+			("Cancel", Pole.Positive, 1, -1),
+			("Pickup", Pole.Positive, 2, -1),
+			("Eat", Pole.Positive, 2, -1),
+			("Special Ability", Pole.Positive, 3, -1),
+			("Throw", Pole.Positive, 4, -1),
+			("Menu Pages Left", Pole.Positive, 4, -1),
+			("Strike", Pole.Positive, 5, -1),
+			("Menu Pages Right", Pole.Positive, 5, -1),
+			("Menu Auxiliary", Pole.Positive, 6, -1),
+			("Start", Pole.Positive, 7, -1),
+			("Open Menu", Pole.Positive, 7, -1),
+			("Move Horizontal", Pole.Positive, -1, 0),
+			("Menu Horizontal", Pole.Positive, -1, 0),
+			("Move Vertical", Pole.Positive, -1, 1),
+			("Menu Vertical", Pole.Positive, -1, 1),
+			("Aim Horizontal", Pole.Positive, -1, 3),
+			("Aim Vertical", Pole.Positive, -1, 4)
 		};
 
 		internal static int actionId(string name)
