@@ -28,8 +28,8 @@ namespace UniLua
 
 		static Dictionary<string, Type> classes;
 
-		// A global Lua does not define: the game's class of that name (the game's assembly, then the engine's), kept
-		// as a global once found; else nil.
+		// A global Lua does not define: the game's class of that name (the game's assembly, then the engine's; one
+		// outside any namespace first), kept as a global once found; else nil.
 		DynValue GameClass(Table globals, DynValue name)
 		{
 			if (classes == null)
@@ -39,7 +39,8 @@ namespace UniLua
 				{
 					foreach (Type c in t.Assembly.GetTypes())
 					{
-						if (!c.IsNested && !c.IsGenericTypeDefinition && !classes.ContainsKey(c.Name)) classes[c.Name] = c;
+						Type known;
+						if (!c.IsNested && !c.IsGenericTypeDefinition && (!classes.TryGetValue(c.Name, out known) || (known.Namespace != null && c.Namespace == null))) classes[c.Name] = c;
 					}
 				}
 			}
