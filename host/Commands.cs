@@ -95,7 +95,7 @@ namespace GameHost
 						break;
 					case "axis":
 						string[] axis = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-						System.Text.RegularExpressions.Match name = System.Text.RegularExpressions.Regex.Match(axis.Length == 2 ? axis[0] : "", "^Joystick([0-9]+)Axis([0-9])$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+						System.Text.RegularExpressions.Match name = System.Text.RegularExpressions.Regex.Match(axis.Length == 2 ? axis[0] : "", "^Joystick([0-9]+)Axis([0-5])$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 						Rewired.Joystick pad = name.Success ? (Rewired.Joystick)Rewired.ReInput.controllers.GetController(Rewired.ControllerType.Joystick, int.Parse(name.Groups[1].Value) - 1) : null;
 						if (pad == null)
 						{

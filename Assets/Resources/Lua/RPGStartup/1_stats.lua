@@ -118,10 +118,13 @@ function createStats_potLid(unit, stats) equipment(unit, stats, "potLid", "offha
 function createStats_luckyCharm(unit, stats) equipment(unit, stats, "luckyCharm", "trinket", "luckyCharm", {}) end
 function createStats_patchedJeans(unit, stats) equipment(unit, stats, "patchedJeans", "pants", "patchedJeans", {}) end
 
--- Something to eat: eating heals by Eat.feedingPoints; its element is checked against the eater's diet.
+-- Something to eat: eating heals by Eat.feedingPoints; its element is checked against the eater's diet. Apples stack
+-- in one inventory slot (Action.Stackable, up to Stacks.Stack Limit).
 function createStats_apple(unit, stats)
 	setStats(stats, "Generics", { Type = "Item", Name = "apple", Icon = "Items/Icons/apple" })
 	throwable(stats, 5, "None", "generic")
+	setStats(stats, "Action", { Stackable = 1 })
+	setStats(stats, "Stacks", { ["Stack Size"] = 1, ["Stack Limit"] = 5 })
 	setStats(stats, "Fixed", { Tier = 1, rarity = 0, shopPrice = 10 })
 	setStats(stats, "Eat", { feedingPoints = 20, element = "plant", perks = "" })
 end
