@@ -12,12 +12,17 @@ public static class TestBoot
 
 	public static void Start(string data, bool editor = false)
 	{
+		Reset(data);
+		GameHost.Boot.Start(editor);
+	}
+
+	public static void Reset(string data)
+	{
 		UnityEngine.Host.Reset();
 		GamePlayManager.playerListIsDirty = true;
 		typeof(State_MainMenu).GetField("firstTime", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, true);
 		Console._opened = false;
 		Console.onConsoleToggled = null;
 		UnityEngine.Application.persistentDataPath = data;
-		GameHost.Boot.Start(editor);
 	}
 }
