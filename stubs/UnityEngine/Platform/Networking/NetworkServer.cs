@@ -1,6 +1,6 @@
 // Stands in for Unity's engine (UnityEngine.Networking.NetworkServer, UNET): real: listens on a TCP port of this
-// machine (loopback); each frame the player loop accepts the clients that came (they hear Connect) and reads what
-// its connections received.
+// machine (loopback; port 0 takes a free one, listenPort tells which); each frame the player loop accepts the clients
+// that came (they hear Connect) and reads what its connections received.
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
@@ -33,7 +33,7 @@ namespace UnityEngine.Networking
 				return false;
 			}
 			active = true;
-			listenPort = serverPort;
+			listenPort = ((IPEndPoint)listener.LocalEndpoint).Port;
 			return true;
 		}
 
