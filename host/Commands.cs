@@ -14,7 +14,9 @@ namespace GameHost
 			"hold KEY         the key stays down until release\n" +
 			"release KEY      lets a held key go\n" +
 			"type TEXT        types the text into the selected input, else as the keyboard's typed text\n" +
-			"click LABEL      clicks the visible button with that label\n" +
+			"click LABEL      clicks the visible button with that label (NGUI, else an IMGUI control with that text)\n" +
+			"click X Y        moves the mouse to that point of the screen (from the top left, as `screen` shows) and clicks\n" +
+			"mouse X Y        moves the mouse to that point\n" +
 			"frames N         runs N frames (60 a second)\n" +
 			"screen           prints what the screen shows\n" +
 			"quit             ends the program\n" +
@@ -77,14 +79,28 @@ namespace GameHost
 						UnityEngine.Host.RunFrame();
 						break;
 					case "click":
+						Vector2 point;
 						GameObject button = FindButton(arg);
-						if (button == null)
+						if (button != null)
+						{
+							UICamera.Click(button);
+							UnityEngine.Host.RunFrame();
+						}
+						else if (ParsePoint(arg, out point) || FindGUIControl(arg, out point))
+						{
+							ClickAt(point);
+						}
+						else
 						{
 							output.WriteLine("no visible button \"" + arg + "\"");
-							break;
 						}
-						UICamera.Click(button);
-						UnityEngine.Host.RunFrame();
+						break;
+					case "mouse":
+						if (!ParsePoint(arg, out point))
+						{
+							throw new ArgumentException("mouse X Y");
+						}
+						MoveMouse(point);
 						break;
 					case "frames":
 					case "wait":
@@ -113,6 +129,43 @@ namespace GameHost
 				output.WriteLine(e.Message);
 			}
 			return !Application.quitRequested;
+		}
+
+		static bool ParsePoint(string arg, out Vector2 point)
+		{
+			string[] xy = arg.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+			float x = 0f, y = 0f;
+			bool ok = xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+			point = new Vector2(x, y);
+			return ok;
+		}
+
+		// The middle of the front IMGUI control of the last frame with that text; its window comes to the front.
+		static bool FindGUIControl(string text, out Vector2 point)
+		{
+			List<GUIControl> found = GUIPass.Find(text);
+			point = found.Count > 0 ? found[0].rect.center : Vector2.zero;
+			if (found.Count > 0 && found[0].window != GUIPass.NoWindow)
+			{
+				GUIPass.BringToFront(found[0].window);
+			}
+			return found.Count > 0;
+		}
+
+		static void MoveMouse(Vector2 point)
+		{
+			Input.SetMousePosition(new Vector3(point.x, UnityEngine.Screen.height - point.y, 0f));
+			UnityEngine.Host.RunFrame();
+		}
+
+		// The mouse goes there, then its left button down for one frame, up the next.
+		public static void ClickAt(Vector2 point)
+		{
+			MoveMouse(point);
+			Input.SetKey(KeyCode.Mouse0, true);
+			UnityEngine.Host.RunFrame();
+			Input.SetKey(KeyCode.Mouse0, false);
+			UnityEngine.Host.RunFrame();
 		}
 
 		public static GameObject FindButton(string label)

@@ -1,5 +1,6 @@
 // The renderer's plain stand-in: nothing is drawn, so the screen is what a player would read: the game state's
-// name, then the text of the visible NGUI labels in scene order, buttons in brackets, the selected one marked `>`.
+// name, then the text of the visible NGUI labels in scene order, buttons in brackets, the selected one marked `>`,
+// then the IMGUI controls of the last frame (GUIText).
 // The game's log is the console's lines: NewLogLines hands on those written since it was last asked.
 using System.Collections.Generic;
 using System.Reflection;
@@ -86,6 +87,45 @@ namespace GameHost
 			return added;
 		}
 
+		// The IMGUI controls of the last frame, a line for each row: `-- Title` starts a window, buttons in [brackets],
+		// toggles [x] or [ ], text fields in {braces}; `>` marks a chosen toolbar cell or the field holding the
+		// keyboard; a control without text shows its picture or tooltip and the point to click, `@X,Y`.
+		public static string GUIText()
+		{
+			StringBuilder text = new StringBuilder();
+			List<GUIControl> windows = GUIPass.shown.FindAll(c => c.kind == "window");
+			windows.Insert(0, new GUIControl { window = GUIPass.NoWindow });
+			foreach (GUIControl w in windows)
+			{
+				if (w.kind == "window")
+				{
+					text.Append("-- ").Append(w.text.Trim().Length > 0 ? w.text.Trim() : "window").Append('\n');
+				}
+				GUIControl last = null;
+				foreach (GUIControl c in GUIPass.shown)
+				{
+					string label = c.text.Trim().Replace("\n", " ");
+					if (c.kind == "window" || c.window != (w.kind == "window" ? w.window : GUIPass.NoWindow) || label.Length == 0 && c.kind == "label" && c.image == null)
+					{
+						continue;
+					}
+					if (label.Length == 0)
+					{
+						label = ((c.image ?? c.tip).Trim() + " @").TrimStart() + Mathf.RoundToInt(c.rect.center.x) + "," + Mathf.RoundToInt(c.rect.center.y);
+					}
+					string shown = c.kind == "button" ? "[" + label + "]" : c.kind == "toggle" ? (c.on ? "[x] " : "[ ] ") + label : c.kind == "field" ? "{" + label + "}" : label;
+					bool sameRow = last != null && Mathf.Abs(last.rect.y - c.rect.y) < 1f;
+					text.Append(sameRow ? "  " : last != null ? "\n  " : "  ").Append(c.on && c.kind != "toggle" ? "> " : "").Append(shown);
+					last = c;
+				}
+				if (last != null)
+				{
+					text.Append('\n');
+				}
+			}
+			return text.ToString();
+		}
+
 		public static string Render()
 		{
 			StringBuilder text = new StringBuilder();
@@ -99,7 +139,7 @@ namespace GameHost
 				string line = label.text.Trim().Replace("\n", "\n    ");
 				text.Append(mark).Append(button != null ? "[" + line + "]" : line).Append('\n');
 			}
-			return text.ToString();
+			return text.Append(GUIText()).ToString();
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stands in for Unity's engine: the player loop. Host.RunFrame() runs one frame (input, Start, FixedUpdate and
-// physics, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, destroys, scene loads, time) for the
-// start and the tests to drive. Messages are found by name, private ones too, as Unity does; an exception in one
+// physics, Update, coroutines, Invoke, LateUpdate, OnGUI (GUIPass.cs), end-of-frame coroutines, destroys, scene
+// loads, time) for the start and the tests to drive. Messages are found by name, private ones too, as Unity does; an exception in one
 // script's message is logged and the loop goes on.
 using System;
 using System.Collections;
@@ -55,6 +55,7 @@ namespace UnityEngine
 			Coroutine.Run(Coroutine.Phase.Update);
 			RunInvokes();
 			Broadcast("LateUpdate");
+			GUIPass.Run();
 			Coroutine.Run(Coroutine.Phase.EndOfFrame);
 			RunDestroys();
 			SceneManagement.SceneManager.LoadPending();
@@ -87,6 +88,7 @@ namespace UnityEngine
 			pendingDestroy.Clear();
 			Coroutine.all.Clear();
 			fixedSteps = 0;
+			GUIPass.Reset();
 			Time.Reset();
 		}
 

@@ -1,6 +1,7 @@
 // Stands in for Unity's engine (UnityEngine.Input, Touch, TouchPhase): real: key, button, axis, mouse, touch and
 // typed-text state that a driver (the host, the tests) sets between frames; BeginFrame, called by the player loop at
-// the start of each frame, takes that state for the frame and works out the Down/Up edges against the frame before.
+// the start of each frame, takes that state for the frame and works out the Down/Up edges against the frame before;
+// those edges and the typed text are also the frame's GUI events.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -155,6 +156,56 @@ namespace UnityEngine
 		}
 
 		public static string[] GetJoystickNames() { return (string[])joystickNames.Clone(); }
+
+		// The pointer in GUI coordinates (from the top left).
+		internal static Vector2 GUIMouse()
+		{
+			return new Vector2(mousePosition.x, Screen.height - mousePosition.y);
+		}
+
+		// The GUI events of this frame: mouse buttons and keys gone down, the typed text, then those gone up.
+		internal static List<Event> GUIEvents()
+		{
+			List<Event> events = new List<Event>();
+			foreach (bool down in new[] { true, false })
+			{
+				foreach (KeyCode key in down ? keys.now : keys.before)
+				{
+					if ((down ? keys.before : keys.now).Contains(key))
+						continue;
+					bool mouse = key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6;
+					Event e = GUIEvent(mouse ? (down ? EventType.MouseDown : EventType.MouseUp) : (down ? EventType.KeyDown : EventType.KeyUp));
+					if (mouse)
+					{
+						e.button = key - KeyCode.Mouse0;
+						e.clickCount = 1;
+					}
+					else
+						e.keyCode = key;
+					events.Add(e);
+				}
+				if (down && inputString.Length > 0)
+				{
+					Event e = GUIEvent(EventType.KeyDown);
+					e.typed = inputString;
+					e.character = inputString[0];
+					events.Add(e);
+				}
+			}
+			return events;
+		}
+
+		private static Event GUIEvent(EventType type)
+		{
+			return new Event
+			{
+				type = type, screenPosition = GUIMouse(),
+				shift = GetKey(KeyCode.LeftShift) || GetKey(KeyCode.RightShift),
+				control = GetKey(KeyCode.LeftControl) || GetKey(KeyCode.RightControl),
+				alt = GetKey(KeyCode.LeftAlt) || GetKey(KeyCode.RightAlt),
+				command = GetKey(KeyCode.LeftCommand) || GetKey(KeyCode.RightCommand)
+			};
+		}
 
 		private static readonly Dictionary<string, KeyCode> keyNames = new Dictionary<string, KeyCode>
 		{

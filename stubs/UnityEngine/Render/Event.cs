@@ -1,5 +1,6 @@
-// Stands in for Unity's engine (UnityEngine.Event, EventType): plain: the GUI event is the one it is given;
-// Event.current is a layout event until someone sets another.
+// Stands in for Unity's engine (UnityEngine.Event, EventType): the GUI event that the player loop's GUI passes
+// (GUIPass.cs) hand to OnGUI; mousePosition is the pointer relative to the window or group being drawn. `typed` is the
+// frame's typed text, which a KeyDown brings all at once.
 namespace UnityEngine
 {
 	public enum EventType
@@ -17,7 +18,8 @@ namespace UnityEngine
 		public EventType type = EventType.Layout;
 		public KeyCode keyCode;
 		public char character;
-		public Vector2 mousePosition;
+		internal Vector2 screenPosition;
+		internal string typed;
 		public Vector2 delta;
 		public int button;
 		public int clickCount;
@@ -25,6 +27,11 @@ namespace UnityEngine
 		public bool control;
 		public bool alt;
 		public bool command;
+
+		public Vector2 mousePosition
+		{
+			get { return screenPosition - GUIPass.origin; }
+		}
 
 		public bool isMouse
 		{

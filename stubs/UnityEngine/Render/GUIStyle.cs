@@ -1,5 +1,6 @@
 // Stands in for Unity's engine (UnityEngine.GUIStyle, GUIStyleState, GUISkin, GUIContent): plain: keeps the
-// looks it is given; sizes are measured as if each character were half the font size wide.
+// looks it is given; sizes are measured as if each character were half the font size wide; Draw shows its text
+// to the GUI pass as a label.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -111,10 +112,12 @@ namespace UnityEngine
 
 		public void Draw(Rect position, string text, bool isHover, bool isActive, bool on, bool hasKeyboardFocus)
 		{
+			GUIPass.Label(position, new GUIContent(text), on);
 		}
 
 		public void Draw(Rect position, GUIContent content, bool isHover, bool isActive, bool on, bool hasKeyboardFocus)
 		{
+			GUIPass.Label(position, content, on);
 		}
 
 		public static implicit operator GUIStyle(string name)
