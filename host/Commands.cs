@@ -158,14 +158,14 @@ namespace GameHost
 			UnityEngine.Host.RunFrame();
 		}
 
-		// The mouse goes there, then its left button down for one frame, up the next.
+		// The mouse goes there, then its left button down for one frame, up the next; one more frame shows the result.
 		public static void ClickAt(Vector2 point)
 		{
 			MoveMouse(point);
 			Input.SetKey(KeyCode.Mouse0, true);
 			UnityEngine.Host.RunFrame();
 			Input.SetKey(KeyCode.Mouse0, false);
-			UnityEngine.Host.RunFrame();
+			UnityEngine.Host.RunFrames(2);
 		}
 
 		public static GameObject FindButton(string label)

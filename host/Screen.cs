@@ -87,7 +87,7 @@ namespace GameHost
 			return added;
 		}
 
-		// The IMGUI controls of the last frame, a line for each row: `-- Title` starts a window, buttons in [brackets],
+		// The IMGUI controls of the last frame in reading order, a line for each row: `-- Title` starts a window, buttons in [brackets],
 		// toggles [x] or [ ], text fields in {braces}; `>` marks a chosen toolbar cell or the field holding the
 		// keyboard; a control without text shows its picture or tooltip and the point to click, `@X,Y`.
 		public static string GUIText()
@@ -102,7 +102,9 @@ namespace GameHost
 					text.Append("-- ").Append(w.text.Trim().Length > 0 ? w.text.Trim() : "window").Append('\n');
 				}
 				GUIControl last = null;
-				foreach (GUIControl c in GUIPass.shown)
+				List<GUIControl> inReadingOrder = new List<GUIControl>(GUIPass.shown);
+				inReadingOrder.Sort((a, b) => a.rect.y != b.rect.y ? a.rect.y.CompareTo(b.rect.y) : a.rect.x.CompareTo(b.rect.x));
+				foreach (GUIControl c in inReadingOrder)
 				{
 					string label = c.text.Trim().Replace("\n", " ");
 					if (c.kind == "window" || c.window != (w.kind == "window" ? w.window : GUIPass.NoWindow) || label.Length == 0 && c.kind == "label" && c.image == null)

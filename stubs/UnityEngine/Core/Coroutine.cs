@@ -115,7 +115,8 @@ namespace UnityEngine
 				return Time.time >= resumeAt;
 			}
 			Coroutine inner = waitFor as Coroutine;
-			return inner == null || inner.done;
+			AsyncOperation operation = waitFor as AsyncOperation;
+			return (inner == null || inner.done) && (operation == null || operation.isDone);
 		}
 
 		void Step()
@@ -144,7 +145,7 @@ namespace UnityEngine
 					continue;
 				}
 				object value = top.Current;
-				IEnumerator nested = value as IEnumerator;
+				IEnumerator nested = value is AsyncOperation ? null : value as IEnumerator;
 				if (nested != null)
 				{
 					stack.Push(nested);

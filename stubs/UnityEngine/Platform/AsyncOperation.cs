@@ -1,5 +1,5 @@
 // Stands in for Unity's engine (UnityEngine.AsyncOperation): real: a coroutine that yields one waits until it is
-// done (it is an enumerator that runs while not done). The engine's loaders call Complete() when the work is over.
+// done, at least to the next frame (it is also an enumerator that runs while not done). The engine's loaders call Complete() when the work is over.
 using System;
 using System.Collections;
 

@@ -44,16 +44,23 @@ namespace UnityEngine
 			cameras.Add(this);
 		}
 
-		// The enabled camera, in an active object, tagged MainCamera.
+		// The enabled camera, in an active object, tagged MainCamera: of several, the one enabled last.
 		public static Camera main
 		{
 			get
 			{
-				foreach (Camera c in allCameras)
-					if (c.CompareTag("MainCamera"))
-						return c;
+				Camera[] all = allCameras;
+				for (int i = all.Length - 1; i >= 0; i--)
+					if (all[i].CompareTag("MainCamera"))
+						return all[i];
 				return null;
 			}
+		}
+
+		void OnEnable()
+		{
+			cameras.Remove(this);
+			cameras.Add(this);
 		}
 
 		// The camera being rendered: none, since nothing renders.

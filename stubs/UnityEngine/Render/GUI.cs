@@ -87,7 +87,7 @@ namespace UnityEngine
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { GUIPass.PushOrigin(position.position - scrollPosition); return scrollPosition; }
 		public static void EndScrollView() { GUIPass.PopOrigin(); }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, text, false); }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, content.text, false); }
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, content.text.Length > 0 ? content.text : content.tooltip, false); }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, "", false); }
 		public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, text, true); }
 		public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, content.text, true); }

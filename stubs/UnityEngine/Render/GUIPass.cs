@@ -1,9 +1,9 @@
 // Stands in for Unity's engine: the immediate-mode GUI's passes, what the player loop does for OnGUI. Each frame,
 // after LateUpdate, every running script's OnGUI is called for each input event of the frame (a mouse button going
 // down or up, a key going down or up, the frame's typed text as one KeyDown), each after a Layout event, then for
-// Layout and Repaint. GUI.Window runs its function at once, inside the window. Nothing is drawn: GUILayout places its
-// controls one after the other in their groups (no flexible space; a scroll view shows all it holds, unscrolled), and
-// the Repaint pass records the windows, labels, buttons, toggles and text fields it meets (`shown`), which the host
+// Layout and Repaint. GUI.Window's function runs once the script's OnGUI is over, inside the window. Nothing is
+// drawn: GUILayout places its controls one after the other in their groups (no flexible space; a scroll view shows all
+// it holds, unscrolled), and the Repaint pass records the windows, labels, buttons, toggles and text fields it meets (`shown`), which the host
 // reads and clicks as a player would. A mouse event goes to the front window under the pointer (only to the modal
 // window while one is open), else to the controls outside windows; a click brings its window to the front. A button
 // is pressed by the mouse going down and up on it. A click in a text field gives it the keyboard with its text
@@ -123,6 +123,7 @@ namespace UnityEngine
 				origins.Clear();
 				groups.Clear();
 				Host.Send(b, "OnGUI");
+				RunWindows();
 			}
 			if (e.type == EventType.MouseDown && !tookKeyboard)
 			{
@@ -201,6 +202,22 @@ namespace UnityEngine
 
 		// ---- windows and groups ----
 
+		// A window asked for by GUI.Window: its function runs once the script's OnGUI is over, with the look the
+		// GUI had when it was asked for.
+		sealed class Pending
+		{
+			public int id;
+			public Rect rect;
+			public GUI.WindowFunction func;
+			public string title;
+			public bool modal;
+			public GUISkin skin;
+			public Color color, backgroundColor;
+			public bool enabled;
+		}
+
+		static readonly List<Pending> pending = new List<Pending>();
+
 		internal static Rect Window(int id, Rect rect, GUI.WindowFunction func, string title, bool modal)
 		{
 			if (!zOrder.Contains(id))
@@ -211,41 +228,43 @@ namespace UnityEngine
 			{
 				BringToFront(id);
 			}
-			Record("window", title, null, "", new Rect(rect.position - origin, rect.size), false, id);
-			int savedWindow = window, savedIndex = index;
-			object savedOwner = owner;
-			Vector2 savedOrigin = origin;
-			Stack<Vector2> savedOrigins = origins;
-			Stack<Group> savedGroups = groups;
-			Rect savedArea = windowArea, savedLast = lastRect;
-			window = id;
-			owner = id;
-			index = 0;
-			origin = rect.position;
-			origins = new Stack<Vector2>();
-			groups = new Stack<Group>();
-			groups.Push(new Group { x = 6f, y = 20f, width = rect.width - 12f, area = true });
-			windowArea = rect;
-			try
+			pending.Add(new Pending { id = id, rect = rect, func = func, title = title, modal = modal, skin = GUI.skin, color = GUI.color, backgroundColor = GUI.backgroundColor, enabled = GUI.enabled });
+			return rect;
+		}
+
+		static void RunWindows()
+		{
+			while (pending.Count > 0)
 			{
-				func(id);
-			}
-			finally
-			{
+				Pending w = pending[0];
+				pending.RemoveAt(0);
+				GUI.skin = w.skin;
+				GUI.color = w.color;
+				GUI.backgroundColor = w.backgroundColor;
+				GUI.enabled = w.enabled;
+				window = w.id;
+				owner = w.id;
+				index = 0;
+				origin = Vector2.zero;
+				Record("window", w.title, null, "", w.rect, false, w.id);
+				origin = w.rect.position;
+				origins.Clear();
+				groups.Clear();
+				groups.Push(new Group { x = 6f, y = 20f, width = w.rect.width - 12f, area = true });
+				windowArea = w.rect;
+				try
+				{
+					w.func(w.id);
+				}
+				catch (Exception e)
+				{
+					Host.LogException(e);
+				}
 				if (evt.type == EventType.Repaint)
 				{
-					seeing.Add(new Seen { id = id, area = windowArea, modal = modal });
+					seeing.Add(new Seen { id = w.id, area = windowArea, modal = w.modal });
 				}
-				window = savedWindow;
-				owner = savedOwner;
-				index = savedIndex;
-				origin = savedOrigin;
-				origins = savedOrigins;
-				groups = savedGroups;
-				windowArea = savedArea;
-				lastRect = savedLast;
 			}
-			return rect;
 		}
 
 		internal static void PushOrigin(Vector2 offset)

@@ -303,7 +303,9 @@ public class SceneManager : MonoBehaviour {
 		return loadedSceneData;
 	}
 
+	//empties the scene; the cameras made for it (the editor's, the logic's) go with it
 	public void freeScene() {
+		if (CameraManager.Self != null) CameraManager.Self.reset();
 		foreach (GamePrefab gp in gamePrefabs.ToArray()) RemoveGamePrefab(gp, true);
 		foreach (GameUnit gu in gameUnits.ToArray()) RemoveGameUnit(gu, true);
 		gameObjectsParents.Clear();
