@@ -71,7 +71,7 @@ namespace UnityEngine
 		private static readonly Dictionary<string, float> driverAxes = new Dictionary<string, float>();
 		private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		private static readonly StringBuilder typed = new StringBuilder();
-		private static Vector3 driverMouse, lastMouse;
+		private static Vector3 driverMouse, lastMouse, mouseBefore;
 		private static Vector2 driverScroll;
 		private static Touch[] driverTouches = new Touch[0];
 		private static string[] joystickNames = new string[0];
@@ -114,7 +114,7 @@ namespace UnityEngine
 			typed.Clear();
 			mouseScrollDelta = driverScroll;
 			driverScroll = default(Vector2);
-			Vector3 last = lastMouse;
+			Vector3 last = mouseBefore = lastMouse;
 			mousePosition = lastMouse = driverMouse;
 			axes.Clear();
 			axes["Mouse X"] = (mousePosition.x - last.x) * 0.1f;
@@ -163,10 +163,22 @@ namespace UnityEngine
 			return new Vector2(mousePosition.x, Screen.height - mousePosition.y);
 		}
 
-		// The GUI events of this frame: mouse buttons and keys gone down, the typed text, then those gone up.
+		// The GUI events of this frame: the mouse moved with a button held, the mouse buttons and keys gone down, the
+		// typed text, then the buttons and keys gone up.
 		internal static List<Event> GUIEvents()
 		{
 			List<Event> events = new List<Event>();
+			for (KeyCode b = KeyCode.Mouse0; b <= KeyCode.Mouse6; b++)
+			{
+				if (keys.now.Contains(b) && keys.before.Contains(b) && mousePosition != mouseBefore)
+				{
+					Event drag = GUIEvent(EventType.MouseDrag);
+					drag.button = b - KeyCode.Mouse0;
+					drag.delta = new Vector2(mousePosition.x - mouseBefore.x, mouseBefore.y - mousePosition.y);
+					events.Add(drag);
+					break;
+				}
+			}
 			foreach (bool down in new[] { true, false })
 			{
 				foreach (KeyCode key in down ? keys.now : keys.before)

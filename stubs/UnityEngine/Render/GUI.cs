@@ -91,8 +91,8 @@ namespace UnityEngine
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, "", false); }
 		public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, text, true); }
 		public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, content.text, true); }
-		public static void DragWindow() { }
-		public static void DragWindow(Rect position) { }
+		public static void DragWindow() { GUIPass.DragWindow(new Rect(0f, 0f, 10000f, 10000f)); }
+		public static void DragWindow(Rect position) { GUIPass.DragWindow(position); }
 		public static void BringWindowToFront(int windowID) { GUIPass.BringToFront(windowID); }
 		public static void SetNextControlName(string name) { GUIPass.NameNext(name); }
 		public static void FocusControl(string name) { GUIPass.Focus(name); }

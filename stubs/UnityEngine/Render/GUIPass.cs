@@ -5,8 +5,8 @@
 // drawn: GUILayout places its controls one after the other in their groups (no flexible space; a scroll view shows all
 // it holds, unscrolled), and the Repaint pass records the windows, labels, buttons, toggles and text fields it meets (`shown`), which the host
 // reads and clicks as a player would. A mouse event goes to the front window under the pointer (only to the modal
-// window while one is open), else to the controls outside windows; a click brings its window to the front. A button
-// is pressed by the mouse going down and up on it. A click in a text field gives it the keyboard with its text
+// window while one is open), else to the controls outside windows; a click brings its window to the front, a drag
+// from where GUI.DragWindow allows moves it. A button is pressed by the mouse going down and up on it. A click in a text field gives it the keyboard with its text
 // selected (GUI.FocusControl too); typed text replaces the selection or goes at the end, Backspace takes the last
 // character.
 using System;
@@ -161,7 +161,7 @@ namespace UnityEngine
 			zOrder.Add(id);
 		}
 
-		// The shown controls with that text (or picture name), front window first, then the rest.
+		// The shown controls with that text (or picture name), front window first, then the rest; in each, buttons first.
 		public static List<GUIControl> Find(string text)
 		{
 			List<GUIControl> found = new List<GUIControl>();
@@ -172,8 +172,14 @@ namespace UnityEngine
 					found.Add(c);
 				}
 			}
-			found.Sort((a, b) => Depth(b.window).CompareTo(Depth(a.window)));
+			found.Sort((a, b) => Depth(b.window) != Depth(a.window) ? Depth(b.window).CompareTo(Depth(a.window)) : Rank(a).CompareTo(Rank(b)));
 			return found;
+		}
+
+		// Buttons and toggles before labels, labels before text fields.
+		static int Rank(GUIControl c)
+		{
+			return c.kind == "field" ? 2 : c.kind == "label" ? 1 : 0;
 		}
 
 		// How far to the front a window is: the modal window first, then the z order, then the screen.
@@ -194,6 +200,7 @@ namespace UnityEngine
 			shown = new List<GUIControl>();
 			seenWindows.Clear();
 			zOrder.Clear();
+			dragged.Clear();
 			hot = keyboard = default((object, int));
 			focusName = nextName = null;
 			evt = new Event();
@@ -217,6 +224,7 @@ namespace UnityEngine
 		}
 
 		static readonly List<Pending> pending = new List<Pending>();
+		static readonly Dictionary<int, Vector2> dragged = new Dictionary<int, Vector2>();
 
 		internal static Rect Window(int id, Rect rect, GUI.WindowFunction func, string title, bool modal)
 		{
@@ -227,6 +235,12 @@ namespace UnityEngine
 			if (evt.type == EventType.MouseDown && target == id)
 			{
 				BringToFront(id);
+			}
+			Vector2 moved;
+			if (dragged.TryGetValue(id, out moved))
+			{
+				rect.position += moved;
+				dragged.Remove(id);
 			}
 			pending.Add(new Pending { id = id, rect = rect, func = func, title = title, modal = modal, skin = GUI.skin, color = GUI.color, backgroundColor = GUI.backgroundColor, enabled = GUI.enabled });
 			return rect;
@@ -264,6 +278,33 @@ namespace UnityEngine
 				{
 					seeing.Add(new Seen { id = w.id, area = windowArea, modal = w.modal });
 				}
+			}
+		}
+
+		// The window being drawn follows the mouse dragged from this part of it (where no control took the click).
+		internal static void DragWindow(Rect area)
+		{
+			(object, int) key = (window, -1);
+			if (window == NoWindow)
+			{
+				return;
+			}
+			if (Reaches() && evt.type == EventType.MouseDown && area.Contains(evt.mousePosition))
+			{
+				hot = key;
+				evt.Use();
+			}
+			else if (hot.Equals(key) && evt.type == EventType.MouseDrag)
+			{
+				Vector2 moved;
+				dragged.TryGetValue(window, out moved);
+				dragged[window] = moved + evt.delta;
+				evt.Use();
+			}
+			else if (hot.Equals(key) && evt.type == EventType.MouseUp)
+			{
+				hot = default((object, int));
+				evt.Use();
 			}
 		}
 

@@ -42,7 +42,16 @@ public class GameUnit : IMessageReceiver {
 		GameUnit gu = cloneEmpty();
 		gu.gameObject = prefab != null ? prefab : ResourceManager.loadAndInstantiateGameObject(prefabName);
 		gu.connector = gu.gameObject.GetComponent<GameUnitConnector>();
-		if (gu.connector == null) gu.connector = gu.gameObject.AddComponent<GameUnitConnector>();
+		if (gu.connector == null) {
+			//a pooled body loses its connector when freed: the new one gets the prefab's logic back
+			gu.connector = gu.gameObject.AddComponent<GameUnitConnector>();
+			GameObject body = prefab == null ? ResourceManager.loadGameObject(prefabName) : null;
+			GameUnitConnector original = body != null ? body.GetComponent<GameUnitConnector>() : null;
+			if (original != null) {
+				gu.connector.aiFileName = original.aiFileName;
+				gu.connector.restartAi = original.restartAi;
+			}
+		}
 		gu.connector.gameUnit = gu;
 		return gu;
 	}

@@ -411,11 +411,11 @@ public class EditorGui : MonoBehaviour {
 
 
                 EditorGui.filename = Path.GetFileName(file);
-                // create the logic graph dir & logic file
-                AddSceneLogic("Main");
-
                 // Free data
                 SceneManager.Self.freeScene();
+
+                // create the logic graph dir & logic file
+                AddSceneLogic("Main");
 
                 // unity scene
                 createEditorCamera();
