@@ -1,6 +1,7 @@
 // The start's boot: does what Unity did when the game was launched. It points the engine at the game's data folder
 // (Assets/, holding Resources/ and StreamingAssets/) and opens the boot scene: every prefab in
-// Resources/BootScene/ is one of its root objects, made in name order.
+// Resources/BootScene/ is one of its root objects, made in name order. Another engine scene that the game loads by
+// name (SceneManager.LoadScene) is built the same way from Resources/UnityScenes/<name>/, when there is one.
 using System;
 using System.IO;
 using UnityEngine;
@@ -39,7 +40,12 @@ namespace GameHost
 		// The boot scene's objects, with the values the scene gave them.
 		public static void OpenBootScene()
 		{
-			foreach (GameObject prefab in Resources.LoadAll<GameObject>("BootScene"))
+			OpenScene("BootScene");
+		}
+
+		static void OpenScene(string folder)
+		{
+			foreach (GameObject prefab in Resources.LoadAll<GameObject>(folder))
 			{
 				GameObject go = Object.Instantiate(prefab);
 				go.name = prefab.name;
@@ -49,6 +55,7 @@ namespace GameHost
 		public static void Start(bool editor)
 		{
 			PointAtData(editor);
+			UnityEngine.Host.sceneBuilder = name => OpenScene("UnityScenes/" + name);
 			OpenBootScene();
 		}
 	}

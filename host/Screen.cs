@@ -89,7 +89,8 @@ namespace GameHost
 
 		// The IMGUI controls of the last frame in reading order, a line for each row: `-- Title` starts a window, buttons in [brackets],
 		// toggles [x] or [ ], text fields in {braces}; `>` marks a chosen toolbar cell or the field holding the
-		// keyboard; a control without text shows its picture or tooltip and the point to click, `@X,Y`.
+		// keyboard; a text field or a control without text (which shows its picture or tooltip) shows the point to
+		// click, `@X,Y`.
 		public static string GUIText()
 		{
 			StringBuilder text = new StringBuilder();
@@ -111,9 +112,10 @@ namespace GameHost
 					{
 						continue;
 					}
-					if (label.Length == 0)
+					string at = "@" + Mathf.RoundToInt(c.rect.center.x) + "," + Mathf.RoundToInt(c.rect.center.y);
+					if (label.Length == 0 || c.kind == "field")
 					{
-						label = ((c.image ?? c.tip).Trim() + " @").TrimStart() + Mathf.RoundToInt(c.rect.center.x) + "," + Mathf.RoundToInt(c.rect.center.y);
+						label = ((label.Length > 0 ? label : c.image ?? c.tip).Trim() + " " + at).TrimStart();
 					}
 					string shown = c.kind == "button" ? "[" + label + "]" : c.kind == "toggle" ? (c.on ? "[x] " : "[ ] ") + label : c.kind == "field" ? "{" + label + "}" : label;
 					bool sameRow = last != null && Mathf.Abs(last.rect.y - c.rect.y) < 1f;

@@ -303,7 +303,7 @@ public class SceneManager : MonoBehaviour {
 		return loadedSceneData;
 	}
 
-	//empties the scene; the cameras made for it (the editor's, the logic's) go with it
+	//empties the scene; the cameras made for it (the editor's, the logic's) and its engine scene go with it
 	public void freeScene() {
 		if (CameraManager.Self != null) CameraManager.Self.reset();
 		foreach (GamePrefab gp in gamePrefabs.ToArray()) RemoveGamePrefab(gp, true);
@@ -312,6 +312,9 @@ public class SceneManager : MonoBehaviour {
 		registeredGameUnits.Clear();
 		loadingProcesses.Clear();
 		loadedSceneData = null;
+		//the engine scene the game scene was built upon goes too: its root object
+		GameObject unityScene = GameObject.Find("Scene");
+		if (unityScene != null) DestroyImmediate(unityScene);
 	}
 
 	//the engine scene the game scene is built upon; its root object goes to the given position
