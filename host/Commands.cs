@@ -16,7 +16,7 @@ namespace GameHost
 			"type TEXT        types the text into the selected input, else as the keyboard's typed text\n" +
 			"click LABEL      clicks the visible button with that label (NGUI, else an IMGUI control with that text)\n" +
 			"click X Y        moves the mouse to that point of the screen (from the top left, as `screen` shows) and clicks\n" +
-			"mouse X Y        moves the mouse to that point\n" +
+			"mouse X Y        moves the mouse to that point (between hold Mouse0 and release Mouse0: a drag)\n" +
 			"frames N         runs N frames (60 a second)\n" +
 			"screen           prints what the screen shows\n" +
 			"quit             ends the program\n" +
