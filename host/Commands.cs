@@ -16,8 +16,10 @@ namespace GameHost
 			"type TEXT        types the text into the selected input, else as the keyboard's typed text\n" +
 			"joystick         plugs in a gamepad: its buttons are keys Joystick1Button0 (A), 1 (B), ... 7 (Start)\n" +
 			"axis NAME VALUE  holds a gamepad axis (Joystick1Axis0 left stick x, Axis1 y; -1..1) until set again\n" +
-			"click LABEL      clicks the visible button with that label (the front one); `click < LABEL` and\n" +
-			"                 `click LABEL >` click its left and right arrows (ButtonL, ButtonR), as the mouse does\n" +
+			"click LABEL      clicks the visible button with that label (NGUI, the front one; else an IMGUI control with that\n" +
+			"                 text); `click < LABEL` / `click LABEL >` click its left / right arrow (ButtonL, ButtonR)\n" +
+			"click X Y        moves the mouse to that point of the screen (from the top left, as `screen` shows) and clicks\n" +
+			"mouse X Y        moves the mouse to that point (between hold Mouse0 and release Mouse0: a drag)\n" +
 			"frames N         runs N frames (60 a second)\n" +
 			"screen           prints what the screen shows\n" +
 			"quit             ends the program\n" +
@@ -80,6 +82,7 @@ namespace GameHost
 						UnityEngine.Host.RunFrame();
 						break;
 					case "click":
+						Vector2 point;
 						string arrow = arg.StartsWith("< ") ? "ButtonL" : arg.EndsWith(" >") ? "ButtonR" : null;
 						GameObject button = FindButton(arrow == null ? arg : arg.Trim('<', '>', ' '));
 						if (button != null && arrow != null)
@@ -87,13 +90,26 @@ namespace GameHost
 							Transform side = button.transform.Find(arrow);
 							button = side != null ? side.gameObject : null;
 						}
-						if (button == null)
+						if (button != null)
+						{
+							UICamera.Click(button);
+							UnityEngine.Host.RunFrame();
+						}
+						else if (ParsePoint(arg, out point) || FindGUIControl(arg, out point))
+						{
+							ClickAt(point);
+						}
+						else
 						{
 							output.WriteLine("no visible button \"" + arg + "\"");
-							break;
 						}
-						UICamera.Click(button);
-						UnityEngine.Host.RunFrame();
+						break;
+					case "mouse":
+						if (!ParsePoint(arg, out point))
+						{
+							throw new ArgumentException("mouse X Y");
+						}
+						MoveMouse(point);
 						break;
 					case "joystick":
 						Rewired.Joystick joystick = Rewired.ReInput.controllers.AttachJoystick();
@@ -138,6 +154,43 @@ namespace GameHost
 				output.WriteLine(e.Message);
 			}
 			return !Application.quitRequested;
+		}
+
+		static bool ParsePoint(string arg, out Vector2 point)
+		{
+			string[] xy = arg.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+			float x = 0f, y = 0f;
+			bool ok = xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+			point = new Vector2(x, y);
+			return ok;
+		}
+
+		// The middle of the front IMGUI control of the last frame with that text; its window comes to the front.
+		static bool FindGUIControl(string text, out Vector2 point)
+		{
+			List<GUIControl> found = GUIPass.Find(text);
+			point = found.Count > 0 ? found[0].rect.center : Vector2.zero;
+			if (found.Count > 0 && found[0].window != GUIPass.NoWindow)
+			{
+				GUIPass.BringToFront(found[0].window);
+			}
+			return found.Count > 0;
+		}
+
+		static void MoveMouse(Vector2 point)
+		{
+			Input.SetMousePosition(new Vector3(point.x, UnityEngine.Screen.height - point.y, 0f));
+			UnityEngine.Host.RunFrame();
+		}
+
+		// The mouse goes there, then its left button down for one frame, up the next; one more frame shows the result.
+		public static void ClickAt(Vector2 point)
+		{
+			MoveMouse(point);
+			Input.SetKey(KeyCode.Mouse0, true);
+			UnityEngine.Host.RunFrame();
+			Input.SetKey(KeyCode.Mouse0, false);
+			UnityEngine.Host.RunFrames(2);
 		}
 
 		// The last one drawn when two show the same label: a box drawn over a menu is in front of it.

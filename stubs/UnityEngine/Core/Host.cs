@@ -1,7 +1,7 @@
-// Stands in for Unity's engine: the player loop. Host.RunFrame() runs one frame (input, network, Start, FixedUpdate and
-// physics, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, destroys, scene loads, time) for the
-// start and the tests to drive. Messages are found by name, private ones too, as Unity does; an exception in one
-// script's message is logged and the loop goes on.
+// Stands in for Unity's engine: the player loop. Host.RunFrame() runs one frame (input, network, Start, FixedUpdate
+// and physics, Update, coroutines, Invoke, LateUpdate, OnGUI (GUIPass.cs), end-of-frame coroutines, destroys, scene
+// loads, time) for the start and the tests to drive. Messages are found by name, private ones too, as Unity does;
+// an exception in one script's message is logged and the loop goes on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,6 +57,7 @@ namespace UnityEngine
 			Coroutine.Run(Coroutine.Phase.Update);
 			RunInvokes();
 			Broadcast("LateUpdate");
+			GUIPass.Run();
 			Coroutine.Run(Coroutine.Phase.EndOfFrame);
 			RunDestroys();
 			SceneManagement.SceneManager.LoadPending();
@@ -89,6 +90,7 @@ namespace UnityEngine
 			pendingDestroy.Clear();
 			Coroutine.all.Clear();
 			fixedSteps = 0;
+			GUIPass.Reset();
 			Time.Reset();
 		}
 
