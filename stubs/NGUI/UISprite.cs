@@ -13,6 +13,7 @@ public class UIAtlas : MonoBehaviour
 	public List<UISpriteData> spriteList = new List<UISpriteData>();
 }
 
+[System.Serializable]
 public class UISpriteData
 {
 	public string name;

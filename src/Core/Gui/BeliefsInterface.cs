@@ -33,6 +33,8 @@ public class BeliefsInterface : GameInterface {
 		for( int i = 0; i < treePanels.Length && i < trees.Length; i++ ){
 			treePanels[i].leavesWaitingForAcquisition.Clear();
 			treePanels[i].init( ownerPlayerController, trees[i] );
+			// a tree shows once the profile knows it (BeliefTreeManager.unlockTree)
+			treePanels[i].gameObject.SetActive( trees[i].currentTreeState == BeliefTreeState.Known );
 		}
 		if( applyRevertGui != null ){
 			applyRevertGui.initialize( apply, revert, ownerPlayerEntity );
@@ -54,21 +56,20 @@ public class BeliefsInterface : GameInterface {
 	}
 
 	/// <summary>
-	/// Acquires the leaves waiting for confirmation, saves the trees and the points left, applies the perks.
+	/// Acquires the leaves waiting for confirmation, saves the trees and the points left, and gives the players the
+	/// perks of the leaves acquired (BeliefTreeManager.addRuntimePerk).
 	/// </summary>
 	public void apply( GameObject sender = null ){
 		BeliefTree[] trees = BeliefTreeManager.savedBeliefTrees;
 		for( int i = 0; i < treePanels.Length && i < trees.Length; i++ ){
 			foreach( BeliefTreeLeaf leaf in treePanels[i].leavesWaitingForAcquisition ){
 				leaf.changeLeafState( BeliefTreeLeaf.LeafState.Acquired, true );
+				BeliefTreeManager.addRuntimePerk( leaf.perkApplied );
 			}
 			treePanels[i].leavesWaitingForAcquisition.Clear();
 			trees[i].saveTree( treePanels[i] );
 		}
 		TorletraProfileSavegame.setUnspentDogPoints( cachedUnspentDogPoints );
-		foreach( GamePlayManager.PlayerEntity p in GamePlayManager.Self.playingPlayers ){
-			p.playerController.applyBeliefsPerks();
-		}
 		EvilAudioManager.Self.PlaySFX("GLOBAL", "confirm", EvilAudioManager.LoopType.NoLoop);
 	}
 

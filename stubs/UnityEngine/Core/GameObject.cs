@@ -453,6 +453,8 @@ namespace UnityEngine
 					go.AddComponent(t);
 				}
 			}
+			// as in Unity, the primitive is drawn with the default material
+			go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Default-Material" };
 			return go;
 		}
 

@@ -16,8 +16,32 @@ function createStatSheet_PlayerMainAttacks(sheet)
 	end
 end
 
+-- The inventory's stats page: its groups in the order of the page's panels (primary, armors, secondary), the stat
+-- names those panels explain (SCMStatsTooltipPanel).
+function createStatSheet_PlayerDeep3(sheet)
+	StatSheet.setInfo(sheet, "Stats", "")
+	local groups = {
+		{ "primary", { "StatsTier0.maxHP", "StatsTier0.maxMana", "StatsTier1.combatPower", "StatsTier1.tacticalPower",
+			"StatsTier1.magicPower", "StatsTier0.skillPower" } },
+		{ "armors", { "StatsTier0.physicalArmor", "StatsTier0.fireArmor", "StatsTier0.iceArmor", "StatsTier0.poisonArmor",
+			"StatsTier0.energyArmor", "StatsTier0.rainbowArmor" } },
+		{ "secondary", { "StatsTier0.throwPower", "StatsTier0.throwRangeBonus", "StatsTier0.critical",
+			"StatsTier0.dodgeChance", "StatsTier0.accuracy", "StatsTier0.crosshairPrecision", "StatsTier0.totalRecovery",
+			"StatsTier0.detectHidden", "StatsTier0.resourceDrop", "StatsTier0.bodyDamage", "StatsTier0.aggroModifier",
+			"StatsTier0.incomingHealing", "StatsTier0.brutality", "StatsTier0.movementSpeed", "StatsTier0.cooldownReduction",
+			"StatsTier0.manaRegenPerMinute" } },
+	}
+	for _, group in ipairs(groups) do
+		StatSheet.setGroup(sheet, group[1], group[1], "")
+		for _, stat in ipairs(group[2]) do
+			StatSheet.setStat(sheet, group[1], stat, "", "i")
+		end
+	end
+end
+
 StatSheetManager.addStatSheet("PlayerMainArmors")
 StatSheetManager.addStatSheet("PlayerMainAttacks")
+StatSheetManager.addStatSheet("PlayerDeep3")
 
 -- What a defeated pawn drops (its Fixed.dropLootCategory): coins and dog cookies (LootSystem.rollResource).
 function dropPreset_pawn(drop)
