@@ -13,15 +13,15 @@ public class LevelScreensTests
 {
 	// The Game state once its level has loaded. The level itself (scene, tiles, camera, hud) is the level job's: here
 	// the gameplay runs in an empty scene holding what initializeGamePlay and the gameplay's onInitGame leave: the
-	// shared inventory, the players' characters, a tile map and its minimap, the interfaces made ready, and a hud
-	// that stays asleep.
+	// shared inventory, the players' characters, a tile map and its minimap, the interfaces made ready.
 	class LoadedLevel : State_Game
 	{
 		public override void onStateEnter()
 		{
 			SceneManager.Create();
 			typeof(GamePlayManager).GetField("gameplay", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GamePlayManager.Self, gameplay);
-			gameplay.activeLevel.levelConfiguration = TORLETRALevels.levelGroups[gameplay.level][0];
+			typeof(BelsalorGameplay).GetField("_self", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, gameplay);
+			gameplay.activeLevel.levelConfiguration = TORLETRALevels.levelGroups[gameplay.level][gameplay.activeLevel.levelNumber];
 			gameplay.activeLevel.levelConfiguration.levelId = gameplay.level;
 			gameplay.activeLevel.levelConfiguration.levelsCount = TORLETRALevels.levelGroups[gameplay.level].Count;
 			if (AmbientSettingsManager.Self == null)
@@ -31,7 +31,6 @@ public class LevelScreensTests
 			for (int x = 0; x < 8; x++)
 				for (int y = 0; y < 6; y++)
 					TileMap3dManager.Self.addTile(new TileMap3dManager.Tile("floor", 0, 0, new Tile3dBehaviour.Coord(x, y)));
-			AsleepHud.install();
 			BelsalorGameplay.sharedInventory = SceneManager.Self.AddGameUnit("sharedInventory", Vector3.zero, Quaternion.identity);
 			foreach (KeyValuePair<int, GamePlayManager.PlayerEntity> player in GamePlayManager.Self.activeGamePlayers.Where(p => p.Value.playerRewiredInput.isPlaying))
 			{
@@ -47,7 +46,8 @@ public class LevelScreensTests
 		}
 	}
 
-	// The hud of the level ("Gui/GameGui", the level job's): here a GameGui that never wakes.
+	// The hud of the level ("Gui/GameGui", the level job's), which the end of a challenge takes down: here a GameGui
+	// that never wakes.
 	class AsleepHud : GameGui
 	{
 		public static void install()
@@ -141,6 +141,116 @@ public class LevelScreensTests
 		Run("click " + Text("MENU_YES"), 120);
 		Assert.Equal("WorldMap", GameHost.Screen.StateName());
 		Assert.False(GamePlayManager.gamePaused);
+		NoException();
+	}
+
+	// With no lives left, the last player down ends the challenge: the game-over screen (the game paused) offers RETRY,
+	// the level again from its first depth, and WORLD MAP.
+	[Fact]
+	public void NoLivesLeftEndsTheChallengeOnAScreenThatRetriesOrGoesToTheWorldMap()
+	{
+		ChallengeGameplay challenge = InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
+		Gameplay.lives = 0;
+		Player().die();
+		AsleepHud.install();
+		Host.RunFrames(150);
+		Assert.True(GamePlayManager.gamePaused);
+		Assert.Equal(new[] { Text("CHALLENGE_GAMEOVER"), "+0 [coin]", "+0 [coin]", Text("CHALLENGE_RETRY"), Text("CHALLENGE_WORLDMAP") }, Labels());
+
+		Run("click " + Text("CHALLENGE_RETRY"), 200);
+		Assert.Equal("Game", GameHost.Screen.StateName());
+		Assert.Empty(Labels());
+		Assert.False(GamePlayManager.gamePaused);
+		Assert.True(challenge.gameStarted);
+		Assert.Equal(0, challenge.activeLevel.levelNumber);
+		Assert.False(Player().isDead());
+
+		Gameplay.lives = 0;
+		Player().die();
+		AsleepHud.install();
+		Host.RunFrames(150);
+		Run("click " + Text("CHALLENGE_WORLDMAP"), 120);
+		Assert.Equal("WorldMap", GameHost.Screen.StateName());
+		NoException();
+	}
+
+	// What ArenaGameplay.onInitGame sets beside the hud: the scores and the places of the players.
+	static ArenaGameplay ArenaStarted(ArenaGameplay arena)
+	{
+		ArenaGameplay.scores = GamePlayManager.Self.playingPlayers.ToDictionary(p => p.playerController.playerNumber, p => 0);
+		typeof(ArenaGameplay).GetProperty("podio", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(arena, new string[ArenaGameplay.scores.Count]);
+		return arena;
+	}
+
+	// A kill, then the match's end (the console's suddendeath: time is up) with a leader: the arena-complete screen
+	// (the game paused) names the winner and the places; REMATCH goes back to the character selection and on to a
+	// new match, MAIN MENU to the main menu.
+	[Fact]
+	public void TheArenaEndsOnTheWinnersScreenWhichOffersARematchOrTheMainMenu()
+	{
+		ArenaGameplay arena = ArenaStarted(InLevel(() => new ArenaGameplay(), "AR_PLAYGROUND", "Coso", "Cosa"));
+		Player(0).die(Player(1));
+		Console.Self.onCommand("suddendeath");
+		Host.RunFrames(60);
+		Assert.True(GamePlayManager.gamePaused);
+		Assert.Equal(new[] { Text("ARENA_VICTORY_TEXT").Replace("$1", "Cosa"), "1° Cosa", "2° Coso", Text("ARENA_MAIN_MENU"), Text("ARENA_REMATCH") }, Labels());
+
+		Run("click " + Text("ARENA_REMATCH"), 60);
+		Assert.Equal("SelectCharacter", GameHost.Screen.StateName());
+		Run("press Return", 5);
+		Run("press Joystick1Button0", 5);
+		Run("press Return", 5);
+		Run("press Joystick1Button0", 300);
+		Assert.Equal("Game", GameHost.Screen.StateName());
+		Assert.NotSame(arena, State_Game.gameplay);
+
+		ArenaStarted(ArenaGameplay.Self);
+		Player(1).die(Player(0));
+		Console.Self.onCommand("suddendeath");
+		Host.RunFrames(60);
+		Run("click " + Text("ARENA_MAIN_MENU"), 60);
+		Assert.Equal("MainMenu", GameHost.Screen.StateName());
+		NoException();
+	}
+
+	// A sign whose logic says two lines to the leading player: the dialog box types the first in, Skip shows it whole,
+	// then goes to the next; past the last the box closes and the logic goes on.
+	[Fact]
+	public void ALogicSayBlockTalksToThePlayerInTheDialogBoxSkippedLineByLine()
+	{
+		InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
+		GameUnit sign = SceneManager.Self.AddGameUnit("placeholder", new Vector3(2, 0, 0), Quaternion.identity);
+		sign.tag("sign");
+		LEState talk = new LEState("InitState");
+		LEBGameDialogSay say = new LEBGameDialogSay();
+		say.properties["Text"].stringValue = "[N]Beware, traveller! Nobody crosses the bridge without paying the toll.[P]The lava is hot today.";
+		say.properties["TalkToPlayerLead"].boolValue = true;
+		talk.addBlock(say);
+		LEState after = new LEState("Done");
+		LogicEngineGraph logic = new LogicEngineGraph();
+		logic.addGraphElement(talk);
+		logic.addGraphElement(after);
+		new LEConnector().connect(say.sockets["end"], after.inSocket);
+		logic.myEngine = sign.connector;
+		sign.connector.logicGraph = logic;
+		logic.init();
+		sign.connector.startEngine();
+		Host.RunFrames(5);
+
+		Assert.NotNull(GameDialog.currentDialog);
+		string first = "Beware, traveller! Nobody crosses the bridge without paying the toll.";
+		Assert.True(Labels().Length == 1 && first.StartsWith(Labels()[0]) && Labels()[0].Length < 10);
+		Host.RunFrames(20);
+		Run("press Return", 2);
+		Assert.Equal(new[] { first }, Labels());
+		Run("press Return", 5);
+		Run("press Return", 60);
+		Assert.Equal(new[] { "The lava is hot today." }, Labels());
+		Run("press Return", 5);
+		Run("press Return", 60);
+		Assert.Null(GameDialog.currentDialog);
+		Assert.Empty(Labels());
+		Assert.True(after.active);
 		NoException();
 	}
 }
