@@ -31,7 +31,7 @@ public class LevelScreensTests
 			for (int x = 0; x < 8; x++)
 				for (int y = 0; y < 6; y++)
 					TileMap3dManager.Self.addTile(new TileMap3dManager.Tile("floor", 0, 0, new Tile3dBehaviour.Coord(x, y)));
-			BelsalorGameplay.sharedInventory = SceneManager.Self.AddGameUnit("sharedInventory", Vector3.zero, Quaternion.identity);
+			typeof(BelsalorGameplay).GetMethod("setupSharedInventory", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gameplay, new object[] { TorletraProfileSavegame.getSharedInventorySavedata() });
 			foreach (KeyValuePair<int, GamePlayManager.PlayerEntity> player in GamePlayManager.Self.activeGamePlayers.Where(p => p.Value.playerRewiredInput.isPlaying))
 			{
 				PlayerController pc = PlayerController.create(player.Value.selectedCharacter, player.Value);
@@ -251,6 +251,102 @@ public class LevelScreensTests
 		Assert.Null(GameDialog.currentDialog);
 		Assert.Empty(Labels());
 		Assert.True(after.active);
+		NoException();
+	}
+
+	// An interface opens on its key (the game paused, the hud's place taken) and closes on it again.
+	static void OpensAndCloses<T>(string key, Func<T> interfaceOf, Action whileOpen) where T : GameInterface
+	{
+		Run("press " + key, 5);
+		T opened = interfaceOf();
+		Assert.Same(opened, PlayerController.currentlyOpenInterface);
+		Assert.True(opened.gameObject.activeInHierarchy);
+		Assert.True(GamePlayManager.gamePaused);
+		whileOpen();
+		Run("press " + key, 5);
+		Assert.Null(PlayerController.currentlyOpenInterface);
+		Assert.False(opened.gameObject.activeInHierarchy);
+		Assert.False(GamePlayManager.gamePaused);
+		Assert.Empty(Labels());
+	}
+
+	// M: the map, the minimap seen through a view of its own; J: the journal.
+	[Fact]
+	public void MOpensTheMapAndJTheJournal()
+	{
+		InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
+		OpensAndCloses("M", () => MinimapGui.self, () =>
+		{
+			Assert.Equal(new[] { Text("MAP_TITLE") }, Labels());
+			Camera view = Minimap.Self.GetComponentsInChildren<Camera>().Single();
+			Assert.Same(view.targetTexture, MinimapGui.self.mapTexture.mainTexture);
+			Assert.Equal(1 << GameOptions.minimapLayer, view.cullingMask);
+			Assert.Contains(Minimap.Self.GetComponentsInChildren<MeshRenderer>(), r => r.gameObject.layer == GameOptions.minimapLayer && r.material.mainTexture != null);
+		});
+		OpensAndCloses("J", () => JournalInterface.self, () => Assert.Equal(new[] { Text("JOURNAL_TITLE"), Text("JOURNAL_EMPTY") }, Labels()));
+		NoException();
+	}
+
+	// B: the belief trees the profile knows (a new one: the first). A click on a leaf spends a point on it and shows
+	// its perk; APPLY acquires it: the perk is the player's (the dot beliefDot_maxHP: +5 life), the profile keeps the
+	// tree and the points left.
+	[Fact]
+	public void BOpensTheBeliefTreesWhereAPointSpentAndAppliedGivesThePlayerItsPerk()
+	{
+		InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
+		int points = TorletraProfileSavegame.getUnspentDogPoints();
+		int life = Player().connector["StatsTier0"]["maxHP"].asInt;
+		OpensAndCloses("B", () => BeliefsInterface.self, () =>
+		{
+			string[] leaves = { "beliefDot_maxHP", "beliefDot_physicalArmor", "beliefDot_maxMana", "belief_ArmorOnHitReceived", "belief_HealingBoostOnEat" };
+			Assert.Equal(new[] { Text("BELIEFS_TITLE"), Text("BELIEFS_UNSPENT_POINTS"), points.ToString(), Text("BELIEF_CARAVAN") }
+				.Concat(leaves.Select(Text)).Concat(new[] { Text("BELIEFS_APPLY"), Text("BELIEFS_REVERT") }), Labels());
+
+			Run("click " + Text("beliefDot_maxHP"), 2);
+			Assert.Contains((points - 1).ToString(), Labels());
+			Assert.Contains(Text("beliefDot_maxHP_PerkDescription") + "\nPending", Labels());
+			Run("click " + Text("BELIEFS_APPLY"), 2);
+		});
+		Host.RunFrames(2);
+		Assert.Equal(life + 5, Player().connector["StatsTier0"]["maxHP"].asInt);
+		Assert.Equal(points - 1, TorletraProfileSavegame.getUnspentDogPoints());
+		Assert.Equal(BeliefTreeLeaf.LeafState.Acquired, TorletraProfileSavegame.getSavedBeliefTrees()[0].leaves[0].state);
+		NoException();
+	}
+
+	// I: the inventory. An item picked up waits in the shared backpack; the inspector names the item under the
+	// pointer; a click on it (the mouse's left button: Equip Item) wears it, and the hat's perk raises the life on the
+	// character page. E turns to the stats page.
+	[Fact]
+	public void IOpensTheInventoryWhereWearingAnItemChangesTheStats()
+	{
+		InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
+		GameUnit hat = SceneManager.Self.AddGameUnit("paperHat", Vector3.zero, Quaternion.identity);
+		Assert.True(Player().addToInventory(hat));
+		OpensAndCloses("I", () => SCMInventory.self, () =>
+		{
+			Assert.Contains(Text("Coso"), Labels());
+			Assert.Contains("100/100", Labels());
+			GuiGameUnit item = SCMInventory.self.backpackPanels[0].GetComponentsInChildren<GuiGameUnit>().Single();
+			Assert.Same(hat, item.gameUnit);
+			UICamera.hoveredObject = item.gameObject;
+			Host.RunFrames(1);
+			Assert.Contains(Text("paperHat"), Labels());
+
+			Run("hold Mouse0");
+			Run("release Mouse0");
+			UICamera.Click(item.gameObject);
+			Host.RunFrames(2);
+			Assert.Same(hat, Player().connector.gameUnit.rpgUnit.inventory["Equipment"].slots[0]);
+			Assert.Empty(SCMInventory.self.backpackPanels[0].GetComponentsInChildren<GuiGameUnit>());
+			Assert.Contains(SCMInventory.self.equipPanel.GetComponentsInChildren<GuiGameUnit>(), g => g.gameUnit == hat);
+			Assert.Contains("100/110", Labels());
+
+			Run("press E", 2);
+			Assert.Contains(Text("MENU_CHARACTER_SHEET_STATS"), Labels());
+			Assert.Contains(" " + Text("maxHP") + " ", GameHost.Screen.VisibleLabels().Select(l => l.text));
+			Assert.Contains("110", Labels());
+		});
 		NoException();
 	}
 }

@@ -53,10 +53,13 @@ namespace Rewired.Data.Mapping
 			("Menu Auxiliary", Pole.Positive, KeyCode.Tab)
 		};
 
+		// In the inventory a click equips (left) or drops (right) the item clicked (SCMGuiGameUnit.OnClick).
 		internal static readonly (string action, Pole pole, KeyCode key)[] mouse =
 		{
 			("Strike", Pole.Positive, KeyCode.Mouse0),
-			("Throw", Pole.Positive, KeyCode.Mouse1)
+			("Throw", Pole.Positive, KeyCode.Mouse1),
+			("Equip Item", Pole.Positive, KeyCode.Mouse0),
+			("Drop Item", Pole.Positive, KeyCode.Mouse1)
 		};
 
 		// A gamepad's: (action, pole, button, axis); buttons 0 A, 1 B, 2 X, 3 Y, 4/5 shoulders, 6 Back, 7 Start; axes 0/1
