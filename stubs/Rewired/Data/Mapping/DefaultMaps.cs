@@ -63,7 +63,8 @@ namespace Rewired.Data.Mapping
 		};
 
 		// A gamepad's: (action, pole, button, axis); buttons 0 A, 1 B, 2 X, 3 Y, 4/5 shoulders, 6 Back, 7 Start; axes 0/1
-		// the left stick (x right, y up), 3/4 the right stick.
+		// the left stick (x right, y up), 3/4 the right stick. In a level Back opens the player interfaces (the world map
+		// reads it as Menu Auxiliary), where A equips the marked item.
 		internal static readonly (string action, Pole pole, int button, int axis)[] joystick =
 		{
 			("Confirm", Pole.Positive, 0, -1),
@@ -77,6 +78,8 @@ namespace Rewired.Data.Mapping
 			("Strike", Pole.Positive, 5, -1),
 			("Menu Pages Right", Pole.Positive, 5, -1),
 			("Menu Auxiliary", Pole.Positive, 6, -1),
+			("Open Interface", Pole.Positive, 6, -1),
+			("Equip Item", Pole.Positive, 0, -1),
 			("Start", Pole.Positive, 7, -1),
 			("Open Menu", Pole.Positive, 7, -1),
 			("Move Horizontal", Pole.Positive, -1, 0),
