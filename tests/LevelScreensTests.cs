@@ -12,8 +12,10 @@ using Xunit;
 public class LevelScreensTests
 {
 	// The Game state once its level has loaded. The level itself (scene, tiles, camera, hud) is the level job's: here
-	// the gameplay runs in an empty scene holding what initializeGamePlay and the gameplay's onInitGame leave: the
-	// shared inventory, the players' characters, a tile map and its minimap, the interfaces made ready.
+	// the gameplay runs in an empty scene holding what initializeGamePlay, the gameplay's onPreInitGame and onInitGame
+	// leave (their private parts reached as they do): the gameplay GamePlayManager runs and BelsalorGameplay.Self, the
+	// level's configuration, an ambient manager, a tile map and its minimap, the shared inventory
+	// (setupSharedInventory), the players' characters (PlayerController.create) and the interfaces made ready.
 	class LoadedLevel : State_Game
 	{
 		public override void onStateEnter()
@@ -47,7 +49,7 @@ public class LevelScreensTests
 	}
 
 	// The hud of the level ("Gui/GameGui", the level job's), which the end of a challenge takes down: here a GameGui
-	// that never wakes.
+	// that never wakes, put in after the players' deaths (which tell an awake hud of the experience).
 	class AsleepHud : GameGui
 	{
 		public static void install()
@@ -110,7 +112,6 @@ public class LevelScreensTests
 	static void NoException()
 	{
 		System.Console.SetError(new StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
-		System.Console.WriteLine(log.ToString());
 		Assert.True(!log.ToString().Contains("Exception:"), log.ToString());
 	}
 
@@ -144,14 +145,13 @@ public class LevelScreensTests
 		NoException();
 	}
 
-	// With no lives left, the last player down ends the challenge: the game-over screen (the game paused) offers RETRY,
-	// the level again from its first depth, and WORLD MAP.
+	// With no lives left, the last player down ends the challenge (the console's lose: no lives, every player down):
+	// the game-over screen (the game paused) offers RETRY, the level again from its first depth, and WORLD MAP.
 	[Fact]
 	public void NoLivesLeftEndsTheChallengeOnAScreenThatRetriesOrGoesToTheWorldMap()
 	{
 		ChallengeGameplay challenge = InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
-		Gameplay.lives = 0;
-		Player().die();
+		Console.Self.onCommand("lose");
 		AsleepHud.install();
 		Host.RunFrames(150);
 		Assert.True(GamePlayManager.gamePaused);
@@ -165,8 +165,7 @@ public class LevelScreensTests
 		Assert.Equal(0, challenge.activeLevel.levelNumber);
 		Assert.False(Player().isDead());
 
-		Gameplay.lives = 0;
-		Player().die();
+		Console.Self.onCommand("lose");
 		AsleepHud.install();
 		Host.RunFrames(150);
 		Run("click " + Text("CHALLENGE_WORLDMAP"), 120);
