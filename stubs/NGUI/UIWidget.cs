@@ -21,8 +21,9 @@ public class UIWidget : UIRect
 	public int width = 100;
 	public int height = 100;
 	public Pivot pivot = Pivot.Center;
-	public Texture mainTexture { get; set; }
-	public Material material { get; set; }
+	// serialized as NGUI's own fields are, so that a copy keeps them
+	[field: SerializeField] public Texture mainTexture { get; set; }
+	[field: SerializeField] public Material material { get; set; }
 
 	public float alpha
 	{

@@ -8,11 +8,16 @@ function setupLevels()
 	TORLETRALevels.registerLevelGroup("Arena", "AR_PLAYGROUND", 1, "", "", 1)
 end
 
--- A generated Challenge level: the generator's scene draws roomsCount rooms of the tileset.
+-- A generated Challenge level: the generator's scene draws a course of the tileset's rooms (StreamingAssets/Prefabs/
+-- volcano_*.room): the start (type spawn), roomsCount normal rooms, the exit; no side courses.
 local function challengeLevel(group, i, rooms)
 	local level = TORLETRALevels.getLevelConfiguration(group, i)
 	level.scene = "ChallengeGenerator"
 	level.tileset = "volcano"
+	level.startingSequence = "spawn"
+	level.endingSequence = "exit"
+	level.mainCourseRoomTypes = "normal:1"
+	level.secondaryComplexity = 0
 	level.signatureTagset = "volcano"
 	level.ambientSettings = "volcano"
 	level.roomsCount = rooms

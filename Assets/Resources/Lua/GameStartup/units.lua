@@ -16,10 +16,23 @@ GameUnitFactory.addGameUnit("sharedInventory", "StaticObjects/SharedInventory", 
 GameUnitFactory.addGameUnit("placeholder", "StaticObjects/Placeholder", "placeholder")
 
 -- The NPC kind that fights: an enemy pawn, listed for the level generators.
+-- Its logic (StreamingAssets/AI/pawn.logic) waits while the level loads (SceneManager.resumeLogic starts it).
 GameUnitFactory.addGameUnit("pawn", "Characters/Pawn", "pawn")
 NPCController.registerToCategory("pawn", "pawns", 10)
 GameUnitCategorizer.register("pawn", "npc,pawns", 1, 1, 10)
-function onSpawn_pawn(gu) gu:tag("foe") end
+function onSpawn_pawn(gu)
+	gu:tag("foe")
+	if gu.connector then gu:setLogic("pawn", GamePlayManager.loading) end
+end
+
+-- The root of a scene placed in another (SceneManager.AddScenePrefab: the rooms of a generated level).
+GameUnitFactory.addGameUnit("ScenePrefab", "StaticObjects/ScenePrefab", "ScenePrefab")
+
+-- The way out of a level: its logic (AI/Rooms/exit.logic) ends the level when someone walks in.
+GameUnitFactory.addGameUnit("exitTrigger", "StaticObjects/ExitTrigger", "exitTrigger")
+function onSpawn_exitTrigger(gu)
+	if gu.connector then gu:setLogic("Rooms/exit", GamePlayManager.loading) end
+end
 
 -- Coins and dog cookies in the denominations LootSystem drops (coin500000 ... coin1, dogCookie5000 ... dogCookie1):
 -- one prefab each, the value set on spawn.

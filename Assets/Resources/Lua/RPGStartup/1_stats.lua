@@ -82,6 +82,15 @@ function createStats_placeholder(unit, stats)
 	setStats(stats, "Generics", { Type = "Marker", Name = "placeholder", ID = "" })
 end
 
+-- The root of a scene placed in another, and the way out of a level: their Generics.ID names them in the scene.
+function createStats_ScenePrefab(unit, stats)
+	setStats(stats, "Generics", { Type = "Marker", Name = "ScenePrefab", ID = "" })
+end
+function createStats_exitTrigger(unit, stats)
+	setStats(stats, "Generics", { Type = "Marker", Name = "exitTrigger", ID = "" })
+	setStats(stats, "Action", { DialogAllowed = 0, Interact = 0, Pickable = 0, Stackable = 0 })
+end
+
 -- Coins and dog cookies: picked on touch (MoneyBehaviour), their value set on spawn.
 function createStats_currency(unit, stats)
 	setStats(stats, "Generics", { Type = "Currency", Name = "currency" })

@@ -101,7 +101,7 @@ public class GameOptions : MonoBehaviour
 	public string rpgStartupScriptsFolder = "Lua/RPGStartup";
 	public string aiPath = "AI";
 	public string protectedPrefabDirectory = "Protected";
-	public string[] gamePrefabsDirectories = new string[] { "Effects", "Bullets", "CombatPrefabs", "Decorations", "Doors" };
+	public string[] gamePrefabsDirectories = new string[] { "Effects", "Bullets", "CombatPrefabs", "Decorations", "Doors", "Tiles" };
 	public PrefabRenamingCouple[] prefabRenamingCouples = new PrefabRenamingCouple[0];
 	public int defaultPoolerSize = 1;
 	public int defaultPoolerIncrement = 1;
@@ -278,7 +278,9 @@ public class GameOptions : MonoBehaviour
 			reconnectControllerScreen = child(GuiRoot, "ReconnectControllerScreen");
 			reconnectControllerScreen.SetActive(false);
 		}
+		//the menus' camera is the main one; in a level the game camera takes its place
 		if (menuCamera == null) menuCamera = child(gameObject, "MenuCamera").AddComponent<Camera>();
+		menuCamera.tag = "MainCamera";
 		if (audioListener == null) audioListener = child(gameObject, "AudioListener").AddComponent<AudioListener>();
 	}
 

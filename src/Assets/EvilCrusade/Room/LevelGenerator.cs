@@ -454,7 +454,7 @@ public abstract class LevelGenerator
     /// Return value: Ein wiedererlangbares, neu gezeichnetes RoomBehaviour-Objekt
     protected RoomBehaviour addRoom(string name, Vector3 position)
     {
-        var godunit = SceneManager.Self.AddScenePrefab(name, position, Quaternion.identity);
+        var godunit = SceneManager.Self.AddScenePrefab("Prefabs/" + name, position, Quaternion.identity);
 
         if (godunit == null)
         {

@@ -388,6 +388,12 @@ public class SceneManager : MonoBehaviour {
 		return sp == null || sp.gameObject == go;
 	}
 
+	//the scene is in place: its objects (the level generator, spawn points, interest points) take it from here
+	private static void sceneLoaded(SceneObject[] units, SceneObject[] prefabs) {
+		foreach (SceneObject obj in units) if (obj != null) obj.SendMessage("OnSceneLoaded", SendMessageOptions.DontRequireReceiver);
+		foreach (SceneObject obj in prefabs) if (obj != null) obj.SendMessage("OnSceneLoaded", SendMessageOptions.DontRequireReceiver);
+	}
+
 	private static string sceneFile(string file) {
 		return file.EndsWith(".scene") ? file : file + ".scene";
 	}
@@ -450,11 +456,13 @@ public class SceneManager : MonoBehaviour {
 		if (parent != null) {
 			foreach (SceneObject obj in units) if (obj != null && !gameObjectsParents.ContainsKey(obj)) ParentTo(obj, parent);
 			foreach (SceneObject obj in prefabs) if (obj != null && !gameObjectsParents.ContainsKey(obj)) ParentTo(obj, parent);
+			sceneLoaded(units, prefabs);
 			yield break;
 		}
 
 		//the objects just spawned start next frame and may register their own loading processes
 		yield return null;
+		sceneLoaded(units, prefabs);
 		while (loadingProcesses.Exists(p => p.status < 1f)) {
 			float status = 0f;
 			foreach (LoadingProcess p in loadingProcesses) status += Mathf.Clamp01(p.status);
