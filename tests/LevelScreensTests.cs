@@ -1,0 +1,256 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameHost;
+using UnityEngine;
+using Xunit;
+
+// The screens of a level (issue 16): pause, the ends of a challenge and of an arena match, the dialogs, and the
+// interfaces a player opens (inventory, map, beliefs, journal), opened as the game opens them.
+public class LevelScreensTests
+{
+	// The Game state once its level has loaded. The level itself (scene, tiles, camera, hud) is the level job's: here
+	// the gameplay runs in an empty scene holding what initializeGamePlay and the gameplay's onInitGame leave: the
+	// shared inventory, the players' characters, a tile map and its minimap, the interfaces made ready.
+	class LoadedLevel : State_Game
+	{
+		public override void onStateEnter()
+		{
+			SceneManager.Create();
+			typeof(GamePlayManager).GetField("gameplay", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GamePlayManager.Self, gameplay);
+			typeof(BelsalorGameplay).GetField("_self", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, gameplay);
+			gameplay.activeLevel.levelConfiguration = TORLETRALevels.levelGroups[gameplay.level][gameplay.activeLevel.levelNumber];
+			gameplay.activeLevel.levelConfiguration.levelId = gameplay.level;
+			gameplay.activeLevel.levelConfiguration.levelsCount = TORLETRALevels.levelGroups[gameplay.level].Count;
+			if (AmbientSettingsManager.Self == null)
+				new GameObject("AmbientSettingsManager").AddComponent<AmbientSettingsManager>();
+			if (TileMap3dManager.Self == null)
+				new GameObject("TileMap3dManager").AddComponent<TileMap3dManager>();
+			for (int x = 0; x < 8; x++)
+				for (int y = 0; y < 6; y++)
+					TileMap3dManager.Self.addTile(new TileMap3dManager.Tile("floor", 0, 0, new Tile3dBehaviour.Coord(x, y)));
+			BelsalorGameplay.sharedInventory = SceneManager.Self.AddGameUnit("sharedInventory", Vector3.zero, Quaternion.identity);
+			foreach (KeyValuePair<int, GamePlayManager.PlayerEntity> player in GamePlayManager.Self.activeGamePlayers.Where(p => p.Value.playerRewiredInput.isPlaying))
+			{
+				PlayerController pc = PlayerController.create(player.Value.selectedCharacter, player.Value);
+				player.Value.playerController = pc;
+				pc.playerNumber = player.Key;
+			}
+			Minimap.create();
+			RectOffset map = TileMap3dManager.Self.extents;
+			Minimap.Self.addArea(new Tile3dBehaviour.Coord(map.left, map.top), map.right - map.left, map.bottom - map.top, string.Empty);
+			GameInterface.precacheAllInterfaces();
+			gameplay.gameStarted = true;
+		}
+	}
+
+	// The hud of the level ("Gui/GameGui", the level job's), which the end of a challenge takes down: here a GameGui
+	// that never wakes.
+	class AsleepHud : GameGui
+	{
+		public static void install()
+		{
+			GameObject go = new GameObject("GameGui");
+			go.SetActive(false);
+			_self = go.AddComponent<GameGui>();
+		}
+	}
+
+	static StringWriter log;
+
+	static void Run(string command, int frames = 0)
+	{
+		Commands.Run(command, TextWriter.Null);
+		Host.RunFrames(frames);
+	}
+
+	static string[] Labels()
+	{
+		return GameHost.Screen.VisibleLabels().Select(l => l.text.Trim()).ToArray();
+	}
+
+	static string Text(string key)
+	{
+		return CatalogManager.Self[key];
+	}
+
+	// The boot to the main menu, a profile, the players joined (the keyboard, then gamepads) with their characters,
+	// then the Game state with the gameplay made by the constructor given, on the level given.
+	static T InLevel<T>(Func<T> gameplay, string level, params string[] characters) where T : BelsalorGameplay
+	{
+		log = new StringWriter();
+		System.Console.SetError(log);
+		TestBoot.Start(TestBoot.NewDataFolder("screens"));
+		Host.RunFrames(10);
+		Run("press Return", 300);
+		TorletraProfileSavegame.load("1");
+		for (int i = 0; i < characters.Length; i++)
+		{
+			Rewired.Controller device = i == 0 ? (Rewired.Controller)Rewired.ReInput.controllers.Keyboard : Rewired.ReInput.controllers.AttachJoystick();
+			int slot = GamePlayManager.Self.tryToAddNewPlayer(device);
+			GamePlayManager.Self.activeGamePlayers[slot].selectedCharacter = characters[i];
+		}
+		GamePlayManager.playerListIsDirty = true;
+		T made = gameplay();
+		made.level = level;
+		State_Game.gameplay = made;
+		EvilGameManager.Self.gameStates.addState(new LoadedLevel(), "Game");
+		EvilGameManager.Self.gameStates.changeToState("Game");
+		Host.RunFrames(10);
+		return made;
+	}
+
+	static PlayerController Player(int number = 0)
+	{
+		return GamePlayManager.Self.activeGamePlayers[number].playerController;
+	}
+
+	static void NoException()
+	{
+		System.Console.SetError(new StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
+		System.Console.WriteLine(log.ToString());
+		Assert.True(!log.ToString().Contains("Exception:"), log.ToString());
+	}
+
+	// Esc pauses the level (its timer stops) and opens the in-game menu; Esc again resumes. QUIT asks first; NO keeps
+	// the menu, YES leaves for the world map.
+	[Fact]
+	public void EscPausesTheLevelAndTheMenuResumesOrQuitsToTheWorldMap()
+	{
+		InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
+		Run("press Escape", 30);
+		Assert.True(GamePlayManager.gamePaused);
+		Assert.Equal(new[] { Text("MENU_RESUME"), Text("MENU_VIDEO"), Text("MENU_AUDIO"), Text("MENU_GAMEPLAY"), Text("MENU_QUIT") }, Labels());
+		float time = EvilTimer.time(0);
+		Host.RunFrames(30);
+		Assert.Equal(time, EvilTimer.time(0));
+
+		Run("press Escape", 30);
+		Assert.False(GamePlayManager.gamePaused);
+		Assert.Empty(Labels());
+		Assert.True(EvilTimer.time(0) > time);
+
+		Run("press Escape", 30);
+		Run("click " + Text("MENU_QUIT"), 5);
+		Assert.Equal(Text("MENU_WANT_TO_QUIT"), Labels()[5]);
+		Run("click " + Text("MENU_NO"), 5);
+		Assert.Equal(5, Labels().Length);
+		Run("click " + Text("MENU_QUIT"), 5);
+		Run("click " + Text("MENU_YES"), 120);
+		Assert.Equal("WorldMap", GameHost.Screen.StateName());
+		Assert.False(GamePlayManager.gamePaused);
+		NoException();
+	}
+
+	// With no lives left, the last player down ends the challenge: the game-over screen (the game paused) offers RETRY,
+	// the level again from its first depth, and WORLD MAP.
+	[Fact]
+	public void NoLivesLeftEndsTheChallengeOnAScreenThatRetriesOrGoesToTheWorldMap()
+	{
+		ChallengeGameplay challenge = InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
+		Gameplay.lives = 0;
+		Player().die();
+		AsleepHud.install();
+		Host.RunFrames(150);
+		Assert.True(GamePlayManager.gamePaused);
+		Assert.Equal(new[] { Text("CHALLENGE_GAMEOVER"), "+0 [coin]", "+0 [coin]", Text("CHALLENGE_RETRY"), Text("CHALLENGE_WORLDMAP") }, Labels());
+
+		Run("click " + Text("CHALLENGE_RETRY"), 200);
+		Assert.Equal("Game", GameHost.Screen.StateName());
+		Assert.Empty(Labels());
+		Assert.False(GamePlayManager.gamePaused);
+		Assert.True(challenge.gameStarted);
+		Assert.Equal(0, challenge.activeLevel.levelNumber);
+		Assert.False(Player().isDead());
+
+		Gameplay.lives = 0;
+		Player().die();
+		AsleepHud.install();
+		Host.RunFrames(150);
+		Run("click " + Text("CHALLENGE_WORLDMAP"), 120);
+		Assert.Equal("WorldMap", GameHost.Screen.StateName());
+		NoException();
+	}
+
+	// What ArenaGameplay.onInitGame sets beside the hud: the scores and the places of the players.
+	static ArenaGameplay ArenaStarted(ArenaGameplay arena)
+	{
+		ArenaGameplay.scores = GamePlayManager.Self.playingPlayers.ToDictionary(p => p.playerController.playerNumber, p => 0);
+		typeof(ArenaGameplay).GetProperty("podio", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(arena, new string[ArenaGameplay.scores.Count]);
+		return arena;
+	}
+
+	// A kill, then the match's end (the console's suddendeath: time is up) with a leader: the arena-complete screen
+	// (the game paused) names the winner and the places; REMATCH goes back to the character selection and on to a
+	// new match, MAIN MENU to the main menu.
+	[Fact]
+	public void TheArenaEndsOnTheWinnersScreenWhichOffersARematchOrTheMainMenu()
+	{
+		ArenaGameplay arena = ArenaStarted(InLevel(() => new ArenaGameplay(), "AR_PLAYGROUND", "Coso", "Cosa"));
+		Player(0).die(Player(1));
+		Console.Self.onCommand("suddendeath");
+		Host.RunFrames(60);
+		Assert.True(GamePlayManager.gamePaused);
+		Assert.Equal(new[] { Text("ARENA_VICTORY_TEXT").Replace("$1", "Cosa"), "1° Cosa", "2° Coso", Text("ARENA_MAIN_MENU"), Text("ARENA_REMATCH") }, Labels());
+
+		Run("click " + Text("ARENA_REMATCH"), 60);
+		Assert.Equal("SelectCharacter", GameHost.Screen.StateName());
+		Run("press Return", 5);
+		Run("press Joystick1Button0", 5);
+		Run("press Return", 5);
+		Run("press Joystick1Button0", 300);
+		Assert.Equal("Game", GameHost.Screen.StateName());
+		Assert.NotSame(arena, State_Game.gameplay);
+
+		ArenaStarted(ArenaGameplay.Self);
+		Player(1).die(Player(0));
+		Console.Self.onCommand("suddendeath");
+		Host.RunFrames(60);
+		Run("click " + Text("ARENA_MAIN_MENU"), 60);
+		Assert.Equal("MainMenu", GameHost.Screen.StateName());
+		NoException();
+	}
+
+	// A sign whose logic says two lines to the leading player: the dialog box types the first in, Skip shows it whole,
+	// then goes to the next; past the last the box closes and the logic goes on.
+	[Fact]
+	public void ALogicSayBlockTalksToThePlayerInTheDialogBoxSkippedLineByLine()
+	{
+		InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
+		GameUnit sign = SceneManager.Self.AddGameUnit("placeholder", new Vector3(2, 0, 0), Quaternion.identity);
+		sign.tag("sign");
+		LEState talk = new LEState("InitState");
+		LEBGameDialogSay say = new LEBGameDialogSay();
+		say.properties["Text"].stringValue = "[N]Beware, traveller! Nobody crosses the bridge without paying the toll.[P]The lava is hot today.";
+		say.properties["TalkToPlayerLead"].boolValue = true;
+		talk.addBlock(say);
+		LEState after = new LEState("Done");
+		LogicEngineGraph logic = new LogicEngineGraph();
+		logic.addGraphElement(talk);
+		logic.addGraphElement(after);
+		new LEConnector().connect(say.sockets["end"], after.inSocket);
+		logic.myEngine = sign.connector;
+		sign.connector.logicGraph = logic;
+		logic.init();
+		sign.connector.startEngine();
+		Host.RunFrames(5);
+
+		Assert.NotNull(GameDialog.currentDialog);
+		string first = "Beware, traveller! Nobody crosses the bridge without paying the toll.";
+		Assert.True(Labels().Length == 1 && first.StartsWith(Labels()[0]) && Labels()[0].Length < 10);
+		Host.RunFrames(20);
+		Run("press Return", 2);
+		Assert.Equal(new[] { first }, Labels());
+		Run("press Return", 5);
+		Run("press Return", 60);
+		Assert.Equal(new[] { "The lava is hot today." }, Labels());
+		Run("press Return", 5);
+		Run("press Return", 60);
+		Assert.Null(GameDialog.currentDialog);
+		Assert.Empty(Labels());
+		Assert.True(after.active);
+		NoException();
+	}
+}
