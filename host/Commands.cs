@@ -18,6 +18,7 @@ namespace GameHost
 			"axis NAME VALUE  holds a gamepad axis (Joystick1Axis0 left stick x, Axis1 y; -1..1) until set again\n" +
 			"click LABEL      clicks the visible button with that label (the front one); `click < LABEL` and\n" +
 			"                 `click LABEL >` click its left and right arrows (ButtonL, ButtonR), as the mouse does\n" +
+			"mouse X Y        moves the mouse to the screen point (pixels from the bottom left; a player aims with it)\n" +
 			"frames N         runs N frames (60 a second)\n" +
 			"screen           prints what the screen shows\n" +
 			"quit             ends the program\n" +
@@ -109,6 +110,15 @@ namespace GameHost
 							throw new ArgumentException("axis JoystickNAxisA VALUE, of an attached joystick");
 						}
 						pad.SetAxis(int.Parse(name.Groups[2].Value), float.Parse(axis[1], CultureInfo.InvariantCulture));
+						UnityEngine.Host.RunFrame();
+						break;
+					case "mouse":
+						string[] point = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+						if (point.Length != 2)
+						{
+							throw new ArgumentException("mouse X Y");
+						}
+						Input.SetMousePosition(new Vector3(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture), 0));
 						UnityEngine.Host.RunFrame();
 						break;
 					case "frames":

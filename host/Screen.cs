@@ -103,6 +103,15 @@ namespace GameHost
 				line = button != null && button.transform.Find("ButtonL") != null ? "< " + line + " >" : line;
 				text.Append(mark).Append(line).Append('\n');
 			}
+			// where the players stand in a level, which the hud does not show
+			foreach (GamePlayManager.PlayerEntity player in GamePlayManager.Self != null && BelsalorGameplay.isPlayingLevel ? GamePlayManager.Self.playingPlayers : new List<GamePlayManager.PlayerEntity>())
+			{
+				if (player.playerController != null)
+				{
+					Vector3 p = player.playerController.transform.position;
+					text.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "  P{0} at {1:0.0} {2:0.0} {3:0.0}\n", player.playerController.playerNumber + 1, p.x, p.y, p.z);
+				}
+			}
 			return text.ToString();
 		}
 	}

@@ -132,10 +132,15 @@ public class TileMap3dManager : MonoBehaviour
         tilesetsMetadata = TilesetsMetadata.load(metadataResource);
     }
 
+    // The level goes: so do the tile objects built for it
     void OnDestroy()
     {
         if (_self == this)
             _self = null;
+        foreach (Dictionary<Tile3dBehaviour.Coord, List<Tile>> cells in maps.Values)
+            foreach (List<Tile> tiles in cells.Values)
+                foreach (Tile t in tiles.ToArray())
+                    removeTile(t, tiles);
     }
 
     void Update()

@@ -119,7 +119,8 @@ end
 function createStats_woodenSword(unit, stats)
 	equipment(unit, stats, "woodenSword", "item", "", { action = "MeleeSwing", actionDamage = 10, actionCooldown = 0.5,
 		actionStun = 10, actionHitTags = "OPPOSITE", actionAreaOfEffect = 0, actionPower = 1, actionSfx = "",
-		actionGfx = "", mulCombat = 1, impactType = "slice" })
+		actionGfx = "", mulCombat = 1, impactType = "slice", spawnBullet = "swordSwing", stopTime = 0.1, element = "",
+		onHitPerks = "" })
 end
 function createStats_paperHat(unit, stats) equipment(unit, stats, "paperHat", "hat", "paperHat", {}) end
 function createStats_cardboardArmor(unit, stats) equipment(unit, stats, "cardboardArmor", "chest", "cardboardArmor", {}) end
@@ -148,3 +149,10 @@ function ruleStatCalculator2_Player(computed, object, unit)
 	computed["StatsTier0"]["skillPower"].asFloat = powers["combatPower"].asFloat + powers["tacticalPower"].asFloat + powers["magicPower"].asFloat
 end
 ruleStatCalculator1_Enemy = ruleStatCalculator1_Player
+
+-- The tiles' materials (TilesMaterialManager, the material of Tiles/TilesetsMetadata): the element a character
+-- standing on it touches, the damage and perks it deals by the second. Rock is plain ground.
+function createStats_Rock(unit, stats)
+	setStats(stats, "Generics", { Type = "Material", Name = "Rock" })
+	setStats(stats, "Material", { element = "", AppliedSfx = "", FloorDamage = 0, PerksToApply = "" })
+end

@@ -133,3 +133,6 @@ end
 -- A potion's worth of healing at once.
 function doPerk_healing(p, target, source) target:refillPooledStatToMax("currentHP") end
 perk("healing", "Potion", { mode = "oneshot" })
+
+-- An enemy that gets up from a stun by itself is enraged for a while (NPCController._unstun): it hits harder.
+perk("enraged", "Npc", timed(5), { { "StatsTier0.enemyPower", "add", 5 } })

@@ -38,8 +38,18 @@ public class PlayerController : CharacterController
         }
     }
 
-    public static int globalSalami;
-    public static int globalDogCoins;
+    // The coins (salami) and dog cookies the team holds are the profile's
+    public static int globalSalami
+    {
+        get { return TorletraProfileSavegame.getProfileSalami(); }
+        set { TorletraProfileSavegame.setProfileSalami(value); }
+    }
+
+    public static int globalDogCoins
+    {
+        get { return TorletraProfileSavegame.getDogCoins(); }
+        set { TorletraProfileSavegame.setDogCoins(value); }
+    }
     public static GameInterface currentlyOpenInterface;
     public static GameInterfaceTypes lastOpenedInterface = GameInterfaceTypes.Inventory;
 
