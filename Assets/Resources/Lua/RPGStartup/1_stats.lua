@@ -36,6 +36,13 @@ local function fighter(stats, life, tier0, tier1)
 		preDeathSfx = "", deathReplaceDebris = "", deathTime = 1 })
 end
 
+-- A stunned fighter can be carried and thrown (ObjectController, ThrowBehaviour): how it flies and hits.
+local function carried(stats)
+	setStats(stats, "Fixed", { throwType = "Parabolic", dragType = "Heavy", impactPower = 10, impactType = "generic",
+		impairment = "Slowed", ExplosionType = "None", element = "", killOnHit = 0, numberOfHits = 1, AreaOfEffect = 0,
+		wallSlamDmgFactor = 1, onHitPerks = "" })
+end
+
 -- The starter characters: the look (Fixed.characterPreset) is the character's name; the slots of their equipment
 -- are those of CharacterController.getEquipmentSlot: 0 hat, 1 item, 2 chest, 3 offhand, 4 and 6 trinkets, 5 pants.
 local equipmentSlots = { "EquipmentHat", "EquipmentItem", "EquipmentChest", "EquipmentOffhand", "EquipmentTrinket",
@@ -46,6 +53,9 @@ local function character(unit, stats, name, female, tier1)
 	setStats(stats, "Fixed", { characterPreset = name, Tier = 1, stunPower = 10, stunResistance = 0,
 		stunRecoveryPerSecond = 1, TrueDamageImmunity = 0, dropLootCategory = "", aimRadius = 1 })
 	fighter(stats, 100, { manaRegenPerMinute = 60 }, tier1)
+	carried(stats)
+	-- what a character eats with profit (DamageReceiver.isElementEatingHarmful: any other element hurts)
+	setStats(stats, "Eating", { meat = 1, plant = 1 })
 	RPGUnit.addInventoryContainer(unit, "Equipment", #equipmentSlots, "", "")
 	for i, tag in ipairs(equipmentSlots) do
 		RPGUnit.setInventorySlotTags(unit, "Equipment", i - 1, tag, "")
@@ -58,7 +68,7 @@ function createStats_Cosa(unit, stats) character(unit, stats, "Cosa", 1, { magic
 function createStats_Giancoso(unit, stats) character(unit, stats, "Giancoso", 0, { tacticalPower = 15 }) end
 function createStats_Annacosa(unit, stats) character(unit, stats, "Annacosa", 1, { combatPower = 12, magicPower = 12 }) end
 
--- The NPC that fights: an enemy pawn that charges and bites.
+-- The NPC that fights: an enemy pawn that charges and bites; stunned, a player can eat it.
 function createStats_pawn(unit, stats)
 	setStats(stats, "Generics", { Type = "Enemy", Name = "pawn", Female = 0, Flammable = 1, Icon = "" })
 	setStats(stats, "Fixed", { characterPreset = "pawn", Tier = 1, aggroRange = 8, aggroResetTime = 5,
@@ -67,6 +77,8 @@ function createStats_pawn(unit, stats)
 		actionDamage = 10, actionCooldown = 1.5, actionStun = 10, actionHitTags = "OPPOSITE", actionSfx = "",
 		actionGfx = "", actionAreaOfEffect = 0, actionPower = 1 })
 	fighter(stats, 40, { enemyPower = 10 }, {})
+	carried(stats)
+	setStats(stats, "Eat", { feedingPoints = 15, element = "meat", perks = "" })
 	RPGUnit.addInventoryContainer(unit, "Equipment", #equipmentSlots, "", "")
 	RPGUnit.addInventoryContainer(unit, "Belt", 3, "EquipmentItem", "")
 end

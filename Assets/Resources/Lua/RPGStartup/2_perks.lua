@@ -136,3 +136,5 @@ perk("healing", "Potion", { mode = "oneshot" })
 
 -- An enemy that gets up from a stun by itself is enraged for a while (NPCController._unstun): it hits harder.
 perk("enraged", "Npc", timed(5), { { "StatsTier0.enemyPower", "add", 5 } })
+-- Standing in Coso's burning zone slows down.
+perk("jellySlow", "Debuff", timed(1), { { "StatsTier0.movementSpeed", "add", -30 } })
