@@ -19,7 +19,8 @@ namespace GameHost
 			"click LABEL      clicks the visible button with that label (NGUI, the front one; else an IMGUI control with that\n" +
 			"                 text); `click < LABEL` / `click LABEL >` click its left / right arrow (ButtonL, ButtonR)\n" +
 			"click X Y        moves the mouse to that point of the screen (from the top left, as `screen` shows) and clicks\n" +
-			"mouse X Y        moves the mouse to that point (between hold Mouse0 and release Mouse0: a drag)\n" +
+			"mouse X Y        moves the mouse to that point (a keyboard player aims with it; between hold Mouse0 and\n" +
+			"                 release Mouse0: a drag)\n" +
 			"frames N         runs N frames (60 a second)\n" +
 			"screen           prints what the screen shows\n" +
 			"quit             ends the program\n" +
