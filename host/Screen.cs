@@ -156,6 +156,12 @@ namespace GameHost
 					text.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "  P{0} at {1:0.0} {2:0.0} {3:0.0}\n", player.playerController.playerNumber + 1, p.x, p.y, p.z);
 				}
 			}
+			// a network game's units (a client builds those its server sends, and shows no player of its own)
+			foreach (GameUnit unit in NetworkGame.mode != NetworkGame.Mode.none && SceneManager.Self != null ? SceneManager.Self.gameUnits : new List<GameUnit>())
+			{
+				Vector3 p = unit.gameObject.transform.position;
+				text.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "  unit {0} at {1:0.0} {2:0.0} {3:0.0}\n", unit.gameUnitID, p.x, p.y, p.z);
+			}
 			return text.Append(GUIText()).ToString();
 		}
 	}

@@ -191,6 +191,7 @@ public class ChallengeGameplay : BelsalorGameplay
 		{
 			if ( activeLevel.levelNumber + 1 == activeLevel.levelConfiguration.levelsCount )
 				TorletraProfileSavegame.unlockLevel(activeLevel.levelConfiguration.levelGroup);
+			SCMAchievementsManager._Self.registerChallengeCampaignCompleted(activeLevel.levelNumber + 1 == activeLevel.levelConfiguration.levelsCount);
 				
 			if ( !StringExt.IsNullOrEmpty(nextLevel) )
 				gotoLevel(nextLevel, nextSpawnCode, depth);
