@@ -228,11 +228,14 @@ namespace UnityEngine
 			}
 		}
 
+		// Newest scripts first: a level's scripts run before the boot scene's managers (the easings, the console), whose
+		// callbacks may end them, as the game expects (Unity sets no order between scripts of one execution order).
 		static void Broadcast(string message)
 		{
 			Component[] all = components.ToArray();
-			foreach (Component c in all)
+			for (int i = all.Length - 1; i >= 0; i--)
 			{
+				Component c = all[i];
 				Behaviour b = c as Behaviour;
 				if (b != null && b.running && b.started && !b.destroyed)
 				{
