@@ -52,7 +52,8 @@ currency("coin", "Items/Coin", 500000)
 currency("dogCookie", "Items/DogCookie", 5000)
 
 -- One item of each kind the code tells apart: the six equipment slots (CharacterController.getEquipmentSlot) and
--- something to eat (EatableBehaviour).
+-- something to eat (EatableBehaviour). The equipment is also a loot table (Loot.addElement(table, weight, item)),
+-- which the console's loot lists and rolls.
 local equipment = {
 	{ "woodenSword", "EquipmentItem" },
 	{ "paperHat", "EquipmentHat" },
@@ -66,6 +67,7 @@ for _, item in ipairs(equipment) do
 	GameUnitFactory.addGameUnit(id, "Items/Equipment", id)
 	GameUnitCategorizer.register(id, "equipment", 1, 1, 10)
 	_G["onSpawn_" .. id] = function(gu) gu:tag("Equipment") gu:tag(slotTag) end
+	Loot.addElement("equipment", 1, id)
 end
 
 GameUnitFactory.addGameUnit("apple", "Items/Apple", "apple")

@@ -73,7 +73,7 @@ function createStats_pawn(unit, stats)
 	setStats(stats, "Generics", { Type = "Enemy", Name = "pawn", Female = 0, Flammable = 1, Icon = "" })
 	setStats(stats, "Fixed", { characterPreset = "pawn", Tier = 1, aggroRange = 8, aggroResetTime = 5,
 		aggroTargetHeat = 1, aimRadius = 1, expGranted = 10, showHealthBar = 1, stunPower = 10, stunResistance = 0,
-		stunRecoveryPerSecond = 1, TrueDamageImmunity = 0, dropLootCategory = "pawn", action = "MeleeBite",
+		stunRecoveryPerSecond = 1, TrueDamageImmunity = 0, dropLootCategory = "pawnLoot", action = "MeleeBite",
 		actionDamage = 10, actionCooldown = 1.5, actionStun = 10, actionHitTags = "OPPOSITE", actionSfx = "",
 		actionGfx = "", actionAreaOfEffect = 0, actionPower = 1 })
 	fighter(stats, 40, { enemyPower = 10 }, {})

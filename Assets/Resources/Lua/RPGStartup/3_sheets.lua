@@ -43,7 +43,8 @@ StatSheetManager.addStatSheet("PlayerMainArmors")
 StatSheetManager.addStatSheet("PlayerMainAttacks")
 StatSheetManager.addStatSheet("PlayerDeep3")
 
--- What a defeated pawn drops (its Fixed.dropLootCategory): coins and dog cookies (LootSystem.rollResource).
-function dropPreset_pawn(drop)
+-- What a defeated pawn drops (its Fixed.dropLootCategory; not named as a unit, which the console's spawn would
+-- roll instead): coins and dog cookies (LootSystem.rollResource).
+function dropPreset_pawnLoot(drop)
 	DropPreset.addToPreset_Resource(drop, 1, 1)
 end
