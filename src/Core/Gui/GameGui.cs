@@ -313,6 +313,7 @@ public class GameGui : MonoBehaviour {
 	public void destroy(){
 
 		EasingManager.removeEasingGroup("GameGui");
+		gameObject.SetActive(false);
 		Destroy(gameObject);
     }
 

@@ -165,8 +165,8 @@ public class SceneManager : MonoBehaviour {
 	}
 
 	public void RemoveGamePrefab(GamePrefab gp, bool immediate = false) {
-		if (gp == null) return;
-		gamePrefabs.Remove(gp);
+		//a prefab removed already (recycled twice, or freed with the scene) is left alone
+		if (gp == null || !gamePrefabs.Remove(gp)) return;
 		forgetParenting(gp);
 		foreach (ISceneManagerListener l in listeners) l.removeGamePrefab(gp);
 		if (gp.gameUnit != null) {
@@ -310,6 +310,8 @@ public class SceneManager : MonoBehaviour {
 		registeredGameUnits.Clear();
 		loadingProcesses.Clear();
 		loadedSceneData = null;
+		//the pools go with the scene: the next one starts its objects anew
+		ResourceManager.destroyAllPooledObjects();
 	}
 
 	//the engine scene the game scene is built upon; its root object goes to the given position
