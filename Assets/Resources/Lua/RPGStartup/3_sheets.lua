@@ -43,7 +43,9 @@ StatSheetManager.addStatSheet("PlayerMainArmors")
 StatSheetManager.addStatSheet("PlayerMainAttacks")
 StatSheetManager.addStatSheet("PlayerDeep3")
 
--- What a defeated pawn drops (its Fixed.dropLootCategory): coins and dog cookies (LootSystem.rollResource).
+-- What a defeated pawn drops (its Fixed.dropLootCategory): coins and dog cookies (LootSystem.rollResource), and often
+-- something to eat (rolls "count,chance|...", rarity of the "world" table).
 function dropPreset_pawn(drop)
 	DropPreset.addToPreset_Resource(drop, 1, 1)
+	DropPreset.addToPreset_Or(drop, "food", "0,50|1,50", "world")
 end

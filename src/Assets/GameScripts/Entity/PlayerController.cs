@@ -113,6 +113,7 @@ public class PlayerController : CharacterController
     public static PlayerController create(string character, GamePlayManager.PlayerEntity playerEntity)
     {
         GameUnit gu = SceneManager.Self.AddGameUnit(character, Vector3.zero, Quaternion.identity);
+        gu.gameObject.name = character; // its taunts are the character's (Baloon_<name>_Laugh<n>)
         PlayerController pc = gu.gameObject.AddComponent<PlayerController>();
         pc.playerEntity = playerEntity;
         return pc;
