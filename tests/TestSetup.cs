@@ -23,6 +23,9 @@ public static class TestBoot
 		typeof(State_MainMenu).GetField("firstTime", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, true);
 		Console._opened = false;
 		Console.onConsoleToggled = null;
+		ResourceManager.usedGameObjectPool = null;
+		ResourceManager.freeGameObjectPool = null;
+		ResourceManager.poolIncrements = null;
 		UnityEngine.Application.persistentDataPath = data;
 	}
 }

@@ -44,7 +44,9 @@ StatSheetManager.addStatSheet("PlayerMainAttacks")
 StatSheetManager.addStatSheet("PlayerDeep3")
 
 -- What a defeated pawn drops (its Fixed.dropLootCategory; not named as a unit, which the console's spawn would
--- roll instead): coins and dog cookies (LootSystem.rollResource).
+-- roll instead): coins and dog cookies (LootSystem.rollResource), and often something to eat (rolls
+-- "count,chance|...", rarity of the "world" table).
 function dropPreset_pawnLoot(drop)
 	DropPreset.addToPreset_Resource(drop, 1, 1)
+	DropPreset.addToPreset_Or(drop, "food", "0,50|1,50", "world")
 end
