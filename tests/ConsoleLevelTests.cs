@@ -26,15 +26,7 @@ public class ConsoleLevelTests
 	[Fact]
 	public void TheLevelCommandsChangeWhatTheyName()
 	{
-		TestBoot.Start(TestBoot.NewDataFolder("consolelevel"), true);
-		Host.RunFrames(10);
-		Run("press Return", 300);
-		TorletraProfileSavegame.load("1");
-		Run("click PLAY", 60);
-		Run("click 1", 60);
-		Run("click CHALLENGE", 60);
-		Run("press Return", 5);
-		Run("press Return", 300);
+		TestBoot.ToWorldMap("consolelevel", true);
 		Assert.Equal("WorldMap", GameHost.Screen.StateName());
 		Console.Self.onCommand("unlockMap");
 		Assert.True(TorletraProfileSavegame.getLevelUnlocked("CH_VOLCANO"));

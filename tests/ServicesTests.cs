@@ -34,15 +34,7 @@ public class ServicesTests
 	[Fact]
 	public void AChallengeBegunAndWonCountsForTheAchievements()
 	{
-		TestBoot.Start(TestBoot.NewDataFolder("services"), true);
-		Host.RunFrames(10);
-		Run("press Return", 300);
-		TorletraProfileSavegame.load("1");
-		Run("click PLAY", 60);
-		Run("click 1", 60);
-		Run("click CHALLENGE", 60);
-		Run("press Return", 5);
-		Run("press Return", 300);
+		TestBoot.ToWorldMap("services", true);
 		Assert.Equal("WorldMap", GameHost.Screen.StateName());
 		Assert.Equal(0, Counter("challengeCount"));
 

@@ -16,6 +16,20 @@ public static class TestBoot
 		GameHost.Boot.Start(editor);
 	}
 
+	// The boot, a profile in slot 1, PLAY, 1, CHALLENGE, the keyboard player joins and picks Coso: the world map.
+	public static void ToWorldMap(string name, bool editor)
+	{
+		Start(NewDataFolder(name), editor);
+		UnityEngine.Host.RunFrames(10);
+		GameHost.Commands.Run("press Return", System.IO.TextWriter.Null);
+		UnityEngine.Host.RunFrames(300);
+		TorletraProfileSavegame.load("1");
+		foreach (string command in new[] { "click PLAY", "frames 60", "click 1", "frames 60", "click CHALLENGE", "frames 60", "press Return", "frames 5", "press Return", "frames 300" })
+		{
+			GameHost.Commands.Run(command, System.IO.TextWriter.Null);
+		}
+	}
+
 	public static void Reset(string data)
 	{
 		UnityEngine.Host.Reset();
