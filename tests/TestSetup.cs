@@ -18,8 +18,15 @@ public static class TestBoot
 
 	public static void Reset(string data)
 	{
+		// a level left in the middle keeps its pooled world-space guis and targets in statics
+		FlyingNumbersGui.clearAllFlyingGuis();
+		LifeBarGui.clearAllLifeBarGuis();
+		BaloonGui.clearAllBalloonGuis();
+		TalkBalloonBehaviour.clearAllTalkBalloonGuis();
+		TargetingBehaviour.onEndGame();
 		UnityEngine.Host.Reset();
 		GamePlayManager.playerListIsDirty = true;
+		GamePlayManager.gamePaused = false;
 		typeof(State_MainMenu).GetField("firstTime", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, true);
 		Console._opened = false;
 		Console.onConsoleToggled = null;

@@ -15,9 +15,43 @@ namespace UnityEngine
 	{
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentTransform;
-		internal Vector3 localPositionValue = Vector3.zero;
-		internal Quaternion localRotationValue = Quaternion.identity;
-		internal Vector3 localScaleValue = Vector3.one;
+		Vector3 localPositionField = Vector3.zero;
+		Quaternion localRotationField = Quaternion.identity;
+		Vector3 localScaleField = Vector3.one;
+
+		// Every change of a local pose or a parent takes a new stamp, larger than all before: a world pose changed when
+		// the largest stamp along the parents did (Physics keeps the colliders' shapes while it stays).
+		static long changes;
+		long stamp;
+
+		internal long worldStamp
+		{
+			get
+			{
+				long s = stamp;
+				for (Transform t = parentTransform; t != null; t = t.parentTransform)
+					s = s > t.stamp ? s : t.stamp;
+				return s;
+			}
+		}
+
+		internal Vector3 localPositionValue
+		{
+			get { return localPositionField; }
+			set { localPositionField = value; stamp = ++changes; }
+		}
+
+		internal Quaternion localRotationValue
+		{
+			get { return localRotationField; }
+			set { localRotationField = value; stamp = ++changes; }
+		}
+
+		internal Vector3 localScaleValue
+		{
+			get { return localScaleField; }
+			set { localScaleField = value; stamp = ++changes; }
+		}
 
 		internal Transform()
 		{
@@ -72,6 +106,7 @@ namespace UnityEngine
 				RemoveExact(parentTransform.children, this);
 			}
 			parentTransform = parent;
+			stamp = ++changes;
 			if (parent != null)
 			{
 				parent.children.Add(this);
