@@ -3,16 +3,11 @@ using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The console's level commands (issue 17), given in a challenge level reached as a player reaches it.
 public class ConsoleLevelTests
 {
-	static void Run(string command, int frames = 0)
-	{
-		Commands.Run(command, TextWriter.Null);
-		Host.RunFrames(frames);
-	}
-
 	static string[] Logged(string command)
 	{
 		GameHost.Screen.NewLogLines().ToList();

@@ -6,6 +6,7 @@ using System.Reflection;
 using GameHost;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The screens of a level (issue 16): pause, the ends of a challenge and of an arena match, the dialogs, and the
 // interfaces a player opens (inventory, map, beliefs, journal), opened as the game opens them.
@@ -61,22 +62,6 @@ public class LevelScreensTests
 	}
 
 	static StringWriter log;
-
-	static void Run(string command, int frames = 0)
-	{
-		Commands.Run(command, TextWriter.Null);
-		Host.RunFrames(frames);
-	}
-
-	static string[] Labels()
-	{
-		return GameHost.Screen.VisibleLabels().Select(l => l.text.Trim()).ToArray();
-	}
-
-	static string Text(string key)
-	{
-		return CatalogManager.Self[key];
-	}
 
 	// The boot to the main menu, a profile, the players joined (the keyboard, then gamepads) with their characters,
 	// then the Game state with the gameplay made by the constructor given, on the level given.

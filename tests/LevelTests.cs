@@ -3,28 +3,13 @@ using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Playing a level (issue 16): the generated Challenge level and the Arena, entered from the menus and played with the
 // keys a player presses, on the level data of StreamingAssets (scenes, rooms, logics).
 public class LevelTests
 {
 	static StringWriter log;
-
-	static void Run(string command, int frames = 0)
-	{
-		Commands.Run(command, TextWriter.Null);
-		Host.RunFrames(frames);
-	}
-
-	static string[] Labels()
-	{
-		return GameHost.Screen.VisibleLabels().Select(l => l.text.Trim()).ToArray();
-	}
-
-	static string Text(string key)
-	{
-		return CatalogManager.Self[key];
-	}
 
 	static PlayerController Player(int number = 0)
 	{

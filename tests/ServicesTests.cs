@@ -4,17 +4,12 @@ using System.Reflection;
 using GameHost;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The services the game reports to: the achievements' counters (SCMAchievementsManager), kept by the game as it is
 // played; with no Steam running they go nowhere else.
 public class ServicesTests
 {
-	static void Run(string command, int frames = 0)
-	{
-		Commands.Run(command, TextWriter.Null);
-		Host.RunFrames(frames);
-	}
-
 	static int Counter(string id)
 	{
 		FieldInfo stats = typeof(PlayerProfileManager).GetField("stats", BindingFlags.Instance | BindingFlags.NonPublic);

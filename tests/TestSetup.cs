@@ -50,3 +50,23 @@ public static class TestBoot
 		UnityEngine.Application.persistentDataPath = data;
 	}
 }
+
+// What the tests that play do as the host does: a command, then frames; the labels a player reads; a catalog text.
+public static class Play
+{
+	public static void Run(string command, int frames = 0)
+	{
+		GameHost.Commands.Run(command, System.IO.TextWriter.Null);
+		UnityEngine.Host.RunFrames(frames);
+	}
+
+	public static string[] Labels()
+	{
+		return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(GameHost.Screen.VisibleLabels(), l => l.text.Trim()));
+	}
+
+	public static string Text(string key)
+	{
+		return CatalogManager.Self[key];
+	}
+}
