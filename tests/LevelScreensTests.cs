@@ -177,7 +177,9 @@ public class LevelScreensTests
 		Console.Self.onCommand("suddendeath");
 		Host.RunFrames(60);
 		Assert.True(GamePlayManager.gamePaused);
-		Assert.Equal(new[] { Text("ARENA_VICTORY_TEXT").Replace("$1", "Cosa"), "1° Cosa", "2° Coso", Text("ARENA_MAIN_MENU"), Text("ARENA_REMATCH") }, Labels());
+		// (a character's taunt may show beside the screen)
+		Assert.Equal(new[] { Text("ARENA_VICTORY_TEXT").Replace("$1", "Cosa"), "1° Cosa", "2° Coso", Text("ARENA_MAIN_MENU"), Text("ARENA_REMATCH") },
+			Labels().SkipWhile(l => l != Text("ARENA_VICTORY_TEXT").Replace("$1", "Cosa")).Take(5));
 
 		Run("click " + Text("ARENA_REMATCH"), 60);
 		Assert.Equal("SelectCharacter", GameHost.Screen.StateName());
