@@ -47,6 +47,8 @@ public static class TestBoot
 		ResourceManager.usedGameObjectPool = null;
 		ResourceManager.freeGameObjectPool = null;
 		ResourceManager.poolIncrements = null;
+		// the gamepads of an earlier test are unplugged
+		((System.Collections.IList)Rewired.ReInput.controllers.GetType().GetField("joysticks", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Rewired.ReInput.controllers)).Clear();
 		UnityEngine.Application.persistentDataPath = data;
 	}
 }
