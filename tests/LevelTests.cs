@@ -3,28 +3,13 @@ using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Playing a level (issue 16): the generated Challenge level and the Arena, entered from the menus and played with the
 // keys a player presses, on the level data of StreamingAssets (scenes, rooms, logics).
 public class LevelTests
 {
 	static StringWriter log;
-
-	static void Run(string command, int frames = 0)
-	{
-		Commands.Run(command, TextWriter.Null);
-		Host.RunFrames(frames);
-	}
-
-	static string[] Labels()
-	{
-		return GameHost.Screen.VisibleLabels().Select(l => l.text.Trim()).ToArray();
-	}
-
-	static string Text(string key)
-	{
-		return CatalogManager.Self[key];
-	}
 
 	static PlayerController Player(int number = 0)
 	{
@@ -40,12 +25,7 @@ public class LevelTests
 	// The boot, a profile in slot 1, PLAY, 1, then the mode's button.
 	static void ToPlayMode(string mode)
 	{
-		log = new StringWriter();
-		System.Console.SetError(log);
-		TestBoot.Start(TestBoot.NewDataFolder("level"));
-		Host.RunFrames(10);
-		Run("press Return", 300);
-		TorletraProfileSavegame.load("1");
+		log = BootWithProfile("level");
 		Run("click PLAY", 60);
 		Run("click 1", 60);
 		Run("click " + mode, 60);

@@ -33,3 +33,36 @@ public static class TestBoot
 		UnityEngine.Application.persistentDataPath = data;
 	}
 }
+
+// What a player does and reads, for the tests that play: a command of the host and the frames after it, the labels on
+// screen, a catalog text.
+public static class Play
+{
+	public static void Run(string command, int frames = 0)
+	{
+		GameHost.Commands.Run(command, System.IO.TextWriter.Null);
+		UnityEngine.Host.RunFrames(frames);
+	}
+
+	public static string[] Labels()
+	{
+		return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(GameHost.Screen.VisibleLabels(), l => l.text.Trim()));
+	}
+
+	public static string Text(string key)
+	{
+		return CatalogManager.Self[key];
+	}
+
+	// A new boot past the intro to the main menu, with a profile in slot 1; the errors logged go to the writer.
+	public static System.IO.StringWriter BootWithProfile(string name)
+	{
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetError(log);
+		TestBoot.Start(TestBoot.NewDataFolder(name));
+		UnityEngine.Host.RunFrames(10);
+		Run("press Return", 300);
+		TorletraProfileSavegame.load("1");
+		return log;
+	}
+}

@@ -310,8 +310,11 @@ public class SceneManager : MonoBehaviour {
 		registeredGameUnits.Clear();
 		loadingProcesses.Clear();
 		loadedSceneData = null;
-		//the pools go with the scene: the next one starts its objects anew
-		ResourceManager.destroyAllPooledObjects();
+		//the pooled objects it freed go with it: the next scene starts its objects anew
+		foreach (HashSet<PooledObjectController> free in ResourceManager.freeGameObjectPool.Values) {
+			foreach (PooledObjectController pooled in free) if (pooled.obj != null) Destroy(pooled.obj);
+			free.Clear();
+		}
 	}
 
 	//the engine scene the game scene is built upon; its root object goes to the given position
