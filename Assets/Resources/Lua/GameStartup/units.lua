@@ -19,7 +19,8 @@ GameUnitFactory.addGameUnit("placeholder", "StaticObjects/Placeholder", "placeho
 -- Its logic (StreamingAssets/AI/pawn.logic) waits while the level loads (SceneManager.resumeLogic starts it).
 GameUnitFactory.addGameUnit("pawn", "Characters/Pawn", "pawn")
 NPCController.registerToCategory("pawn", "pawns", 10)
-GameUnitCategorizer.register("pawn", "npc,pawns", 1, 1, 10)
+-- in the tier 1 levels, and in the tier 0 ones (the daily challenge CH_DAY that the code adds)
+for tier = 0, 1 do GameUnitCategorizer.register("pawn", "npc,pawns", 1, tier, 10) end
 function onSpawn_pawn(gu)
 	gu:tag("foe")
 	if gu.connector then gu:setLogic("pawn", GamePlayManager.loading) end
@@ -69,5 +70,5 @@ for _, item in ipairs(equipment) do
 end
 
 GameUnitFactory.addGameUnit("apple", "Items/Apple", "apple")
-GameUnitCategorizer.register("apple", "food,fruit", 1, 1, 5)
+for tier = 0, 1 do GameUnitCategorizer.register("apple", "food,fruit", 1, tier, 5) end
 function onSpawn_apple(gu) gu:tag("fruit") end
