@@ -24,6 +24,11 @@ public static class TestBoot
 		BaloonGui.clearAllBalloonGuis();
 		TalkBalloonBehaviour.clearAllTalkBalloonGuis();
 		TargetingBehaviour.onEndGame();
+		// the gamepads an earlier boot plugged in are gone: this boot's first one is Joystick1 again
+		foreach (Rewired.Player p in Rewired.ReInput.players.AllPlayers)
+			foreach (Rewired.Joystick joystick in System.Linq.Enumerable.ToArray(p.controllers.Joysticks))
+				p.controllers.RemoveController(joystick);
+		((System.Collections.IList)typeof(Rewired.ReInput.ControllerHelper).GetField("joysticks", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Rewired.ReInput.controllers)).Clear();
 		UnityEngine.Host.Reset();
 		GamePlayManager.playerListIsDirty = true;
 		GamePlayManager.gamePaused = false;
