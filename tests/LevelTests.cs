@@ -25,12 +25,7 @@ public class LevelTests
 	// The boot, a profile in slot 1, PLAY, 1, then the mode's button.
 	static void ToPlayMode(string mode)
 	{
-		log = new StringWriter();
-		System.Console.SetError(log);
-		TestBoot.Start(TestBoot.NewDataFolder("level"));
-		Host.RunFrames(10);
-		Run("press Return", 300);
-		TorletraProfileSavegame.load("1");
+		log = BootWithProfile("level");
 		Run("click PLAY", 60);
 		Run("click 1", 60);
 		Run("click " + mode, 60);

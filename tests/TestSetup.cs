@@ -38,6 +38,11 @@ public static class TestBoot
 		BaloonGui.clearAllBalloonGuis();
 		TalkBalloonBehaviour.clearAllTalkBalloonGuis();
 		TargetingBehaviour.onEndGame();
+		// the gamepads an earlier boot plugged in are gone: this boot's first one is Joystick1 again
+		foreach (Rewired.Player p in Rewired.ReInput.players.AllPlayers)
+			foreach (Rewired.Joystick joystick in System.Linq.Enumerable.ToArray(p.controllers.Joysticks))
+				p.controllers.RemoveController(joystick);
+		((System.Collections.IList)typeof(Rewired.ReInput.ControllerHelper).GetField("joysticks", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Rewired.ReInput.controllers)).Clear();
 		UnityEngine.Host.Reset();
 		GamePlayManager.playerListIsDirty = true;
 		GamePlayManager.gamePaused = false;
@@ -47,8 +52,6 @@ public static class TestBoot
 		ResourceManager.usedGameObjectPool = null;
 		ResourceManager.freeGameObjectPool = null;
 		ResourceManager.poolIncrements = null;
-		// the gamepads of an earlier test are unplugged
-		((System.Collections.IList)Rewired.ReInput.controllers.GetType().GetField("joysticks", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Rewired.ReInput.controllers)).Clear();
 		UnityEngine.Application.persistentDataPath = data;
 	}
 }
@@ -70,5 +73,17 @@ public static class Play
 	public static string Text(string key)
 	{
 		return CatalogManager.Self[key];
+	}
+
+	// A new boot past the intro to the main menu, with a profile in slot 1; the errors logged go to the writer.
+	public static System.IO.StringWriter BootWithProfile(string name)
+	{
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetError(log);
+		TestBoot.Start(TestBoot.NewDataFolder(name));
+		UnityEngine.Host.RunFrames(10);
+		Run("press Return", 300);
+		TorletraProfileSavegame.load("1");
+		return log;
 	}
 }
