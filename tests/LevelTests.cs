@@ -56,7 +56,7 @@ public class LevelTests
 
 	// The generator's scene draws a course of the tileset's rooms (start, four rooms, exit) with a door between each two;
 	// the rooms' spawn points leave their pawns to the generator; the loading screen closes on the player at the start,
-	// under the hud.
+	// under the hud. The world map left frees its puppets and their equipment once each.
 	[Fact]
 	public void TheChallengeLevelIsGeneratedAndThePlayerStandsAtTheStart()
 	{
@@ -74,6 +74,7 @@ public class LevelTests
 		Assert.Equal(start.transform.position, Player().transform.position);
 		Assert.Equal(new[] { Text("HUD_LIFE"), "100/100", Text("HUD_MANA"), "100/100" }, Labels().Take(4));
 		Assert.Contains(Text("HUD_LIVES"), Labels());
+		Assert.DoesNotContain("Items/Equipment not present in pooler", log.ToString());
 		NoException();
 	}
 

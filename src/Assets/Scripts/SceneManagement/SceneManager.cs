@@ -307,7 +307,8 @@ public class SceneManager : MonoBehaviour {
 	public void freeScene() {
 		if (CameraManager.Self != null) CameraManager.Self.reset();
 		foreach (GamePrefab gp in gamePrefabs.ToArray()) RemoveGamePrefab(gp, true);
-		foreach (GameUnit gu in gameUnits.ToArray()) RemoveGameUnit(gu, true);
+		//a unit freed takes its own along (a character its equipment): those are not freed twice
+		foreach (GameUnit gu in gameUnits.ToArray()) if (gameUnits.Contains(gu)) RemoveGameUnit(gu, true);
 		gameObjectsParents.Clear();
 		registeredGameUnits.Clear();
 		loadingProcesses.Clear();
