@@ -1,5 +1,5 @@
 // Stands in for Unity's engine: the player loop. Host.RunFrame() runs one frame (input, network, Start, FixedUpdate
-// and physics, Update, coroutines, Invoke, LateUpdate, OnGUI (GUIPass.cs), end-of-frame coroutines, destroys, scene
+// and physics, Update, coroutines, LateUpdate, OnGUI (GUIPass.cs), end-of-frame coroutines, destroys, scene
 // loads, time) for the start and the tests to drive. Messages are found by name, private ones too, as Unity does;
 // an exception in one script's message is logged and the loop goes on.
 using System;
@@ -11,14 +11,6 @@ namespace UnityEngine
 {
 	public static partial class Host
 	{
-		internal sealed class Invocation
-		{
-			public MonoBehaviour target;
-			public string method;
-			public float due;
-			public float rate;
-		}
-
 		// Length of one frame in seconds (unscaled): Time advances by it each frame.
 		public static float frameLength = 1f / 60f;
 
@@ -28,7 +20,6 @@ namespace UnityEngine
 		// every GameObject and component made outside an asset; destroyed ones leave at the end of the frame
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
-		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static int fixedSteps;
 		static readonly List<Behaviour> pendingStart = new List<Behaviour>();
 		static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
@@ -55,7 +46,6 @@ namespace UnityEngine
 			RunStarts();
 			Broadcast("Update");
 			Coroutine.Run(Coroutine.Phase.Update);
-			RunInvokes();
 			Broadcast("LateUpdate");
 			GUIPass.Run();
 			Coroutine.Run(Coroutine.Phase.EndOfFrame);
@@ -85,7 +75,6 @@ namespace UnityEngine
 			}
 			objects.Clear();
 			components.Clear();
-			invokes.Clear();
 			pendingStart.Clear();
 			pendingDestroy.Clear();
 			Coroutine.all.Clear();
@@ -143,7 +132,7 @@ namespace UnityEngine
 			Send(b, "OnDisable");
 		}
 
-		// The end of a component: OnDisable, OnDestroy if it woke, its coroutines and invokes stop.
+		// The end of a component: OnDisable, OnDestroy if it woke, its coroutines stop.
 		internal static void Retire(Component c)
 		{
 			Behaviour b = c as Behaviour;
@@ -155,7 +144,6 @@ namespace UnityEngine
 			if (m != null)
 			{
 				m.StopAllCoroutines();
-				m.CancelInvoke();
 			}
 			if (c.awoken)
 			{
@@ -240,33 +228,6 @@ namespace UnityEngine
 				if (b != null && b.running && b.started && !b.destroyed)
 				{
 					Send(b, message);
-				}
-			}
-		}
-
-		static void RunInvokes()
-		{
-			foreach (Invocation i in invokes.ToArray())
-			{
-				if (i.due > Time.time || !invokes.Contains(i))
-				{
-					continue;
-				}
-				if (i.rate < 0f)
-				{
-					invokes.Remove(i);
-				}
-				else
-				{
-					i.due += i.rate;
-				}
-				if (i.target)
-				{
-					Call(i.target, i.method, null, false);
-				}
-				else
-				{
-					invokes.Remove(i);
 				}
 			}
 		}

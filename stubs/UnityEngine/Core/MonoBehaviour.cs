@@ -1,5 +1,5 @@
 // Stands in for Unity's engine (UnityEngine.MonoBehaviour): real: the player loop finds its messages by name
-// (Host.cs), coroutines (Coroutine.cs), Invoke and print.
+// (Host.cs) and its coroutines (Coroutine.cs).
 using System.Collections;
 
 namespace UnityEngine
@@ -35,36 +35,6 @@ namespace UnityEngine
 		public void StopAllCoroutines()
 		{
 			Coroutine.Stop(this, c => true);
-		}
-
-		public void Invoke(string methodName, float time)
-		{
-			Host.invokes.Add(new Host.Invocation { target = this, method = methodName, due = Time.time + time, rate = -1f });
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Host.invokes.Add(new Host.Invocation { target = this, method = methodName, due = Time.time + time, rate = repeatRate });
-		}
-
-		public void CancelInvoke()
-		{
-			Host.invokes.RemoveAll(i => i.target == this);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Host.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Host.invokes.Exists(i => i.target == this && i.method == methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }
