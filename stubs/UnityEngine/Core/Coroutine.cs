@@ -24,36 +24,28 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal enum Phase
 		{
 			Update,
-			Fixed,
 			EndOfFrame
 		}
 
 		internal static readonly List<Coroutine> all = new List<Coroutine>();
 
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
-		internal string methodName;
 		internal bool done;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		object waitFor;
 		float resumeAt;
 		int yieldFrame;
-		int yieldFixedStep;
 
 		Coroutine()
 		{
 		}
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null)
 			{
@@ -64,18 +56,18 @@ namespace UnityEngine
 				Host.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			Coroutine c = new Coroutine { owner = owner };
 			c.stack.Push(routine);
 			all.Add(c);
 			c.Step();
 			return c;
 		}
 
-		internal static void Stop(MonoBehaviour owner, Predicate<Coroutine> which)
+		internal static void Stop(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in all)
 			{
-				if (c.owner == (object)owner && which(c))
+				if (c.owner == (object)owner)
 				{
 					c.stack.Clear();
 				}
@@ -101,10 +93,6 @@ namespace UnityEngine
 			if (waitFor is WaitForEndOfFrame)
 			{
 				return phase == Phase.EndOfFrame;
-			}
-			if (waitFor is WaitForFixedUpdate)
-			{
-				return phase == Phase.Fixed && Host.fixedSteps > yieldFixedStep;
 			}
 			if (phase != Phase.Update || Time.frameCount <= yieldFrame)
 			{
@@ -158,7 +146,6 @@ namespace UnityEngine
 				}
 				waitFor = value;
 				yieldFrame = Time.frameCount;
-				yieldFixedStep = Host.fixedSteps;
 				WaitForSeconds wait = value as WaitForSeconds;
 				if (wait != null)
 				{

@@ -392,7 +392,7 @@ namespace UnityEngine
 					if (c is MonoBehaviour && !c.destroyed && Host.Find(c.GetType(), methodName, value) != null)
 					{
 						received = true;
-						Host.Call(c, methodName, value, false);
+						Host.Call(c, methodName, value);
 					}
 				}
 			}

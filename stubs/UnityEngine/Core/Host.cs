@@ -20,7 +20,6 @@ namespace UnityEngine
 		// every GameObject and component made outside an asset; destroyed ones leave at the end of the frame
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
-		internal static int fixedSteps;
 		static readonly List<Behaviour> pendingStart = new List<Behaviour>();
 		static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<(Type, string, Type), MethodInfo> methods = new Dictionary<(Type, string, Type), MethodInfo>();
@@ -37,10 +36,8 @@ namespace UnityEngine
 			{
 				Time.fixedTime += Time.fixedDeltaTime;
 				Time.inFixedStep = true;
-				fixedSteps++;
 				Broadcast("FixedUpdate");
 				Physics.FixedStep(Time.fixedDeltaTime);
-				Coroutine.Run(Coroutine.Phase.Fixed);
 				Time.inFixedStep = false;
 			}
 			RunStarts();
@@ -78,7 +75,6 @@ namespace UnityEngine
 			pendingStart.Clear();
 			pendingDestroy.Clear();
 			Coroutine.all.Clear();
-			fixedSteps = 0;
 			GUIPass.Reset();
 			Time.Reset();
 		}
@@ -273,18 +269,14 @@ namespace UnityEngine
 		// Calls a lifecycle message if the component has it.
 		internal static object Send(Component c, string message)
 		{
-			return Find(c.GetType(), message, null) == null ? null : Call(c, message, null, false);
+			return Call(c, message, null);
 		}
 
-		internal static object Call(Component c, string name, object value, bool required)
+		internal static object Call(Component c, string name, object value)
 		{
 			MethodInfo m = Find(c.GetType(), name, value);
 			if (m == null)
 			{
-				if (required)
-				{
-					LogError("Coroutine '" + name + "' couldn't be started!");
-				}
 				return null;
 			}
 			try

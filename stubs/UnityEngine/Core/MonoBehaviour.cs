@@ -8,33 +8,12 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			return Coroutine.Start(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			object routine = Host.Call(this, methodName, value, true);
-			return Coroutine.Start(this, routine as IEnumerator, methodName);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutine.Stop(this, c => c.routine == routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Coroutine.Stop(this, c => c == routine);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			Coroutine.Stop(this, c => c.methodName == methodName);
+			return Coroutine.Start(this, routine);
 		}
 
 		public void StopAllCoroutines()
 		{
-			Coroutine.Stop(this, c => true);
+			Coroutine.Stop(this);
 		}
 	}
 }
