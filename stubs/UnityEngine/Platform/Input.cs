@@ -1,7 +1,7 @@
-// Stands in for Unity's engine (UnityEngine.Input, Touch, TouchPhase): real: key, button, axis, mouse, touch and
-// typed-text state that a driver (the host, the tests) sets between frames; BeginFrame, called by the player loop at
-// the start of each frame, takes that state for the frame and works out the Down/Up edges against the frame before;
-// those edges and the typed text are also the frame's GUI events.
+// Stands in for Unity's engine (UnityEngine.Input, Touch, TouchPhase): real: key, mouse and typed-text state that a
+// driver (the host, the tests) sets between frames; BeginFrame, called by the player loop at the start of each frame,
+// takes that state for the frame and works out the Down/Up edges against the frame before; those edges and the typed
+// text are also the frame's GUI events. There are no touches and no joysticks that Input names (Rewired has the pads).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -20,17 +20,15 @@ namespace UnityEngine
 	public struct Touch
 	{
 		public Vector2 position;
-		public float deltaTime;
 		public TouchPhase phase;
 	}
 
 	public static partial class Input
 	{
-		// Held state with edges: the driver sets what is held (or taps it for one frame), BeginFrame moves it on.
+		// Held state with edges: the driver sets what is held, BeginFrame moves it on.
 		private class Edges<T>
 		{
 			public readonly HashSet<T> driver = new HashSet<T>();
-			public readonly HashSet<T> taps = new HashSet<T>();
 			public HashSet<T> now = new HashSet<T>();
 			public HashSet<T> before = new HashSet<T>();
 
@@ -49,8 +47,6 @@ namespace UnityEngine
 				now = old;
 				now.Clear();
 				now.UnionWith(driver);
-				now.UnionWith(taps);
-				taps.Clear();
 			}
 
 			public bool Held(T id) { return now.Contains(id); }
@@ -67,72 +63,39 @@ namespace UnityEngine
 		}
 
 		private static readonly Edges<KeyCode> keys = new Edges<KeyCode>();
-		private static readonly Edges<string> buttons = new Edges<string>();
-		private static readonly Dictionary<string, float> driverAxes = new Dictionary<string, float>();
 		private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		private static readonly StringBuilder typed = new StringBuilder();
 		private static Vector3 driverMouse, lastMouse, mouseBefore;
-		private static Vector2 driverScroll;
-		private static Touch[] driverTouches = new Touch[0];
-		private static string[] joystickNames = new string[0];
 
 		// ---- Driver API: the host and the tests call these between frames; the next BeginFrame takes them. ----
 
 		public static void SetKey(KeyCode key, bool held) { keys.Set(key, held); }
 
-		// Holds the key for exactly the next frame (a press and release between two frames).
-		public static void TapKey(KeyCode key) { keys.taps.Add(key); }
-
-		public static void SetMouseButton(int button, bool held) { keys.Set(KeyCode.Mouse0 + button, held); }
-
-		public static void SetButton(string buttonName, bool held) { buttons.Set(buttonName, held); }
-
-		public static void TapButton(string buttonName) { buttons.taps.Add(buttonName); }
-
-		// Keeps the axis at this value until set again; "Mouse X", "Mouse Y" and "Mouse ScrollWheel" follow the
-		// mouse unless set here.
-		public static void SetAxis(string axisName, float value) { driverAxes[axisName] = value; }
-
 		public static void SetMousePosition(Vector3 position) { driverMouse = position; }
-
-		// The wheel movement of the next frame only.
-		public static void SetMouseScrollDelta(Vector2 delta) { driverScroll = delta; }
 
 		// Text typed before the next frame: it becomes that frame's inputString.
 		public static void AddInputString(string text) { typed.Append(text); }
-
-		public static void SetTouches(params Touch[] list) { driverTouches = list ?? new Touch[0]; }
-
-		public static void SetJoystickNames(params string[] names) { joystickNames = names ?? new string[0]; }
 
 		// Called by the player loop at the start of each frame: takes the state the driver fed in for this frame.
 		internal static void BeginFrame()
 		{
 			keys.Step();
-			buttons.Step();
 			inputString = typed.ToString();
 			typed.Clear();
-			mouseScrollDelta = driverScroll;
-			driverScroll = default(Vector2);
 			Vector3 last = mouseBefore = lastMouse;
 			mousePosition = lastMouse = driverMouse;
 			axes.Clear();
 			axes["Mouse X"] = (mousePosition.x - last.x) * 0.1f;
 			axes["Mouse Y"] = (mousePosition.y - last.y) * 0.1f;
-			axes["Mouse ScrollWheel"] = mouseScrollDelta.y * 0.1f;
-			foreach (KeyValuePair<string, float> a in driverAxes)
-				axes[a.Key] = a.Value;
-			touches = (Touch[])driverTouches.Clone();
 		}
 
 		// ---- What the game reads ----
 
 		public static Vector3 mousePosition { get; private set; }
-		public static Vector2 mouseScrollDelta { get; private set; }
 		public static string inputString { get; private set; } = "";
-		public static Touch[] touches { get; private set; } = new Touch[0];
+		public static Touch[] touches { get; } = new Touch[0];
 
-		public static bool anyKeyDown { get { return keys.AnyDown() || buttons.AnyDown(); } }
+		public static bool anyKeyDown { get { return keys.AnyDown(); } }
 
 		public static bool GetKey(KeyCode key) { return keys.Held(key); }
 		public static bool GetKeyDown(KeyCode key) { return keys.Down(key); }
@@ -145,17 +108,13 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return keys.Down(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return keys.Up(KeyCode.Mouse0 + button); }
 
-		public static bool GetButton(string buttonName) { return buttons.Held(buttonName); }
-		public static bool GetButtonDown(string buttonName) { return buttons.Down(buttonName); }
-		public static bool GetButtonUp(string buttonName) { return buttons.Up(buttonName); }
-
 		public static float GetAxis(string axisName)
 		{
 			float v;
 			return axes.TryGetValue(axisName, out v) ? v : 0f;
 		}
 
-		public static string[] GetJoystickNames() { return (string[])joystickNames.Clone(); }
+		public static string[] GetJoystickNames() { return new string[0]; }
 
 		// The pointer in GUI coordinates (from the top left).
 		internal static Vector2 GUIMouse()
