@@ -244,22 +244,11 @@ namespace UnityEngine
 			return components.Find(c => c.GetType().Name == type);
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			return components.FindAll(c => type.IsInstanceOfType(c)).ToArray();
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> found = new List<T>();
 			Collect(found, false, false);
 			return found.ToArray();
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
-		{
-			Component[] all = GetComponentsInChildren(type, includeInactive);
-			return all.Length > 0 ? all[0] : null;
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -347,21 +336,6 @@ namespace UnityEngine
 			SendMessage(methodName, null, options);
 		}
 
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			List<GameObject> chain = new List<GameObject>();
-			for (Transform t = transformComponent; t != null; t = t.parent)
-			{
-				chain.Add(t.gameObject);
-			}
-			Deliver(chain, methodName, value, options);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			SendMessageUpwards(methodName, null, options);
-		}
-
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			List<GameObject> tree = new List<GameObject>();
@@ -423,22 +397,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] found = FindGameObjectsWithTag(tag);
-			return found.Length > 0 ? found[0] : null;
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindWithTag(tag);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Host.objects.FindAll(go => !go.destroyed && go.activeInHierarchy && go.tagValue == tag).ToArray();
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type)

@@ -88,16 +88,6 @@ namespace UnityEngine
 		}
 
 		// Sends a message to every script of every active object (OnApplicationQuit, OnApplicationFocus, ...).
-		public static void SendToAll(string methodName, object value = null)
-		{
-			foreach (GameObject go in objects.ToArray())
-			{
-				if (!go.destroyed && go.activeInHierarchy)
-				{
-					go.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-				}
-			}
-		}
 
 		// ---- registry ----
 

@@ -30,11 +30,6 @@ namespace UnityEngine
 			objectName = value;
 		}
 
-		public int GetInstanceID()
-		{
-			return instanceId;
-		}
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";
@@ -165,52 +160,22 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return Clone(original, null, false, null);
+			return Clone(original, null);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			return Clone(original, null, false, new Pose(position, rotation));
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Clone(original, parent, false, new Pose(position, rotation));
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Clone(original, parent, false, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Clone(original, parent, instantiateInWorldSpace, null);
+			return Clone(original, new Pose(position, rotation));
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Clone(original, null, false, null);
+			return (T)Clone(original, null);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)Clone(original, null, false, new Pose(position, rotation));
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Clone(original, parent, false, new Pose(position, rotation));
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Clone(original, parent, false, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)Clone(original, parent, worldPositionStays, null);
+			return (T)Clone(original, new Pose(position, rotation));
 		}
 
 		sealed class Pose
@@ -225,7 +190,7 @@ namespace UnityEngine
 			}
 		}
 
-		static Object Clone(Object original, Transform parent, bool worldStays, Pose pose)
+		static Object Clone(Object original, Pose pose)
 		{
 			if (!original)
 			{
@@ -254,16 +219,12 @@ namespace UnityEngine
 			root.name = sourceGo.name + "(Clone)";
 			Transform src = sourceGo.transform;
 			Transform t = root.transform;
-			if (parent != null)
-			{
-				t.SetParentQuiet(parent);
-			}
 			if (pose != null)
 			{
 				t.position = pose.position;
 				t.rotation = pose.rotation;
 			}
-			else if (parent == null || worldStays)
+			else
 			{
 				t.position = src.position;
 				t.rotation = src.rotation;
