@@ -1,24 +1,11 @@
-// Stands in for Unity's engine (UnityEngine.Application, RuntimePlatform, SystemLanguage): real folders on this
-// machine; the host may set dataPath, persistentDataPath, isEditor, systemLanguage; Quit records the request and
-// raises `quitting` for the host to stop.
+// Stands in for Unity's engine (UnityEngine.Application, SystemLanguage): real folders on this machine; the host may
+// set dataPath, persistentDataPath, isEditor; Quit records the request for the host to stop.
 using System;
 using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16
-	}
-
 	public enum SystemLanguage
 	{
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
@@ -58,18 +45,13 @@ namespace UnityEngine
 		}
 
 		public static bool isEditor { get; set; }
-		public static bool isPlaying { get; set; } = true;
-		public static RuntimePlatform platform
-		{
-			get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
-		}
+		public static bool isPlaying { get; } = true;
 
 		public static bool runInBackground { get; set; }
-		public static string version { get; set; } = "1.0";
-		public static string productName { get; set; } = "SuperCaneMagicZERO";
-		public static string companyName { get; set; } = "SuperCaneMagic";
+		public static string productName { get; } = "SuperCaneMagicZERO";
+		public static string companyName { get; } = "SuperCaneMagic";
 
-		public static SystemLanguage systemLanguage { get; set; } = LanguageOf(CultureInfo.CurrentUICulture);
+		public static SystemLanguage systemLanguage { get; } = LanguageOf(CultureInfo.CurrentUICulture);
 
 		private static SystemLanguage LanguageOf(CultureInfo culture)
 		{
@@ -81,14 +63,10 @@ namespace UnityEngine
 
 		// Set once Quit was called; the host stops its frame loop.
 		public static bool quitRequested { get; private set; }
-		public static event Action quitting;
 
 		public static void Quit()
 		{
-			if (quitRequested)
-				return;
 			quitRequested = true;
-			quitting?.Invoke();
 		}
 
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }

@@ -10,8 +10,6 @@ namespace UnityEngine
 		private Action<AsyncOperation> _completed;
 
 		public bool isDone { get; private set; }
-		public float progress { get; internal set; }
-		public int priority { get; set; }
 
 		// Raised when done; a handler added afterwards runs at once.
 		public event Action<AsyncOperation> completed
@@ -29,7 +27,6 @@ namespace UnityEngine
 		internal void Complete()
 		{
 			isDone = true;
-			progress = 1f;
 			_completed?.Invoke(this);
 		}
 

@@ -100,9 +100,7 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return keys.Held(key); }
 		public static bool GetKeyDown(KeyCode key) { return keys.Down(key); }
 		public static bool GetKeyUp(KeyCode key) { return keys.Up(key); }
-		public static bool GetKey(string name) { return keys.Held(KeyFromName(name)); }
 		public static bool GetKeyDown(string name) { return keys.Down(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return keys.Up(KeyFromName(name)); }
 
 		public static bool GetMouseButton(int button) { return keys.Held(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return keys.Down(KeyCode.Mouse0 + button); }

@@ -1,4 +1,4 @@
-// Stands in for Unity's engine (UnityEngine.PlayerPrefs): real: ints, floats and strings by key, kept in the file
+// Stands in for Unity's engine (UnityEngine.PlayerPrefs): real: ints and strings by key, kept in the file
 // PlayerPrefs.txt under Application.persistentDataPath, read on first use (again when that folder changes) and written on
 // every change.
 using System;
@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
 
-		// One line a key: type letter (i, f, s), key and value, escaped.
+		// One line a key: type letter (i, s), key and value, escaped.
 		private static Dictionary<string, object> Prefs
 		{
 			get
@@ -32,8 +32,7 @@ namespace UnityEngine
 						if (p.Length != 3)
 							continue;
 						string v = Uri.UnescapeDataString(p[2]);
-						prefs[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture)
-							: p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+						prefs[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
 					}
 				return prefs;
 			}
@@ -52,10 +51,8 @@ namespace UnityEngine
 		}
 
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 
@@ -64,8 +61,8 @@ namespace UnityEngine
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in Prefs)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string value = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+				string type = kv.Value is int ? "i" : "s";
+				string value = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append('\t').Append(Uri.EscapeDataString(kv.Key)).Append('\t').Append(Uri.EscapeDataString(value)).Append('\n');
 			}
 			File.WriteAllText(FilePath, sb.ToString());

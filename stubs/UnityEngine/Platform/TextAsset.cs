@@ -1,4 +1,4 @@
-// Stands in for Unity's engine (UnityEngine.TextAsset): real: the text and bytes of a file under Resources/.
+// Stands in for Unity's engine (UnityEngine.TextAsset): real: the text of a file under Resources/.
 using System.Text;
 
 namespace UnityEngine
@@ -8,6 +8,7 @@ namespace UnityEngine
 		private readonly byte[] _bytes;
 		private string _text;
 
+		// the blank placeholder's (Resources.Blank)
 		public TextAsset() : this("")
 		{
 		}
@@ -15,15 +16,12 @@ namespace UnityEngine
 		public TextAsset(string text)
 		{
 			_text = text ?? "";
-			_bytes = Encoding.UTF8.GetBytes(_text);
 		}
 
 		internal TextAsset(byte[] bytes)
 		{
 			_bytes = bytes;
 		}
-
-		public byte[] bytes { get { return _bytes; } }
 
 		// UTF-8, without a byte order mark.
 		public string text { get { return _text ?? (_text = Encoding.UTF8.GetString(_bytes).TrimStart('\uFEFF')); } }

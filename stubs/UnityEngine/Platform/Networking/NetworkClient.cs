@@ -16,8 +16,6 @@ namespace UnityEngine.Networking
 
 		public NetworkConnection connection { get; private set; }
 
-		public bool isConnected { get { return connection != null && connection.isConnected; } }
-
 		public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
 
 		public void Connect(string serverIp, int serverPort)
@@ -28,8 +26,6 @@ namespace UnityEngine.Networking
 			connecting = pending.ConnectAsync(serverIp, serverPort);
 			active.Add(this);
 		}
-
-		public bool Send(short msgType, MessageBase msg) { return connection != null && connection.Send(msgType, msg); }
 
 		public void Disconnect()
 		{

@@ -18,21 +18,10 @@ namespace UnityEngine.Networking
 		// bytes received and not yet a whole message
 		private readonly List<byte> received = new List<byte>();
 
-		public bool isConnected { get { return socket != null; } }
-
 		// Messages pending, messages buffered, bytes pending, buffered per second: sends leave at once, nothing waits.
 		public void GetStatsOut(out int numMsgs, out int numBufferedMsgs, out int numBytes, out int lastBufferedPerSecond)
 		{
 			numMsgs = numBufferedMsgs = numBytes = lastBufferedPerSecond = 0;
-		}
-
-		public bool Send(short msgType, MessageBase msg)
-		{
-			NetworkWriter writer = new NetworkWriter();
-			writer.StartMessage(msgType);
-			msg.Serialize(writer);
-			writer.FinishMessage();
-			return SendBytes(writer.ToArray(), writer.Position, 0);
 		}
 
 		// Bytes of one or more framed messages.

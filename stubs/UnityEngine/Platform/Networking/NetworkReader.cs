@@ -1,7 +1,6 @@
 // Stands in for Unity's engine (UnityEngine.Networking.NetworkReader, UNET): real: reads what NetworkWriter wrote.
 using System;
 using System.Buffers.Binary;
-using System.Text;
 
 namespace UnityEngine.Networking
 {
@@ -19,15 +18,6 @@ namespace UnityEngine.Networking
 			this.buffer = buffer;
 		}
 
-		public NetworkReader(NetworkWriter writer) : this(writer.ToArray())
-		{
-		}
-
-		public uint Position { get { return (uint)position; } }
-		public int Length { get { return buffer.Length; } }
-
-		public void SeekZero() { position = 0; }
-
 		private ReadOnlySpan<byte> Take(int count)
 		{
 			if (count < 0 || position + count > buffer.Length)
@@ -37,9 +27,7 @@ namespace UnityEngine.Networking
 			return span;
 		}
 
-		public byte ReadByte() { return Take(1)[0]; }
 		public bool ReadBoolean() { return Take(1)[0] != 0; }
-		public short ReadInt16() { return BinaryPrimitives.ReadInt16LittleEndian(Take(2)); }
 		public ushort ReadUInt16() { return BinaryPrimitives.ReadUInt16LittleEndian(Take(2)); }
 		public int ReadInt32() { return BinaryPrimitives.ReadInt32LittleEndian(Take(4)); }
 

@@ -13,7 +13,6 @@ namespace UnityEngine.Networking
 		private static int nextConnectionId = 1;
 		private static TcpListener listener;
 
-		public static bool active { get; private set; }
 		public static int listenPort { get; private set; }
 		public static List<NetworkConnection> connections { get; } = new List<NetworkConnection>();
 
@@ -32,7 +31,6 @@ namespace UnityEngine.Networking
 				listener = null;
 				return false;
 			}
-			active = true;
 			listenPort = ((IPEndPoint)listener.LocalEndpoint).Port;
 			return true;
 		}
@@ -44,7 +42,6 @@ namespace UnityEngine.Networking
 			if (listener != null)
 				listener.Stop();
 			listener = null;
-			active = false;
 		}
 
 		internal static void Poll()

@@ -2,7 +2,6 @@
 // A message is framed by StartMessage/FinishMessage as a ushort body size and a short message type.
 using System;
 using System.Buffers.Binary;
-using System.Text;
 
 namespace UnityEngine.Networking
 {
@@ -10,10 +9,6 @@ namespace UnityEngine.Networking
 	{
 		private byte[] buffer;
 		private int position;
-
-		public NetworkWriter() : this(new byte[64])
-		{
-		}
 
 		public NetworkWriter(byte[] buffer)
 		{
@@ -50,34 +45,9 @@ namespace UnityEngine.Networking
 		}
 
 		public void Write(byte value) { Take(1)[0] = value; }
-		public void Write(sbyte value) { Take(1)[0] = (byte)value; }
 		public void Write(bool value) { Take(1)[0] = (byte)(value ? 1 : 0); }
-		public void Write(char value) { Write((ushort)value); }
 		public void Write(short value) { BinaryPrimitives.WriteInt16LittleEndian(Take(2), value); }
 		public void Write(ushort value) { BinaryPrimitives.WriteUInt16LittleEndian(Take(2), value); }
 		public void Write(int value) { BinaryPrimitives.WriteInt32LittleEndian(Take(4), value); }
-		public void Write(uint value) { BinaryPrimitives.WriteUInt32LittleEndian(Take(4), value); }
-		public void Write(long value) { BinaryPrimitives.WriteInt64LittleEndian(Take(8), value); }
-		public void Write(ulong value) { BinaryPrimitives.WriteUInt64LittleEndian(Take(8), value); }
-		public void Write(float value) { BinaryPrimitives.WriteSingleLittleEndian(Take(4), value); }
-		public void Write(double value) { BinaryPrimitives.WriteDoubleLittleEndian(Take(8), value); }
-
-		// A ushort byte count (0xFFFF for null) and the UTF-8 bytes.
-		public void Write(string value)
-		{
-			if (value == null)
-			{
-				Write((ushort)0xFFFF);
-				return;
-			}
-			byte[] b = Encoding.UTF8.GetBytes(value);
-			Write((ushort)b.Length);
-			Write(b, 0, b.Length);
-		}
-
-		public void Write(byte[] buffer, int count) { Write(buffer, 0, count); }
-		public void Write(byte[] buffer, int offset, int count) { buffer.AsSpan(offset, count).CopyTo(Take(count)); }
-
-		public void Write(MessageBase msg) { msg.Serialize(this); }
 	}
 }
