@@ -124,23 +124,9 @@ namespace UnityEngine
 			}
 			foreach (Component c in components.ToArray())
 			{
-				if (c.destroyed)
+				if (!c.destroyed)
 				{
-					continue;
-				}
-				if (!c.awoken)
-				{
-					c.awoken = true;
-					Host.Send(c, "Awake");
-				}
-				Behaviour b = c as Behaviour;
-				if (b == null)
-				{
-					Host.Send(c, "OnEnable");
-				}
-				else if (b.enabledFlag && !b.running && !b.destroyed && activeInHierarchy)
-				{
-					Host.Enable(b);
+					Wake(c);
 				}
 			}
 			foreach (Transform child in transformComponent.children.ToArray())
@@ -149,6 +135,25 @@ namespace UnityEngine
 				{
 					child.gameObject.Activate();
 				}
+			}
+		}
+
+		// Awake once, then OnEnable, for a component of this object, active in the scene.
+		void Wake(Component c)
+		{
+			if (!c.awoken)
+			{
+				c.awoken = true;
+				Host.Send(c, "Awake");
+			}
+			Behaviour b = c as Behaviour;
+			if (b == null)
+			{
+				Host.Send(c, "OnEnable");
+			}
+			else if (b.enabledFlag && !b.running && !b.destroyed && activeInHierarchy)
+			{
+				Host.Enable(b);
 			}
 		}
 
@@ -195,17 +200,7 @@ namespace UnityEngine
 			Component c = AttachNew(componentType);
 			if (activeInHierarchy)
 			{
-				c.awoken = true;
-				Host.Send(c, "Awake");
-				Behaviour b = c as Behaviour;
-				if (b == null)
-				{
-					Host.Send(c, "OnEnable");
-				}
-				else if (b.enabledFlag && !b.destroyed && activeInHierarchy)
-				{
-					Host.Enable(b);
-				}
+				Wake(c);
 			}
 			return c;
 		}
