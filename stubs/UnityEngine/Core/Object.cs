@@ -267,9 +267,6 @@ namespace UnityEngine
 			{
 				GameObject childCopy = CopyTree(child.gameObject, map);
 				childCopy.transform.SetParentQuiet(ct);
-				childCopy.transform.localPositionValue = child.localPositionValue;
-				childCopy.transform.localRotationValue = child.localRotationValue;
-				childCopy.transform.localScaleValue = child.localScaleValue;
 			}
 			return copy;
 		}
