@@ -246,9 +246,9 @@ namespace UnityEngine
 			copy.activeSelfFlag = source.activeSelfFlag;
 			Transform st = source.transform, ct = copy.transform;
 			map[st] = ct;
-			ct.localPositionValue = st.localPositionValue;
-			ct.localRotationValue = st.localRotationValue;
-			ct.localScaleValue = st.localScaleValue;
+			ct.localPosition = st.localPosition;
+			ct.localRotation = st.localRotation;
+			ct.localScale = st.localScale;
 			foreach (Component c in source.components)
 			{
 				if (c is Transform)

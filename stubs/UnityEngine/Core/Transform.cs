@@ -35,24 +35,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal Vector3 localPositionValue
-		{
-			get { return localPositionField; }
-			set { localPositionField = value; stamp = ++changes; }
-		}
-
-		internal Quaternion localRotationValue
-		{
-			get { return localRotationField; }
-			set { localRotationField = value; stamp = ++changes; }
-		}
-
-		internal Vector3 localScaleValue
-		{
-			get { return localScaleField; }
-			set { localScaleField = value; stamp = ++changes; }
-		}
-
 		internal Transform()
 		{
 		}
@@ -76,7 +58,7 @@ namespace UnityEngine
 				this.position = position;
 				this.rotation = rotation;
 				Vector3 parentScale = parent != null ? parent.lossyScale : Vector3.one;
-				localScaleValue = new Vector3(Divide(scale.x, parentScale.x), Divide(scale.y, parentScale.y), Divide(scale.z, parentScale.z));
+				localScale = new Vector3(Divide(scale.x, parentScale.x), Divide(scale.y, parentScale.y), Divide(scale.z, parentScale.z));
 			}
 			if (!wasActive && gameObject.activeInHierarchy)
 			{
@@ -171,38 +153,38 @@ namespace UnityEngine
 
 		public Vector3 localPosition
 		{
-			get { return localPositionValue; }
-			set { localPositionValue = value; }
+			get { return localPositionField; }
+			set { localPositionField = value; stamp = ++changes; }
 		}
 
 		public Quaternion localRotation
 		{
-			get { return localRotationValue; }
-			set { localRotationValue = value; }
+			get { return localRotationField; }
+			set { localRotationField = value; stamp = ++changes; }
 		}
 
 		public Vector3 localScale
 		{
-			get { return localScaleValue; }
-			set { localScaleValue = value; }
+			get { return localScaleField; }
+			set { localScaleField = value; stamp = ++changes; }
 		}
 
 		public Vector3 localEulerAngles
 		{
-			get { return localRotationValue.eulerAngles; }
-			set { localRotationValue = Quaternion.Euler(value); }
+			get { return localRotation.eulerAngles; }
+			set { localRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 position
 		{
-			get { return parentTransform != null ? parentTransform.TransformPoint(localPositionValue) : localPositionValue; }
-			set { localPositionValue = parentTransform != null ? parentTransform.InverseTransformPoint(value) : value; }
+			get { return parentTransform != null ? parentTransform.TransformPoint(localPosition) : localPosition; }
+			set { localPosition = parentTransform != null ? parentTransform.InverseTransformPoint(value) : value; }
 		}
 
 		public Quaternion rotation
 		{
-			get { return parentTransform != null ? parentTransform.rotation * localRotationValue : localRotationValue; }
-			set { localRotationValue = parentTransform != null ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
+			get { return parentTransform != null ? parentTransform.rotation * localRotation : localRotation; }
+			set { localRotation = parentTransform != null ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
 		}
 
 		public Vector3 eulerAngles
@@ -212,7 +194,7 @@ namespace UnityEngine
 
 		public Vector3 lossyScale
 		{
-			get { return parentTransform != null ? Vector3.Scale(parentTransform.lossyScale, localScaleValue) : localScaleValue; }
+			get { return parentTransform != null ? Vector3.Scale(parentTransform.lossyScale, localScale) : localScale; }
 		}
 
 		public Vector3 right
@@ -236,7 +218,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Matrix4x4 local = Matrix4x4.TRS(localPositionValue, localRotationValue, localScaleValue);
+				Matrix4x4 local = Matrix4x4.TRS(localPosition, localRotation, localScale);
 				return parentTransform != null ? parentTransform.localToWorldMatrix * local : local;
 			}
 		}
@@ -245,15 +227,15 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 position)
 		{
-			Vector3 p = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, position);
+			Vector3 p = localPosition + localRotation * Vector3.Scale(localScale, position);
 			return parentTransform != null ? parentTransform.TransformPoint(p) : p;
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = parentTransform != null ? parentTransform.InverseTransformPoint(position) : position;
-			p = Quaternion.Inverse(localRotationValue) * (p - localPositionValue);
-			return new Vector3(Divide(p.x, localScaleValue.x), Divide(p.y, localScaleValue.y), Divide(p.z, localScaleValue.z));
+			p = Quaternion.Inverse(localRotation) * (p - localPosition);
+			return new Vector3(Divide(p.x, localScale.x), Divide(p.y, localScale.y), Divide(p.z, localScale.z));
 		}
 
 		public Vector3 TransformDirection(Vector3 direction)
@@ -292,7 +274,7 @@ namespace UnityEngine
 		{
 			if (relativeTo == Space.Self)
 			{
-				localRotationValue = localRotationValue * turn;
+				localRotation = localRotation * turn;
 			}
 			else
 			{
