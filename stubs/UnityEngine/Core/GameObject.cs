@@ -397,17 +397,16 @@ namespace UnityEngine
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			GameObject go = new GameObject(type.ToString());
-			string collider = type == PrimitiveType.Cube ? "BoxCollider" : type == PrimitiveType.Sphere ? "SphereCollider" : type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder ? "CapsuleCollider" : "MeshCollider";
-			foreach (string part in new[] { "MeshFilter", "MeshRenderer", collider })
+			go.AddComponent<MeshFilter>();
+			MeshRenderer renderer = go.AddComponent<MeshRenderer>();
+			// a plane or a quad would have a MeshCollider, which this engine has not
+			Type collider = type == PrimitiveType.Cube ? typeof(BoxCollider) : type == PrimitiveType.Sphere ? typeof(SphereCollider) : type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder ? typeof(CapsuleCollider) : null;
+			if (collider != null)
 			{
-				Type t = typeof(GameObject).Assembly.GetType("UnityEngine." + part);
-				if (t != null)
-				{
-					go.AddComponent(t);
-				}
+				go.AddComponent(collider);
 			}
 			// as in Unity, the primitive is drawn with the default material
-			go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Default-Material" };
+			renderer.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Default-Material" };
 			return go;
 		}
 
