@@ -133,7 +133,7 @@ namespace UnityEngine
 					continue;
 				}
 				object value = top.Current;
-				IEnumerator nested = value is AsyncOperation ? null : value as IEnumerator;
+				IEnumerator nested = value as IEnumerator;
 				if (nested != null)
 				{
 					stack.Push(nested);
