@@ -47,28 +47,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Keys.Length; } }
-
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-		// The index of the new key, or -1 when a key already stands at that time.
-		public int AddKey(Keyframe key)
-		{
-			foreach (Keyframe k in m_Keys)
-				if (k.time == key.time)
-					return -1;
-			Keyframe[] all = new Keyframe[m_Keys.Length + 1];
-			m_Keys.CopyTo(all, 0);
-			all[m_Keys.Length] = key;
-			keys = all;
-			return Array.FindIndex(m_Keys, k => k.time == key.time);
-		}
-
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
-		}
-
 		public float Evaluate(float time)
 		{
 			int n = m_Keys.Length;

@@ -12,15 +12,6 @@ namespace UnityEngine
 		public float m02, m12, m22, m32;
 		public float m03, m13, m23, m33;
 
-		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-		{
-			this = default(Matrix4x4);
-			SetColumn(0, column0);
-			SetColumn(1, column1);
-			SetColumn(2, column2);
-			SetColumn(3, column3);
-		}
-
 		public float this[int row, int column]
 		{
 			get { return this[row + column * 4]; }
@@ -32,8 +23,6 @@ namespace UnityEngine
 			get { return Mathf.Element(ref m00, index, 16); }
 			set { Mathf.Element(ref m00, index, 16) = value; }
 		}
-
-		public static Matrix4x4 zero { get { return default(Matrix4x4); } }
 
 		public static Matrix4x4 identity
 		{

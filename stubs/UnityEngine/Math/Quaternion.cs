@@ -17,18 +17,7 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public float this[int index]
-		{
-			get { return Mathf.Element(ref x, index, 4); }
-			set { Mathf.Element(ref x, index, 4) = value; }
-		}
-
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-		public void Set(float newX, float newY, float newZ, float newW)
-		{
-			this = new Quaternion(newX, newY, newZ, newW);
-		}
 
 		public Quaternion normalized
 		{
@@ -37,11 +26,6 @@ namespace UnityEngine
 				float m = Mathf.Sqrt(Dot(this, this));
 				return m < Mathf.Epsilon ? identity : new Quaternion(x / m, y / m, z / m, w / m);
 			}
-		}
-
-		public void Normalize()
-		{
-			this = normalized;
 		}
 
 		public static Quaternion Euler(float x, float y, float z)
@@ -177,11 +161,6 @@ namespace UnityEngine
 			if (Dot(a, b) < 0f)
 				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
 			return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
 		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)

@@ -88,18 +88,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Quaternion rotation { get { return rotationUniform; } }
-
-		public static Quaternion rotationUniform
-		{
-			get
-			{
-				float u = value, a = Range(0f, 2f * Mathf.PI), b = Range(0f, 2f * Mathf.PI);
-				float s = Mathf.Sqrt(1f - u), t = Mathf.Sqrt(u);
-				return new Quaternion(s * Mathf.Sin(a), s * Mathf.Cos(a), t * Mathf.Sin(b), t * Mathf.Cos(b));
-			}
-		}
-
 		public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
 		{
 			return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax, 1f, 1f);

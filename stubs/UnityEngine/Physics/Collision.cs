@@ -40,19 +40,9 @@ namespace UnityEngine
 		public Collider collider { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; }
 
-		public Rigidbody rigidbody
-		{
-			get { return collider.attachedRigidbody; }
-		}
-
 		public GameObject gameObject
 		{
 			get { return collider.gameObject; }
-		}
-
-		public Transform transform
-		{
-			get { return collider.transform; }
 		}
 	}
 }

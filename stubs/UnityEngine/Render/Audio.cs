@@ -14,11 +14,6 @@ namespace UnityEngine.Audio
 			values[name] = value;
 			return true;
 		}
-
-		public bool GetFloat(string name, out float value)
-		{
-			return values.TryGetValue(name, out value);
-		}
 	}
 
 	public partial class AudioMixerGroup : Object
@@ -30,7 +25,7 @@ namespace UnityEngine
 {
 	public enum AudioRolloffMode
 	{
-		Logarithmic, Linear, Custom
+		Logarithmic, Linear
 	}
 
 	public partial class AudioClip : Object
@@ -40,8 +35,6 @@ namespace UnityEngine
 
 	public partial class AudioListener : Behaviour
 	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public partial class AudioSource : Behaviour
@@ -61,37 +54,31 @@ namespace UnityEngine
 		public float maxDistance = 500f;
 		public AudioRolloffMode rolloffMode;
 		public Audio.AudioMixerGroup outputAudioMixerGroup;
-		bool playing, paused;
-		float startedAt, pausedAt;
-
-		float now
-		{
-			get { return paused ? pausedAt : Time.unscaledTime; }
-		}
+		bool playing;
+		float startedAt;
 
 		// Seconds into the clip.
 		public float time
 		{
 			get
 			{
-				if (!playing && !paused)
+				if (!playing)
 					return 0f;
-				float t = (now - startedAt) * Mathf.Abs(pitch);
+				float t = (Time.unscaledTime - startedAt) * Mathf.Abs(pitch);
 				return clip != null && clip.length > 0f && loop ? t % clip.length : t;
 			}
-			set { startedAt = now - value / Mathf.Max(Mathf.Abs(pitch), 0.0001f); }
+			set { startedAt = Time.unscaledTime - value / Mathf.Max(Mathf.Abs(pitch), 0.0001f); }
 		}
 
 		public bool isPlaying
 		{
-			get { return playing && !paused && (loop || clip == null || time < clip.length); }
+			get { return playing && (loop || clip == null || time < clip.length); }
 		}
 
 		public void Play()
 		{
 			startedAt = Time.unscaledTime;
 			playing = true;
-			paused = false;
 		}
 
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
@@ -101,16 +88,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			playing = false;
-			paused = false;
-		}
-
-		public void Pause()
-		{
-			if (isPlaying)
-			{
-				pausedAt = Time.unscaledTime;
-				paused = true;
-			}
 		}
 	}
 }

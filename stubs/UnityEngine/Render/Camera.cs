@@ -7,17 +7,17 @@ namespace UnityEngine
 {
 	public enum CameraClearFlags
 	{
-		Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4
+		Skybox = 1, SolidColor = 2, Depth = 3
 	}
 
 	public enum DepthTextureMode
 	{
-		None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4
+		None = 0
 	}
 
 	public enum TransparencySortMode
 	{
-		Default, Perspective, Orthographic, CustomAxis
+		Default, Perspective, Orthographic
 	}
 
 	public partial class Camera : Behaviour
@@ -29,7 +29,6 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
-		public float depth;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
@@ -61,12 +60,6 @@ namespace UnityEngine
 		{
 			cameras.Remove(this);
 			cameras.Add(this);
-		}
-
-		// The camera being rendered: none, since nothing renders.
-		public static Camera current
-		{
-			get { return null; }
 		}
 
 		public static Camera[] allCameras

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public enum ScaleMode
 	{
-		StretchToFill, ScaleAndCrop, ScaleToFit
+		StretchToFill
 	}
 
 	public sealed class GUILayoutOption
@@ -62,33 +62,19 @@ namespace UnityEngine
 		internal static GUIContent[] Contents(Texture[] images) { return System.Array.ConvertAll(images ?? new Texture[0], Content); }
 
 		public static void Label(Rect position, string text, GUIStyle style = null) { GUIPass.Label(position, Content(text)); }
-		public static void Label(Rect position, GUIContent content, GUIStyle style = null) { GUIPass.Label(position, content); }
-		public static void Label(Rect position, Texture image, GUIStyle style = null) { GUIPass.Label(position, Content(image)); }
 		public static void Box(Rect position, string text, GUIStyle style = null) { GUIPass.Label(position, Content(text)); }
-		public static void Box(Rect position, GUIContent content, GUIStyle style = null) { GUIPass.Label(position, content); }
-		public static void Box(Rect position, Texture image, GUIStyle style = null) { GUIPass.Label(position, Content(image)); }
 		public static bool Button(Rect position, string text, GUIStyle style = null) { return GUIPass.Press(position, Content(text), "button", false); }
 		public static bool Button(Rect position, GUIContent content, GUIStyle style = null) { return GUIPass.Press(position, content, "button", false); }
-		public static bool Button(Rect position, Texture image, GUIStyle style = null) { return GUIPass.Press(position, Content(image), "button", false); }
 		public static bool Toggle(Rect position, bool value, string text, GUIStyle style = null) { return GUIPass.Press(position, Content(text), "toggle", value) != value; }
-		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style = null) { return GUIPass.Press(position, content, "toggle", value) != value; }
 		public static string TextField(Rect position, string text, GUIStyle style = null) { return GUIPass.Field(position, text, 0); }
 		public static string TextField(Rect position, string text, int maxLength, GUIStyle style = null) { return GUIPass.Field(position, text, maxLength); }
-		public static string TextArea(Rect position, string text, GUIStyle style = null) { return GUIPass.Field(position, text, 0); }
-		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
 		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { return value; }
-		public static int Toolbar(Rect position, int selected, string[] texts, GUIStyle style = null) { return GUIPass.Grid(position, selected, Contents(texts), int.MaxValue); }
-		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style = null) { return GUIPass.Grid(position, selected, Contents(texts), xCount); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode = ScaleMode.StretchToFill, bool alphaBlend = true, float imageAspect = 0f) { }
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend = true) { }
 		public static void BeginGroup(Rect position, GUIStyle style = null) { GUIPass.PushOrigin(position.position); }
-		public static void BeginGroup(Rect position, string text, GUIStyle style = null) { GUIPass.PushOrigin(position.position); }
 		public static void EndGroup() { GUIPass.PopOrigin(); }
-		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { GUIPass.PushOrigin(position.position - scrollPosition); return scrollPosition; }
-		public static void EndScrollView() { GUIPass.PopOrigin(); }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, text, false); }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, content.text.Length > 0 ? content.text : content.tooltip, false); }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, "", false); }
 		public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, text, true); }
 		public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style = null) { return GUIPass.Window(id, clientRect, func, content.text, true); }
 		public static void DragWindow() { GUIPass.DragWindow(new Rect(0f, 0f, 10000f, 10000f)); }
@@ -137,55 +123,32 @@ namespace UnityEngine
 
 		public static void Label(string text, params GUILayoutOption[] options) { DoLabel(Content(text), null, options); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { DoLabel(Content(text), style, options); }
-		public static void Label(GUIContent content, params GUILayoutOption[] options) { DoLabel(content, null, options); }
-		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { DoLabel(content, style, options); }
-		public static void Label(Texture image, params GUILayoutOption[] options) { DoLabel(Content(image), null, options); }
-		public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { DoLabel(Content(image), style, options); }
-		public static void Box(string text, params GUILayoutOption[] options) { DoLabel(Content(text), null, options); }
 		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { DoLabel(Content(text), style, options); }
-		public static void Box(GUIContent content, params GUILayoutOption[] options) { DoLabel(content, null, options); }
-		public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { DoLabel(content, style, options); }
 		public static void Box(Texture image, params GUILayoutOption[] options) { DoLabel(Content(image), null, options); }
 		public static void Box(Texture image, GUIStyle style, params GUILayoutOption[] options) { DoLabel(Content(image), style, options); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return DoButton(Content(text), null, options); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return DoButton(Content(text), style, options); }
 		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return DoButton(content, null, options); }
-		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return DoButton(content, style, options); }
 		public static bool Button(Texture image, params GUILayoutOption[] options) { return DoButton(Content(image), null, options); }
 		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) { return DoButton(Content(image), style, options); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return DoToggle(value, Content(text), null, options); }
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return DoToggle(value, Content(text), style, options); }
-		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return DoToggle(value, content, null, options); }
-		public static bool Toggle(bool value, Texture image, params GUILayoutOption[] options) { return DoToggle(value, Content(image), null, options); }
 		public static string TextField(string text, params GUILayoutOption[] options) { return DoField(text, 0, null, options); }
-		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return DoField(text, maxLength, null, options); }
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return DoField(text, 0, style, options); }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return DoField(text, 0, null, options); }
-		public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return DoField(text, 0, style, options); }
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { GUIPass.Place(60f, 12f, options, false); return value; }
-		public static float VerticalSlider(float value, float topValue, float bottomValue, params GUILayoutOption[] options) { GUIPass.Place(12f, 60f, options, false); return value; }
 		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return DoGrid(selected, GUI.Contents(texts), int.MaxValue, null, options); }
-		public static int Toolbar(int selected, string[] texts, GUIStyle style, params GUILayoutOption[] options) { return DoGrid(selected, GUI.Contents(texts), int.MaxValue, style, options); }
-		public static int Toolbar(int selected, GUIContent[] contents, params GUILayoutOption[] options) { return DoGrid(selected, contents, int.MaxValue, null, options); }
 		public static int Toolbar(int selected, Texture[] images, params GUILayoutOption[] options) { return DoGrid(selected, GUI.Contents(images), int.MaxValue, null, options); }
 		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return DoGrid(selected, GUI.Contents(texts), xCount, null, options); }
-		public static int SelectionGrid(int selected, string[] texts, int xCount, GUIStyle style, params GUILayoutOption[] options) { return DoGrid(selected, GUI.Contents(texts), xCount, style, options); }
-		public static int SelectionGrid(int selected, GUIContent[] contents, int xCount, params GUILayoutOption[] options) { return DoGrid(selected, contents, xCount, null, options); }
 		public static int SelectionGrid(int selected, Texture[] images, int xCount, params GUILayoutOption[] options) { return DoGrid(selected, GUI.Contents(images), xCount, null, options); }
 		public static void Space(float pixels) { GUIPass.Space(pixels); }
 		public static void FlexibleSpace() { }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { GUIPass.BeginGroup(true, options); }
 		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { GUIPass.BeginGroup(true, options); }
-		public static void BeginHorizontal(string text, GUIStyle style, params GUILayoutOption[] options) { GUIPass.BeginGroup(true, options); }
 		public static void EndHorizontal() { GUIPass.EndGroup(); }
 		public static void BeginVertical(params GUILayoutOption[] options) { GUIPass.BeginGroup(false, options); }
 		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { GUIPass.BeginGroup(false, options); }
-		public static void BeginVertical(string text, GUIStyle style, params GUILayoutOption[] options) { GUIPass.BeginGroup(false, options); }
 		public static void EndVertical() { GUIPass.EndGroup(); }
 		public static void BeginArea(Rect screenRect) { GUIPass.BeginArea(screenRect); }
-		public static void BeginArea(Rect screenRect, string text) { GUIPass.BeginArea(screenRect); }
-		public static void BeginArea(Rect screenRect, GUIStyle style) { GUIPass.BeginArea(screenRect); }
-		public static void BeginArea(Rect screenRect, string text, GUIStyle style) { GUIPass.BeginArea(screenRect); }
 		public static void EndArea() { GUIPass.EndArea(); }
 
 		// A scroll view shows all it holds: its height follows its content.
@@ -196,19 +159,13 @@ namespace UnityEngine
 		}
 
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return BeginScroll(scrollPosition, options); }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) { return BeginScroll(scrollPosition, options); }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { return BeginScroll(scrollPosition, options); }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options) { return BeginScroll(scrollPosition, options); }
 		public static void EndScrollView() { GUIPass.EndGroup(); }
 	}
 
 	public static partial class GUILayoutUtility
 	{
 		public static Rect GetLastRect() { return GUIPass.LastRect; }
-		public static Rect GetRect(float width, float height, params GUILayoutOption[] options) { return GUIPass.Place(width, height, options, false); }
-		public static Rect GetRect(float width, float height, GUIStyle style, params GUILayoutOption[] options) { return GUIPass.Place(width, height, options, false); }
 		public static Rect GetRect(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { Vector2 size = style.CalcSize(content); return GUIPass.Place(size.x, Mathf.Max(size.y, 18f), options, true); }
-		public static Rect GetRect(float minWidth, float maxWidth, float minHeight, float maxHeight, params GUILayoutOption[] options) { return GUIPass.Place(minWidth, minHeight, options, true); }
 	}
 
 	public static partial class GUIUtility

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public partial class GUIContent
 	{
-		public static GUIContent none = new GUIContent("");
 		public string text = "";
 		public Texture image;
 		public string tooltip = "";
@@ -32,19 +31,11 @@ namespace UnityEngine
 		{
 		}
 
-		public GUIContent(string text, Texture image) : this(text, image, "")
-		{
-		}
-
 		public GUIContent(string text, Texture image, string tooltip)
 		{
 			this.text = text;
 			this.image = image;
 			this.tooltip = tooltip;
-		}
-
-		public GUIContent(GUIContent src) : this(src.text, src.image, src.tooltip)
-		{
 		}
 	}
 
@@ -56,7 +47,6 @@ namespace UnityEngine
 
 	public partial class GUIStyle
 	{
-		public static GUIStyle none = new GUIStyle();
 		public string name = "";
 		public GUIStyleState normal = new GUIStyleState();
 		public GUIStyleState hover = new GUIStyleState();
@@ -128,7 +118,6 @@ namespace UnityEngine
 
 	public partial class GUISkin : Object
 	{
-		public Font font;
 		public GUIStyle box = new GUIStyle { name = "box" };
 		public GUIStyle label = new GUIStyle { name = "label" };
 		public GUIStyle textField = new GUIStyle { name = "textfield" };

@@ -9,7 +9,7 @@ namespace UnityEngine
 
 	public enum TextAnchor
 	{
-		UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+		UpperLeft, UpperCenter, UpperRight, MiddleLeft
 	}
 
 	public partial class Light : Behaviour
@@ -17,33 +17,21 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public float intensity = 1f;
 		public float range = 10f;
-		public int cullingMask = -1;
 	}
 
 	public partial class Projector : Behaviour
 	{
 		public Material material;
-		public float nearClipPlane = 0.1f;
-		public float farClipPlane = 100f;
-		public float fieldOfView = 60f;
-		public float aspectRatio = 1f;
-		public bool orthographic;
 		public float orthographicSize = 10f;
 	}
 
 	public partial class Font : Object
 	{
-		public Material material;
-		public int fontSize;
 	}
 
 	public partial class TextMesh : Component
 	{
 		public string text = "";
-		public Font font;
-		public int fontSize;
-		public TextAnchor anchor;
-		public Color color = Color.white;
 	}
 
 	public static partial class RenderSettings
@@ -84,10 +72,6 @@ namespace UnityEngine
 		}
 
 		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera = null, int submeshIndex = 0)
-		{
-		}
-
-		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer)
 		{
 		}
 	}

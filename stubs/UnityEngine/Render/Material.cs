@@ -7,7 +7,6 @@ namespace UnityEngine
 	public partial class Shader : Object
 	{
 		static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-		static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
 
 		// Every shader is found: its name is all the stand-in keeps of it.
 		public static Shader Find(string name)
@@ -64,23 +63,17 @@ namespace UnityEngine
 		}
 
 		public bool HasProperty(string name) { return props.ContainsKey(Shader.PropertyToID(name)); }
-		public bool HasProperty(int id) { return props.ContainsKey(id); }
 
 		public void SetColor(string name, Color value) { props[Shader.PropertyToID(name)] = value; }
-		public void SetColor(int id, Color value) { props[id] = value; }
 		public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
 		public Color GetColor(int id) { return props.ContainsKey(id) ? Shader.Get<Color>(props, id) : Color.white; }
 
 		public void SetFloat(string name, float value) { props[Shader.PropertyToID(name)] = value; }
-		public void SetFloat(int id, float value) { props[id] = value; }
 		public float GetFloat(string name) { return Shader.Get<float>(props, Shader.PropertyToID(name)); }
-		public float GetFloat(int id) { return Shader.Get<float>(props, id); }
 
 		public void SetVector(string name, Vector4 value) { props[Shader.PropertyToID(name)] = value; }
-		public void SetVector(int id, Vector4 value) { props[id] = value; }
 
 		public void SetTexture(string name, Texture value) { props[Shader.PropertyToID(name)] = value; }
-		public void SetTexture(int id, Texture value) { props[id] = value; }
 		public Texture GetTexture(string name) { return Shader.Get<Texture>(props, Shader.PropertyToID(name)); }
 
 		public void SetTextureOffset(string name, Vector2 value) { props[Shader.PropertyToID(name + "_ST.offset")] = value; }

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum MeshTopology
 	{
-		Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5
+		Triangles = 0, Quads = 2, Lines = 3
 	}
 
 	public struct CombineInstance
@@ -37,11 +37,6 @@ namespace UnityEngine
 				verts = (Vector3[])value.Clone();
 				RecalculateBounds();
 			}
-		}
-
-		public int vertexCount
-		{
-			get { return verts.Length; }
 		}
 
 		public int[] triangles
@@ -103,11 +98,6 @@ namespace UnityEngine
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			SetIndices(triangles, MeshTopology.Triangles, submesh);
-		}
-
-		public void SetTriangles(List<int> triangles, int submesh)
-		{
-			SetTriangles(triangles.ToArray(), submesh);
 		}
 
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh)

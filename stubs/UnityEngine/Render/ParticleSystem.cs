@@ -29,7 +29,6 @@ namespace UnityEngine
 				this.ps = ps;
 			}
 
-			public bool enabled { get { return ps.emissionEnabled; } set { ps.emissionEnabled = value; } }
 			public MinMaxCurve rate { get { return ps.emissionRate; } set { ps.emissionRate = value.constant; } }
 		}
 
@@ -38,8 +37,6 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public float startLifetime = 5f;
 		public float emissionRate = 10f;
-		public bool emissionEnabled = true;
-		int count;
 		bool started, paused, playing;
 		float startedAt, pausedAt;
 
@@ -109,11 +106,6 @@ namespace UnityEngine
 			wake();
 			playing = false;
 			paused = false;
-		}
-
-		public void Clear(bool withChildren = true)
-		{
-			count = 0;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace UnityEngine.Rendering
 {
 	public enum ShadowCastingMode
 	{
-		Off, On, TwoSided, ShadowsOnly
+		Off, On
 	}
 }
 
@@ -17,11 +17,6 @@ namespace UnityEngine
 		public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
 		public bool receiveShadows = true;
 		Material[] shared = new Material[0];
-
-		public bool isVisible
-		{
-			get { return enabled && gameObject.activeInHierarchy; }
-		}
 
 		public Material sharedMaterial
 		{

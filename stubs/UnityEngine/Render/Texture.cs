@@ -4,17 +4,17 @@ namespace UnityEngine
 {
 	public enum FilterMode
 	{
-		Point, Bilinear, Trilinear
+		Point, Bilinear
 	}
 
 	public enum TextureWrapMode
 	{
-		Repeat, Clamp, Mirror, MirrorOnce
+		Repeat
 	}
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14
+		RGBA32 = 4
 	}
 
 	public partial class Texture : Object
@@ -49,10 +49,6 @@ namespace UnityEngine
 		}
 
 		public void Apply()
-		{
-		}
-
-		public void Apply(bool updateMipmaps)
 		{
 		}
 
@@ -120,7 +116,6 @@ namespace UnityEngine
 	public partial class RenderTexture : Texture
 	{
 		public int depth;
-		public static RenderTexture active;
 
 		public RenderTexture(int width, int height, int depth)
 		{
@@ -133,14 +128,6 @@ namespace UnityEngine
 	public partial class Sprite : Object
 	{
 		public Texture2D texture;
-		public Rect rect;
 		public Rect textureRect;
-		public Vector2 pivot;
-		public float pixelsPerUnit = 100f;
-
-		public Bounds bounds
-		{
-			get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); }
-		}
 	}
 }
