@@ -15,14 +15,15 @@ namespace UnityEngine
 
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
-		// The enabled colliders of active objects on the mask's layers, triggers unless the query ignores them.
+		// The enabled colliders of active objects (FindObjectsOfType finds only those) on the mask's layers, triggers
+		// unless the query ignores them.
 		static List<Collider> Live(int layerMask, QueryTriggerInteraction triggers)
 		{
 			List<Collider> live = new List<Collider>();
 			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
 			{
 				Collider c = (Collider)o;
-				if (c.enabled && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0
+				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0
 					&& !(c.isTrigger && triggers == QueryTriggerInteraction.Ignore))
 				{
 					live.Add(c);

@@ -37,11 +37,8 @@ namespace UnityEngine
 			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody)))
 			{
 				Rigidbody body = (Rigidbody)o;
-				if (body.gameObject.activeInHierarchy)
-				{
-					body.Integrate(dt);
-					bodies.Add(body);
-				}
+				body.Integrate(dt);
+				bodies.Add(body);
 			}
 
 			List<Collider> live = Live(AllLayers, QueryTriggerInteraction.Collide);
