@@ -15,14 +15,15 @@ namespace UnityEngine
 
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
-		// The enabled colliders of active objects on the mask's layers, triggers unless the query ignores them.
+		// The enabled colliders of active objects (FindObjectsOfType finds only those) on the mask's layers, triggers
+		// unless the query ignores them.
 		static List<Collider> Live(int layerMask, QueryTriggerInteraction triggers)
 		{
 			List<Collider> live = new List<Collider>();
 			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
 			{
 				Collider c = (Collider)o;
-				if (c.enabled && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0
+				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0
 					&& !(c.isTrigger && triggers == QueryTriggerInteraction.Ignore))
 				{
 					live.Add(c);
@@ -76,19 +77,9 @@ namespace UnityEngine
 			return n;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return Raycast(origin, direction, out RaycastHit hit, maxDistance, layerMask, queryTriggerInteraction);
-		}
-
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			return Nearest(Cast(origin, 0, direction, maxDistance, layerMask, queryTriggerInteraction), out hitInfo);
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return Raycast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -122,11 +113,6 @@ namespace UnityEngine
 				}
 			}
 			return found;
-		}
-
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return Overlap(Shape.Capsule(position, position, radius), layerMask, queryTriggerInteraction).ToArray();
 		}
 
 		public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
