@@ -97,6 +97,8 @@ namespace GameHost
 			StringBuilder text = new StringBuilder();
 			List<GUIControl> windows = GUIPass.shown.FindAll(c => c.kind == "window");
 			windows.Insert(0, new GUIControl { window = GUIPass.NoWindow });
+			List<GUIControl> inReadingOrder = new List<GUIControl>(GUIPass.shown);
+			inReadingOrder.Sort((a, b) => a.rect.y != b.rect.y ? a.rect.y.CompareTo(b.rect.y) : a.rect.x.CompareTo(b.rect.x));
 			foreach (GUIControl w in windows)
 			{
 				if (w.kind == "window")
@@ -104,8 +106,6 @@ namespace GameHost
 					text.Append("-- ").Append(w.text.Trim().Length > 0 ? w.text.Trim() : "window").Append('\n');
 				}
 				GUIControl last = null;
-				List<GUIControl> inReadingOrder = new List<GUIControl>(GUIPass.shown);
-				inReadingOrder.Sort((a, b) => a.rect.y != b.rect.y ? a.rect.y.CompareTo(b.rect.y) : a.rect.x.CompareTo(b.rect.x));
 				foreach (GUIControl c in inReadingOrder)
 				{
 					string label = c.text.Trim().Replace("\n", " ");
