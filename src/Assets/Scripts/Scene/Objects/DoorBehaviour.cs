@@ -15,7 +15,6 @@ public class DoorBehaviour : MonoBehaviour
     public Animator animator;
     public Collider blockingCollider;
 
-    private bool isMain;
     private bool isOpen;
     private bool locked;
 
@@ -29,10 +28,9 @@ public class DoorBehaviour : MonoBehaviour
         setBlocking(true);
     }
 
-    // The door lies on the main course of the level
+    // The door lies on the main course of the level: nothing of the door itself depends on it
     public void setMain()
     {
-        isMain = true;
     }
 
     public bool getIsOpen()
