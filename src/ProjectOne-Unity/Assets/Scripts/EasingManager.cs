@@ -8,20 +8,7 @@ public class EasingManager : MonoBehaviour {
 	protected static EasingManager _self;
 	public static EasingManager Self
 	{
-		get
-		{
-			if(_self == null)
-			{
-				_self = FindObjectOfType(typeof(EasingManager)) as EasingManager;
-			}
-			if(_self == null)
-			{
-				GameObject go = new GameObject("EasingManager");
-				DontDestroyOnLoad(go);
-				_self = go.AddComponent<EasingManager>();
-			}
-			return _self;
-		}
+		get { return UtilityMethods.findOrCreate(ref _self); }
 	}
 
 	// The named curves of EasingType.CustomAnimationCurve easings and of the game's flashes and jumps.
