@@ -19,14 +19,12 @@ public class EvilWRandom<T>
 	private float cutoffMin = float.NegativeInfinity;
 	private float cutoffMax = float.PositiveInfinity;
 
-	// delayUpdate: more elements follow; the table is rebuilt when the last one comes (or at the next draw)
+	// delayUpdate (more elements follow) changes nothing: the table is rebuilt at the next draw either way
 	public void addElement(T element, float weight, bool delayUpdate = false)
 	{
 		elements.Add(element);
 		weights.Add(weight);
 		dirty = true;
-		if (!delayUpdate)
-			updateTable();
 	}
 
 	public void removeElement(T element)
@@ -54,7 +52,6 @@ public class EvilWRandom<T>
 			string[] pair = entry.Split(':');
 			addElement(parse(pair[0].Trim()), float.Parse(pair[1].Trim(), CultureInfo.InvariantCulture), true);
 		}
-		updateTable();
 	}
 
 	// A weighted random element within the cutoff; default(T) when there is none.
