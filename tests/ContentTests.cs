@@ -4,27 +4,12 @@ using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The game's content: the startup scripts reach the game through Lua, and the way from the play menu to a level
 // (character selection, world map, Arena level choice) runs on the prefabs and catalog keys of Resources/.
 public class ContentTests
 {
-	static string[] Labels()
-	{
-		return GameHost.Screen.VisibleLabels().Select(l => l.text.Trim()).ToArray();
-	}
-
-	static void Run(string command, int frames = 0)
-	{
-		Commands.Run(command, TextWriter.Null);
-		Host.RunFrames(frames);
-	}
-
-	static string Text(string key)
-	{
-		return CatalogManager.Self[key];
-	}
-
 	// A new world whose errors are kept.
 	static StringWriter Restart()
 	{
@@ -32,26 +17,6 @@ public class ContentTests
 		System.Console.SetError(log);
 		TestBoot.Reset(TestBoot.NewDataFolder("content"));
 		return log;
-	}
-
-	// The boot, a profile in slot 1 (its difficulty choice is the profile screens' job), then PLAY, 1: the play menu.
-	static StringWriter ToPlayMenu()
-	{
-		StringWriter log = Restart();
-		Boot.Start(false);
-		Host.RunFrames(10);
-		Run("press Return", 300);
-		TorletraProfileSavegame.load("1");
-		Run("click PLAY", 60);
-		Run("click 1", 60);
-		Assert.Equal("PlayMenu", GameHost.Screen.StateName());
-		return log;
-	}
-
-	static void NoException(StringWriter log)
-	{
-		System.Console.SetError(new StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
-		Assert.True(!log.ToString().Contains("Exception:"), log.ToString());
 	}
 
 	// The keyboard player joins with Confirm, moves to the next character, picks it; the countdown ends on the map.
@@ -68,7 +33,7 @@ public class ContentTests
 	[Fact]
 	public void ChallengeOpensTheCharacterSelectionWhereAPlayerJoinsChangesAndPicks()
 	{
-		StringWriter log = ToPlayMenu();
+		StringWriter log = ToPlayMenu("content");
 		Run("click CHALLENGE", 60);
 		Assert.Equal("SelectCharacter", GameHost.Screen.StateName());
 		Assert.Equal(4, Labels().Count(l => l == Text("PRESS_TO_JOIN")));
@@ -93,7 +58,7 @@ public class ContentTests
 	[Fact]
 	public void TheWorldMapShowsTheChallengeNodeGoesBackToTheTeamAndEntersTheLevel()
 	{
-		StringWriter log = ToPlayMenu();
+		StringWriter log = ToPlayMenu("content");
 		Run("click CHALLENGE", 60);
 		JoinAndPick(0);
 		Assert.Equal("WorldMap", GameHost.Screen.StateName());
@@ -116,7 +81,7 @@ public class ContentTests
 	[Fact]
 	public void ArenaListsItsLevelAndStartsWithTwoPlayersOnly()
 	{
-		StringWriter log = ToPlayMenu();
+		StringWriter log = ToPlayMenu("content");
 		Run("click ARENA", 60);
 		Assert.Equal("SelectLevel", GameHost.Screen.StateName());
 		Assert.Equal(new[] { Text("LVL_AR_PLAYGROUND_Description"), Text("LVL_AR_PLAYGROUND").ToUpper() }, Labels());
@@ -144,7 +109,7 @@ public class ContentTests
 	[Fact]
 	public void APerkAndAStatGivenFromLuaShowOnTheUnitAndItsRulesRun()
 	{
-		StringWriter log = ToPlayMenu();
+		StringWriter log = ToPlayMenu("content");
 		GameUnit coso = GameUnitFactory.getEmptyGameUnit("Coso");
 		Assert.Equal(35, coso["StatsTier0"]["skillPower"].asInt);
 

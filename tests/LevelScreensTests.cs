@@ -67,12 +67,7 @@ public class LevelScreensTests
 	// then the Game state with the gameplay made by the constructor given, on the level given.
 	static T InLevel<T>(Func<T> gameplay, string level, params string[] characters) where T : BelsalorGameplay
 	{
-		log = new StringWriter();
-		System.Console.SetError(log);
-		TestBoot.Start(TestBoot.NewDataFolder("screens"));
-		Host.RunFrames(10);
-		Run("press Return", 300);
-		TorletraProfileSavegame.load("1");
+		log = BootWithProfile("screens");
 		for (int i = 0; i < characters.Length; i++)
 		{
 			Rewired.Controller device = i == 0 ? (Rewired.Controller)Rewired.ReInput.controllers.Keyboard : Rewired.ReInput.controllers.AttachJoystick();
@@ -87,17 +82,6 @@ public class LevelScreensTests
 		EvilGameManager.Self.gameStates.changeToState("Game");
 		Host.RunFrames(10);
 		return made;
-	}
-
-	static PlayerController Player(int number = 0)
-	{
-		return GamePlayManager.Self.activeGamePlayers[number].playerController;
-	}
-
-	static void NoException()
-	{
-		System.Console.SetError(new StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
-		Assert.True(!log.ToString().Contains("Exception:"), log.ToString());
 	}
 
 	// Esc pauses the level (its timer stops) and opens the in-game menu; Esc again resumes. QUIT asks first; NO keeps
@@ -127,7 +111,7 @@ public class LevelScreensTests
 		Run("click " + Text("MENU_YES"), 120);
 		Assert.Equal("WorldMap", GameHost.Screen.StateName());
 		Assert.False(GamePlayManager.gamePaused);
-		NoException();
+		NoException(log);
 	}
 
 	// With no lives left, the last player down ends the challenge (the console's lose: no lives, every player down):
@@ -155,7 +139,7 @@ public class LevelScreensTests
 		Host.RunFrames(150);
 		Run("click " + Text("CHALLENGE_WORLDMAP"), 120);
 		Assert.Equal("WorldMap", GameHost.Screen.StateName());
-		NoException();
+		NoException(log);
 	}
 
 	// What ArenaGameplay.onInitGame sets beside the hud: the scores and the places of the players.
@@ -196,7 +180,7 @@ public class LevelScreensTests
 		Host.RunFrames(60);
 		Run("click " + Text("ARENA_MAIN_MENU"), 60);
 		Assert.Equal("MainMenu", GameHost.Screen.StateName());
-		NoException();
+		NoException(log);
 	}
 
 	// A sign whose logic says two lines to the leading player: the dialog box types the first in, Skip shows it whole,
@@ -237,7 +221,7 @@ public class LevelScreensTests
 		Assert.Null(GameDialog.currentDialog);
 		Assert.Empty(Labels());
 		Assert.True(after.active);
-		NoException();
+		NoException(log);
 	}
 
 	// An interface opens on its key (the game paused, the hud's place taken) and closes on it again.
@@ -270,7 +254,7 @@ public class LevelScreensTests
 			Assert.Contains(Minimap.Self.GetComponentsInChildren<MeshRenderer>(), r => r.gameObject.layer == GameOptions.minimapLayer && r.material.mainTexture != null);
 		});
 		OpensAndCloses("J", () => JournalInterface.self, () => Assert.Equal(new[] { Text("JOURNAL_TITLE"), Text("JOURNAL_EMPTY") }, Labels()));
-		NoException();
+		NoException(log);
 	}
 
 	// B: the belief trees the profile knows (a new one: the first). A click on a leaf spends a point on it and shows
@@ -297,7 +281,7 @@ public class LevelScreensTests
 		Assert.Equal(life + 5, Player().connector["StatsTier0"]["maxHP"].asInt);
 		Assert.Equal(points - 1, TorletraProfileSavegame.getUnspentDogPoints());
 		Assert.Equal(BeliefTreeLeaf.LeafState.Acquired, TorletraProfileSavegame.getSavedBeliefTrees()[0].leaves[0].state);
-		NoException();
+		NoException(log);
 	}
 
 	// I: the inventory. An item picked up waits in the shared backpack; the inspector names the item under the
@@ -333,6 +317,6 @@ public class LevelScreensTests
 			Assert.Contains(" " + Text("maxHP") + " ", GameHost.Screen.VisibleLabels().Select(l => l.text));
 			Assert.Contains("110", Labels());
 		});
-		NoException();
+		NoException(log);
 	}
 }

@@ -11,23 +11,10 @@ public class LevelTests
 {
 	static StringWriter log;
 
-	static PlayerController Player(int number = 0)
-	{
-		return GamePlayManager.Self.activeGamePlayers[number].playerController;
-	}
-
-	static void NoException()
-	{
-		System.Console.SetError(new StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
-		Assert.True(!log.ToString().Contains("Exception:"), log.ToString());
-	}
-
 	// The boot, a profile in slot 1, PLAY, 1, then the mode's button.
 	static void ToPlayMode(string mode)
 	{
-		log = BootWithProfile("level");
-		Run("click PLAY", 60);
-		Run("click 1", 60);
+		log = ToPlayMenu("level");
 		Run("click " + mode, 60);
 	}
 
@@ -75,7 +62,7 @@ public class LevelTests
 		Assert.Equal(new[] { Text("HUD_LIFE"), "100/100", Text("HUD_MANA"), "100/100" }, Labels().Take(4));
 		Assert.Contains(Text("HUD_LIVES"), Labels());
 		Assert.DoesNotContain("Items/Equipment not present in pooler", log.ToString());
-		NoException();
+		NoException(log);
 	}
 
 	// D walks the player right until the closed door stops it; standing on the room's plate opens the door, and D
@@ -102,7 +89,7 @@ public class LevelTests
 		Run("release D");
 		Assert.True(player.transform.position.x > door.transform.position.x + 0.5f);
 		Assert.Equal(0, player.transform.position.y, 2);
-		NoException();
+		NoException(log);
 	}
 
 	// A pawn near the player notices it and bites: the life on the hud drops and the damage flies over the player.
@@ -138,7 +125,7 @@ public class LevelTests
 		Assert.True(PlayerController.globalSalami >= value);
 		Assert.Equal(PlayerController.globalSalami, TorletraProfileSavegame.getProfileSalami());
 		Assert.Equal(PlayerController.globalSalami.ToString(), Labels()[Labels().ToList().IndexOf(Text("HUD_COINS")) + 1]);
-		NoException();
+		NoException(log);
 	}
 
 	// F picks up a stunned pawn, Mouse1 throws it away; picked again, G puts it down, and F held eats it. Space
@@ -178,7 +165,7 @@ public class LevelTests
 		Assert.Contains(player.manaPoints + "/100", Labels());
 		Run("press Q", 30);
 		Run("press E", 30);
-		NoException();
+		NoException(log);
 	}
 
 	// A dead player comes back beside where the leader was, for a life; with no life left the level ends on the
@@ -204,7 +191,7 @@ public class LevelTests
 		Assert.Contains(Text("CHALLENGE_RETRY"), Labels());
 		Run("click " + Text("CHALLENGE_WORLDMAP"), 300);
 		Assert.Equal("WorldMap", GameHost.Screen.StateName());
-		NoException();
+		NoException(log);
 	}
 
 	// Walking into the exit ends the level (its logic's LEBChallengeComplete): the volcano's second level is generated,
@@ -223,7 +210,7 @@ public class LevelTests
 		Run("frames 400");
 		Assert.Equal("WorldMap", GameHost.Screen.StateName());
 		Assert.True(TorletraProfileSavegame.getLevelUnlocked("CH_VOLCANO"));
-		NoException();
+		NoException(log);
 	}
 
 	// A kill gives the pawn's experience, shown on the hud; past the level's points the team levels up, on the hud and
@@ -243,7 +230,7 @@ public class LevelTests
 		Assert.Contains("10/200", Labels());
 		TorletraProfileSavegame.saveAll();
 		Assert.Equal(2, TorletraProfileSavegame.deserialize("1").experienceLevel);
-		NoException();
+		NoException(log);
 	}
 
 	// Two players (the keyboard and a gamepad) in the Arena: the two minutes run on the hud, a player killed by the
@@ -269,6 +256,6 @@ public class LevelTests
 		Run("frames 7200");
 		Assert.Contains(Text("ARENA_REMATCH"), Labels());
 		Assert.Contains(Labels(), l => l.StartsWith("Coso"));
-		NoException();
+		NoException(log);
 	}
 }

@@ -17,11 +17,6 @@ public class OptionsTests
 		Run("press Return", "frames 300");
 	}
 
-	static string NewDataFolder()
-	{
-		return Directory.CreateTempSubdirectory("scm-options").FullName;
-	}
-
 	static void Run(params string[] commands)
 	{
 		foreach (string command in commands)
@@ -47,7 +42,7 @@ public class OptionsTests
 	[Fact]
 	public void TheLanguageButtonRedrawsTheMenuInItalianAndTheChoiceOutlivesARestart()
 	{
-		string data = NewDataFolder();
+		string data = TestBoot.NewDataFolder("options");
 		Open(data, "OPTIONS");
 		Assert.Equal("Options", GameHost.Screen.StateName());
 		Assert.Equal(new[] { "CONTROLS", "VIDEO", "AUDIO", "English", "LANGUAGE", "BACK" }, Labels());
@@ -86,7 +81,7 @@ public class OptionsTests
 	[Fact]
 	public void AKeyRebindsAnActionSwapsOnAClashIsSavedAndResets()
 	{
-		string data = NewDataFolder();
+		string data = TestBoot.NewDataFolder("options");
 		Open(data, "OPTIONS", "CONTROLS", "KEYBOARD");
 		string[] keys = { "W", "MOVE UP", "S", "MOVE DOWN", "D", "MOVE RIGHT", "A", "MOVE LEFT", "Space", "SPECIAL ABILITY", "I", "INVENTORY",
 			"M", "MAP", "B", "BELIEFS", "J", "JOURNAL", "P", "PANIC", "Q", "PREVIOUS ITEM", "E", "NEXT ITEM" };
@@ -120,7 +115,7 @@ public class OptionsTests
 		// as a new process starts: the window it opens, the best quality
 		UnityEngine.Screen.SetResolution(1280, 720, false);
 		QualitySettings.SetQualityLevel(5);
-		string data = NewDataFolder();
+		string data = TestBoot.NewDataFolder("options");
 		Open(data, "OPTIONS", "VIDEO");
 		Run("click Fantastic", "click 1280x720", "click WINDOW", "click APPLY");
 		Assert.Equal(new[] { "Fastest", "QUALITY", "1920x1080", "RESOLUTION", "FULLSCREEN", "SCREEN MODE", "APPLY", "BACK", "Keep these video settings?", "10", "KEEP", "REVERT" }, Labels());
@@ -150,7 +145,7 @@ public class OptionsTests
 	[Fact]
 	public void TheArrowsChangeTheVolumesTheMutesToggleAndTheNextBootAppliesThem()
 	{
-		string data = NewDataFolder();
+		string data = TestBoot.NewDataFolder("options");
 		Open(data, "OPTIONS", "AUDIO");
 		Assert.Equal(new[] { "MASTER VOLUME 100", "MUSIC 100", "EFFECTS 100", "MUTE MUSIC OFF", "MUTE EFFECTS OFF", "BACK" }, Labels());
 

@@ -3,6 +3,7 @@ using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The profiles (LoadMenu, TorletraProfileSavegame) and the play menu, driven as the host drives them.
 public class ProfileTests
@@ -17,12 +18,6 @@ public class ProfileTests
 		Run("click PLAY", 120);
 		Assert.Equal("LoadMenu", GameHost.Screen.StateName());
 		return saves;
-	}
-
-	static void Run(string command, int frames)
-	{
-		Commands.Run(command, TextWriter.Null);
-		Host.RunFrames(frames);
 	}
 
 	static string[] Labels()

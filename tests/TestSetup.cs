@@ -56,7 +56,8 @@ public static class TestBoot
 	}
 }
 
-// What the tests that play do as the host does: a command, then frames; the labels a player reads; a catalog text.
+// What the tests that play do as the host does: a command, then frames; the labels a player reads; a catalog text;
+// the player's character; no exception logged.
 public static class Play
 {
 	public static void Run(string command, int frames = 0)
@@ -85,5 +86,27 @@ public static class Play
 		Run("press Return", 300);
 		TorletraProfileSavegame.load("1");
 		return log;
+	}
+
+	// BootWithProfile, then PLAY, 1: the play menu.
+	public static System.IO.StringWriter ToPlayMenu(string name)
+	{
+		System.IO.StringWriter log = BootWithProfile(name);
+		Run("click PLAY", 60);
+		Run("click 1", 60);
+		Xunit.Assert.Equal("PlayMenu", GameHost.Screen.StateName());
+		return log;
+	}
+
+	public static PlayerController Player(int number = 0)
+	{
+		return GamePlayManager.Self.activeGamePlayers[number].playerController;
+	}
+
+	// The errors go to the standard error again; none of those logged was an exception.
+	public static void NoException(System.IO.StringWriter log)
+	{
+		System.Console.SetError(new System.IO.StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
+		Xunit.Assert.True(!log.ToString().Contains("Exception:"), log.ToString());
 	}
 }
