@@ -9,14 +9,6 @@ using Xunit;
 // The options screens as a player reaches them from the main menu, each from a fresh data folder.
 public class OptionsTests
 {
-	// Boots the start with the data folder, past the intro to the main menu (a restart when the folder was used).
-	static void BootToMainMenu(string data)
-	{
-		TestBoot.Start(data);
-		Host.RunFrames(10);
-		Run("press Return", "frames 300");
-	}
-
 	static void Run(params string[] commands)
 	{
 		foreach (string command in commands)
@@ -32,7 +24,7 @@ public class OptionsTests
 
 	static void Open(string data, params string[] buttons)
 	{
-		BootToMainMenu(data);
+		TestBoot.ToMainMenu(data);
 		foreach (string button in buttons)
 		{
 			Run("click " + button, "frames 120");
@@ -53,7 +45,7 @@ public class OptionsTests
 
 		Run("click INDIETRO", "frames 120");
 		Assert.Equal("MainMenu", GameHost.Screen.StateName());
-		BootToMainMenu(data);
+		TestBoot.ToMainMenu(data);
 		Assert.Equal(new[] { "GIOCA", "OPZIONI", "RICONOSCIMENTI", "ESCI" }, Labels());
 		Directory.Delete(data, true);
 	}
@@ -155,7 +147,7 @@ public class OptionsTests
 
 		Run("click BACK", "frames 120");
 		Assert.Equal("MainMenu", GameHost.Screen.StateName());
-		BootToMainMenu(data);
+		TestBoot.ToMainMenu(data);
 		Assert.Equal(0.9f, EvilAudioManager.Self.masterAudioVolume, 3);
 		Assert.True(EvilAudioManager.Self.mutedMusic);
 		Run("click OPTIONS", "frames 120", "click AUDIO", "frames 120");

@@ -12,9 +12,7 @@ public class ProfileTests
 	public static string ToLoadMenu()
 	{
 		string saves = TestBoot.NewDataFolder("profiles");
-		TestBoot.Start(saves);
-		Host.RunFrames(10);
-		Run("press Return", 300);
+		TestBoot.ToMainMenu(saves);
 		Run("click PLAY", 120);
 		Assert.Equal("LoadMenu", GameHost.Screen.StateName());
 		return saves;

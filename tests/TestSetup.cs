@@ -16,13 +16,19 @@ public static class TestBoot
 		GameHost.Boot.Start(editor);
 	}
 
-	// The boot, a profile in slot 1, PLAY, 1, CHALLENGE, the keyboard player joins and picks Coso: the world map.
-	public static void ToWorldMap(string name, bool editor)
+	// The boot, then a key past the intro: the main menu.
+	public static void ToMainMenu(string data, bool editor = false)
 	{
-		Start(NewDataFolder(name), editor);
+		Start(data, editor);
 		UnityEngine.Host.RunFrames(10);
 		GameHost.Commands.Run("press Return", System.IO.TextWriter.Null);
 		UnityEngine.Host.RunFrames(300);
+	}
+
+	// The boot, a profile in slot 1, PLAY, 1, CHALLENGE, the keyboard player joins and picks Coso: the world map.
+	public static void ToWorldMap(string name, bool editor)
+	{
+		ToMainMenu(NewDataFolder(name), editor);
 		TorletraProfileSavegame.load("1");
 		foreach (string command in new[] { "click PLAY", "frames 60", "click 1", "frames 60", "click CHALLENGE", "frames 60", "press Return", "frames 5", "press Return", "frames 300" })
 		{
@@ -81,9 +87,7 @@ public static class Play
 	{
 		System.IO.StringWriter log = new System.IO.StringWriter();
 		System.Console.SetError(log);
-		TestBoot.Start(TestBoot.NewDataFolder(name));
-		UnityEngine.Host.RunFrames(10);
-		Run("press Return", 300);
+		TestBoot.ToMainMenu(TestBoot.NewDataFolder(name));
 		TorletraProfileSavegame.load("1");
 		return log;
 	}
