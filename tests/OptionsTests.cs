@@ -9,19 +9,6 @@ using Xunit;
 // The options screens as a player reaches them from the main menu, each from a fresh data folder.
 public class OptionsTests
 {
-	// Boots the start with the data folder, past the intro to the main menu (a restart when the folder was used).
-	static void BootToMainMenu(string data)
-	{
-		TestBoot.Start(data);
-		Host.RunFrames(10);
-		Run("press Return", "frames 300");
-	}
-
-	static string NewDataFolder()
-	{
-		return Directory.CreateTempSubdirectory("scm-options").FullName;
-	}
-
 	static void Run(params string[] commands)
 	{
 		foreach (string command in commands)
@@ -37,7 +24,7 @@ public class OptionsTests
 
 	static void Open(string data, params string[] buttons)
 	{
-		BootToMainMenu(data);
+		TestBoot.ToMainMenu(data);
 		foreach (string button in buttons)
 		{
 			Run("click " + button, "frames 120");
@@ -47,7 +34,7 @@ public class OptionsTests
 	[Fact]
 	public void TheLanguageButtonRedrawsTheMenuInItalianAndTheChoiceOutlivesARestart()
 	{
-		string data = NewDataFolder();
+		string data = TestBoot.NewDataFolder("options");
 		Open(data, "OPTIONS");
 		Assert.Equal("Options", GameHost.Screen.StateName());
 		Assert.Equal(new[] { "CONTROLS", "VIDEO", "AUDIO", "English", "LANGUAGE", "BACK" }, Labels());
@@ -58,7 +45,7 @@ public class OptionsTests
 
 		Run("click INDIETRO", "frames 120");
 		Assert.Equal("MainMenu", GameHost.Screen.StateName());
-		BootToMainMenu(data);
+		TestBoot.ToMainMenu(data);
 		Assert.Equal(new[] { "GIOCA", "OPZIONI", "RICONOSCIMENTI", "ESCI" }, Labels());
 		Directory.Delete(data, true);
 	}
@@ -86,7 +73,7 @@ public class OptionsTests
 	[Fact]
 	public void AKeyRebindsAnActionSwapsOnAClashIsSavedAndResets()
 	{
-		string data = NewDataFolder();
+		string data = TestBoot.NewDataFolder("options");
 		Open(data, "OPTIONS", "CONTROLS", "KEYBOARD");
 		string[] keys = { "W", "MOVE UP", "S", "MOVE DOWN", "D", "MOVE RIGHT", "A", "MOVE LEFT", "Space", "SPECIAL ABILITY", "I", "INVENTORY",
 			"M", "MAP", "B", "BELIEFS", "J", "JOURNAL", "P", "PANIC", "Q", "PREVIOUS ITEM", "E", "NEXT ITEM" };
@@ -120,7 +107,7 @@ public class OptionsTests
 		// as a new process starts: the window it opens, the best quality
 		UnityEngine.Screen.SetResolution(1280, 720, false);
 		QualitySettings.SetQualityLevel(5);
-		string data = NewDataFolder();
+		string data = TestBoot.NewDataFolder("options");
 		Open(data, "OPTIONS", "VIDEO");
 		Run("click Fantastic", "click 1280x720", "click WINDOW", "click APPLY");
 		Assert.Equal(new[] { "Fastest", "QUALITY", "1920x1080", "RESOLUTION", "FULLSCREEN", "SCREEN MODE", "APPLY", "BACK", "Keep these video settings?", "10", "KEEP", "REVERT" }, Labels());
@@ -150,7 +137,7 @@ public class OptionsTests
 	[Fact]
 	public void TheArrowsChangeTheVolumesTheMutesToggleAndTheNextBootAppliesThem()
 	{
-		string data = NewDataFolder();
+		string data = TestBoot.NewDataFolder("options");
 		Open(data, "OPTIONS", "AUDIO");
 		Assert.Equal(new[] { "MASTER VOLUME 100", "MUSIC 100", "EFFECTS 100", "MUTE MUSIC OFF", "MUTE EFFECTS OFF", "BACK" }, Labels());
 
@@ -160,7 +147,7 @@ public class OptionsTests
 
 		Run("click BACK", "frames 120");
 		Assert.Equal("MainMenu", GameHost.Screen.StateName());
-		BootToMainMenu(data);
+		TestBoot.ToMainMenu(data);
 		Assert.Equal(0.9f, EvilAudioManager.Self.masterAudioVolume, 3);
 		Assert.True(EvilAudioManager.Self.mutedMusic);
 		Run("click OPTIONS", "frames 120", "click AUDIO", "frames 120");

@@ -16,13 +16,19 @@ public static class TestBoot
 		GameHost.Boot.Start(editor);
 	}
 
-	// The boot, a profile in slot 1, PLAY, 1, CHALLENGE, the keyboard player joins and picks Coso: the world map.
-	public static void ToWorldMap(string name, bool editor)
+	// The boot, then a key past the intro: the main menu.
+	public static void ToMainMenu(string data, bool editor = false)
 	{
-		Start(NewDataFolder(name), editor);
+		Start(data, editor);
 		UnityEngine.Host.RunFrames(10);
 		GameHost.Commands.Run("press Return", System.IO.TextWriter.Null);
 		UnityEngine.Host.RunFrames(300);
+	}
+
+	// The boot, a profile in slot 1, PLAY, 1, CHALLENGE, the keyboard player joins and picks Coso: the world map.
+	public static void ToWorldMap(string name, bool editor)
+	{
+		ToMainMenu(NewDataFolder(name), editor);
 		TorletraProfileSavegame.load("1");
 		foreach (string command in new[] { "click PLAY", "frames 60", "click 1", "frames 60", "click CHALLENGE", "frames 60", "press Return", "frames 5", "press Return", "frames 300" })
 		{
@@ -56,7 +62,8 @@ public static class TestBoot
 	}
 }
 
-// What the tests that play do as the host does: a command, then frames; the labels a player reads; a catalog text.
+// What the tests that play do as the host does: a command, then frames; the labels a player reads; a catalog text;
+// the player's character; no exception logged.
 public static class Play
 {
 	public static void Run(string command, int frames = 0)
@@ -80,10 +87,30 @@ public static class Play
 	{
 		System.IO.StringWriter log = new System.IO.StringWriter();
 		System.Console.SetError(log);
-		TestBoot.Start(TestBoot.NewDataFolder(name));
-		UnityEngine.Host.RunFrames(10);
-		Run("press Return", 300);
+		TestBoot.ToMainMenu(TestBoot.NewDataFolder(name));
 		TorletraProfileSavegame.load("1");
 		return log;
+	}
+
+	// BootWithProfile, then PLAY, 1: the play menu.
+	public static System.IO.StringWriter ToPlayMenu(string name)
+	{
+		System.IO.StringWriter log = BootWithProfile(name);
+		Run("click PLAY", 60);
+		Run("click 1", 60);
+		Xunit.Assert.Equal("PlayMenu", GameHost.Screen.StateName());
+		return log;
+	}
+
+	public static PlayerController Player(int number = 0)
+	{
+		return GamePlayManager.Self.activeGamePlayers[number].playerController;
+	}
+
+	// The errors go to the standard error again; none of those logged was an exception.
+	public static void NoException(System.IO.StringWriter log)
+	{
+		System.Console.SetError(new System.IO.StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
+		Xunit.Assert.True(!log.ToString().Contains("Exception:"), log.ToString());
 	}
 }
