@@ -52,9 +52,6 @@ namespace UnityEngine
 		{
 		}
 
-		// The pixels it keeps are the picture: no PNG is encoded, so the bytes are empty and loading them keeps
-		// the texture as it is.
-
 		// Nothing is drawn, so there is no screen to read: the pixels stay as they are.
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
