@@ -23,6 +23,9 @@ public class Lines3D {
         if (colors.Length == points.Length)
             mesh.colors32 = colors;
         mesh.SetIndices(indices, MeshTopology.Lines, 0);
-        lineGameObject.GetComponent<MeshFilter>().sharedMesh = mesh;
+        MeshFilter meshFilter = lineGameObject.GetComponent<MeshFilter>();
+        if (meshFilter.sharedMesh != null)
+            Object.Destroy(meshFilter.sharedMesh);
+        meshFilter.sharedMesh = mesh;
     }
 }
