@@ -221,6 +221,7 @@ public class StatGroup {
 		Stat s = new Stat(id, 0);
 		s.overwriteDefault = true;
 		s.idGroup = idGroup;
+		s.group = this;
 		this.stats[id] = s;
 		return s;
 	}
