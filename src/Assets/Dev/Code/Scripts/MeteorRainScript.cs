@@ -39,6 +39,7 @@ public class MeteorRainScript : GenericTickingScript
     public static DroppedBulletBehaviour fireOneMeteorOfARain(Vector3 rainCenter, float targetingRadius, string[] hittableTags, string meteorBulletName, int meteorDamage, int meteorStun, string meteorPerks, CharacterController trueDealer, OnMeteorSpawned onMeteorSpawned, ref List<DamageReceiver> targetsToAvoid)
     {
         DroppedBulletBehaviour bullet = null;
+        int passes = 0;
         do
         {
             int detTargNum = Physics.OverlapSphereNonAlloc(rainCenter, targetingRadius, GameOptions.detectedColliders, 1 << GameOptions.characterLayer, QueryTriggerInteraction.Collide);
@@ -74,7 +75,7 @@ public class MeteorRainScript : GenericTickingScript
                 targetsToAvoid.Clear();
             }
 
-        } while (bullet == null && targetsToAvoid.Count!=0); //If there's no other target available, restart the computation, allowing the previously computed to fall under another meteor again!
+        } while (bullet == null && ++passes < 2); //If there's no other target available, restart the computation, allowing the previously computed to fall under another meteor again!
 
         if (bullet == null) // no targets were available, aim randomly then
         {
