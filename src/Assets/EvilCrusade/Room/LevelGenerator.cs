@@ -52,7 +52,7 @@ public abstract class LevelGenerator
             // RoomMetadata aus der SavedataProperties aufbauen
 
             string fileName = Path.GetFileNameWithoutExtension(roomPrefabFiles[i]).ToLower();
-            if( !fileName.StartsWith(tileset.ToLower()+"_") )
+            if( tileset != "*" && !fileName.StartsWith(tileset.ToLower()+"_") )
                 continue;
 
             var savedataProperties = SavedataProperties.deserializeFromFile(roomPrefabFiles[i]);
@@ -632,7 +632,7 @@ public abstract class LevelGenerator
      /// Rückgabewert: Die RoomMetadata des ausgesuchten zufallsausgewählten Raumem
     public RoomMetadata getRandomRoomByType(RoomType type, DoorDirection dir, DoorType typeOfDoor, RoomTreeNode.LevelGeneratorMetainfo generatorMetainfo, bool force = false)
     {
-        if (!roomsByDoor[dir].ContainsKey(type))
+        if (!roomsByDoor.ContainsKey(dir) || !roomsByDoor[dir].ContainsKey(type))
         {
             return null;
         }
@@ -670,7 +670,7 @@ public abstract class LevelGenerator
     /// Rückgabewert: Die RoomMetadata des gefundenen Raumes oder null
     public RoomMetadata getRoomByType(string roomName, DoorDirection dir, DoorType typeOfDoor, RoomTreeNode.LevelGeneratorMetainfo generatorMetainfo, bool force = false)
     {
-        if (!roomsByDoorName[dir].ContainsKey(roomName.ToLower()))
+        if (!roomsByDoorName.ContainsKey(dir) || !roomsByDoorName[dir].ContainsKey(roomName.ToLower()))
         {
             return null;
         }
