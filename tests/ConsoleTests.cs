@@ -56,6 +56,25 @@ public class ConsoleTests
 		Assert.Contains(maps, m => m.enabled);
 	}
 
+	// PageUp moves the shown page back a page: the newest lines leave it.
+	[Fact]
+	public void PageUpShowsTheEarlierPageOnly()
+	{
+		bootInEditor();
+		run("press BackQuote");
+		Host.RunFrames(30);
+		run("type help");
+		run("press Return");
+		run("type sysinfo");
+		run("press Return");
+		Assert.Contains("System Info", run("screen"));
+
+		run("press PageUp");
+		string screen = run("screen");
+		Assert.Contains("Available commands", screen);
+		Assert.DoesNotContain("System Info", screen);
+	}
+
 	// With a profile loaded (as the load menu does), the unlockable-items commands change it and the pooler lists.
 	[Fact]
 	public void TheMenuCommandsChangeTheProfilesUnlockableItems()

@@ -390,7 +390,7 @@ public class Console : MonoBehaviour
     {
         string outText = string.Empty;
         int start = Mathf.Max(0, lines.Count - showLines - offsetY);
-        for (int i = start; i < lines.Count; i++)
+        for (int i = start; i < Mathf.Min(lines.Count, start + showLines); i++)
         {
             string txt = lines[i];
             outText += txt + "\n";
