@@ -160,7 +160,7 @@ public class GUISceneGameUnitSelector : MonoBehaviour
                 GUI.color = Color.white;
 
                 //draw this unit's child GameUnit list
-                if (logicGraphOnly && prefab != null)
+                if (logicGraphOnly && prefab != null && prefabsLogic.ContainsKey(prefab))
                 {
                     foreach (GameUnitConnector unit2 in prefabsLogic[prefab])
                     {
