@@ -74,6 +74,10 @@ public class GUISceneLoader : MonoBehaviour
         //init prefabs
 
         basepath = Application.streamingAssetsPath + "/Prefabs/";
+        if (!Directory.Exists(basepath))
+        {
+            Directory.CreateDirectory(basepath);
+        }
         d = new DirectoryInfo(basepath);
         Files = d.GetFiles("*.scene");
         prefabs = new SceneInfo[Files.Length];
@@ -159,7 +163,7 @@ public class GUISceneLoader : MonoBehaviour
             if (!s.info.Name.ToUpper().Contains(searchString.ToUpper()))
                 continue;
 
-            string sceneName = s.info.Name.Split('.')[0];
+            string sceneName = Path.GetFileNameWithoutExtension(s.info.Name);
 
             GUILayout.BeginHorizontal();
 
@@ -179,7 +183,7 @@ public class GUISceneLoader : MonoBehaviour
                 {
                     if (name == "yes")
                     {
-                        EditorGui.deleteScene(sceneName, mode);
+                        EditorGui.deleteScene(s.info.Name, mode);
                         Start();
                     }
                 }, new string[] { "yes" });
