@@ -246,7 +246,7 @@ public abstract class CharacterController : GenericController,IPathfindActor
         get
         {
             if (characterType ==CharacterType.Player)
-                return isDead();
+                return !isDead();
             return _visible;
         }
         set
@@ -2414,7 +2414,7 @@ public abstract class CharacterController : GenericController,IPathfindActor
 
     public GameUnit getEquipmentItem()
     {
-        return connector.gameUnit.rpgUnit.inventory["Equipment"].slots[3];
+        return connector.gameUnit.rpgUnit.inventory["Equipment"].slots[1];
     }
 
     public bool unequipItem(InventorySlotContainer inventoryContainer, int slot)
@@ -2534,7 +2534,7 @@ public abstract class CharacterController : GenericController,IPathfindActor
 
         var reject = connector.gameUnit.rpgUnit.inventory.addToSlot(containerName, gu, equipSlot);
         if (reject == gu)
-            return true;
+            return false;
 
         if (sc != null && equipPolicy != EquipPolicy.SwapAndDrop)
             sc.removeFromSlot(currSlot);
@@ -2707,6 +2707,7 @@ public abstract class CharacterController : GenericController,IPathfindActor
         GUILayout.BeginVertical();
 
         string[] equipmentTags = { "EquipmentChest", "EquipmentHat", "EquipmentPants", "EquipmentItem", "EquipmentOffhand", "EquipmentTrinket" };
+        int[] takenSlots = { 2, 0, 5, 1, 3, 6 }; // the slot of each tag that getEquipmentSlot denies when it is taken
         var equipment = connector.gameUnit.rpgUnit.inventory["Equipment"];
 
         characterPrefab.overrideDefaultInventory = GUILayout.Toggle(characterPrefab.overrideDefaultInventory, "Override default inventory");
@@ -2716,6 +2717,8 @@ public abstract class CharacterController : GenericController,IPathfindActor
         {
             string containerName;
             int slot = getEquipmentSlot(equipmentTag, out containerName);
+            if (slot < 0)
+                slot = takenSlots[Array.IndexOf(equipmentTags, equipmentTag)];
             string unitId = string.Empty;
             int? stackSize = null;
 
