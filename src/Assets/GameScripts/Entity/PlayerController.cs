@@ -263,6 +263,7 @@ public class PlayerController : CharacterController
         animatorSetBool("swim", false);
         _isCharacterSwimming = false;
         fall();
+        animatorSetBool("stunned", false);
         animatorSetBool("dead", true);
         deathEffects(false);
 
