@@ -81,8 +81,9 @@ public class CameraGhost : MonoBehaviour {
                     if (progress >= 1.0f) {
                         this.resetTravelStats();
                         if (this.onMoveEnd != null) {
-                            this.onMoveEnd();
+                            OnMoveEnd finishedMoveEnd = this.onMoveEnd;
                             this.onMoveEnd = null;
+                            finishedMoveEnd();
                         }
                     } 
                 }
