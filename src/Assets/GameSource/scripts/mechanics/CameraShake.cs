@@ -24,6 +24,7 @@ public class CameraShaker : MonoBehaviour {
     void Start()
     {
         camTransform = transform;
+        originalPos = camTransform.localPosition;
         shakers = new List<shaker>();
         toRemove = new List<shaker>();
     }
@@ -52,7 +53,7 @@ public class CameraShaker : MonoBehaviour {
         }
 
         if (this.shakers.Count > 0) {
-            camTransform.localPosition += posModifier;
+            camTransform.localPosition = originalPos + posModifier;
             camTransform.localRotation = Quaternion.Euler(0, 0, rotZModifier);
         }
         // Remove the finished shakers
