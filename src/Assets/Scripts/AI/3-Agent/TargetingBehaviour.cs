@@ -155,16 +155,16 @@ public class TargetingBehaviour : MonoBehaviour
 		else	aggroList.Clear();
 		
 		// Other health% triggers 
-		float keyToRemove = -1f;
+		List<float> keysToRemove = new List<float>();
 		foreach (KeyValuePair<float, LEBCallMethod.MessageCallback> checkValueKVP in instantHealthChecks)
 		{
 			if (checkHealthValBelowValue(checkValueKVP.Key))
 			{
 				checkValueKVP.Value("isBelow");
-				keyToRemove = checkValueKVP.Key;
+				keysToRemove.Add(checkValueKVP.Key);
 			}
 		}
-		if (keyToRemove != -1)	instantHealthChecks.Remove(keyToRemove);
+		foreach (float key in keysToRemove)	instantHealthChecks.Remove(key);
 			
 		// Do nothing while stopped
 		if (npcController.stopTime > 0)	return;
@@ -559,7 +559,7 @@ public class TargetingBehaviour : MonoBehaviour
 	[LogicEngineMethod(null, "isBelow")]
 	public void setInstantHealthValueCheck(float value01, LEBCallMethod.MessageCallback callback)
 	{
-		instantHealthChecks.Add(value01, callback);
+		instantHealthChecks[value01] = callback;
 	}
 
 	[LogicEngineMethod(null, "isBelow", "isAbove")]
