@@ -213,6 +213,8 @@ public class BulletBehaviour : MonoBehaviour {
 		collidersToAvoid.Clear();
         GamePlayManager.unregisterRigidbody(myRigidbody);
         onDeathLootTable = null;
+        onBulletSpawn = null;
+        onBulletDestroy = null;
     }
 
 	private void Update()
