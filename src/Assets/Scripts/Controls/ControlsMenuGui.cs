@@ -98,6 +98,7 @@ public class ControlsMenuGui : MonoBehaviour
 			   EvilInput.GetButtonDown(pln+"Fire2")))
 			{
 				onBack(null);
+				return;
 			}
 		}
 		
