@@ -301,7 +301,7 @@ public class DamageDealer : MonoBehaviour
             switch (splitTags[t])
             {
                 case "SELF":
-                    for (int i = 0; i < GameOptions.Self.numberOfPlayers; i++)
+                    for (int i = 1; i <= GameOptions.Self.numberOfPlayers; i++)
                     {
                         if (selfGu.isTagged("player" + i))
                         {
@@ -320,7 +320,7 @@ public class DamageDealer : MonoBehaviour
                         {
                             tagList.Add("foe");
                         }
-                        for (int i = 0; i < GameOptions.Self.numberOfPlayers; i++)
+                        for (int i = 1; i <= GameOptions.Self.numberOfPlayers; i++)
                         {
                             if (selfGu.isTagged("player" + i))
                             {
@@ -351,11 +351,11 @@ public class DamageDealer : MonoBehaviour
                         {
                             tagList.Add("friend");
                         }
-                        for (int p = 0; p < GameOptions.Self.numberOfPlayers; p++)
+                        for (int p = 1; p <= GameOptions.Self.numberOfPlayers; p++)
                         {
                             if (selfGu.isTagged("player" + p))
                             {
-                                for (int i = 0; i < GameOptions.Self.numberOfPlayers; i++)
+                                for (int i = 1; i <= GameOptions.Self.numberOfPlayers; i++)
                                 {
                                     if (p != i)
                                     {
