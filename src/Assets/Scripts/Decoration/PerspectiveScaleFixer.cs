@@ -178,7 +178,7 @@ public class PerspectiveScaleFixer : MonoBehaviour {
 			float height = 1f + ((cameraDerivedRescalingY - 1f + bouncingVector.y - 1f) * deform.y + (cameraDerivedRescalingX - 1f + bouncingVector.x - 1f) * deform.x);
 			float width = 1f + ((cameraDerivedRescalingY - 1f + bouncingVector.y - 1f) * deform.x + (cameraDerivedRescalingX - 1f + bouncingVector.x - 1f) * deform.y);
 			
-			Vector3 finalScale = new Vector3(Mathf.Sign(mySprite.transform.localScale.x) * width * originalScale.x, height * originalScale.y, originalScale.z);
+			Vector3 finalScale = new Vector3(Mathf.Sign(mySprite.transform.localScale.x) * width * Mathf.Abs(originalScale.x), height * originalScale.y, originalScale.z);
 			mySprite.transform.localScale = finalScale;
 		}
 	}
