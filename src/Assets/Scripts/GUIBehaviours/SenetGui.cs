@@ -439,6 +439,8 @@ public class SelectPlayerGui2 : MonoBehaviour
 		if( charactersPortraits [ i ].characterAnimator != null )
 			charactersPortraits [ i ].characterAnimator.triggerCheer ();
 
+		if( !selected[i] )
+			joiningPlayers--;
 		selected[i] = true;
 		selectedPrefab[i] = charactersPrefabs[ selections[i] ];
 		acceptInput[i] = false;
