@@ -8,6 +8,7 @@ public class ExplosionAreaTween : MonoBehaviour
 	public EasingType easingType = EasingType.OutCubic;
 
 	Easing easing;
+	Color? baseColor;
 
 	public void setRadius(float radius)
 	{
@@ -16,7 +17,9 @@ public class ExplosionAreaTween : MonoBehaviour
 
 		Renderer rend = GetComponentInChildren<Renderer>();
 		Material mat = rend != null ? rend.material : null;
-		Color color = mat != null ? mat.color : Color.white;
+		if (baseColor == null)
+			baseColor = mat != null ? mat.color : Color.white;
+		Color color = baseColor.Value;
 		transform.localScale = Vector3.zero;
 
 		easing = Easing.easeFloat(0f, 1f, tweenTime, easingType, RenderTimerType.EvilGameplay).setOnEasingProgressFloat(
