@@ -110,8 +110,15 @@ public class GroundTrap : GenericTrap
                             readyTrap();
                         }
                         break;
+                    case TrapState.GettingReady:
+                        if (EvilTimer.time(0) - readyingTime >= timeToGetReady)
+                        {
+                            readyTrap();
+                        }
+                        break;
                 }
                 break;
+            case GroundTrapType.Proximity:
             case GroundTrapType.Triggered:
                 switch (state)
                 {
