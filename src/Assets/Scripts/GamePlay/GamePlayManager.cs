@@ -254,6 +254,7 @@ public class GamePlayManager : MonoBehaviour {
 			foreach(CharacterController charController in charsToStopInDialogs){
 				charController.dialogStart();
 			}
+			manageLogicPausing();
 		}else{
 			foreach(CharacterController charController in charsToStopInDialogs){
 				charController.dialogEnd();
@@ -401,10 +402,11 @@ public class GamePlayManager : MonoBehaviour {
 					break;
 	            
 				case ControllerType.Keyboard:
+				case ControllerType.Mouse:
 					activeGamePlayers[_playerToDeassignId].playerRewiredInput.controllers.maps.SetAllMapsEnabled(false);
 					Debug.Log("Unlinked player with ID "+_playerToDeassignId+" and returned keyboard to system. Frame "+Time.frameCount);
 					activeGamePlayers[_playerToDeassignId].playerRewiredInput.controllers.hasMouse=false;
-					controllersToDeassignThisFrame.Add(ReInput.controllers.Mouse);
+					controllersToDeassignThisFrame.Add(lastController.type == ControllerType.Mouse ? (Controller)ReInput.controllers.Keyboard : ReInput.controllers.Mouse);
 					break;
 	            
 				default:
