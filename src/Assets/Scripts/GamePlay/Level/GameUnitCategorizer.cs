@@ -536,6 +536,7 @@ public class DropPreset
     public static void addToPresetExtra_Pack(DropPreset drop,string pkID, string p0Pack, string p1Pack, string p2Pack, string p3Pack, string p4Pack, string p5Pack, string p6Pack)
     {
         addPack(drop, pkID, p0Pack, p1Pack, p2Pack, p3Pack, p4Pack, p5Pack, p6Pack);
+        drop.rollsCache[pkID.Split('|')[0]].extraPlayer = true;
     }
 
     public static void addPack(DropPreset drop, string pkID, string p0Pack, string p1Pack, string p2Pack, string p3Pack, string p4Pack, string p5Pack, string p6Pack)
@@ -570,9 +571,9 @@ public class DropPreset
         pack[1] = string.IsNullOrEmpty(p1Pack) ? pack[0] : new GUPack(p1Pack);
         pack[2] = string.IsNullOrEmpty(p2Pack) ? pack[1] : new GUPack(p2Pack);
         pack[3] = string.IsNullOrEmpty(p3Pack) ? pack[2] : new GUPack(p3Pack);
-        pack[4] = string.IsNullOrEmpty(p4Pack) ? pack[2] : new GUPack(p4Pack);
-        pack[5] = string.IsNullOrEmpty(p5Pack) ? pack[2] : new GUPack(p5Pack);
-        pack[6] = string.IsNullOrEmpty(p6Pack) ? pack[2] : new GUPack(p6Pack);
+        pack[4] = string.IsNullOrEmpty(p4Pack) ? pack[3] : new GUPack(p4Pack);
+        pack[5] = string.IsNullOrEmpty(p5Pack) ? pack[4] : new GUPack(p5Pack);
+        pack[6] = string.IsNullOrEmpty(p6Pack) ? pack[5] : new GUPack(p6Pack);
         cachedData.packsToRoll.addElement(pack, weight, false);
         if(isNew)
         drop.rollsArchive.Add(cachedData);
@@ -740,7 +741,7 @@ public class DropPreset
         switch (rd.mode)
         {
             case MergeMode.REPLACE:
-                GUSet replaceSet = GameUnitCategorizer.getSetByTier(tier, taglist, setsExtractMode.AND);
+                GUSet replaceSet = GameUnitCategorizer.getSetByTier(finaltier, taglist, setsExtractMode.AND);
                 for (int i = 0; i < elementsToRoll; ++i)
                 {
                     try
@@ -755,8 +756,8 @@ public class DropPreset
                 }
                 break;
             case MergeMode.OR:
-                GUSet subSet2 = GameUnitCategorizer.getSetByTier(tier, taglist, setsExtractMode.AND);
-                GUSet orSet = GameUnitCategorizer.getSetByTier(tier, roomTags, setsExtractMode.OR);
+                GUSet subSet2 = GameUnitCategorizer.getSetByTier(finaltier, taglist, setsExtractMode.AND);
+                GUSet orSet = GameUnitCategorizer.getSetByTier(finaltier, roomTags, setsExtractMode.OR);
                 float first = subSet2.randomizer.getSum();
                 float second = orSet.randomizer.getSum();
                 for (int i = 0; i < elementsToRoll; ++i)
@@ -790,7 +791,7 @@ public class DropPreset
                 }
                 break;
             case MergeMode.AND:
-                GUSet baseSet = GameUnitCategorizer.getSetByTier(tier, roomTags, setsExtractMode.OR);
+                GUSet baseSet = GameUnitCategorizer.getSetByTier(finaltier, roomTags, setsExtractMode.OR);
                 GUSet andSet = baseSet.getByTags(taglist, setsExtractMode.AND);
                 for (int i = 0; i < elementsToRoll; ++i)
                 {
