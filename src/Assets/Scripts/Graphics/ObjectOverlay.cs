@@ -1,13 +1,17 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class ObjectOverlay : MonoBehaviour {
 	public Material material;
 	Mesh m;
+	List<Mesh> baked = new List<Mesh>();
+	int bakedCount;
 	void Awake() {
 		m = new Mesh();
 		material = (Material)Resources.Load("ObjectOverlayMaterial");
 	}
 	void Update () {
+		bakedCount = 0;
 		render(transform);
 	}
 	void render(Transform t) {
@@ -30,9 +34,11 @@ public class ObjectOverlay : MonoBehaviour {
 		}
 		SkinnedMeshRenderer smr = t.GetComponent<SkinnedMeshRenderer>();
 		if(smr != null) {
-			smr.BakeMesh(m);
-			for(int i = 0; i < m.subMeshCount; i++) {
-				Graphics.DrawMesh(m, mtrx, material, GameOptions.defaultLayer, Camera.main, i);
+			if(bakedCount == baked.Count) baked.Add(new Mesh());
+			Mesh bm = baked[bakedCount++];
+			smr.BakeMesh(bm);
+			for(int i = 0; i < bm.subMeshCount; i++) {
+				Graphics.DrawMesh(bm, mtrx, material, GameOptions.defaultLayer, Camera.main, i);
 			}
 		}
 		foreach(Transform child in t) {
