@@ -31,7 +31,7 @@ public class LEBTimer : LEBlock {
 
 	public void startTimer() {
 		timeCheck = UnityEngine.Time.time;
-		if (loopIndex >= getPropertyInt("Loops")) {
+		if (getPropertyInt("Loops") != -1 && loopIndex >= getPropertyInt("Loops")) {
 			parentState.deactivate();
 			return;
 		} else if (getPropertyInt("Loops") != -1) {
