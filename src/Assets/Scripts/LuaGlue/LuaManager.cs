@@ -38,8 +38,9 @@ public class LuaManager {
 
     public static bool checkIfFunctionExists(string fullpath) {
         _gameLua.GetGlobal(fullpath);
-        if (_gameLua.IsFunction(-1)) return true;
-        return false;
+        bool exists = _gameLua.IsFunction(-1);
+        _gameLua.Pop(1);
+        return exists;
     }
 
     public static bool executeFunctionIfExists(string fullpath, params object[] args) {
@@ -58,9 +59,6 @@ public class LuaManager {
 
             }
             _gameLua.Call(args.Length, 0);     
-            try {
-                _gameLua.Pop(args.Length);
-            } catch { }
             return true;
         }
         _gameLua.Pop(1);
