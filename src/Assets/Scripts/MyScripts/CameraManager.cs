@@ -43,7 +43,7 @@ public class CameraManager : MonoBehaviour {
                 mainCamera.onDeactivation();
                 mainCamera.transform.tag = "Untagged";
             }
-            if (mainCamera != null && cameras[name].onActivation != null) {
+            if (cameras[name].onActivation != null) {
                 cameras[name].onActivation();
             }
             mainCamera = cameras[name];
