@@ -65,6 +65,7 @@ public class PlayerActionYogurtSuper : CharacterController.Action {
         if (perkName != "yogurtSuper") return;
 
         controller.removePerkScript(yogurtHealing);
+        yogurtHealing = null;
         actionIsActive = false;
 
         controller.connector.gameUnit.rpgUnit.onPerkRemoved -= resetActionByPerk;
