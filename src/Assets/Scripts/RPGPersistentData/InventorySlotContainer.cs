@@ -129,12 +129,13 @@ public class InventorySlotContainer {
                     parentInventory.parentRPGUnit.equipItem(this, slotPos, element, onEquipConfirm, onEquipAnimEnd, onOtherSlotEquipAnimEnd);
                 }
                 slots[slotPos] = element;
-                occupiedSlotsCount++;
+                if (slotElement == null) occupiedSlotsCount++;
                 sendRefresh();
             };
         }
         else
         {
+            onEquipConfirm = delegate { };
             if (parentInventory.parentRPGUnit != null)
             {
                 if (slotElement != null)
@@ -144,9 +145,8 @@ public class InventorySlotContainer {
                 }
                 parentInventory.parentRPGUnit.equipItem(this, slotPos, element, onEquipConfirm, onEquipAnimEnd, onOtherSlotEquipAnimEnd);
             }
-            onEquipConfirm = delegate { };
             slots[slotPos] = element;
-            occupiedSlotsCount++;
+            if (slotElement == null) occupiedSlotsCount++;
             sendRefresh();
         }
         if (isMyGUIopen)
