@@ -18,7 +18,7 @@ public class PlayerRegroupAreaBehaviour : MonoBehaviour
             Vector3 playerPos = pe.playerController.transform.position;
             if (Vector3.Distance(transform.position, playerPos) <= 1.0f)
             {
-                if (lastState == false)
+                if (lastState == false && callback != null)
                 {
                     lastState = true;
                     callback("activate", null);
