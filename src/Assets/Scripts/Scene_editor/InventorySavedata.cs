@@ -104,15 +104,13 @@ public class InventorySavedata {
 
 				GameUnit item = null;
 
-				if(this.slotsGameUnits != null) {
-					if(this.slotsGameUnits[i] != null) {
-						item = this.slotsGameUnits[i].instantiate();
+				if(this.slotsGameUnits != null && this.slotsGameUnits[i] != null) {
+					item = this.slotsGameUnits[i].instantiate();
 
-						bool active = item.connector.gameObject.activeSelf;
-						item.connector.gameObject.SetActive(true);
-						item.connector.SendMessage("onLoadedWholeGameUnit", SendMessageOptions.DontRequireReceiver);
-						item.connector.gameObject.SetActive(active);
-					}
+					bool active = item.connector.gameObject.activeSelf;
+					item.connector.gameObject.SetActive(true);
+					item.connector.SendMessage("onLoadedWholeGameUnit", SendMessageOptions.DontRequireReceiver);
+					item.connector.gameObject.SetActive(active);
 				} else {
 					item = SceneManager.Self.getRpgUnit(id);
 					if(item == null || !useSceneObjects) {
