@@ -477,7 +477,10 @@ public class ObjectController : GenericController
     public void dropMe()
     {
         rigidbody.isKinematic=false;
-        shadow.gameObject.SetActive(true);
+        if(shadow!=null)
+        {
+            shadow.gameObject.SetActive(true);
+        }
         elapsedTime=0.0f;
         state=ObjectState.dropping;
         myPicker=null;
@@ -644,7 +647,8 @@ public class ObjectController : GenericController
             }
 
             //some extreme accelleration alongside the normal vector of the hit, to simulate a wall impact
-            Vector2 normal=(Vector2) (transform.position-(((BoxCollider)receiver.characterController.characterPrefab.characterCollider).center)).normalized;
+            Vector3 hitCenter=receiver!=null ? ((BoxCollider)receiver.characterController.characterPrefab.characterCollider).center : coll.bounds.center;
+            Vector2 normal=(Vector2) (transform.position-hitCenter).normalized;
             rigidbody.velocity=new Vector3(normal.x*GameOptions.Self.wallBounceMultipliers.x, rigidbody.velocity.y+GameOptions.Self.wallBounceMultipliers.y, normal.y*GameOptions.Self.wallBounceMultipliers.z);
             if(characterController!=null)
             {
