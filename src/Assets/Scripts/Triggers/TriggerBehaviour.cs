@@ -78,7 +78,7 @@ public class TriggerBehaviour : MonoBehaviour {
 		GUILayout.Label("Scale");
 
 		GUILayout.BeginHorizontal();
-		Vector3 scale = Vector3.zero;
+		Vector3 scale = transform.localScale;
 
 		GUILayout.Label("X",GUILayout.Width(10));
 		string f = GUILayout.TextField(transform.localScale.x.ToString("0.00##"),GUILayout.Width(60));
