@@ -34,7 +34,7 @@ public class FrameUvSlider : MonoBehaviour {
 		uvShift = 1f/numberOfFrames;
 
 		PooledObjectControllerBehaviour poolMemory = GetComponent<PooledObjectControllerBehaviour>();
-		if (poolMemory==null){
+		if (poolMemory==null && transform.parent!=null){
 			poolMemory = transform.parent.GetComponent<PooledObjectControllerBehaviour>();
 		}
 		if (poolMemory==null)
