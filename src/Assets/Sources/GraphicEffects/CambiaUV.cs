@@ -20,7 +20,7 @@ public class CambiaUV : MonoBehaviour
 		Renderer renderer = this.GetComponent<Renderer>();
 		if(renderer!=null)
 		{		
-			Material mat = renderer.sharedMaterial;
+			Material mat = renderer.material;
 			
 			float _u = UnityEngine.Random.Range(0, tileX) * (1f / tileX);
 			float _v = UnityEngine.Random.Range(0, tileY) * (1f / tileY);
