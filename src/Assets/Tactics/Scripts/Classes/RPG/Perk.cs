@@ -83,14 +83,20 @@ public class Perk {
     /// <returns>a clone of the perk.</returns>
 	public Perk clonePerk() {
 		Perk prk = new Perk (perkType, string.Empty);
-		prk.perkStats = perkStats;
+		prk.perkStats = perkStats.clone();
+		foreach (KeyValuePair<string, StatGroup> sg in prk.perkStats.statGroups) {
+			if (sg.Key != "PerkInfo") {
+				foreach (KeyValuePair<string, Stat> s in sg.Value.stats) {
+					prk.statsByType[(int)s.Value.type].Add(s.Value);
+				}
+			}
+		}
 		prk.mode = mode;
 		prk.perkUnique = perkUnique;
 		prk.perkNotified = perkNotified;
 		prk.perkIcons = perkIcons;
 		prk.perkDuration = perkDuration;
 		prk.perkPhase = perkPhase;
-		prk.statsByType = statsByType;
 		prk.tags = tags;
 		return prk;
 	}
