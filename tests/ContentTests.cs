@@ -123,6 +123,12 @@ public class ContentTests
 		Assert.Equal(150, coso["StatsTier0"]["maxHP"].asInt);
 		Assert.Equal(45, coso["StatsTier0"]["skillPower"].asInt);
 		Assert.Equal(1f, coso["Cumulative_TIMEDMODIFIER"]["currentMana"].asFloat);
+
+		// the class perk is unique and permanent: removed, it goes and takes its bonus with it
+		coso.removePerk("class_warrior");
+		coso.rpgUnit.calculateStats();
+		Assert.False(coso.hasPerk("class_warrior"));
+		Assert.Equal(35, coso["StatsTier0"]["skillPower"].asInt);
 		NoException(log);
 	}
 

@@ -357,7 +357,7 @@ public class RPGUnit {
 			break;
 		case PerkMode.permanent:
 			if (prk.perkUnique) {
-				if (myUniquePerks[prk.perkType].multiplicity == 0 || ignoreUniquesMultiplicity) {
+				if (--myUniquePerks[prk.perkType].multiplicity <= 0 || ignoreUniquesMultiplicity) {
 					myUniquePerks.Remove(prk.perkType);
 				}
 				else {
