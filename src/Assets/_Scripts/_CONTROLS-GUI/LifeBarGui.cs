@@ -123,8 +123,8 @@ public class LifeBarGui : ProgressiveDepthGui
 
 	private void onHeal (int heal, CharacterController trueDealer)
 	{
-		redBar.fillAmount -= ((float)heal) / controller.maxHealthPoints;
-		yellowBar.fillAmount -= ((float)heal) / controller.maxHealthPoints;
+		redBar.fillAmount += Mathf.Abs((float)heal) / controller.maxHealthPoints;
+		yellowBar.fillAmount += Mathf.Abs((float)heal) / controller.maxHealthPoints;
 	}
 
 	private void onDamage (int damage, CharacterController trueDealer)
