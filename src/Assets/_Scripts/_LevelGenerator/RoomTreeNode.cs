@@ -54,7 +54,7 @@ public class RoomTreeNode
 
 		public RoomGeneratorMetainfo clone()
 		{
-			return new RoomGeneratorMetainfo { _repCounter = this._repCounter, startCount = this.startCount, spawnRating = this.spawnRating };
+			return new RoomGeneratorMetainfo { _repCounter = this._repCounter, startCount = this.startCount, repetitionCount = this.repetitionCount, spawnRating = this.spawnRating };
 		}
 	}
 
@@ -101,7 +101,7 @@ public class RoomTreeNode
 		
 		public RoomTypeGeneratorMetainfo clone ()
 		{
-			return new RoomTypeGeneratorMetainfo { _repCounter = this._repCounter, startCount = this.startCount, spawnRating = this.spawnRating };
+			return new RoomTypeGeneratorMetainfo { _repCounter = this._repCounter, startCount = this.startCount, repetitionCount = this.repetitionCount, spawnRating = this.spawnRating };
 		}
 	}
 
