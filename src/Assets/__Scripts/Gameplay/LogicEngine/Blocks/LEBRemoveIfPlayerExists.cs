@@ -12,10 +12,10 @@ public class LEBRemoveIfPlayerExists : LEBlock {
 		foreach(GamePlayManager.PlayerEntity playerEntity in GamePlayManager.Self.playingPlayers) {
 			if(playerEntity.playerController.name == charName) {
 				SceneManager.Self.RemoveGameUnit(parentState.parentGraph.myEngine.gameObject.GetComponent<GameUnitConnector>().gameUnit);
-			} else {
-				propagate("Continue",true);
+				return false;
 			}
 		}
+		propagate("Continue",true);
 		return false;
 	}
 	public override string stringInfo() {
