@@ -18,6 +18,9 @@ public class CharacterActionSphereEffect : CharacterActionAnimated {
 
     protected override void _initAction() {
         base._initAction();
+        if (itemConnector != null) {
+            element = itemBaseElement;
+        }
         switch (element) {
             case "fire":
                 gfxElement = "Fire";
