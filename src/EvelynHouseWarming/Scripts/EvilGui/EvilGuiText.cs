@@ -162,7 +162,7 @@ public class EvilGuiText : EvilGuiComponent
     {
 		foreach(char Character in input)
         {
-            if ((byte)Character == 83)
+            if (Character == (char)KeyCode.Delete)
             {
                 return actual;
             }
