@@ -308,7 +308,7 @@ public class EvilAudioManager : MonoBehaviour
 		// volume
 		float tv = group.GroupMaxVolume;
 		channelsAS[freeudiosource].currentVolume = tv;
-		if (_fadeIN >= 0)
+		if (_fadeIN > 0)
 		{
 			tv = 0;
 		}
@@ -966,7 +966,7 @@ public class EvilAudioManager : MonoBehaviour
 		                  _loop,
 		                  -1f,
 		                  -1f,
-		                  -1f,
+		                  _fadeIN,
 		                  _rndPitch,
 		                  _absPitch,
 		                  -1);
