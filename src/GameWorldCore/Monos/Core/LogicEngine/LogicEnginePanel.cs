@@ -44,6 +44,8 @@ public class LEOptionsWindow
 
         if (GUILayout.Button("new", GUI.skin.GetStyle("NewButton")))
         {
+            GUILayout.EndHorizontal();
+            GUILayout.EndVertical();
             return;
         }
 
