@@ -219,10 +219,10 @@ public class EditorGrid {
             else
                 windowRect = new Rect(windowRect.x, Screen.height - 100, 250f, 100f);
 			
-			if (Input.GetKeyDown (KeyCode.Alpha1)) {
+			if (Event.current.type == EventType.Repaint && Input.GetKeyDown (KeyCode.Alpha1)) {
 				fixedCoordinate += cellWidth;
 			}
-			if (Input.GetKeyDown (KeyCode.Alpha2)) {
+			if (Event.current.type == EventType.Repaint && Input.GetKeyDown (KeyCode.Alpha2)) {
 				fixedCoordinate -= cellWidth;
 			}
 			
