@@ -328,7 +328,7 @@ public class UISelectButtonWithKeys : MonoBehaviour
 			mouseAllowed = false;
 		}
 
-		if (!keepSelectorActive && buttons.Length > 0)
+		if (!keepSelectorActive && buttons.Length > 0 && selectedX >= 0 && selectedY >= 0)
 		{
 			Transform sel = buttons[selectedX + selectedY * columns].transform.FindChild("SELECTOR");
 			sel.GetComponent<UIWidget>().enabled = false;
@@ -352,7 +352,7 @@ public class UISelectButtonWithKeys : MonoBehaviour
 		}
 
 		enableCore();
-		if (resetPosition)
+		if (resetPosition || selectedX < 0)
 		{
 			select(startX, startY, true, false);
 		}
@@ -399,7 +399,7 @@ public class UISelectButtonWithKeys : MonoBehaviour
 	{
 		reEnableMouse();
 
-		if (buttons.Length > 0)
+		if (buttons.Length > 0 && selectedX >= 0 && selectedY >= 0)
 		{
 			Transform sel = buttons[selectedX + selectedY * columns].transform.FindChild("SELECTOR");
 			sel.GetComponent<UIWidget>().enabled = false;
