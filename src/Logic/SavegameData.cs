@@ -89,7 +89,7 @@ public class TorletraProfileSavegame : ISerializable{
 		}
 		else {
 			//Migrate old SCMcoins to new dogCoins.
-			dogCoins = GetInt("SCMcoins");
+			dogCoins = data.ContainsKey("SCMcoins") ? Convert.ToInt32(data["SCMcoins"]) : 0;
 		}	
 		
 			
@@ -113,7 +113,8 @@ public class TorletraProfileSavegame : ISerializable{
 			int beliefVersionFromCSV = int.Parse(GameOptions.beliefsVersion);
 			if(beliefVersionFromCSV != v2 )
 			{
-				resetBeliefsAndPoints(false, beliefUnlockStatuses, false);
+				savedBeliefTrees = BeliefTreeManager.initBeliefs(beliefUnlockStatuses);
+				unspentDogPoints = experienceLevel * GameOptions.Self.dogPointsPerLevel + dogPointsFromQuests + dogPointsFromFlasks;
 			}
 			beliefsVersion = beliefVersionFromCSV;
 		}
@@ -641,7 +642,7 @@ public class TorletraProfileSavegame : ISerializable{
 	public static void addExperiencePoints(int value)
 	{
 
-		value *= Mathf.RoundToInt(LootSystem.totalExperienceGainModifier);
+		value = Mathf.RoundToInt(value * LootSystem.totalExperienceGainModifier);
 		
 		savegame.experiencePoints += value;
 		
