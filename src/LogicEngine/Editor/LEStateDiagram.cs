@@ -62,7 +62,7 @@ public class LEStateDiagram
         }
 
         int header = 16 + (16 * maxCount);
-        int body = 8 + (8 * ( blk.stringInfo().Split('\n').Length ) ) + (16 * header );
+        int body = 8 + (8 * ( blk.stringInfo().Split('\n').Length ) ) + header;
 
         return body;
     }
