@@ -154,12 +154,18 @@ public class LESubGraph : LEGraphElement, ISerializable
 				// reconnect old links
 				if(probe.mode == ProbeMode.InputProbe)
 				{
+					newProbeSocket.linkedSockets.Clear();
 					newProbeSocket.linkedSockets.Add(probe.inoutSocket);
 					newProbeSocket.mode = LESocketMode.In;
 					inSockets.Add(newProbeSocket);
 				}
 				else
 				{
+					foreach(LESocket oldParentSocket in newProbeSocket.parentSockets)
+					{
+						oldParentSocket.linkedSockets.Remove(newProbeSocket);
+					}
+					newProbeSocket.parentSockets.Clear();
 					probe.inoutSocket.linkedSockets.Add(newProbeSocket);
 					newProbeSocket.parentSockets.Add(probe.inoutSocket);
 					newProbeSocket.mode = LESocketMode.Out;
