@@ -130,6 +130,10 @@ public class InputProfile
 		{
 			return 0f;
 		}
+		if (keyBindings[id].axisMapping == null)
+		{
+			return 0f;
+		}
 		return Input.GetAxis(keyBindings[id].axisMapping) * (float)(keyBindings[id].invertAxis ? (-1) : 1);
 	}
 
