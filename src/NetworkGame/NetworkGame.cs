@@ -85,7 +85,6 @@ public class NetworkGame : NetworkManager {
 		messageMethodInfos = new Dictionary<Type, MethodInfo>();
 		messageQeueue = new Queue<SendMessageStr>();
 		clients = new Dictionary<int, NetworkGameClient>();
-		partialMessageBuffer = new Queue<byte[]>();
 	}
 	private static NetworkGame _self = null;
 	private short getMessageIdFromType(Type t) {
@@ -145,6 +144,7 @@ public class NetworkGame : NetworkManager {
 
 	void initMessageHandlers() {
 		messageIds.Clear();
+		messageMethodInfos.Clear();
 		foreach(short i in messageTypes.Keys) {
 			MethodInfo m = typeof(NetworkReader).GetMethod("ReadMessage");
 			MethodInfo m2 = m.MakeGenericMethod(new Type[1]{messageTypes[i]});
@@ -190,35 +190,42 @@ public class NetworkGame : NetworkManager {
 	}
 
 	public override void OnServerDisconnect(NetworkConnection conn) {
-		base.OnClientDisconnect (conn);
+		base.OnServerDisconnect (conn);
 		SceneManager.Self.removeSceneListener(clients[conn.connectionId]);
 		clients.Remove(conn.connectionId);
 	}
 
-	Queue<byte[]> partialMessageBuffer;
-	uint partialMessageBufferSize = 0;
-	ushort lastMessageId = 0;
+	Dictionary<int, Queue<byte[]>> partialMessageBuffers = new Dictionary<int, Queue<byte[]>>();
+	Dictionary<int, uint> partialMessageBufferSizes = new Dictionary<int, uint>();
+	Dictionary<int, ushort> lastMessageIds = new Dictionary<int, ushort>();
 	void onMessage(NetworkMessage netMsg) {
 		PartialMessage pm = netMsg.ReadMessage<PartialMessage>();
-		if(lastMessageId != pm.sendId && partialMessageBuffer.Count > 0) {
-			partialMessageBuffer.Clear();
-			partialMessageBufferSize = 0;
+		int connId = netMsg.conn.connectionId;
+		if(!partialMessageBuffers.ContainsKey(connId)) {
+			partialMessageBuffers[connId] = new Queue<byte[]>();
+			partialMessageBufferSizes[connId] = 0;
+			lastMessageIds[connId] = 0;
 		}
-		lastMessageId = pm.sendId;
-		partialMessageBuffer.Enqueue(pm.data);
-		partialMessageBufferSize += (uint)pm.data.Length;
+		Queue<byte[]> buffer = partialMessageBuffers[connId];
+		if(lastMessageIds[connId] != pm.sendId && buffer.Count > 0) {
+			buffer.Clear();
+			partialMessageBufferSizes[connId] = 0;
+		}
+		lastMessageIds[connId] = pm.sendId;
+		buffer.Enqueue(pm.data);
+		partialMessageBufferSizes[connId] += (uint)pm.data.Length;
 		if(pm.endOfMessage) {
-			byte[] data = new byte[partialMessageBufferSize];
+			byte[] data = new byte[partialMessageBufferSizes[connId]];
 			int i = 0;
-			while(partialMessageBuffer.Count > 0) {
-				byte[] p = partialMessageBuffer.Dequeue();
+			while(buffer.Count > 0) {
+				byte[] p = buffer.Dequeue();
 				p.CopyTo(data, i);
 				i += NetworkGame.PartialMessage.maxBufferSize;
 			}
 			NetworkGame.Message m = NetworkGame.Message.ReadFrom(data);
 			m.parseMessage();
 
-			partialMessageBufferSize = 0;
+			partialMessageBufferSizes[connId] = 0;
 		}
 	}
 }
