@@ -241,10 +241,10 @@ public class LEBCallMethod : LEBlock
 		
 		List <object> parameters = new List<object>();
 		
-		foreach(string s in properties.Keys) 
+		foreach(ParameterInfo info in methodInfo.GetParameters())
 		{
-			if (s != "MethodName")
-				parameters.Add (getPropertyValue(s));
+			if (info.ParameterType != typeof(MessageCallback))
+				parameters.Add (getPropertyValue(info.Name));
 		}
 		parameters.Add(callback);
 
