@@ -11,15 +11,18 @@ public class Belief_SupportMeteorsScript : PerkScript {
 	private float maxDelay = 420f;
 	private string bullet = "FallingMagicMeteorBullet";
 	private string payload = "supercharger";
+	private bool ownsRain;
 
 	void Start () {
 		if (_isRainActive) { return; }
 		_isRainActive = true;
+		ownsRain = true;
 		if (BelsalorGameplay.Self != null) { BelsalorGameplay.Self.addMeteorSystem("SupportMeteors", new MeteorRainSystem(minDelay, maxDelay, bullet, payload)); }
 	}
 
 	void OnDestroy () {
-		if (!_isRainActive) { return; }
+		if (!ownsRain) { return; }
+		ownsRain = false;
 		_isRainActive = false;
 		if (BelsalorGameplay.Self != null) { BelsalorGameplay.Self.removeMeteorSystem("SupportMeteors"); }
 	}
