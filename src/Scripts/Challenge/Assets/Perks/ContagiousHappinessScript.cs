@@ -24,6 +24,7 @@ public class ContagiousHappinessScript : PerkScript {
 		numberOfPlayers = BelsalorGameplay.Self.getPlayersNumber();
 		deadChar = playerController.isDead();
 		foreach (GamePlayManager.PlayerEntity player in GamePlayManager.Self.playingPlayers) {
+			if (player.playerController == null) { continue; }
 			if (ArenaGameplay.Self != null && player.playerController != playerController) { continue; }
 			Perk perk = player.playerController.applyPerk("happy", playerController, false);
 			float multiplier = 1f;
