@@ -369,7 +369,6 @@ public class DamageReceiver : MonoBehaviour
                 int damageAmount = Mathf.RoundToInt((float)impactPower * (characterController.connector["StatsTier0"]["rainbowAbsorption"].asFloat * 0.01f + characterController.connector["StatsTier0"][damageType + "Absorption"].asFloat * 0.01f));
                 impactPower -= damageAmount;
                 impactPower = Mathf.RoundToInt((float)impactPower * (100.0f / (100.0f + characterController.connector["StatsTier0"]["rainbowArmor"].asFloat + characterController.connector["StatsTier0"][damageType + "Armor"].asFloat)));
-                impactPower -= damageAmount;
             }
 
             if (impactPower <= 0)
