@@ -11,6 +11,10 @@ public class EffectRecycler : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        if (lifeTimer <= 0 && autoRecycleAfterTime > 0)
+        {
+            lifeTimer = autoRecycleAfterTime;
+        }
         PooledObjectControllerBehaviour pb = GetComponent<PooledObjectControllerBehaviour>();
         if (pb != null)
         {
