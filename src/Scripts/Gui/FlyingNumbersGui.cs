@@ -385,7 +385,7 @@ public class FlyingNumbersGui : ProgressiveDepthGui
 			Vector3 viewportPoint = Camera.main.WorldToViewportPoint(trueOrigin +
 				timeSinceCreation * new Vector3(moveSpeed.x, moveSpeed.y, 0));
 
-			moveSpeed.y -= dropAccelerationY * timeSinceCreation;
+			moveSpeed.y -= dropAccelerationY * EvilTimer.deltaTime(0);
 
 			viewportPoint.z = 0;
 			transform.position = GameOptions.Self.GuiRoot.GetComponentInChildren<Camera>().ViewportToWorldPoint(viewportPoint);
