@@ -74,7 +74,7 @@ public class AreaBehaviour : MonoBehaviour {
 		GUILayout.Label ("Scale");
 
 		GUILayout.BeginHorizontal();
-		Vector3 scale = Vector3.zero;
+		Vector3 scale = transform.localScale;
 		GUILayout.Label ("X", GUILayout.Width (10));
 		string s = GUILayout.TextField (transform.localScale.x.ToString("0.00##"), GUILayout.Width (60));
 		try {
