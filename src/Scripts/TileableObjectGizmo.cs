@@ -76,7 +76,7 @@ public class TileableObjectGizmo : MonoBehaviour
         Component[] comps = obj.GetComponentsInChildren<Component>();
         foreach(Component comp in comps)
         {
-            if(comp.GetType() != typeof(Transform) && !comp.GetType().IsSubclassOf(typeof( Renderer)) && !comp.GetType().IsSubclassOf(typeof(MeshFilter)))
+            if(comp.GetType() != typeof(Transform) && !comp.GetType().IsSubclassOf(typeof( Renderer)) && !(comp is MeshFilter))
             {
                 try
                 {
