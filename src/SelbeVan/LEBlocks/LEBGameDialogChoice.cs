@@ -173,6 +173,7 @@ public class LEBGameDialogChoice : LEBlockGameUnitOwned
                         GameDialog.currentDialog.setCharGuiGUs(lastListenerGu, npcTalkerGU, lines[currentI].talkerExpression, lines[currentI].listenerExpression);
                     else
                         GameDialog.currentDialog.setCharGuiGUs(lastListenerGu, npcTalkerGU, lines[currentI].listenerExpression, lines[currentI].talkerExpression);
+                    currentI++;
                 });
             if (prev != null) { prev.queueEasing(easing); }
         }
