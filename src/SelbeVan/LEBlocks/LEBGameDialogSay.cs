@@ -29,7 +29,7 @@ public class LEBGameDialogSay : LEBlockGameUnitOwned
         if (this.getPropertyBool("ManageDialogPause"))
             GamePlayManager.dialogPause(true);
         string line = this.getPropertyString("Text");
-        string speakerTag = line.Substring(0, 3);
+        string speakerTag = line.Length >= 3 ? line.Substring(0, 3) : string.Empty;
         string otherSpeakerTag = string.Empty;
         bool otherSpeakerIsPlayer;
         if (speakerTag == "[G]")
