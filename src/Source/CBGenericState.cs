@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class CBGenericState : State {
 
-    protected static CBGenericState.CBGenericStateCallback _CBOnEnter;
-    protected static CBGenericState.CBGenericStateCallback _CBOnExit;
-    protected static CBGenericState.CBGenericStateCallback _CBOnUpdate;
-    protected static CBGenericState.CBGenericStateCallback _CBOnAdd;
-    protected static CBGenericState.CBGenericStateCallback _CBReset;
+    protected CBGenericState.CBGenericStateCallback _CBOnEnter;
+    protected CBGenericState.CBGenericStateCallback _CBOnExit;
+    protected CBGenericState.CBGenericStateCallback _CBOnUpdate;
+    protected CBGenericState.CBGenericStateCallback _CBOnAdd;
+    protected CBGenericState.CBGenericStateCallback _CBReset;
 
     public delegate void CBGenericStateCallback(State myself);
 
