@@ -57,7 +57,6 @@ public class ScreenResolution {
 
     public static void saveResolutionAndQuality()
     {
-        Resolution res = Screen.currentResolution;
-        PlayerPrefs.SetString("VideoSettings", res.width + "," + res.height + "," + Screen.fullScreen + "\n" + QualitySettings.GetQualityLevel().ToString());
+        PlayerPrefs.SetString("VideoSettings", Screen.width + "," + Screen.height + "," + Screen.fullScreen + "\n" + QualitySettings.GetQualityLevel().ToString());
     }
 }
