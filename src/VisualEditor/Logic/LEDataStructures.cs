@@ -348,10 +348,26 @@ public class LogicEngineGraph
 		{
 			return false;
 		}
+		string oldName = sta.name;
+		if(newName!=oldName && !checkSGName(newName))
+		{
+			return false;
+		}
 		graphElements.Remove (sta.name);
 		
 		sta.name=newName;
 		graphElements[sta.name]=sta;
+		if(elementDrawInfo!=null && elementDrawInfo.ContainsKey(oldName))
+		{
+			LEElementDrawInfo di = elementDrawInfo[oldName];
+			elementDrawInfo.Remove(oldName);
+			elementDrawInfo[newName]=di;
+		}
+		if(activeElements!=null && activeElements.ContainsKey(oldName))
+		{
+			activeElements.Remove(oldName);
+			activeElements[newName]=sta;
+		}
 		return true;
 	}
 	#endregion
