@@ -50,7 +50,7 @@ public class LEBOpenBaloon : LEBlock
         }
         this.easing = Easing.easeFloat(0, 1, this.getPropertyFloat("time"), EasingType.Linear, RenderTimerType.UnityUpdate)
             .setOnEasingComplete((es) => {
-                baloon.closeAndRecycle();
+                if (baloon != null) baloon.closeAndRecycle();
                 this.propagate("Propagate", false, null);
         });
         return false;
