@@ -46,6 +46,9 @@ public class DecalMeshGenerator : MonoBehaviour {
 		}
 		myMeshFilter.mesh = new Mesh ();
 		myMeshFilter.mesh.CombineMeshes (combines.ToArray (), true, true);
+		for (int c = 0; c < combines.Count; c++) {
+			DestroyImmediate (combines[c].mesh);
+		}
 	}
 
 
