@@ -369,7 +369,7 @@ public class GUIGameObjectSelector
         }
         if (!name.ToUpper().Contains(filter.ToUpper()))
         {
-            fil = false;
+            return false;
         }
         if (element.hide) return false;
         if (!(stf | fil)){ return false; }
@@ -422,6 +422,7 @@ public class GUIGameObjectSelector
         GUILayout.BeginHorizontal();
         GUILayout.Label("Name:", GUILayout.Width(40));
         filter = GUILayout.TextField(filter, GUILayout.Width(windowRect.width - 30 - 40-60));
+        if (GUI.changed) rebuildFilter();
 
         if (GUILayout.Button("v", GUILayout.Width(20)))
         {
@@ -495,7 +496,7 @@ public class GUIGameObjectSelector
             for (int i = start; i < gameUnitsFiltered.Length; i++)
             {
                 string name = gameUnitsFiltered[i].idPath;
-                drawElement(gameUnitsFiltered[i], name, pos, i, selectedGameUnitI, selectGameUnit);
+                drawElement(gameUnitsFiltered[i], name, pos, gameUnitsFiltered[i].i, selectedGameUnitI, selectGameUnit);
                 pos++;
 
                 if (pos >= p)
@@ -511,7 +512,7 @@ public class GUIGameObjectSelector
             for (int i = start; i < gamePrefabsFiltered.Length; i++)
             {
                 string name = gamePrefabsFiltered[i].obj.name;
-                drawElement(gamePrefabsFiltered[i], name, pos, i, selectedGamePrefabI, selectGamePrefab);
+                drawElement(gamePrefabsFiltered[i], name, pos, gamePrefabsFiltered[i].i, selectedGamePrefabI, selectGamePrefab);
                 pos++;
 
                 if (pos >= p)
@@ -528,7 +529,7 @@ public class GUIGameObjectSelector
             for (int i = start; i < scenePrefabsFiltered.Length; i++)
             {
                 string name = scenePrefabsFiltered[i].idPath;
-                drawElement(scenePrefabsFiltered[i], name, pos, i, selectedScenePrefabI, selectScenePrefab);
+                drawElement(scenePrefabsFiltered[i], name, pos, scenePrefabsFiltered[i].i, selectedScenePrefabI, selectScenePrefab);
                 pos++;
 
                 if (pos >= p)
