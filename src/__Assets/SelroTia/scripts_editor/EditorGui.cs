@@ -791,7 +791,7 @@ public class EditorGui : MonoBehaviour {
                         if (!Directory.Exists(logicDir)) {
                             Directory.CreateDirectory(logicDir);
                         }
-                        string[] logicFiles = Directory.GetFiles(oldLogicDir, "*.*", SearchOption.TopDirectoryOnly);
+                        string[] logicFiles = oldLogicDir == logicDir ? new string[0] : Directory.GetFiles(oldLogicDir, "*.*", SearchOption.TopDirectoryOnly);
                         foreach (string logicFile in logicFiles) {
                             File.Copy(logicFile, logicFile.Replace(oldLogicDir, logicDir), true);
                         }
@@ -1697,6 +1697,7 @@ public class EditorGui : MonoBehaviour {
             obj.SendMessage("OnEditorDeselection", SendMessageOptions.DontRequireReceiver);
             Destroy(obj.GetComponent<ObjectOverlay>());
             selectedObjects.Remove(obj);
+            activeGizmo();
             return;
         } else if (selectedObjects.Contains(obj)) {
             activeGizmo();
