@@ -34,10 +34,18 @@ public static class OBJLoader {
 					Vector3 w = t.TransformDirection(n);
 					sb.AppendFormat(ci, "vn {0} {1} {2}\n", -w.x, w.y, w.z);
 				}
+			} else {
+				// unreferenced entries keep the vn indices in step with the v indices
+				for (int k = 0; k < vertices.Length; k++)
+					sb.Append("vn 0 0 0\n");
 			}
 			if (hasUv) {
 				foreach (Vector2 u in uv)
 					sb.AppendFormat(ci, "vt {0} {1}\n", u.x, u.y);
+			} else {
+				// unreferenced entries keep the vt indices in step with the v indices
+				for (int k = 0; k < vertices.Length; k++)
+					sb.Append("vt 0 0\n");
 			}
 			for (int s = 0; s < mesh.subMeshCount; s++) {
 				int[] tris = mesh.GetTriangles(s);
