@@ -323,8 +323,8 @@ public class CameraController : MonoBehaviour {
 
 		float minX = 10000;
 		float maxX = -10000;
-		float minZ = -10000;
-		float maxZ = 10000;
+		float minZ = 10000;
+		float maxZ = -10000;
 
 		float minXins = 10000;
 		float maxXins = -10000;
