@@ -357,7 +357,7 @@ public class RoomEditorBehaviour : MonoBehaviour, EditorGui.EditorExtension{
 		for(int i=0; i<width*RoomBehaviour.unitSize; i++){
 			for(int j=0; j<height*RoomBehaviour.unitSize; j++){
 				var tiles = TileMap3dManager.Self.getTiles(i, j, null);
-				if(tiles == null)
+				if(tiles == null || tiles.Count == 0)
 					continue;
 				foreach(TileMap3dManager.Tile tile in tiles.ToArray()){
 					if(tile.type == "occluder"){
@@ -366,6 +366,7 @@ public class RoomEditorBehaviour : MonoBehaviour, EditorGui.EditorExtension{
                                                          tile.type, 
 						                                 TileMap3dManager.Self.currentMap);
                     }
+				}
                     if(!needOccluders(i, j - 1)){ // if there are no tiles in the back
                         
                         if( needOccluders(i, j + 1) && // if there are tiles in front
@@ -419,7 +420,6 @@ public class RoomEditorBehaviour : MonoBehaviour, EditorGui.EditorExtension{
                                     null);
                         }   
                     }
-				}
 			}
 		}
 	}
