@@ -130,6 +130,8 @@ public class EditorTests
 		Assert.Equal(30f, unit.gameObject.transform.position.z);
 		Assert.Equal(90f, unit.gameObject.transform.eulerAngles.y, 3);
 		Assert.Equal("box", unit.rpgUnit.objectStats["Generics"]["LABEL"].asString);
+		TypeInto("Selected object", 2, "-");
+		Assert.Equal(30f, unit.gameObject.transform.position.z);
 
 		Run("hold LeftControl", "press D", "release LeftControl");
 		Assert.Equal(2, Placeholders().Length);

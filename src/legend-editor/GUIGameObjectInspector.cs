@@ -50,7 +50,7 @@ public class GUIGameObjectInspector
         GUILayout.Label("Position");
         GUILayout.BeginHorizontal();
 
-        Vector3 newValue = Vector3.zero;
+        Vector3 newValue = target.transform.localPosition;
         
         GUILayout.Label("X", GUILayout.Width(10));
         sVal = GUILayout.TextField(target.transform.localPosition.x.ToString("0.00##"), GUILayout.Width(60));
@@ -74,7 +74,7 @@ public class GUIGameObjectInspector
         GUILayout.Label("Rotation");
         GUILayout.BeginHorizontal();
 
-        Vector3 newRot = Vector3.zero;
+        Vector3 newRot = target.transform.localRotation.eulerAngles;
         GUILayout.Label("X", GUILayout.Width(10));
         sVal = GUILayout.TextField(target.transform.localRotation.eulerAngles.x.ToString("0.00##"), GUILayout.Width(60));
         try { newRot.x = float.Parse(sVal); }
