@@ -383,12 +383,16 @@ public class LEGUIHelper
     {
         GUILayout.BeginHorizontal();
         GUILayout.Label(label, GUI.skin.GetStyle(LABELS_STYLE), GUILayout.MinWidth(FIELD_WIDTH));
-        Vector3 vec = Vector3.zero;
+        Vector3 vec = val;
         try
         {
-            vec.x = float.Parse(GUILayout.TextField(val.x.ToString("0.0000")));
-            vec.y = float.Parse(GUILayout.TextField(val.y.ToString("0.0000")));
-            vec.z = float.Parse(GUILayout.TextField(val.z.ToString("0.0000")));
+            string sx = GUILayout.TextField(val.x.ToString("0.0000"));
+            string sy = GUILayout.TextField(val.y.ToString("0.0000"));
+            string sz = GUILayout.TextField(val.z.ToString("0.0000"));
+            float f;
+            if (float.TryParse(sx, out f)) vec.x = f;
+            if (float.TryParse(sy, out f)) vec.y = f;
+            if (float.TryParse(sz, out f)) vec.z = f;
         }
         catch
         { }
