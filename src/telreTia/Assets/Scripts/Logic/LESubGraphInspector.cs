@@ -89,7 +89,10 @@ public class LESubGraphInspector : LEElementInspector
             if(GUI.Button(rc, new GUIContent(" ", link.getInfo()), GUI.skin.GetStyle("PropertyIn")))
             {
                 if(Event.current.button == 1)
+                {
                     link.linkedVariable = null;
+                    editor.currentGraph.modified = true;
+                }
                 else
                     editor.variableProbeClicked(element, link);
             }
@@ -113,6 +116,7 @@ public class LESubGraphInspector : LEElementInspector
                 {
                     foreach(LEBProperty lpr in link.connectedProperties.ToArray())
                         lpr.unlinkVariable();
+                    editor.currentGraph.modified = true;
                 }
                 else
                 {
