@@ -7,14 +7,17 @@ public class Belief_ExtraLifeScript : PerkScript {
 		}
 	}
 
+	private bool ownsExtraLife;
+
 	void Start () {
 		if (_hasExtraLife) { return; }
 		_hasExtraLife = true;
+		ownsExtraLife = true;
 		if (ChallengeGameplay.Self != null) { Gameplay.lives++; }
 	}
 
 	void OnDestroy () {
-		if (!_hasExtraLife) { return; }
+		if (!ownsExtraLife) { return; }
 		_hasExtraLife = false;
 		if (ChallengeGameplay.Self != null) { Gameplay.lives--; }
 	}
