@@ -42,7 +42,7 @@ public class MaterialUvSlider : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		PooledObjectControllerBehaviour pooledObjectController = GetComponent<PooledObjectControllerBehaviour>();
-		if ( pooledObjectController == null )
+		if ( pooledObjectController == null && transform.parent != null )
 			pooledObjectController = transform.parent.GetComponent<PooledObjectControllerBehaviour>();
 		
 		if ( pooledObjectController == null )
