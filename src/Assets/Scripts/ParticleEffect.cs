@@ -10,7 +10,7 @@ public class ParticleEffect : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		PooledObjectControllerBehaviour pooledObjectController = GetComponent<PooledObjectControllerBehaviour>();
-		if ( pooledObjectController == null )
+		if ( pooledObjectController == null && transform.parent != null )
 			pooledObjectController = transform.parent.GetComponent<PooledObjectControllerBehaviour>();
 		
 		if ( pooledObjectController == null )
