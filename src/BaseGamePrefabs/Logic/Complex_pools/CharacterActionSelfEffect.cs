@@ -11,6 +11,10 @@ public class CharacterActionSelfEffect : CharacterActionAnimated
 	protected override void _initAction()
 	{
 		base._initAction();
+		if (itemConnector != null)
+		{
+			element = itemBaseElement;
+		}
 
 		switch (element)
 		{
