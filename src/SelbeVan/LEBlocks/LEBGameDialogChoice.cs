@@ -28,7 +28,7 @@ public class LEBGameDialogChoice : LEBlockGameUnitOwned
         if (this.getPropertyBool("ManageDialogPause"))
             GamePlayManager.dialogPause(true);
         string line = this.getPropertyString("Text");
-        string speakerTag = line.Substring(0, 3);
+        string speakerTag = line.Length >= 3 ? line.Substring(0, 3) : string.Empty;
         string otherSpeakerTag = string.Empty;
         bool otherSpeakerIsPlayer;
         if (speakerTag == "[G]")
@@ -44,6 +44,8 @@ public class LEBGameDialogChoice : LEBlockGameUnitOwned
         else
         {
             Debug.LogError("Speaker Tag Not Found in Dialog " + this.getPropertyCatalog("Text") + ", define [G] or [N]!");
+            if (this.getPropertyBool("ManageDialogPause"))
+                GamePlayManager.dialogPause(false);
             return false;
         }
 
