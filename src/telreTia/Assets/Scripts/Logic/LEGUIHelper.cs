@@ -449,6 +449,7 @@ public class LEGUIHelper
 				if(Event.current.button == 1)
 				{
 					prop.unlinkVariable();
+					editor.currentGraph.modified = true;
 				}
 				else
 				{
