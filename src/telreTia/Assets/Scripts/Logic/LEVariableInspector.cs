@@ -80,6 +80,7 @@ public class LEVariableInspector : LEElementInspector
 				{
 					lpr.unlinkVariable();
 				}
+				editor.currentGraph.modified = true;
 			}
 			else
 			{
