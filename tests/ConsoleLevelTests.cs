@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// The console's level commands (issue 17), given in a challenge level reached as a player reaches it.
+// The console's level commands, given in a challenge level reached as a player reaches it.
 public class ConsoleLevelTests
 {
 	static string[] Logged(string command)

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// The screens of a level (issue 16): pause, the ends of a challenge and of an arena match, the dialogs, and the
+// The screens of a level: pause, the ends of a challenge and of an arena match, the dialogs, and the
 // interfaces a player opens (inventory, map, beliefs, journal), opened as the game opens them.
 public class LevelScreensTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Playing a level (issue 16): the generated Challenge level and the Arena, entered from the menus and played with the
+// Playing a level: the generated Challenge level and the Arena, entered from the menus and played with the
 // keys a player presses, on the level data of StreamingAssets (scenes, rooms, logics).
 public class LevelTests
 {
