@@ -20,9 +20,8 @@ public class LEGraphElement
     {
         get
         {
-            bool flag = this._label == null;
             string result;
-            if (flag)
+            if (this._label == null)
             {
                 result = this.name;
             }
@@ -62,8 +61,7 @@ public class LEGraphElement
 
     public void _onActivate()
     {
-        bool flag = this.parentGraph.myEngine == null;
-        if (!flag)
+        if (this.parentGraph.myEngine != null)
         {
             this.active = true;
             this.onActivate();
@@ -72,8 +70,7 @@ public class LEGraphElement
 
     public void _onDeactivate()
     {
-        bool flag = this.parentGraph.myEngine == null;
-        if (!flag)
+        if (this.parentGraph.myEngine != null)
         {
             this.active = false;
             this.onDeactivate();

@@ -91,27 +91,22 @@ public class LELinkGraph : LEGraphElement, ISerializable
 
     public void loadGraph(string _rpgUnitId)
     {
-        bool flag = Application.isPlaying || _rpgUnitId == "[this]";
-        if (flag)
+        if (Application.isPlaying || _rpgUnitId == "[this]")
         {
-            bool flag2 = _rpgUnitId == "[this]";
-            if (flag2)
+            if (_rpgUnitId == "[this]")
             {
                 this.myGraph = this.parentGraph;
             }
             else
             {
                 GameUnit rpgUnit = SceneManager.Self.getRpgUnit(_rpgUnitId);
-                bool flag3 = rpgUnit != null;
-                if (flag3)
+                if (rpgUnit != null)
                 {
-                    GameUnitConnector connector = rpgUnit.connector;
-                    this.myGraph = connector.logicGraph;
+                    this.myGraph = rpgUnit.connector.logicGraph;
                 }
                 else
                 {
-                    bool flag4 = EditorGui.Self == null;
-                    if (flag4)
+                    if (EditorGui.Self == null)
                     {
                         UnityEngine.Debug.LogError("LinkGraph: rpgUnit " + _rpgUnitId + " not found");
                     }
@@ -139,21 +134,18 @@ public class LELinkGraph : LEGraphElement, ISerializable
     public override void init()
     {
         this.loadGraph(this.rpgUnitId);
-        bool flag = this.myGraph == null;
-        if (!flag)
+        if (this.myGraph != null)
         {
             foreach (KeyValuePair<string, LEGraphElement> keyValuePair in this.myGraph.graphElements)
             {
-                bool flag2 = keyValuePair.Value is LEProbe;
-                if (flag2)
+                if (keyValuePair.Value is LEProbe)
                 {
                     LEProbe lEProbe = keyValuePair.Value as LEProbe;
                     LESocket oldSocket = this.getOldSocket(lEProbe.name, lEProbe.mode);
                     oldSocket.parentElement = this;
                     oldSocket.type = LESocketType.Multiple;
                     oldSocket.valueType = lEProbe.inoutSocket.valueType;
-                    bool flag3 = lEProbe.mode == ProbeMode.InputProbe;
-                    if (flag3)
+                    if (lEProbe.mode == ProbeMode.InputProbe)
                     {
                         oldSocket.linkedSockets.Add(lEProbe.inoutSocket);
                         lEProbe.inoutSocket.parentSockets.Add(oldSocket);
@@ -164,20 +156,17 @@ public class LELinkGraph : LEGraphElement, ISerializable
                         oldSocket.parentSockets.Add(lEProbe.inoutSocket);
                     }
                 }
-                bool flag4 = keyValuePair.Value is LEVProbe;
-                if (flag4)
+                if (keyValuePair.Value is LEVProbe)
                 {
                     LEVProbe lEVProbe = keyValuePair.Value as LEVProbe;
-                    bool flag5 = lEVProbe.probeMode == ProbeMode.InputProbe;
-                    if (flag5)
+                    if (lEVProbe.probeMode == ProbeMode.InputProbe)
                     {
                         LEVInternalLink oldInVariable = this.getOldInVariable(lEVProbe.name);
                         lEVProbe.probeVariable = oldInVariable;
                         oldInVariable.connectedProbe = lEVProbe;
                         this.inVariables.Add(oldInVariable);
                     }
-                    bool flag6 = lEVProbe.probeMode == ProbeMode.OutputProbe;
-                    if (flag6)
+                    if (lEVProbe.probeMode == ProbeMode.OutputProbe)
                     {
                         LEVExternalLink oldOutVariable = this.getOldOutVariable(lEVProbe.name);
                         oldOutVariable.linkedVariable = lEVProbe;
@@ -219,38 +208,30 @@ public class LELinkGraph : LEGraphElement, ISerializable
 
     private LESocket getOldSocket(string name, ProbeMode mode)
     {
-        bool flag = name == "defaultInput" || name == "defaultOutput";
-        LESocket result;
-        if (flag)
+        if (name == "defaultInput" || name == "defaultOutput")
         {
-            bool flag2 = this.oldDefaultSocket != null;
-            if (flag2)
+            if (this.oldDefaultSocket != null)
             {
                 this.defaultSocket = this.oldDefaultSocket;
                 this.clearSocket(this.defaultSocket);
                 this.oldDefaultSocket = null;
-                result = this.defaultSocket;
-                return result;
+                return this.defaultSocket;
             }
-            bool flag3 = this.defaultSocket != null;
-            if (flag3)
+            if (this.defaultSocket != null)
             {
-                result = this.defaultSocket;
-                return result;
+                return this.defaultSocket;
             }
         }
         else
         {
             foreach (LESocket lESocket in this.oldSockets)
             {
-                bool flag4 = lESocket.name == name;
-                if (flag4)
+                if (lESocket.name == name)
                 {
                     this.clearSocket(lESocket);
                     this.oldSockets.Remove(lESocket);
                     lESocket.name = name;
-                    bool flag5 = mode == ProbeMode.InputProbe;
-                    if (flag5)
+                    if (mode == ProbeMode.InputProbe)
                     {
                         lESocket.mode = LESocketMode.In;
                         this.inSockets.Add(lESocket);
@@ -260,14 +241,12 @@ public class LELinkGraph : LEGraphElement, ISerializable
                         lESocket.mode = LESocketMode.Out;
                         this.outSockets.Add(lESocket);
                     }
-                    result = lESocket;
-                    return result;
+                    return lESocket;
                 }
             }
         }
         LESocket lESocket2 = new LESocket();
-        bool flag6 = name == "defaultInput" || name == "defaultOutput";
-        if (flag6)
+        if (name == "defaultInput" || name == "defaultOutput")
         {
             lESocket2.mode = LESocketMode.InOut;
             lESocket2.name = string.Empty;
@@ -276,8 +255,7 @@ public class LELinkGraph : LEGraphElement, ISerializable
         else
         {
             lESocket2.name = name;
-            bool flag7 = mode == ProbeMode.InputProbe;
-            if (flag7)
+            if (mode == ProbeMode.InputProbe)
             {
                 lESocket2.mode = LESocketMode.In;
                 this.inSockets.Add(lESocket2);
@@ -288,16 +266,14 @@ public class LELinkGraph : LEGraphElement, ISerializable
                 this.outSockets.Add(lESocket2);
             }
         }
-        result = lESocket2;
-        return result;
+        return lESocket2;
     }
 
     private LEVInternalLink getOldInVariable(string name)
     {
         foreach (LEVInternalLink lEVInternalLink in this.oldInVariables)
         {
-            bool flag = lEVInternalLink.name == name;
-            if (flag)
+            if (lEVInternalLink.name == name)
             {
                 this.oldInVariables.Remove(lEVInternalLink);
                 return lEVInternalLink;
@@ -310,8 +286,7 @@ public class LELinkGraph : LEGraphElement, ISerializable
     {
         foreach (LEVExternalLink lEVExternalLink in this.oldOutVariables)
         {
-            bool flag = lEVExternalLink.name == name;
-            if (flag)
+            if (lEVExternalLink.name == name)
             {
                 this.oldOutVariables.Remove(lEVExternalLink);
                 return lEVExternalLink;
@@ -324,8 +299,7 @@ public class LELinkGraph : LEGraphElement, ISerializable
     {
         foreach (LESocket lESocket in this.inSockets)
         {
-            bool flag = lESocket == socket;
-            if (flag)
+            if (lESocket == socket)
             {
                 lESocket.disconnect();
                 this.inSockets.Remove(lESocket);
@@ -334,16 +308,14 @@ public class LELinkGraph : LEGraphElement, ISerializable
         }
         foreach (LESocket lESocket2 in this.outSockets)
         {
-            bool flag2 = lESocket2 == socket;
-            if (flag2)
+            if (lESocket2 == socket)
             {
                 lESocket2.disconnect();
                 this.outSockets.Remove(lESocket2);
                 return;
             }
         }
-        bool flag3 = this.defaultSocket == socket;
-        if (flag3)
+        if (this.defaultSocket == socket)
         {
             socket.disconnect();
             this.defaultSocket = null;
@@ -376,15 +348,13 @@ public class LELinkGraph : LEGraphElement, ISerializable
         {
             sk2.disconnect();
         }
-        bool flag = this.defaultSocket != null;
-        if (flag)
+        if (this.defaultSocket != null)
         {
             this.defaultSocket.disconnect();
         }
         foreach (LEVInternalLink lEVInternalLink in this.inVariables)
         {
-            bool flag2 = lEVInternalLink.connectedProbe != null;
-            if (flag2)
+            if (lEVInternalLink.connectedProbe != null)
             {
                 lEVInternalLink.connectedProbe.probeVariable = null;
             }

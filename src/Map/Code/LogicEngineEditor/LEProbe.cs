@@ -12,8 +12,7 @@ public class LEProbe : LEGraphElement
         this.active = false;
         this.name = stateName;
         this.inoutSocket = new LESocket();
-        bool flag = _mode == ProbeMode.InputProbe;
-        if (flag)
+        if (_mode == ProbeMode.InputProbe)
         {
             this.inoutSocket.mode = LESocketMode.Out;
         }
@@ -45,8 +44,7 @@ public class LEProbe : LEGraphElement
     {
         foreach (LESocket lESocket in this.inoutSocket.parentSockets)
         {
-            bool flag = lESocket.parentElement.GetType() == typeof(LELinkGraph);
-            if (flag)
+            if (lESocket.parentElement.GetType() == typeof(LELinkGraph))
             {
                 ((LELinkGraph)lESocket.parentElement).removeSocket(lESocket);
             }
