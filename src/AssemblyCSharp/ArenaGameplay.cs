@@ -58,18 +58,18 @@ public class ArenaGameplay : BelsalorGameplay
     base.update();
     if (this.gameStarted)
     {
-      bool flag = false;
-      while (!flag)
+      bool noneRespawned = false;
+      while (!noneRespawned)
       {
-        flag = true;
+        noneRespawned = true;
         int index = 0;
         while (index < this.deadPlayers.Count)
         {
           BelsalorGameplay.DeadPlayer deadPlayer = this.deadPlayers[index];
-          if (EvilTimer.time() > deadPlayer.deathTime + 0.5f && deadPlayer.playerController.respawn(false, true))
+          if (EvilTimer.time() > deadPlayer.deathTime + respawnTimeDelay && deadPlayer.playerController.respawn(false, true))
           {
             this.deadPlayers.RemoveAt(index);
-            flag = false;
+            noneRespawned = false;
             break;
           }
           ++index;
@@ -77,8 +77,7 @@ public class ArenaGameplay : BelsalorGameplay
       }
       if (this.timeout)
       {
-        int? leadingPlayer = this.leadingPlayer;
-        if (!(leadingPlayer.HasValue))
+        if (!this.leadingPlayer.HasValue)
         {
           if (!this.suddenDeath)
           {

@@ -56,8 +56,7 @@ public class CampaignGameplay : BelsalorGameplay
     {
       if (activeGamePlayer.Value.playerRewiredInput.isPlaying)
       {
-        int? leadingPlayer = this.leadingPlayer;
-        if (!leadingPlayer.HasValue && !activeGamePlayer.Value.playerController.isDead())
+        if (!this.leadingPlayer.HasValue && !activeGamePlayer.Value.playerController.isDead())
         {
           this.leadingPlayer = new int?(activeGamePlayer.Key);
           this.lastLeaderPosition = activeGamePlayer.Value.playerController.transform.position;
@@ -72,19 +71,19 @@ public class CampaignGameplay : BelsalorGameplay
     }
     else
     {
-      bool flag = false;
-      while (!flag)
+      bool noneRespawned = false;
+      while (!noneRespawned)
       {
-        flag = true;
+        noneRespawned = true;
         int index = 0;
         while (index < this.deadPlayers.Count)
         {
           BelsalorGameplay.DeadPlayer deadPlayer = this.deadPlayers[index];
-          if (Gameplay.lives > 0 && EvilTimer.time() > deadPlayer.deathTime + 0.5f && deadPlayer.playerController.respawn(true, false))
+          if (Gameplay.lives > 0 && EvilTimer.time() > deadPlayer.deathTime + respawnTimeDelay && deadPlayer.playerController.respawn(true, false))
           {
             this.deadPlayers.RemoveAt(index);
             --Gameplay.lives;
-            flag = false;
+            noneRespawned = false;
             break;
           }
           ++index;
@@ -144,7 +143,6 @@ public class CampaignGameplay : BelsalorGameplay
 
   public override GameUnitEditorSavedata getPlayerFromSavegame(string character)
   {
-    GameUnitEditorSavedata unitEditorSavedata = TorletraProfileSavegame.getCampaignPlayersSavedata(character);
-    return unitEditorSavedata;
+    return TorletraProfileSavegame.getCampaignPlayersSavedata(character);
   }
 }

@@ -129,16 +129,16 @@ public class State_WorldMap : MenuState
     if (State_WorldMap.startingNode == string.Empty)
     {
       State_WorldMap.startingNode = State_Game.gameplay.getMapPosition();
-      bool flag = false;
+      bool nodeFound = false;
       foreach (WorldMapNode node in this.mapPrefab.transform.GetComponentsInChildren<WorldMapNode>())
       {
         if (node.id == State_WorldMap.startingNode)
         {
-          flag = true;
+          nodeFound = true;
           break;
         }
       }
-      if (!flag)
+      if (!nodeFound)
         State_WorldMap.startingNode = string.Empty;
     }
     if (State_WorldMap.startingNode.IsNullOrEmpty())

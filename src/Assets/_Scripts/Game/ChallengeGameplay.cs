@@ -105,7 +105,7 @@ public class ChallengeGameplay : BelsalorGameplay
 				if ( lives <= 0 )
 					break;
 					
-				if ( EvilTimer.time(0) > p.deathTime + 0.5f && p.playerController.respawn(true) )
+				if ( EvilTimer.time(0) > p.deathTime + respawnTimeDelay && p.playerController.respawn(true) )
 				{
 					deadPlayers.RemoveAt(i);
 					lives--;
