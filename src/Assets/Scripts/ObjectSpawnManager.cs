@@ -28,8 +28,8 @@ public class ObjectSpawnManager : MonoBehaviour {
 	float 					spawnGap;
 
 	float	 				randMaxTotal;
-	Vector3 				randomSize;
-	Vector3 				randomPos;
+	Vector3 				spawnAreaSize;
+	Vector3 				spawnAreaCenter;
 	bool					spawnInitialized;
 
 	GameUnit 				myGameUnit;
@@ -102,8 +102,8 @@ public class ObjectSpawnManager : MonoBehaviour {
 	}
 
 	public void findSpawnAreas() {
-		randomSize = new Vector3( transform.localScale.x, transform.localScale.y, transform.localScale.z );
-		randomPos = new Vector3( transform.position.x, transform.position.y, transform.position.z );
+		spawnAreaSize = new Vector3( transform.localScale.x, transform.localScale.y, transform.localScale.z );
+		spawnAreaCenter = new Vector3( transform.position.x, transform.position.y, transform.position.z );
 
 		spawnInitialized = true;
 	}
@@ -131,10 +131,10 @@ public class ObjectSpawnManager : MonoBehaviour {
 		if ( numObjects > 0 )
 			EvilAudioManager.Self.PlaySFX3D( "3DSOUND", "spawnItem", transform, EvilAudioManager.LoopType.NoLoop );
 
-		float rxPosMin = ( randomPos.x - randomSize.x / 2.0f );
-		float rxPosMax = ( randomPos.x + randomSize.x / 2.0f );
-		float rzPosMin = ( randomPos.z - randomSize.z / 2.0f );
-		float rzPosMax = ( randomPos.z + randomSize.z / 2.0f );
+		float rxPosMin = ( spawnAreaCenter.x - spawnAreaSize.x / 2.0f );
+		float rxPosMax = ( spawnAreaCenter.x + spawnAreaSize.x / 2.0f );
+		float rzPosMin = ( spawnAreaCenter.z - spawnAreaSize.z / 2.0f );
+		float rzPosMax = ( spawnAreaCenter.z + spawnAreaSize.z / 2.0f );
 
 		for ( int i = 0; i < numObjects; i++ ) {
 			SpawnableObject objPrefab = randomizeObject();

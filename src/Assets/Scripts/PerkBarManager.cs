@@ -55,10 +55,10 @@ public class PerkBarManager : MonoBehaviour {
 			}
 		}
 		
-		foreach ( GameObject gameObject in perkIcons[ perk ] ) {
+		foreach ( GameObject icon in perkIcons[ perk ] ) {
 			numberOfActiveIcons--;
 			
-			NGUITools.Destroy( gameObject );
+			NGUITools.Destroy( icon );
 		}
 		perkIcons.Remove( perk );
 		reorderIcons();

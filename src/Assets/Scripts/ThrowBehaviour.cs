@@ -438,19 +438,19 @@ public class ThrowBehaviour : MonoBehaviour
 
     private void explode()
     {
-        Component sparkEffect = SceneManager.Self.AddGamePrefab("StaticObjects/Effects/Explosion", transform.position, Quaternion.identity, null);
+        Component explosion = SceneManager.Self.AddGamePrefab("StaticObjects/Effects/Explosion", transform.position, Quaternion.identity, null);
 
-        ExplosionBehaviour behaviour = sparkEffect.gameObject.GetComponent<ExplosionBehaviour>();
+        ExplosionBehaviour behaviour = explosion.gameObject.GetComponent<ExplosionBehaviour>();
 
         behaviour.setupExplosionParameters(thrownImpactPower, stunPower, onHitPerks, myAoE, myExploType, connector["Fixed"]["element"].asString, damageDealer.trueDealer);
 
-        List<GameUnit> deadGUs = LootSystem.rollAndDropLoot(connector, damageDealer.trueDealer);
+        List<GameUnit> droppedLoot = LootSystem.rollAndDropLoot(connector, damageDealer.trueDealer);
 
-        if (deadGUs != null)
+        if (droppedLoot != null)
         {
-            foreach (GameUnit deadGU in deadGUs)
+            foreach (GameUnit lootUnit in droppedLoot)
             {
-                ObjectController objController = deadGU.gameObject.GetComponent<ObjectController>();
+                ObjectController objController = lootUnit.gameObject.GetComponent<ObjectController>();
                 if (objController != null)
                 {
                     behaviour.objectsToAvoid.Add(objController);

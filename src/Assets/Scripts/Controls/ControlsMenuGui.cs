@@ -89,7 +89,7 @@ public class ControlsMenuGui : MonoBehaviour
 	
 	void Update()
 	{
-		for(int p = 0; p < 4; p++)
+		for(int p = 0; p < GameOptions.Self.numberOfPlayers; p++)
 		{
 			int player = p + 1;
 			string pln = "P"+player+"_";

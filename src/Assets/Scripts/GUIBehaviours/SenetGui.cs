@@ -11,7 +11,7 @@ public class SelectPlayerGui2 : MonoBehaviour
 	
 
 	public UILabel timer;
-	private float startTime = 0;
+	private float countdownRemaining = 0;
 	private bool countdownStarted;
 	public int timerCoutdown
 	{
@@ -260,14 +260,14 @@ public class SelectPlayerGui2 : MonoBehaviour
 		{
 			if( !countdownStarted )
 			{
-				startTime = timerCoutdown;
+				countdownRemaining = timerCoutdown;
 				countdownStarted = true;
 			}
 			else
 			{
-				if( startTime <= 0 )
+				if( countdownRemaining <= 0 )
 				{
-					startTime = 0f;
+					countdownRemaining = 0f;
 					if( onSelectionComplete != null )
 						onSelectionComplete.Invoke();
 
@@ -276,9 +276,9 @@ public class SelectPlayerGui2 : MonoBehaviour
 				}
 				else
 				{
-					startTime -= EvilTimer.deltaTime();
+					countdownRemaining -= EvilTimer.deltaTime();
 
-					timer.text = CatalogManager.Self["STARTING_IN"] + " " + Mathf.Clamp( Mathf.RoundToInt( startTime ), 0, 3 );
+					timer.text = CatalogManager.Self["STARTING_IN"] + " " + Mathf.Clamp( Mathf.RoundToInt( countdownRemaining ), 0, 3 );
 				}
 
 

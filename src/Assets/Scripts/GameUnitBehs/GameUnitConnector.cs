@@ -25,9 +25,9 @@ public class GameUnitConnector : LogicEngine {
 
     public override void onMessageReceived(MDMessage message) {
         base.onMessageReceived(message);
-        foreach (IMessageReceiver msg in messageReceivers) {
-            if(msg != null)
-                msg.onMessageReceived(message);
+        foreach (IMessageReceiver receiver in messageReceivers) {
+            if(receiver != null)
+                receiver.onMessageReceived(message);
         }
     }
 

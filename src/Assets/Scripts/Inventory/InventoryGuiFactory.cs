@@ -58,8 +58,8 @@ public class InventoryGuiFactory {
 
 		}
 
-		GuiInventoryDropSlot[] slots2 = widget.transform.GetComponentsInChildren<GuiInventoryDropSlot>();
-		foreach (GuiInventoryDropSlot x in slots2) {
+		GuiInventoryDropSlot[] dropSlots = widget.transform.GetComponentsInChildren<GuiInventoryDropSlot>();
+		foreach (GuiInventoryDropSlot x in dropSlots) {
 			x.gameUnit = myGameUnit;
 
 		}

@@ -117,9 +117,9 @@ public class NPCController : CharacterController
 
 
 	public static NPCController create( string gameUnit ) {
-		GameUnit gameUnityStance = SceneManager.Self.AddGameUnit (gameUnit, Vector3.zero, Quaternion.identity, null, true);
+		GameUnit gameUnitInstance = SceneManager.Self.AddGameUnit (gameUnit, Vector3.zero, Quaternion.identity, null, true);
 
-		return gameUnityStance.connector.gameObject.AddComponent<NPCController> ();
+		return gameUnitInstance.connector.gameObject.AddComponent<NPCController> ();
 	}
 
 	protected override void Awake (){
@@ -262,8 +262,8 @@ public class NPCController : CharacterController
 				RaycastHit hit;
 				Vector3 origin =  transform.position + Vector3.up * 0.25f;
 				Vector3 playerOrigin =  player.playerController.transform.position + Vector3.up * 0.25f;
-				Vector3 dt =  playerOrigin- origin ;
-				if (!checkObstacles || !Physics.Raycast (origin, dt.normalized, out hit, dt.magnitude, GameOptions.Self.characterMovementMask)) {
+				Vector3 toPlayer =  playerOrigin- origin ;
+				if (!checkObstacles || !Physics.Raycast (origin, toPlayer.normalized, out hit, toPlayer.magnitude, GameOptions.Self.characterMovementMask)) {
 					minDistance = playerDistance;
 					target = player.playerController;
 				}
@@ -491,16 +491,16 @@ public class NPCController : CharacterController
 		Vector3 [][] wavesDirs = new Vector3[ sequenceWaves ][];
 		float [][] wavesMaxDists = new float[ sequenceWaves ][];
 		for (int i = 0; i < sequenceWaves; i++) {
-			int baseAngles = 0;
+			int waveBulletCount = 0;
 
 			int [] randCounter = new int[ segmentedAngles.Length ];
 			for (int j = 0; j < segmentedAngles.Length; j++) {
 				int randBullets = UnityEngine.Random.Range (0, maxRandBullets-minRandBullets + 1) + minRandBullets;
-				baseAngles += randBullets;
+				waveBulletCount += randBullets;
 				randCounter [j] = randBullets;
 			}
-			wavesDirs [i] = new Vector3[ baseAngles ];
-			wavesMaxDists [i] = new float[ baseAngles ];
+			wavesDirs [i] = new Vector3[ waveBulletCount ];
+			wavesMaxDists [i] = new float[ waveBulletCount ];
 
 			int offset = 0;
 			for (int j = 0; j < segmentedAngles.Length; j++) {
@@ -1175,9 +1175,9 @@ public class NPCController : CharacterController
 			return;
 		}
 
-		Rect fogTile = TileMap3dManager.Self.quadtree.getClipArea ();
+		Rect clipArea = TileMap3dManager.Self.quadtree.getClipArea ();
 
-		visible = fogTile.Contains (new Vector2 (transform.position.x, transform.position.z));
+		visible = clipArea.Contains (new Vector2 (transform.position.x, transform.position.z));
 			
 		if (!disableVisibleCheck) {
 			if (visible) {

@@ -190,25 +190,25 @@ public class InventorySlotContainer {
             List<int> ind = searchMultipleItems(element.rpgUnitName);
             if(ind.Count != 0) {
                 foreach(int i in ind) {
-                    GameUnit output = getfromSlot(i);
-                    if(mergeStacks(element, output)) 
+                    GameUnit slotStack = getfromSlot(i);
+                    if(mergeStacks(element, slotStack)) 
                         return null;
                 }
             }
         }
 
 
-        GameUnit output1 = element;
+        GameUnit leftover = element;
         for (int i = 0; i < slots.Length; i++)
         {
             if (slots[i] == null && checkType(element, i))
             {
-                output1 = addToSlot(element, i);
+                leftover = addToSlot(element, i);
                 break;
             }
         }
         sendRefresh();
-        return output1;
+        return leftover;
     }
 
     public int getFreeSlot() {

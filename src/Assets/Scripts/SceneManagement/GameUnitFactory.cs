@@ -43,20 +43,20 @@ public class GameUnitFactory  {
     public static GameUnit getEmptyGameUnit(string id) {
         if (!gameUnitBlueprints.ContainsKey(id)) { EvilLogger.log("GameUnitFactory, getEmptyGameUnit: " + id + " gameUnit not found", LogMode.error); return null; }
         GameUnit gu = gameUnitBlueprints[id];
-        GameUnit out1 = gu.cloneEmpty();
-        LuaManager.executeFunctionIfExists("onSpawn_" + id, out1);
-        return out1;
+        GameUnit unit = gu.cloneEmpty();
+        LuaManager.executeFunctionIfExists("onSpawn_" + id, unit);
+        return unit;
     }
 
     public static GameUnit _instantiateGameUnit(GameObject prefab, string id, Vector3 pos, Quaternion rot) {
         if (!gameUnitBlueprints.ContainsKey(id)) { EvilLogger.log("GameUnitFactory, createGameUnit: " + id + " gameUnit not found", LogMode.error); return null; }
         GameUnit gu = gameUnitBlueprints[id];
-        GameUnit out1 = gu.cloneAndFill(prefab);
-        if (prefab == null) { out1.gameObject.transform.position = pos; out1.gameObject.transform.rotation = rot; }
-        MessageDispatcher.registerReceiver(out1);
-        out1.tag(out1.gameUnitID);
-        LuaManager.executeFunctionIfExists("onSpawn_" + out1.gameUnitID, out1);
-        return out1;
+        GameUnit unit = gu.cloneAndFill(prefab);
+        if (prefab == null) { unit.gameObject.transform.position = pos; unit.gameObject.transform.rotation = rot; }
+        MessageDispatcher.registerReceiver(unit);
+        unit.tag(unit.gameUnitID);
+        LuaManager.executeFunctionIfExists("onSpawn_" + unit.gameUnitID, unit);
+        return unit;
     }
 
     public static GameUnit instantiateGameUnit(string id, Vector3 pos, Quaternion rot) {

@@ -269,29 +269,29 @@ public class ObjectController : GenericController
 
     public static GameUnit create(GUMetadata metadata, Vector3 position, RoomBehaviour room=null)
     {
-        GameUnit go=SceneManager.Self.AddGameUnit(metadata.id, position, Quaternion.identity);
-        if(go==null)
+        GameUnit unit=SceneManager.Self.AddGameUnit(metadata.id, position, Quaternion.identity);
+        if(unit==null)
         {
             Debug.LogError(("GU: "+metadata.id));
         }
-        ObjectController oc=go.connector.GetComponent<ObjectController>();
+        ObjectController oc=unit.connector.GetComponent<ObjectController>();
 
         Vector3 hookPoint=Vector3.zero;
         if(oc!=null&&oc.spawnHook!=null)
         {
             hookPoint=oc.spawnHook.localPosition;
-            oc.myGameUnit=go;
+            oc.myGameUnit=unit;
             oc.metaDataUsed=metadata;
         }
 
-        go.connector.gameObject.transform.position-=hookPoint;
+        unit.connector.gameObject.transform.position-=hookPoint;
 
         if(room!=null&&oc!=null)
         {
-            room.registerObject(go.connector.gameObject);
+            room.registerObject(unit.connector.gameObject);
         }
 
-        return go;
+        return unit;
     }
 
     public ObjectStandLockSlot getLockSlot()

@@ -41,9 +41,9 @@ public class InGameStore {
 
     public int getObject(string storeID, int quantity) {
         if(!storeObjects.ContainsKey(storeID)) return 0;
-        int out1 = Mathf.Min(storeObjects[storeID].quantity, quantity);
-        storeObjects[storeID].quantity -= out1;
-        return out1;
+        int taken = Mathf.Min(storeObjects[storeID].quantity, quantity);
+        storeObjects[storeID].quantity -= taken;
+        return taken;
     }
 
 }

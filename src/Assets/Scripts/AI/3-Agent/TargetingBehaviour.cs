@@ -665,9 +665,9 @@ public class TargetingBehaviour : MonoBehaviour
 		Vector3 pointedTargetPos = npcController.target.getTarget();
 		pointedTargetPos.y = 0;
 
-		Vector3 _thatPosition = transform.position;
-		_thatPosition.y = 0;
-		Vector3 distanceVector = -1f * (_thatPosition - pointedTargetPos);
+		Vector3 ownPosition = transform.position;
+		ownPosition.y = 0;
+		Vector3 distanceVector = -1f * (ownPosition - pointedTargetPos);
 
 		// Check target distance
 		float minDist = area.minDistanceFromTarget + (npcController.characterPrefab.sizeMultiplier * 0.5f);

@@ -69,8 +69,8 @@ public class EquipmentBehaviour : MonoBehaviour
     {
         if (string.IsNullOrEmpty(itemActionType)) return null;
 
-        System.Type inst = System.Type.GetType(itemActionType);
-        if (inst == null)
+        System.Type actionType = System.Type.GetType(itemActionType);
+        if (actionType == null)
         {
             return null;
         }
@@ -78,9 +78,9 @@ public class EquipmentBehaviour : MonoBehaviour
         {
             try
             {
-                CharacterController.Action backinst = (CharacterController.Action)System.Activator.CreateInstance(inst);
-                backinst.itemConnector = connector;
-                return backinst;
+                CharacterController.Action action = (CharacterController.Action)System.Activator.CreateInstance(actionType);
+                action.itemConnector = connector;
+                return action;
             }
             catch
             {

@@ -756,9 +756,9 @@ public class DropPreset
                 }
                 break;
             case MergeMode.OR:
-                GUSet subSet2 = GameUnitCategorizer.getSetByTier(finaltier, taglist, setsExtractMode.AND);
+                GUSet tagSet = GameUnitCategorizer.getSetByTier(finaltier, taglist, setsExtractMode.AND);
                 GUSet orSet = GameUnitCategorizer.getSetByTier(finaltier, roomTags, setsExtractMode.OR);
-                float first = subSet2.randomizer.getSum();
+                float first = tagSet.randomizer.getSum();
                 float second = orSet.randomizer.getSum();
                 for (int i = 0; i < elementsToRoll; ++i)
                 {
@@ -766,7 +766,7 @@ public class DropPreset
                     {
                         try
                         {
-                            string element = subSet2.extractRandomElement().id;
+                            string element = tagSet.extractRandomElement().id;
                             element += magicLevelString;
                             listToFill.Add(element);
                         }

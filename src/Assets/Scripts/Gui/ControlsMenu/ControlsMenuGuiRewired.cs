@@ -598,14 +598,14 @@ public class ControlsMenuGuiRewired : MonoBehaviour
 
     void Update()
     {
-        Player systemPlayer;
+        Player menuPlayer;
         if (ownerPlayerEntity == null)
         {
-            systemPlayer = ReInput.players.SystemPlayer;
+            menuPlayer = ReInput.players.SystemPlayer;
         }
         else
         {
-            systemPlayer = ownerPlayerEntity.playerRewiredInput;
+            menuPlayer = ownerPlayerEntity.playerRewiredInput;
         }
         
 
@@ -624,7 +624,7 @@ public class ControlsMenuGuiRewired : MonoBehaviour
         }
         else
         {
-            if (systemPlayer.GetButtonDown("Cancel") || systemPlayer.GetButtonDown("Open Menu"))
+            if (menuPlayer.GetButtonDown("Cancel") || menuPlayer.GetButtonDown("Open Menu"))
             {
                 EvilAudioManager.Self.PlaySFX("GLOBAL", "cancel", EvilAudioManager.LoopType.NoLoop);
                 onBack();

@@ -220,9 +220,9 @@ public class EvilQuadTree
 
         rootNode = new EQTNode(treeBounds);
         //in this level, loop through elements
-        foreach (EQTElement node in elements)
+        foreach (EQTElement element in elements)
         {
-            rootNode.fitInNode(node, this.quadTreeLevels);
+            rootNode.fitInNode(element, this.quadTreeLevels);
         }
 
         elements.Clear();

@@ -3,7 +3,7 @@ using UnityEngine;
 public class MoneyBehaviour : MonoBehaviour
 {
 
-    private bool collision = false;
+    private bool collected = false;
 
     public CurrencyType currencyType;
     public int currencyValue;
@@ -43,7 +43,7 @@ public class MoneyBehaviour : MonoBehaviour
     {
         lifetime = GameOptions.Self.moneyDisappearTime;
 
-        collision = false;
+        collected = false;
 
         gracePeriod = 0.4f;
         myMaterial.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, 0.5f));
@@ -102,13 +102,13 @@ public class MoneyBehaviour : MonoBehaviour
 
     void OnTriggerEnter(Collider coll)
     {
-        if (collision) return;
+        if (collected) return;
         if (gracePeriod > 0) return;
         GameObject parent = SceneManager.Self.GetRootGameObject(coll.transform).gameObject;
         PlayerController player = parent.GetComponent<PlayerController>();
         if (player != null)
         {
-            collision = true;
+            collected = true;
             SceneManager.Self.AddGamePrefab("StaticObjects/Effects/currencyGrab", transform.position + new Vector3(0f, 0.1f, 0.1f),
                Quaternion.Euler(0f, -180f, Random.Range(0, 360)), null);
 
@@ -138,7 +138,7 @@ public class MoneyBehaviour : MonoBehaviour
     }
     void Update()
     {
-        if (collision || lifetime <= 0)
+        if (collected || lifetime <= 0)
         {
             if (lifetime <= 0)
             {

@@ -31,7 +31,7 @@ public class RoomBehaviour : MonoBehaviour
     bool _init = false;
     bool isClear = false;
 
-    float lastDoorI;
+    float lastAverageMechanismState;
 
 
     void onObjectActivated()
@@ -216,13 +216,13 @@ public class RoomBehaviour : MonoBehaviour
 
         if (isOpen)
         {
-            float averageDoorClosure = 0f;
+            float averageMechanismState = 0f;
             foreach (DoorMechanism dm in doorMechanisms)
             {
-                averageDoorClosure += (Mathf.Clamp01(dm.stateI)*(1f/doorMechanisms.Count));
+                averageMechanismState += (Mathf.Clamp01(dm.stateI)*(1f/doorMechanisms.Count));
             }
 
-            if (averageDoorClosure == 1f)
+            if (averageMechanismState == 1f)
             {
                 foreach (DoorMechanism dm in doorMechanisms)
                 {
@@ -232,26 +232,26 @@ public class RoomBehaviour : MonoBehaviour
 
             if (links != null)
             {
-                bool noDoorIsOpen = false;
+                bool anyDoorClosed = false;
                 foreach (RoomBehaviour.Link link in links)
                 {
                     if (link.door != null)
                     {
                         if (!link.door.getIsOpen())
                         {
-                            noDoorIsOpen = true;
-                            link.door.setOpeningState(this, averageDoorClosure);
+                            anyDoorClosed = true;
+                            link.door.setOpeningState(this, averageMechanismState);
                         }
                     }
                 }
 
-                if (averageDoorClosure != lastDoorI && noDoorIsOpen)
+                if (averageMechanismState != lastAverageMechanismState && anyDoorClosed)
                 {
                     CameraController.Self.shakeCamera(0.1f, ShakeClass.Buzz);
                 }
             }
 
-            lastDoorI = averageDoorClosure;
+            lastAverageMechanismState = averageMechanismState;
         }
 
 

@@ -98,22 +98,22 @@ public class NpcActionCharge : CharacterActionWarned
             return;
         }   
 
-        Vector3 chargedCharacterDirection = ((Component)target).transform.position - ((Component)controller).transform.position;
+        Vector3 chargedCharacterDirection = target.transform.position - controller.transform.position;
         chargedCharacterDirection = Quaternion.Inverse(Quaternion.LookRotation(direction)) * chargedCharacterDirection;
 
         Vector3 forcedMovementDir = Vector3.zero;
         if (chargedCharacterDirection.x >= 0)
         {
-            forcedMovementDir = Quaternion.Euler(0, 45, 0) * (((Component)target).transform.position - ((Component)controller).transform.position).normalized;
+            forcedMovementDir = Quaternion.Euler(0, 45, 0) * (target.transform.position - controller.transform.position).normalized;
         }
         else
         {
-            forcedMovementDir = Quaternion.Euler(0, -45, 0) * (((Component)target).transform.position - ((Component)controller).transform.position).normalized;
+            forcedMovementDir = Quaternion.Euler(0, -45, 0) * (target.transform.position - controller.transform.position).normalized;
         }
 
         target.force = forcedMovementDir * force;
 
-        hitEffect(((Component)target).transform.position + (((Component)target).transform.position - ((Component)controller).transform.position) * 0.5f + Vector3.up * 0.75f + Vector3.forward * 0.2f);
+        hitEffect(target.transform.position + (target.transform.position - controller.transform.position) * 0.5f + Vector3.up * 0.75f + Vector3.forward * 0.2f);
 
         DamageDealer.dealGenericDamage(target.damageReceiver, damage, 0, perksToApply, damageType, controller, DamageDealerTypes.Bullet, DamageDealer.HitFlags.None);
     }

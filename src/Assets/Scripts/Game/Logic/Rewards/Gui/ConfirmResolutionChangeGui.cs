@@ -27,12 +27,12 @@ public class ConfirmResolutionChangeGui : AreYouSureBoxGui
 		base.Update();
 
 		//update the timer
-		float currentTime = Mathf.Floor(maxTime - (Time.time - startTime));
+		float secondsLeft = Mathf.Floor(maxTime - (Time.time - startTime));
 
-		timerLabel.text = currentTime.ToString();
+		timerLabel.text = secondsLeft.ToString();
 
 		//stop counting?
-		if (currentTime <= 0)
+		if (secondsLeft <= 0)
 		{
 			EvilAudioManager.Self.PlaySFX("GLOBAL", "cancel", EvilAudioManager.LoopType.NoLoop);
 
