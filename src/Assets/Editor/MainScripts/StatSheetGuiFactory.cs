@@ -25,8 +25,8 @@ public class StatSheetGuiFactory {
         valuesLabel = new Dictionary<string, EvilGuiLabel>();
         unit.rpgUnit.onStatsRecalculated += () => {
             foreach (KeyValuePair<string, EvilGuiLabel> pair in valuesLabel) {
-                string[] jump = pair.Key.Split('.');
-                float val = myGameUnit[jump[0]][jump[1]].asFloat;
+                string[] groupAndStat = pair.Key.Split('.');
+                float val = myGameUnit[groupAndStat[0]][groupAndStat[1]].asFloat;
                 string txt = val.ToString("0.0");
                 pair.Value.setText(txt);
             }
@@ -75,10 +75,10 @@ public class StatSheetGuiFactory {
                 grpContainer.setCoordsType(EvilGuiComponent.CoordsType.Relative);
 
 
-                string[] jump = mapper.ID.Split('.');
+                string[] groupAndStat = mapper.ID.Split('.');
                 string label = mapper.label;
-                float val = myGameUnit[jump[0]][jump[1]].asFloat;
-                float baseVal = myGameUnit.rpgUnit.objectStats[jump[0]][jump[1]].asFloat;
+                float val = myGameUnit[groupAndStat[0]][groupAndStat[1]].asFloat;
+                float baseVal = myGameUnit.rpgUnit.objectStats[groupAndStat[0]][groupAndStat[1]].asFloat;
                 string txt = val.ToString("0.0");
                 string baseTxt = "(" + baseVal.ToString("0.0") + ")";
 

@@ -83,21 +83,21 @@ public abstract class LevelGenerator
                 roomsMetadata[i].doors[k].active = savedataProperties.getBool("RoomPrefab.door" + k + ".active", false);
                 roomsMetadata[i].doors[k].typeOfDoor = (uint)savedataProperties.getInt("RoomPrefab.door" + k + ".type", 3);
 
-                int DoRem = k;
+                int sideIndex = k;
                 if (k < roomsMetadata[i].unitsWidth * 2)
                 {
                     //X Doors
-                    int isRight = 0;
-                    if (DoRem >= roomsMetadata[i].unitsWidth)
+                    int isTop = 0;
+                    if (sideIndex >= roomsMetadata[i].unitsWidth)
                     {
-                        isRight = 1;
+                        isTop = 1;
                     }
 
-                    int position = DoRem - (roomsMetadata[i].unitsWidth * isRight);
+                    int position = sideIndex - (roomsMetadata[i].unitsWidth * isTop);
 
-                    roomsMetadata[i].doors[k].position = new Vector3((position * RoomBehaviour.unitSize) + (RoomBehaviour.unitSize / 2), 0, roomsMetadata[i].unitsHeight * RoomBehaviour.unitSize * isRight);
+                    roomsMetadata[i].doors[k].position = new Vector3((position * RoomBehaviour.unitSize) + (RoomBehaviour.unitSize / 2), 0, roomsMetadata[i].unitsHeight * RoomBehaviour.unitSize * isTop);
 
-                    switch (isRight)
+                    switch (isTop)
                     {
                         case 0:
                             roomsMetadata[i].doors[k].direction = Vector3.back;
@@ -113,20 +113,20 @@ public abstract class LevelGenerator
                 else
                 {
                     //Y Doors
-                    DoRem = DoRem - roomsMetadata[i].unitsWidth * 2;
+                    sideIndex = sideIndex - roomsMetadata[i].unitsWidth * 2;
 
-                    int isTop = 0;
-                    if (DoRem >= roomsMetadata[i].unitsHeight)
+                    int isRight = 0;
+                    if (sideIndex >= roomsMetadata[i].unitsHeight)
                     {
-                        isTop = 1;
+                        isRight = 1;
 
                     }
 
-                    int position = DoRem - (roomsMetadata[i].unitsHeight * isTop);
+                    int position = sideIndex - (roomsMetadata[i].unitsHeight * isRight);
 
-                    roomsMetadata[i].doors[k].position = new Vector3(roomsMetadata[i].unitsWidth * RoomBehaviour.unitSize * isTop, 0, (position * RoomBehaviour.unitSize) + (RoomBehaviour.unitSize / 2));
+                    roomsMetadata[i].doors[k].position = new Vector3(roomsMetadata[i].unitsWidth * RoomBehaviour.unitSize * isRight, 0, (position * RoomBehaviour.unitSize) + (RoomBehaviour.unitSize / 2));
 
-                    switch (isTop)
+                    switch (isRight)
                     {
                         case 0:
                             roomsMetadata[i].doors[k].direction = Vector3.left;

@@ -15,7 +15,7 @@ public class Console : MonoBehaviour
     public GameObject consoleButtonBlueprint;
 
     private int offsetY;
-    private string[] llstring;
+    private string[] logLevelNames;
 
     public int showLines = 20;
     public static int bufferLines = 300;
@@ -73,7 +73,7 @@ public class Console : MonoBehaviour
     void Awake()
     {
         _self = this;
-        llstring = new string[]{"Error","Warning","Info","DebugMessage"};
+        logLevelNames = new string[]{"Error","Warning","Info","DebugMessage"};
 
         allowedChars = " ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789|\\!\"=?^-_,;.:#<>+*@$%&/()[]{}";
         commands = new Dictionary<string, CommandDelegate>();
@@ -407,15 +407,15 @@ public class Console : MonoBehaviour
             if (entry.Value.Trim(new char[] { ' ', '\t' }) != string.Empty)
             {
                 string[] lines = entry.Value.Split(new char[] { '\n' });
-                foreach (string util in lines)
+                foreach (string helpLine in lines)
                 {
                     if (i == 0)
                     {
-                        log(string.Format("{0,-40}{1,-90}", "[00ff78]" + entry.Key + "[-]:", util));
+                        log(string.Format("{0,-40}{1,-90}", "[00ff78]" + entry.Key + "[-]:", helpLine));
                     }
                     else
                     {
-                        log(string.Format("{0,-40}{1,-90}", string.Empty, util));
+                        log(string.Format("{0,-40}{1,-90}", string.Empty, helpLine));
                     }
                     i++;
                 }
@@ -481,17 +481,17 @@ public class Console : MonoBehaviour
     {
         if (param.Trim(new char[] { ' ', '\t' }) == System.String.Empty)
         {
-            log("Actual log level: " + llstring[(int)messageThresold]);
+            log("Actual log level: " + logLevelNames[(int)messageThresold]);
             return;
         }
         bool found = false;
-        for (int i = 0; i < llstring.Length; i++)
+        for (int i = 0; i < logLevelNames.Length; i++)
         {
-            if (llstring[i].ToLower() == param.Trim(new char[] { ' ', '\t' }).ToLower())
+            if (logLevelNames[i].ToLower() == param.Trim(new char[] { ' ', '\t' }).ToLower())
             {
                 found = true;
                 messageThresold = (ConsoleLogLevel)i;
-                log("Log level set to: " + llstring[i]);
+                log("Log level set to: " + logLevelNames[i]);
             }
         }
         if (found == false)

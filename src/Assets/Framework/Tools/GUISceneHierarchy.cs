@@ -31,7 +31,7 @@ public class GUISceneHierarchy
     Texture h2;
     Texture h3;
 
-    Stack<bool> tmpStack = new Stack<bool>();
+    Stack<bool> isLastChildStack = new Stack<bool>();
 
     string search = String.Empty;
     int tab = 0;
@@ -274,7 +274,7 @@ public class GUISceneHierarchy
 
     void drawElement(SceneObject go, int depth = 0, bool last = false)
     {
-        tmpStack.Push(last);
+        isLastChildStack.Push(last);
 
         Texture h = h1;
         if (last)
@@ -317,13 +317,13 @@ public class GUISceneHierarchy
 
                 if (search == string.Empty)
                 {
-                    for (int i = tmpStack.Count - 2; i >= 0; i--)
+                    for (int i = isLastChildStack.Count - 2; i >= 0; i--)
                     {
                         if (i == 0)
                             GUILayout.Box(h, style, GUILayout.Width(10), GUILayout.Height(20));
                         else
                         {
-                            if (!tmpStack.ToArray()[i])
+                            if (!isLastChildStack.ToArray()[i])
                                 GUILayout.Box(h3, style, GUILayout.Width(10), GUILayout.Height(20));
                             else
                                 GUILayout.Space(10);
@@ -371,13 +371,13 @@ public class GUISceneHierarchy
 
                 if (search == string.Empty)
                 {
-                    for (int i = tmpStack.Count - 2; i >= 0; i--)
+                    for (int i = isLastChildStack.Count - 2; i >= 0; i--)
                     {
                         if (i == 0)
                             GUILayout.Box(h, style, GUILayout.Width(10), GUILayout.Height(20));
                         else
                         {
-                            if (!tmpStack.ToArray()[i])
+                            if (!isLastChildStack.ToArray()[i])
                                 GUILayout.Box(h3, style, GUILayout.Width(10), GUILayout.Height(20));
                             else
                                 GUILayout.Space(10);
@@ -398,7 +398,7 @@ public class GUISceneHierarchy
         }
 
         GUI.backgroundColor = Color.white;
-        tmpStack.Pop();
+        isLastChildStack.Pop();
     }
 
     void openGraph(GameUnitConnector connector)

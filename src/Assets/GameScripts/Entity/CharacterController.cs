@@ -539,11 +539,11 @@ public abstract class CharacterController : GenericController,IPathfindActor
         thrownObject.clearBeliefsThrowScriptEnd();
     }
 
-    private void joinRoom(RoomBehaviour rpb)
+    private void joinRoom(RoomBehaviour room)
     {
-        spawnRoom = rpb;
-        if (rpb != null)
-            rpb.registerCharacter(this);
+        spawnRoom = room;
+        if (room != null)
+            room.registerCharacter(this);
     }
 
     public void applyBeliefsOutStunnedScripts()
@@ -1614,7 +1614,7 @@ public abstract class CharacterController : GenericController,IPathfindActor
         if ((string.IsNullOrEmpty(perks)))
             return null;
         
-        List<Perk> myPlayerPerks=new List<Perk>();
+        List<Perk> appliedPerks=new List<Perk>();
         string[] perkArray = perks.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
         
         GameUnit gu = null;
@@ -1630,13 +1630,13 @@ public abstract class CharacterController : GenericController,IPathfindActor
             if (applied != null)
             {
                 if (!(applied.perkUnique && priorHasPerk && returnNewPerksOnly))
-                    myPlayerPerks.Add(applied);
+                    appliedPerks.Add(applied);
             }
            
         }
 
 
-        return myPlayerPerks;
+        return appliedPerks;
     }
 
     public static void applyTraitPerk(string perk, RPGUnit charRpgUnit)
@@ -2632,11 +2632,11 @@ public abstract class CharacterController : GenericController,IPathfindActor
         if (WorldMapGui.Self != null)
             return;
         
-        var guEquip = getGuStartingPerks(connector.gameUnit.gameUnitID);
-        if (guEquip != null)
+        var perkNames = getGuStartingPerks(connector.gameUnit.gameUnitID);
+        if (perkNames != null)
         {
 
-            foreach (string i in guEquip)
+            foreach (string i in perkNames)
             {
                connector.gameUnit.addPerk(i,null);
 

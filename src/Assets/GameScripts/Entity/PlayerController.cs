@@ -511,7 +511,7 @@ public class PlayerController : CharacterController
         openInterface.closeCalled(false, () =>
         {
             openInterface.closeInterface();
-            lastOpenedInterface = (GameInterfaceTypes)(((int)openInterface.interfaceType + step + 4) % 4);
+            lastOpenedInterface = (GameInterfaceTypes)(((int)openInterface.interfaceType + step + interfaceButtons.Length) % interfaceButtons.Length);
             PlayerController.openInterface(playerEntity);
         });
     }

@@ -157,15 +157,15 @@ public class RoomTreeNode
 
 		public void updateSpawnCount ()
 		{
-			List<string> k = new List<string> ();
+			List<string> roomNames = new List<string> ();
 			foreach (string n in roomCounter.Keys)
-				k.Add (n);
-			foreach (string n in k)
+				roomNames.Add (n);
+			foreach (string n in roomNames)
 				roomCounter [n]._repCounter--;
-			List<RoomType> k2 = new List<RoomType> ();
+			List<RoomType> roomTypes = new List<RoomType> ();
 			foreach (RoomType n in typeCounter.Keys)
-				k2.Add (n);
-			foreach (RoomType n in k2)
+				roomTypes.Add (n);
+			foreach (RoomType n in roomTypes)
 				typeCounter [n]._repCounter--;
 		}
 	}

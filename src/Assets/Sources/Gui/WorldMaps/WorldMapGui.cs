@@ -153,10 +153,10 @@ public class WorldMapGui : MonoBehaviour
 		{
 			for (int i=0; i<gu.rpgUnit.inventory.containers[container].slots.Length; i++)
 			{
-				GameUnit search = gu.rpgUnit.inventory.containers[container].removeFromSlot(i);
-				if (search!=null)
+				GameUnit removedUnit = gu.rpgUnit.inventory.containers[container].removeFromSlot(i);
+				if (removedUnit!=null)
 				{
-					SceneManager.Self.RemoveGameUnit(search, false);
+					SceneManager.Self.RemoveGameUnit(removedUnit, false);
 				}
 			}
 		}
@@ -250,13 +250,13 @@ public class WorldMapGui : MonoBehaviour
 				Vector3 newPosition = currentNode.transform.position;
 				newPosition += offsets[i];
 				
-				Vector3 moveDirection = n.transform.position;
+				Vector3 snappedPosition = n.transform.position;
 				
-				moveDirection.x = newPosition.x;
-				moveDirection.z = newPosition.z;
+				snappedPosition.x = newPosition.x;
+				snappedPosition.z = newPosition.z;
 				
 				
-				n.transform.position = moveDirection;
+				n.transform.position = snappedPosition;
 				
 				i++;
 			}
@@ -303,7 +303,7 @@ public class WorldMapGui : MonoBehaviour
 			int i=0;
 			foreach (NPCController n in puppets)
 			{			
-				Vector3 newPosition = movingLink.interp(movingI*speeds[(i+randomI)%4]*moveDirection);
+				Vector3 newPosition = movingLink.interp(movingI*speeds[(i+randomI)%speeds.Length]*moveDirection);
 				
 				newPosition += offsets[i];
 				

@@ -67,13 +67,13 @@ public class Minimap : MonoBehaviour
 	static Color getTileColor(List<TileMap3dManager.Tile> tiles)
 	{
 		Color tileColor = bgColor;
-		short layerAvg = short.MinValue;
+		short topLayer = short.MinValue;
 		foreach (TileMap3dManager.Tile t in tiles)
 		{
 			short currentLayer = t.layer;
 			currentLayer += TileMap3dManager.Self.tilesetsMetadata.getTileHeight(t.name);
-			if (layerAvg<currentLayer) 
-				layerAvg=currentLayer;
+			if (topLayer<currentLayer) 
+				topLayer=currentLayer;
 
 
 			if (t.material=="Water")
@@ -85,7 +85,7 @@ public class Minimap : MonoBehaviour
 			if (t.material=="Mud")
 				tileColor = new Color32(157, 92, 52, 255);
 		}
-		Vector3 height = Vector3.one*0.2f*layerAvg;
+		Vector3 height = Vector3.one*0.2f*topLayer;
 		tileColor.r-=height.x;
 		tileColor.g-=height.y;
 		tileColor.b-=height.z;

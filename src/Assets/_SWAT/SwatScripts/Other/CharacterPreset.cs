@@ -281,7 +281,7 @@ public class CharacterPreset : MonoBehaviour {
 			talons.material = talons.material;
 			materials[23] = talons.sharedMaterial;
 		}
-		if (!fogEnabled)
+		if (!fogLifted)
 			foreach (Material m in materials)
 			{
 				if (m != null)
@@ -294,21 +294,21 @@ public class CharacterPreset : MonoBehaviour {
 
 	public void enableFog()
 	{
-		if (!fogEnabled)
+		if (!fogLifted)
 			return;
-		fogEnabled = false;
+		fogLifted = false;
 		lastFogChange = EvilTimer.timers[0].time;
 	}
 
 	public void disableFog()
 	{
-		if (fogEnabled)
+		if (fogLifted)
 			return;
-		fogEnabled = true;
+		fogLifted = true;
 		lastFogChange = EvilTimer.timers[0].time;
 	}
 
-	bool fogEnabled = true;
+	bool fogLifted = true;
 	float fadeTime = 0.25f;
 	void Update()
 	{
@@ -320,7 +320,7 @@ public class CharacterPreset : MonoBehaviour {
 				if (m == null)
 					continue;
 				Color col=m.color;
-				if (fogEnabled)
+				if (fogLifted)
 					col = new Color(0f, 0f, 0f, 1f - x);
 				else
 					col = new Color(0f, 0f, 0f, x);

@@ -476,16 +476,16 @@ public class RPGUnit {
             }
 
             foreach(Perk perk in this.perksByPhase[p]) {
-                foreach(Stat st in perk.statsByType[1]) {
+                foreach(Stat st in perk.statsByType[(int)StatType.rebase]) {
                     statsBuffer[0].Add(st);
                 }
-                foreach(Stat st in perk.statsByType[2]) {
+                foreach(Stat st in perk.statsByType[(int)StatType.add]) {
                     statsBuffer[1].Add(st);
                 }
-                foreach(Stat st in perk.statsByType[3]) {
+                foreach(Stat st in perk.statsByType[(int)StatType.multiply]) {
                     statsBuffer[2].Add(st);
                 }
-                foreach(Stat st in perk.statsByType[4]) {
+                foreach(Stat st in perk.statsByType[(int)StatType.replace]) {
                     statsBuffer[3].Add(st);
                 }
                 if (perk.mode == PerkMode.oneShot)
@@ -555,11 +555,11 @@ public class RPGUnit {
 	}
 	
 	public void applyMultiplicative(Stat stat) {
-        this.computedStats[stat.idGroup][stat.id]._valueF *= (float)stat.asFloat;
+        this.computedStats[stat.idGroup][stat.id]._valueF *= stat.asFloat;
 	}
 	
 	public void applyAdditive(Stat stat) {
-        this.computedStats[stat.idGroup][stat.id]._valueF += (float)stat.asFloat;
+        this.computedStats[stat.idGroup][stat.id]._valueF += stat.asFloat;
 	}
 	
 	public void clampAllStats() {

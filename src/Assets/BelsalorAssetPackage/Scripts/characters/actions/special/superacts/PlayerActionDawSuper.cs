@@ -63,8 +63,8 @@ public class PlayerActionDawSuper : CharacterActionAnimated {
 	GameUnitConnector spawnHelper(string helperName)
 	{
 		GameUnit helper = LootSystem.rollAndDropLoot(helperName,controller.transform.position,controller,BelsalorGameplay.Self.activeLevel.levelConfiguration.signatureTagset,1,-1)[0];
-		Vector2 vca = UtilityMethods.getPointInsideThorus2D(0.3f,1.5f);
-		helper.gameObject.transform.position = controller.transform.position+new Vector3(vca.x,0,vca.y);
+		Vector2 offset = UtilityMethods.getPointInsideThorus2D(0.3f,1.5f);
+		helper.gameObject.transform.position = controller.transform.position+new Vector3(offset.x,0,offset.y);
 		SceneManager.Self.AddGamePrefab("StaticObjects/Effects/azureSpawnblast",helper.gameObject.transform.position,Quaternion.identity,null);
 		DamageDealer.friendOrFoeTagSet(controller.connector.gameUnit,helper,"SAME",null);
 		helper.gameObject.GetComponent<CharacterPrefab>().owner = controller;
