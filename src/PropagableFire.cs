@@ -6,10 +6,9 @@ public class PropagableFire : MonoBehaviour
     void Start () 
     {
         var newGroundFlame = (GameObject)Instantiate(Resources.Load("Effects/ground_flame_aura"));
-        var pp = transform;
         newGroundFlame.name = "_" + newGroundFlame.name;
-        newGroundFlame.transform.parent = pp;
-        newGroundFlame.transform.localPosition = new Vector3(0, transform.InverseTransformPoint(pp.gameObject.CalculateBounds().min).y, 0);
+        newGroundFlame.transform.parent = transform;
+        newGroundFlame.transform.localPosition = new Vector3(0, transform.InverseTransformPoint(transform.gameObject.CalculateBounds().min).y, 0);
         newGroundFlame.transform.localRotation = Quaternion.identity;
     }
     

@@ -79,7 +79,7 @@ public class BeliefTreeManager
 			allPlayersBeliefPerks.Add(p);
 			return p;
 		}
-		Perk specialPerk = (Perk) PerkFactory.perksRepository[perk];
+		Perk specialPerk = PerkFactory.perksRepository[perk];
 		masterPerk.hijackWholePerkAndSum(specialPerk);
 		
 		foreach(GamePlayManager.PlayerEntity pe in GamePlayManager.Self.playingPlayers)

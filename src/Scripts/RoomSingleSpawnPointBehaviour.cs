@@ -279,17 +279,17 @@ public class RoomSingleSpawnPointBehaviour : RoomSpawnPointBehaviour
 
         GUILayout.BeginHorizontal();
         GUILayout.Label("Preset");
-        string oldpreset = GUILayout.TextField(preset);
+        string typedPreset = GUILayout.TextField(preset);
         if (GUILayout.Button("X"))
         {
-            oldpreset = string.Empty;
+            typedPreset = string.Empty;
             color = Color.red;
         }
-        if (oldpreset != preset)
+        if (typedPreset != preset)
         {
             refresh();
         }
-        preset = oldpreset;
+        preset = typedPreset;
         if (GUILayout.Button("SAVE CHANGES TO PRESET"))
         {
             if (preset != string.Empty)

@@ -353,7 +353,7 @@ public class TileMap3dManager : MonoBehaviour
             GameObject prefab = GamePrefabEditorSavedata.searchResource("Tiles/" + tile.name) ?? GamePrefabEditorSavedata.searchResource(tile.name);
             if (prefab == null)
                 return null;
-            go = (GameObject)Instantiate(prefab, pos, rot);
+            go = Instantiate(prefab, pos, rot);
         }
         go.name = tile.name;
         GamePrefab gamePrefab = go.GetComponent<GamePrefab>();

@@ -585,16 +585,16 @@ public class DamageReceiver : MonoBehaviour
 
     bool rollDodge(CharacterController trueDealer)
     {
-        float specifiedAccuracy = characterController.dodgeChance; 
+        float netDodgeChance = characterController.dodgeChance; 
         if (trueDealer != null)
         {
-            specifiedAccuracy -= trueDealer.accuracy;
+            netDodgeChance -= trueDealer.accuracy;
         }
-        if (specifiedAccuracy <= 0.0f)
+        if (netDodgeChance <= 0.0f)
         {
             return false;
         }
-        if (Random.Range(0, 1000) < specifiedAccuracy)
+        if (Random.Range(0, 1000) < netDodgeChance)
         {
             return true;
         }

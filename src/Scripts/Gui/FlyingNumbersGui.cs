@@ -26,7 +26,7 @@ public class FlyingNumbersGui : ProgressiveDepthGui
 	private Vector2 moveSpeed;
 	private float autofitStartSize;
 	private Transform parent; // for relative placement when a character is damaged
-	private int i;
+	private int updateCount;
 	protected override bool areAllGuisFree()
 	{
 		return freeFlyingGuis.Count == allFlyingGuis.Count;
@@ -414,11 +414,11 @@ public class FlyingNumbersGui : ProgressiveDepthGui
 		{
 			recycle();
 		}
-		if (i == 2)
+		if (updateCount == 2)
 		{
 			label.alpha = 1f;
 		}
-		i++;
+		updateCount++;
 	}
 
 	// Damage parsing

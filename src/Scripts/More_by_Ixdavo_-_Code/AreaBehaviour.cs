@@ -7,7 +7,7 @@ public class AreaBehaviour : MonoBehaviour {
 	private Rect windowRect = new Rect(100, 100, 250, 450);
 	private List<Transform> primitives = new List<Transform>();
 	private List<string> primitiveNames = new List<string>();
-	private Texture2D t;
+	private Texture2D colorSwatch;
 	private Transform currentPrimitive;
 	private int currentI;
 
@@ -66,9 +66,9 @@ public class AreaBehaviour : MonoBehaviour {
 		GUI.DragWindow(new Rect(0,0,10000,20));
 		GUILayout.BeginVertical();
 
-		int oldI = GUILayout.SelectionGrid (currentI, primitiveNames.ToArray (), 1);
-		if (oldI != currentI) {
-			selectPrimitive(primitiveNames[oldI]);
+		int selectedI = GUILayout.SelectionGrid (currentI, primitiveNames.ToArray (), 1);
+		if (selectedI != currentI) {
+			selectPrimitive(primitiveNames[selectedI]);
 		}
 
 		GUILayout.Label ("Scale");
@@ -120,15 +120,15 @@ public class AreaBehaviour : MonoBehaviour {
 		Rect r = GUILayoutUtility.GetLastRect ();
 		r.y+=25;
 		r.height = 50;
-		GUI.DrawTexture (r, t);
+		GUI.DrawTexture (r, colorSwatch);
 	}
 
 	private void applyColor () {
-		if (t == null) {
-			t = new Texture2D (1, 1);
+		if (colorSwatch == null) {
+			colorSwatch = new Texture2D (1, 1);
 		}
-		t.SetPixel (0, 0, color);
-		t.Apply ();
+		colorSwatch.SetPixel (0, 0, color);
+		colorSwatch.Apply ();
 
 		currentPrimitive.GetComponent<Renderer>().material.color = color;
 	}

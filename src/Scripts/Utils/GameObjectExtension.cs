@@ -9,7 +9,7 @@ public static class GameObjectExtension
 
 	public static void DisableColliders(this GameObject obj, int? layer = null)
 	{
-		if (layer == null) layer = 0;
+		if (layer == null) layer = GameOptions.defaultLayer;
 		GameObjectUtils.setColliders(obj, false, layer);
 	}
 

@@ -70,7 +70,7 @@ public class NumberPrefixCorrector : MonoBehaviour {
             } else if (valueOut > 1) {
                 for (int counter = 1; counter < metricMagnitudeUp.Length; counter++) {
                     if (valueOut < metricMagnitudeUp[counter]*gap) {
-                        valueOut /= (long)metricMagnitudeUp[counter-1];
+                        valueOut /= metricMagnitudeUp[counter-1];
                         value = valueOut.ToString() + metricSimbolsUp[counter-1];
                         break;
                     }

@@ -146,16 +146,16 @@ public class LEOptionsWindow
 
         if (editor.currentGraph.selectedElement != null)
         {
-            System.Type answer = editor.currentGraph.selectedElement.GetType();
-            string typeName = answer.Name;
+            System.Type inspectedType = editor.currentGraph.selectedElement.GetType();
+            string typeName = inspectedType.Name;
 
             while (!editor.inspectors.ContainsKey(typeName) )
             { 
-                answer = answer.BaseType;
-                if (answer == null )
+                inspectedType = inspectedType.BaseType;
+                if (inspectedType == null )
                     break;
 
-                typeName = answer.Name;
+                typeName = inspectedType.Name;
             }
             
             if (editor.inspectors.ContainsKey(typeName))

@@ -43,8 +43,8 @@ public class RoomPackSpawnPointBehaviour : RoomSpawnPointBehaviour
 	{
 		base.spawn();
 		List<GUMetadata> objects = new List<GUMetadata>();
-		float tmp;
-		if (getSpanwedObjectID(new GUPackSpawnMetadata(transform.position + Vector3.up, rotation, spawnRadius, forceSpawn, boss, spawnPercentual, packPreset, tierModifier), BelsalorGameplay.Self.activeLevel.levelConfiguration.levelTier, objects, out tmp))
+		float spawnCost;
+		if (getSpanwedObjectID(new GUPackSpawnMetadata(transform.position + Vector3.up, rotation, spawnRadius, forceSpawn, boss, spawnPercentual, packPreset, tierModifier), BelsalorGameplay.Self.activeLevel.levelConfiguration.levelTier, objects, out spawnCost))
 		{
 			if (objects == null)
 			{
@@ -158,8 +158,8 @@ public class RoomPackSpawnPointBehaviour : RoomSpawnPointBehaviour
 		spawnRadius = properties.getFloat("RoomPackSpawnPoint.spawnRadius", 0);
 		spawnPercentual = properties.getFloat("RoomPackSpawnPoint.spawnPercentual", 0);
 
-		Vector3 tmp = properties.getVector3("RoomPackSpawnPoint.color", new Vector3(color.r, color.g, color.b));
-		color = new Color(tmp.x, tmp.y, tmp.z);
+		Vector3 savedColor = properties.getVector3("RoomPackSpawnPoint.color", new Vector3(color.r, color.g, color.b));
+		color = new Color(savedColor.x, savedColor.y, savedColor.z);
 
 		packPreset = properties.getString("RoomPackSpawnPoint.packPreset", packPreset);
 		refresh();
@@ -217,14 +217,14 @@ public class RoomPackSpawnPointBehaviour : RoomSpawnPointBehaviour
 		GUILayout.BeginVertical();
 		GUILayout.BeginHorizontal();
 		GUILayout.Label("Preset");
-		string tmp = GUILayout.TextField(preset);
+		string typedPreset = GUILayout.TextField(preset);
 		if (GUILayout.Button("X"))
 		{
-			tmp = string.Empty;
+			typedPreset = string.Empty;
 			color = Color.red;
 		}
-		if (tmp != preset) refresh();
-		preset = tmp;
+		if (typedPreset != preset) refresh();
+		preset = typedPreset;
 		if (GUILayout.Button("SAVE CHANGES TO PRESET"))
 		{
 			if (preset != string.Empty)
@@ -270,25 +270,25 @@ public class RoomPackSpawnPointBehaviour : RoomSpawnPointBehaviour
 		forceSpawn = GUILayout.Toggle(forceSpawn, "Force spawn");
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-		bool tmpB = boss;
+		bool oldBoss = boss;
 		boss = GUILayout.Toggle(boss, "Boss Encounter");
-		if (tmpB != boss) refresh();
+		if (oldBoss != boss) refresh();
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
 		spawnPercentual = LEGUIHelper.floatField("Spawn Chance", spawnPercentual);
 		GUILayout.EndHorizontal();
-		float tmpf = rotation;
+		float oldRotation = rotation;
 		rotation = LEGUIHelper.floatField("rotation", rotation);
-		if (tmpf != rotation) refresh();
+		if (oldRotation != rotation) refresh();
 		GUILayout.BeginHorizontal();
-		float tmpi = tierModifier;
+		float oldTier = tierModifier;
 		tierModifier = LEGUIHelper.intField("tierModifier", tierModifier);
-		if (tmpi != tierModifier) refresh();
+		if (oldTier != tierModifier) refresh();
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-		float tmpr = spawnRadius;
+		float oldSpawnRadius = spawnRadius;
 		spawnRadius = LEGUIHelper.floatField("spawnRadius", spawnRadius);
-		if (tmpr != spawnRadius) refresh();
+		if (oldSpawnRadius != spawnRadius) refresh();
 		GUILayout.EndHorizontal();
 		
 		GUILayout.BeginHorizontal();

@@ -42,17 +42,17 @@ public class Belief_HealingExplosionOnDeathScript : PerkScript {
 			explosionHeal, 0, string.Empty, "magic",
 			DamageDealer.HitFlags.CannotBeDodged | DamageDealer.HitFlags.CanDamageStunned
 		);
-		UnityEngine.GameObject skillObjProjectorFrenzy = SceneManager.Self.AddGamePrefab(
+		UnityEngine.GameObject tragiComicZone = SceneManager.Self.AddGamePrefab(
 			"StaticObjects/CombatPrefabs/TragiComicZone",
 			characterController.transform.position + new UnityEngine.Vector3(0f, 3f, 0f),
 			UnityEngine.Quaternion.Euler(90f, 0f, UnityEngine.Random.Range(0, 360)),
 			null
 		).gameObject;
-		skillObjProjectorFrenzy.GetComponent<EffectRecycler>().setRecycleTime(skillTime + 2f, false);
-		DecalAutoRemover DAR = skillObjProjectorFrenzy.GetComponent<DecalAutoRemover>();
+		tragiComicZone.GetComponent<EffectRecycler>().setRecycleTime(skillTime + 2f, false);
+		DecalAutoRemover DAR = tragiComicZone.GetComponent<DecalAutoRemover>();
 		DAR.setRadius(radius);
 		DAR.setFadeTimes(skillTime, skillTime + 0.5f);
-		AreaTrap[] AT = skillObjProjectorFrenzy.GetComponents<AreaTrap>();
+		AreaTrap[] AT = tragiComicZone.GetComponents<AreaTrap>();
 		AT[0].setTrapTrueDealer(characterController);
 		AT[0].overrideTrapValues(1f, 0f, - healTick, 0, string.Empty, "true");
 		AT[0].hittableTags = DamageDealer.friendOrFoeTagTranslator(characterController.connector.gameUnit, "SAME");

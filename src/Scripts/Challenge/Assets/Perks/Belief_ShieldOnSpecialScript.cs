@@ -1,15 +1,15 @@
 public class Belief_ShieldOnSpecialScript : PerkScript {
 
 	void Start () {
-		playerController.onSuperActionExecuted += manaRegenOnRecovery;
+		playerController.onSuperActionExecuted += giveShield;
 	}
 
-	void manaRegenOnRecovery () {
+	void giveShield () {
 		characterController.applyPerk("shieldOnSpecial_belief", characterController, true);
 	}
 
 	void OnDestroy () {
-		playerController.onSuperActionExecuted -= manaRegenOnRecovery;
+		playerController.onSuperActionExecuted -= giveShield;
 	}
 
 }
