@@ -19,7 +19,7 @@ public class EvilInput : MonoBehaviour
 
 	private int learningPlayer;
 
-	private int i;
+	private int learningKeyIndex;
 
 	public int playersNumber = 4;
 
@@ -108,8 +108,8 @@ public class EvilInput : MonoBehaviour
 
 	private void init()
 	{
-		int num = 2;
-		if (EvilPlayerPrefs.GetInt("Controls_" + GameOptions.Self.controls_ProfileName + "_VERSION") == num)
+		int controlsVersion = 2;
+		if (EvilPlayerPrefs.GetInt("Controls_" + GameOptions.Self.controls_ProfileName + "_VERSION") == controlsVersion)
 		{
 			setDefaultKeys();
 			InputProfileManager.Self.loadProfile(GameOptions.Self.controls_ProfileName);
@@ -118,7 +118,7 @@ public class EvilInput : MonoBehaviour
 		{
 			Debug.Log("resetting input profile");
 			setDefaultKeys(saveKeys: true);
-			EvilPlayerPrefs.SetInt("Controls_" + GameOptions.Self.controls_ProfileName + "_VERSION", num);
+			EvilPlayerPrefs.SetInt("Controls_" + GameOptions.Self.controls_ProfileName + "_VERSION", controlsVersion);
 		}
 		if ((GameOptions.Self.getBuildPlatform() == GameOptions.BuildPlatform.PS4) || (GameOptions.Self.getBuildPlatform() == GameOptions.BuildPlatform.XBOXONE) || (GameOptions.Self.getBuildPlatform() == GameOptions.BuildPlatform.WIIU))
 		{
@@ -162,7 +162,7 @@ public class EvilInput : MonoBehaviour
 	{
 		learningPlayer = _player;
 		InputLearningFacility.deniedKeys.Clear();
-		i = 0;
+		learningKeyIndex = 0;
 		device = _device;
 		passDelegate = _passDelegate;
 		onComplete = _onComplete;
@@ -176,10 +176,10 @@ public class EvilInput : MonoBehaviour
 		switch (pass.pass)
 		{
 		case LearningPass.learningEnded:
-			if (i + 1 < getLearningKeys(learningPlayer, device).Length)
+			if (learningKeyIndex + 1 < getLearningKeys(learningPlayer, device).Length)
 			{
-				i++;
-				InputProfileManager.Self.learnBinding(getLearningKeys(learningPlayer, device)[i], device);
+				learningKeyIndex++;
+				InputProfileManager.Self.learnBinding(getLearningKeys(learningPlayer, device)[learningKeyIndex], device);
 			}
 			else
 			{
@@ -193,7 +193,7 @@ public class EvilInput : MonoBehaviour
 			onComplete();
 			break;
 		default:
-			passDelegate(getLearningKeys(learningPlayer, device)[i], pass.passDescriptorID);
+			passDelegate(getLearningKeys(learningPlayer, device)[learningKeyIndex], pass.passDescriptorID);
 			break;
 		case LearningPass.idle:
 			break;
@@ -205,16 +205,16 @@ public class EvilInput : MonoBehaviour
 	{
 		for (int j = 1; j <= playersNumber; j++)
 		{
-			bool flag = false;
+			bool missingKeyboardKey = false;
 			string[] learningKeys = getLearningKeys(j, getPlayerDevice(j));
 			foreach (string key in learningKeys)
 			{
 				if (InputProfileManager.Self.currentProfile.keyBindings[key].key1 == KeyCode.None)
 				{
-					flag = true;
+					missingKeyboardKey = true;
 				}
 			}
-			if (flag)
+			if (missingKeyboardKey)
 			{
 				learningKeys = getLearningKeys(j, getPlayerDevice(j));
 				foreach (string text in learningKeys)
@@ -278,14 +278,14 @@ public class EvilInput : MonoBehaviour
 		{
 			return true;
 		}
-		string text = axisMapping.Split(' ')[0];
-		int num = int.Parse(text.Replace("Joy", string.Empty));
+		string joystickId = axisMapping.Split(' ')[0];
+		int joystickNumber = int.Parse(joystickId.Replace("Joy", string.Empty));
 		string[] joystickNames = Input.GetJoystickNames();
-		if (joystickNames.Length < num)
+		if (joystickNames.Length < joystickNumber)
 		{
 			return false;
 		}
-		return !string.IsNullOrEmpty(joystickNames[num - 1]);
+		return !string.IsNullOrEmpty(joystickNames[joystickNumber - 1]);
 	}
 
 	public static float GetAxis(string name)

@@ -265,11 +265,11 @@ public class InputLearningFacility : MonoBehaviour
 			eventsQueue.Clear();
 			return;
 		}
-		foreach (KeyCode item2 in master.extraKeysToCheck)
+		foreach (KeyCode key in master.extraKeysToCheck)
 		{
-			if (Input.GetKeyDown(item2))
+			if (Input.GetKeyDown(key))
 			{
-				keyLearned(item2);
+				keyLearned(key);
 			}
 		}
 	}
@@ -289,15 +289,14 @@ public class InputLearningFacility : MonoBehaviour
 		{
 			return;
 		}
-		string[] controllerAxisToCheck = master.controllerAxisToCheck;
-		foreach (string text in controllerAxisToCheck)
+		foreach (string axisName in master.controllerAxisToCheck)
 		{
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(axisName))
 			{
-				float axis = Input.GetAxis(text);
+				float axis = Input.GetAxis(axisName);
 				if (Mathf.Abs(axis) > 0.1f)
 				{
-					axisLearned(text, axis < 0f);
+					axisLearned(axisName, axis < 0f);
 					break;
 				}
 			}
@@ -306,16 +305,15 @@ public class InputLearningFacility : MonoBehaviour
 
 	public void handleAxisReset()
 	{
-		bool flag = true;
-		string[] controllerAxisToCheck = master.controllerAxisToCheck;
-		foreach (string text in controllerAxisToCheck)
+		bool allAxesAtRest = true;
+		foreach (string axisName in master.controllerAxisToCheck)
 		{
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(axisName))
 			{
-				flag = flag && Mathf.Abs(Input.GetAxis(text)) < 0.1f;
+				allAxesAtRest = allAxesAtRest && Mathf.Abs(Input.GetAxis(axisName)) < 0.1f;
 			}
 		}
-		if (flag)
+		if (allAxesAtRest)
 		{
 			waitAxisReset = false;
 		}

@@ -13,7 +13,7 @@ public class SelectLevelGui : MonoBehaviour {
 	private int initWait;
 	private UITable table;
 
-	public delegate void OnSelection(string preset);
+	public delegate void OnSelection(string level);
 
 	public static void moveLevelsRight(){
 		SelectLevelGuiButton b = buttons [0];
@@ -54,21 +54,21 @@ public class SelectLevelGui : MonoBehaviour {
 
 	public static SelectLevelGui create(string[] levels, OnSelection onSelection){
 		GameObject go = (GameObject)Instantiate (Resources.Load ("Gui/SelectLevelGui"));
-		SelectLevelGui fmpg = go.GetComponent<SelectLevelGui> ();
-		fmpg.levels = levels;
-		fmpg.onSelectionDelegate = onSelection;
+		SelectLevelGui slg = go.GetComponent<SelectLevelGui> ();
+		slg.levels = levels;
+		slg.onSelectionDelegate = onSelection;
 
 		buttons = new SelectLevelGuiButton[levels.Length];
 
 		int i=0;
 		foreach (string level in levels) {
-			SelectLevelGuiButton slgb = SelectLevelGuiButton.create(fmpg.buttonsContainer,level,fmpg.onSelectionEvent);
+			SelectLevelGuiButton slgb = SelectLevelGuiButton.create(slg.buttonsContainer,level,slg.onSelectionEvent);
 			slgb.GetComponent<UIWidget>().UpdateAnchors();
 
 			slgb.gameObject.name = i.ToString();
 
 			SimpleGameMenuButtonBehaviour sgmbb = slgb.GetComponent<SimpleGameMenuButtonBehaviour>();
-			sgmbb.masterSelector = fmpg.selector;
+			sgmbb.masterSelector = slg.selector;
 			sgmbb.setOnClick(delegate {
 				slgb.clickEvent();
 			});
@@ -77,19 +77,19 @@ public class SelectLevelGui : MonoBehaviour {
 			i++;
 		}
 		
-		fmpg.selector.outOfBoundLeft = (UISelectButtonWithKeys selector) => {
+		slg.selector.outOfBoundLeft = (UISelectButtonWithKeys selector) => {
 			selector.enableSelector(buttons.Length-1,0);
 		};
 		
-		fmpg.selector.outOfBoundRight = (UISelectButtonWithKeys selector) => {
+		slg.selector.outOfBoundRight = (UISelectButtonWithKeys selector) => {
 			selector.enableSelector(0,0);
 		};
 
-		fmpg.selector.columns = buttons.Length;
+		slg.selector.columns = buttons.Length;
 		
 		if(buttons.Length > 0)
-				fmpg.centerOnChild.CenterOn (buttons [0].transform);
-		return fmpg;
+				slg.centerOnChild.CenterOn (buttons [0].transform);
+		return slg;
 	}
 	
 	void onSelectionEvent(string level){

@@ -14,27 +14,27 @@ public class SelectLevelGuiButton : MonoBehaviour {
 		
 		GameObject newTab = NGUITools.AddChild (parent, go);
 		
-		SelectLevelGuiButton fmpgb = newTab.GetComponent<SelectLevelGuiButton> ();
+		SelectLevelGuiButton button = newTab.GetComponent<SelectLevelGuiButton> ();
 		
-		fmpgb.level = level;
-		fmpgb.icon.mainTexture = (Texture2D)Resources.Load ("LevelIcons/"+level);
-		if(fmpgb.icon.mainTexture == null){
-			fmpgb.icon.mainTexture = (Texture2D)Resources.Load ("Items/Icons/cosoCosaSignature_Icon");
+		button.level = level;
+		button.icon.mainTexture = (Texture2D)Resources.Load ("LevelIcons/"+level);
+		if(button.icon.mainTexture == null){
+			button.icon.mainTexture = (Texture2D)Resources.Load ("Items/Icons/cosoCosaSignature_Icon");
 		}
-		fmpgb.nameLabel.text = CatalogManager.Self["LVL_"+level].ToUpper ();
+		button.nameLabel.text = CatalogManager.Self["LVL_"+level].ToUpper ();
 
-		fmpgb.onSelection = onSelection;
+		button.onSelection = onSelection;
 
 		if (level == string.Empty) {
-			foreach (UIWidget w in fmpgb.GetComponentsInChildren<UIWidget>(true)) {
+			foreach (UIWidget w in button.GetComponentsInChildren<UIWidget>(true)) {
 				w.color = Color.clear;
 			}
-			DestroyImmediate(fmpgb.GetComponent<UIButton>());
+			DestroyImmediate(button.GetComponent<UIButton>());
 			
-			fmpgb.onSelection = null;
+			button.onSelection = null;
 		}
 
-		return fmpgb;
+		return button;
 	}
 
 	public void clickEvent(){

@@ -30,8 +30,8 @@ public class SelectPlayerGui : MonoBehaviour {
 
 	private OnSelectionComplete onSelectionComplete;
 	public static SelectPlayerGui create(OnSelectionComplete _onSelectionComplete){
-		GameOptions go = GameOptions.Self;
-		GameObject parent = go.GuiRoot;
+		GameOptions options = GameOptions.Self;
+		GameObject parent = options.GuiRoot;
 		
 		GameObject gobj = NGUITools.AddChild (parent, (GameObject)Resources.Load ("Gui/SelectPlayerGui"));
 		

@@ -52,8 +52,8 @@ public class ResourceManager {
 	public static Texture2D loadTexture(string name)
 	{
 		if (!pooledTextures.ContainsKey(name)) {
-			Texture2D text = Resources.Load(name, typeof(Texture2D)) as Texture2D;
-			pooledTextures[name] = text;
+			Texture2D texture = Resources.Load(name, typeof(Texture2D)) as Texture2D;
+			pooledTextures[name] = texture;
 		}
 	
 		return pooledTextures[name];
@@ -244,12 +244,12 @@ public class ResourceManager {
     //used by object pool creator
     public static PooledObjectController createNewPoolableGameObject(string name)
     {
-        GameObject fpsWeaponModel;
+        GameObject instance;
 
         try
         {
-            fpsWeaponModel = MonoBehaviour.Instantiate(loadGameObject(name)) as GameObject;
-            fpsWeaponModel.name = name;
+            instance = MonoBehaviour.Instantiate(loadGameObject(name)) as GameObject;
+            instance.name = name;
 
         }
         catch (System.Exception ex)
@@ -259,7 +259,7 @@ public class ResourceManager {
             return null;
         }
 
-        PooledObjectController obj = new PooledObjectController(fpsWeaponModel);
+        PooledObjectController obj = new PooledObjectController(instance);
         obj.poolID = name;
 
         //send message to newly spawned object

@@ -31,7 +31,7 @@ public class SequenceState_TextTime : SequenceState
         label = EvilGuiLabel.create("SequenceText." + textToWrite, textToWrite, 0, 64, null, EvilGuiComponent.Align.Top, EvilGuiComponent.Align.Middle);
         label.setColor(new Color(1, 1, 1, 0));
 
-        Easing.easeFloat(0, 1, 0.5f, EasingType.Linear, RenderTimerType.UnityUpdate).setOnEasingProgressFloat((Easing es, float val) =>
+        Easing.easeFloat(0, 1, fadeTime, EasingType.Linear, RenderTimerType.UnityUpdate).setOnEasingProgressFloat((Easing es, float val) =>
         {
             label.setColor(new Color(1, 1, 1, val));
         });

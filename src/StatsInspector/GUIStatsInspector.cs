@@ -141,8 +141,8 @@ public class GUIStatsInspector {
 		target.rpgUnit.calculateStats();
 		if(Event.current.type == EventType.Repaint) //Mouse over
 			mouseOver = GUI.tooltip;
-		Vector2 me = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-		if(windowRect.Contains(me)) {
+		Vector2 mp = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+		if(windowRect.Contains(mp)) {
 			mouseOver = "statsInspector";
 		}
 	}

@@ -279,7 +279,7 @@ public class CameraController : MonoBehaviour {
 	#region From player prefs
 	public int fovLevel {
 		set {
-			int newFovLevel = Mathf.Clamp(value, 0, 2);
+			int newFovLevel = Mathf.Clamp(value, 0, fovLevels - 1);
 			EvilPlayerPrefs.SetInt("SinglePlayerFov", newFovLevel);
 			EvilPlayerPrefs.Save();
 

@@ -81,17 +81,17 @@ namespace SCMLevelGenerator
             
             RVI courseLen = _courseLen;
 
-            int courseLen1 = courseLen.get();
+            int mainCourseRoomCount = courseLen.get();
 
 
             EvilWRandom<RoomType> roomTypeW = new EvilWRandom<RoomType>();
             roomTypeW.parseConfigurationString(levelConfData.mainCourseRoomTypes, c_roomTypeConversion);
 
-            int courseLen2cpy = courseLen1 + levelConfData.mainEndingSequence.Count + levelConfData.mainStartingSequence.Count;
-            RoomTreeNode courseRoot = generateRoute(level, null, courseLen2cpy, courseLen2cpy, "Main", levelConfData.mainStartingSequence, levelConfData.mainEndingSequence, roomTypeW);
+            int mainCourseTotalLength = mainCourseRoomCount + levelConfData.mainEndingSequence.Count + levelConfData.mainStartingSequence.Count;
+            RoomTreeNode courseRoot = generateRoute(level, null, mainCourseTotalLength, mainCourseTotalLength, "Main", levelConfData.mainStartingSequence, levelConfData.mainEndingSequence, roomTypeW);
 
             RVI numberOfSubcourses = _numberOfSubCouses;
-            int numberOfSubcourses1 = numberOfSubcourses.get();
+            int subcourseCount = numberOfSubcourses.get();
 
             EvilWRandom<RoomType> subCourseLastRoomTypeW = new EvilWRandom<RoomType>();
             subCourseLastRoomTypeW.parseConfigurationString(levelConfData.secondaryCourseLastRoom, c_enemyRoomTypeConversion);
@@ -100,7 +100,7 @@ namespace SCMLevelGenerator
             EvilWRandom<RoomType> subCourseRoomTypeW = new EvilWRandom<RoomType>();
             subCourseRoomTypeW.parseConfigurationString(levelConfData.secondaryCourseRoomTypes, c_roomTypeConversion);
 
-            for (int iter = 0; iter < numberOfSubcourses1; ++iter)
+            for (int iter = 0; iter < subcourseCount; ++iter)
             {
                 //build subcourses
                 RoomTreeNode subRootRoom = level.getRandomRoom();
@@ -282,10 +282,10 @@ namespace SCMLevelGenerator
 
 
 
-                        int scoreForTemp = (endingSequence.Count) - score;
-                        if (scoreForTemp >= 0)
+                        int endingSequenceIndex = (endingSequence.Count) - score;
+                        if (endingSequenceIndex >= 0)
                         {
-                            ruleString = endingSequence[scoreForTemp];
+                            ruleString = endingSequence[endingSequenceIndex];
                             if (ruleString.StartsWith("_"))
                             {
                                 ruleString = ruleString.Substring(1);

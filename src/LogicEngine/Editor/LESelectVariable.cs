@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class LESelectVariable
 {
-    public const int SELECTBLOCK_ID = -101;
+    public const int SELECTVARIABLE_ID = -101;
 
     public delegate void OnSelection(LEVariable newVar);
     public LogicEngineEditor editor;
@@ -25,7 +25,7 @@ public class LESelectVariable
     public void draw( )
     {
         if (opened)
-            windowRect = GUI.Window( SELECTBLOCK_ID, windowRect, drawSelectorWindow, "Select block", GUI.skin.GetStyle("InspectorWindow") );
+            windowRect = GUI.Window( SELECTVARIABLE_ID, windowRect, drawSelectorWindow, "Select block", GUI.skin.GetStyle("InspectorWindow") );
     }
 
     public void drawSelectorWindow( int windowID )

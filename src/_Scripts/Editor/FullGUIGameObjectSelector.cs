@@ -32,7 +32,7 @@ public class GUIGameObjectSelector
 
     public class GameElementInfo
     {
-        public int i;
+        public int index;
         public UnityEngine.Object obj;
         public string idPath;
         public Texture2D icon;
@@ -104,7 +104,7 @@ public class GUIGameObjectSelector
         for (int i = 0; i < blueprints.Length; i++)
         {
             gameUnits[i] = new GameUnitInfo();
-            gameUnits[i].i = i;
+            gameUnits[i].index = i;
             gameUnits[i].idPath = blueprints[i];            
                        
             // Icon           
@@ -155,7 +155,7 @@ public class GUIGameObjectSelector
         for (int i = 0; i < filesScenePrefabs.Length; i++)
         {          
             scenePrefabs[i] = new ScenePrefabInfo();
-            scenePrefabs[i].i = i;
+            scenePrefabs[i].index = i;
             scenePrefabs[i].idPath = filesScenePrefabs[i].Name;                               
             if (File.Exists(path + filesScenePrefabs[i].Name + ".png"))
             {
@@ -232,7 +232,7 @@ public class GUIGameObjectSelector
             // Load prefab and its icon in a single step
             if (l == string.Empty) continue;
             GamePrefabInfo gpi = new GamePrefabInfo();
-            gpi.i = i;
+            gpi.index = i;
             ResourceRequest request = Resources.LoadAsync(l.Replace(".prefab", string.Empty));
             yield return request;
             gpi.obj = request.asset;
@@ -281,19 +281,19 @@ public class GUIGameObjectSelector
 
     int selectGameUnit(GameElementInfo info)
     {
-        selectedGameUnitI = info.i;
+        selectedGameUnitI = info.index;
         onGameUnitSelection(gameUnits[selectedGameUnitI].idPath);
         return selectedGameUnitI;
     }
     int selectGamePrefab(GameElementInfo info)
     {
-        selectedGamePrefabI = info.i;
+        selectedGamePrefabI = info.index;
         onGamePrefabSelection(gamePrefabs[selectedGamePrefabI].obj);
         return selectedGamePrefabI;
     }
     int selectScenePrefab(GameElementInfo info)
     {
-        selectedScenePrefabI = info.i;
+        selectedScenePrefabI = info.index;
         onScenePrefabSelection(scenePrefabs[selectedScenePrefabI].idPath);
         return selectedScenePrefabI;
     }
@@ -484,24 +484,24 @@ public class GUIGameObjectSelector
         int pos = 0;
         int sep = 90; // iconSize + fontSize
 
-        int start = Mathf.FloorToInt(slider.y / sep) * 3;
-        int p = Mathf.FloorToInt(scrollViewHeight) / sep * 3;
+        int start = Mathf.FloorToInt(slider.y / sep) * buttonsPerLine;
+        int p = Mathf.FloorToInt(scrollViewHeight) / sep * buttonsPerLine;
         int lastCell = 0;
         
 
-        GUILayout.Space(((int)((float)start / 3) * sep));
+        GUILayout.Space(((int)((float)start / buttonsPerLine) * sep));
         
         if (mode == 0)
         {
             for (int i = start; i < gameUnitsFiltered.Length; i++)
             {
                 string name = gameUnitsFiltered[i].idPath;
-                drawElement(gameUnitsFiltered[i], name, pos, gameUnitsFiltered[i].i, selectedGameUnitI, selectGameUnit);
+                drawElement(gameUnitsFiltered[i], name, pos, gameUnitsFiltered[i].index, selectedGameUnitI, selectGameUnit);
                 pos++;
 
                 if (pos >= p)
                 {
-                    lastCell = (int) Mathf.Floor((float)(gameUnitsFiltered.Length - i) / 3) * sep;
+                    lastCell = (int) Mathf.Floor((float)(gameUnitsFiltered.Length - i) / buttonsPerLine) * sep;
                     break;
                 }
             }
@@ -512,12 +512,12 @@ public class GUIGameObjectSelector
             for (int i = start; i < gamePrefabsFiltered.Length; i++)
             {
                 string name = gamePrefabsFiltered[i].obj.name;
-                drawElement(gamePrefabsFiltered[i], name, pos, gamePrefabsFiltered[i].i, selectedGamePrefabI, selectGamePrefab);
+                drawElement(gamePrefabsFiltered[i], name, pos, gamePrefabsFiltered[i].index, selectedGamePrefabI, selectGamePrefab);
                 pos++;
 
                 if (pos >= p)
                 {
-                    lastCell = (int)Mathf.Floor((float)(gamePrefabsFiltered.Length - i) / 3) * sep;
+                    lastCell = (int)Mathf.Floor((float)(gamePrefabsFiltered.Length - i) / buttonsPerLine) * sep;
                     break;
                 }
             }
@@ -529,12 +529,12 @@ public class GUIGameObjectSelector
             for (int i = start; i < scenePrefabsFiltered.Length; i++)
             {
                 string name = scenePrefabsFiltered[i].idPath;
-                drawElement(scenePrefabsFiltered[i], name, pos, scenePrefabsFiltered[i].i, selectedScenePrefabI, selectScenePrefab);
+                drawElement(scenePrefabsFiltered[i], name, pos, scenePrefabsFiltered[i].index, selectedScenePrefabI, selectScenePrefab);
                 pos++;
 
                 if (pos >= p)
                 {
-                    lastCell = (int)Mathf.Floor((float)(scenePrefabsFiltered.Length - i) / 3) * sep;
+                    lastCell = (int)Mathf.Floor((float)(scenePrefabsFiltered.Length - i) / buttonsPerLine) * sep;
                     break;
                 }
             }

@@ -47,7 +47,7 @@ public class GUIGlobalVariablesManager
         return mouseOver;
     }
 
-    List<LEBProperty> tmp = new List<LEBProperty>();
+    List<LEBProperty> singlePropertyList = new List<LEBProperty>();
     public void OnGui()
     {       
         if (!opened)
@@ -190,8 +190,8 @@ public class GUIGlobalVariablesManager
             }
             
             LEBProperty p = GlobalVariablesManager.Self.getProperty(selectedGroup, v);
-            tmp.Clear();
-            tmp.Add(p);
+            singlePropertyList.Clear();
+            singlePropertyList.Add(p);
             GUILayout.BeginHorizontal();
             if (selectedVariable == v)
             {
@@ -203,7 +203,7 @@ public class GUIGlobalVariablesManager
                
             }
             GUI.color = Color.white;
-            LEGUIHelper.drawPropertyList(tmp, null, null, false, null);
+            LEGUIHelper.drawPropertyList(singlePropertyList, null, null, false, null);
             GUILayout.EndHorizontal();
         }
         GUILayout.EndVertical();

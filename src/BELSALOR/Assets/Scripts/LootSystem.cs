@@ -420,7 +420,7 @@
 
 
 
-      bool color = true; // whether the line break is still to be added
+      bool lineBreakPending = true; // whether the line break is still to be added
       string[] normalArray = guc["Info"]["Stats"].asString.Split(new string[]{","},StringSplitOptions.None);
       string magicArray = string.Empty;
       if (!String.IsNullOrEmpty (guc ["Info"] ["Prefix"].asString)) {
@@ -452,9 +452,9 @@
           break;
         }
 
-        if (i >= Mathf.CeilToInt((normalArray.Length + holderArray.Length) * 0.5f) && color) {
+        if (i >= Mathf.CeilToInt((normalArray.Length + holderArray.Length) * 0.5f) && lineBreakPending) {
           itemStringText += "\n";
-          color = false;
+          lineBreakPending = false;
         }
         string[] parseStat = assignArray[realNum].Split (new string[] { "#" }, StringSplitOptions.None);
         itemStringText += "[" + subColor + "]" + CatalogManager.Self[parseStat[0]] + "[-] " + "[A0DF41]" + parseStat[1] + "[-]   ";
@@ -472,14 +472,14 @@
         if (String.IsNullOrEmpty(perkArray[i])) {
           break;
         } else {
-          string subColor = string.Empty;
+          string perkKey = string.Empty;
           string[] parseStat = perkArray[i].Split (new string[] { "#" }, StringSplitOptions.None);
           if (parseStat.Length > 1) {
-            subColor = parseStat[1];
+            perkKey = parseStat[1];
           } else {
-            subColor = parseStat[0];
+            perkKey = parseStat[0];
           }
-          itemPerkText += CatalogManager.Self[subColor].ToUpper() + "   ";
+          itemPerkText += CatalogManager.Self[perkKey].ToUpper() + "   ";
         }
       }
       itemPerkText += "[-]";

@@ -71,7 +71,7 @@ public class LogicEngineEditor
     public void revertEditStackTo(int pos)
     {
         int count = this.graphStack.Count;
-        int count2 = count - pos - 1;
+        int removeCount = count - pos - 1;
         UnityEngine.Debug.Log(string.Concat(new object[]
         {
             "Count: ",
@@ -79,9 +79,9 @@ public class LogicEngineEditor
             " pos: ",
             pos + 1,
             " len: ",
-            count2
+            removeCount
         }));
-        this.graphStack.RemoveRange(pos + 1, count2);
+        this.graphStack.RemoveRange(pos + 1, removeCount);
         this.currentGraph = this.graphStack[this.graphStack.Count - 1];
     }
 
@@ -155,29 +155,29 @@ public class LogicEngineEditor
 
     public void drawStack(int offsetX = 0, int offsetY = 0)
     {
-        int num = 0;
+        int index = 0;
         GUILayout.BeginArea(new Rect((float)offsetX, (float)offsetY, (float)Screen.width, 32f));
         GUILayout.BeginHorizontal(new GUILayoutOption[]
         {
             GUILayout.Height(32f),
             GUILayout.Width((float)(64 * this.graphStack.Count))
         });
-        int num2 = -1;
+        int clickedIndex = -1;
         foreach (GraphData graphData in this.graphStack)
         {
-            if (num == this.graphStack.Count - 1)
+            if (index == this.graphStack.Count - 1)
             {
                 GUILayout.Label(graphData.stackName, new GUILayoutOption[0]);
             }
             else if (GUILayout.Button(graphData.stackName, new GUILayoutOption[0]))
             {
-                num2 = num;
+                clickedIndex = index;
             }
-            num++;
+            index++;
         }
-        if (num2 != -1)
+        if (clickedIndex != -1)
         {
-            this.revertEditStackTo(num2);
+            this.revertEditStackTo(clickedIndex);
         }
         GUILayout.EndHorizontal();
         GUILayout.EndArea();
@@ -484,12 +484,12 @@ public class LogicEngineEditor
 
     public static void connectWithLine(Vector2 v1, Vector2 v2, Color col, bool dotted, int thickness = 4)
     {
-        float num = Mathf.Sign(v1.x - v2.x - 20f);
+        float direction = Mathf.Sign(v1.x - v2.x - 20f);
         List<Vector2> list = new List<Vector2>();
         Vector3 a = v2 - v1;
         a.x += 5f;
-        float num2 = 1f;
-        if (num > 0f)
+        float lengthFactor = 1f;
+        if (direction > 0f)
         {
             a.y = 0f;
             a = a.normalized * Mathf.Min(a.magnitude, 100f);
@@ -502,7 +502,7 @@ public class LogicEngineEditor
         }
         else
         {
-            num2 = 1.5f;
+            lengthFactor = 1.5f;
             Vector2 item3 = new Vector2(v2.x - a.x - 0.3f * a.magnitude, v1.y + a.y * 0.5f);
             Vector2 item4 = new Vector2(v1.x + a.x + 0.3f * a.magnitude, v2.y - a.y * 0.5f);
             list.Add(v1);
@@ -510,13 +510,13 @@ public class LogicEngineEditor
             list.Add(item4);
             list.Add(v2);
         }
-        int num3 = Mathf.RoundToInt((v2 - v1).magnitude / 4f * num2);
-        num3 /= 3;
-        if (num3 <= 8)
+        int segments = Mathf.RoundToInt((v2 - v1).magnitude / 4f * lengthFactor);
+        segments /= 3;
+        if (segments <= 8)
         {
-            num3 = 8;
+            segments = 8;
         }
-        LineGuiHelper.DrawBez(list[0], list[3], list[1], list[2], num3, col, thickness, dotted);
+        LineGuiHelper.DrawBez(list[0], list[3], list[1], list[2], segments, col, thickness, dotted);
     }
 
     public Vector2 getSockedMidpoint(LESocket sk)

@@ -22,7 +22,7 @@ public class BackgroundScroller : MonoBehaviour
 			init();
 		}
 		base.transform.position += Vector3.down * 0.1f * Time.deltaTime;
-		if (base.transform.localPosition.y < (float)(-(float)Screen.height) / 2f)
+		if (base.transform.localPosition.y < -(float)Screen.height / 2f)
 		{
 			base.transform.localPosition = Vector3.up * (float)Screen.height / 2f * 3f;
 		}

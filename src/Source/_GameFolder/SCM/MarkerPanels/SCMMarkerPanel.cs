@@ -224,11 +224,11 @@ public class SCMMarkerPanel : MonoBehaviour
 		    }
 		}
 		
-		int newselectedy= selectedY * columns;
-		int newselectedz= newselectedy+selectedX;
+		int rowStart= selectedY * columns;
+		int selectedIndex= rowStart+selectedX;
 
 		if (rows* columns!=0)
-		    onMarked(slots[newselectedz]);
+		    onMarked(slots[selectedIndex]);
 
 	    }
 	} else

@@ -127,10 +127,10 @@ public class RoomEditorBehaviour : MonoBehaviour, EditorGui.EditorExtension{
 		}
 	}
 
-	private int tmpW, tmpH;
+	private int editWidth, editHeight;
 	private void resize(int w, int h){
-		tmpW = w;
-		tmpH = h;
+		editWidth = w;
+		editHeight = h;
 		if(editorDoorsMetadata != null){
 			foreach(DoorMetadata dd in editorDoorsMetadata)
 				Destroy(dd.obj);
@@ -243,12 +243,12 @@ public class RoomEditorBehaviour : MonoBehaviour, EditorGui.EditorExtension{
 	private void editorWindow(int id){
 		GUILayout.BeginHorizontal();
 			GUILayout.Label("Size");
-			string input = GUILayout.TextField(tmpW.ToString());
-			int.TryParse(input, out tmpW);
-			input = GUILayout.TextField(tmpH.ToString());
-			int.TryParse(input, out tmpH);
+			string input = GUILayout.TextField(editWidth.ToString());
+			int.TryParse(input, out editWidth);
+			input = GUILayout.TextField(editHeight.ToString());
+			int.TryParse(input, out editHeight);
 			if(GUILayout.Button("Apply"))
-				resize(tmpW, tmpH);
+				resize(editWidth, editHeight);
 		GUILayout.EndHorizontal();
 
 		var values = (RoomType[])Enum.GetValues( typeof(RoomType) );
