@@ -480,16 +480,16 @@ public class EvilAudioManager : MonoBehaviour
 		}
 	}
 	
-	void MyReleaseAudioSource(int _ass)
+	void MyReleaseAudioSource(int _channel)
 	{
-		usedSFX.Remove(_ass);
-		freeSFX.Add(_ass);
+		usedSFX.Remove(_channel);
+		freeSFX.Add(_channel);
 		
-		channelsAS[_ass].group = string.Empty;
-		channelsAS[_ass].sfxname = string.Empty;
-		channelsAS[_ass].fadeIN = -1f;
-		channelsAS[_ass].currentVolume = 1f;
-		channelsAS[_ass].fadingOUT = false;
+		channelsAS[_channel].group = string.Empty;
+		channelsAS[_channel].sfxname = string.Empty;
+		channelsAS[_channel].fadeIN = -1f;
+		channelsAS[_channel].currentVolume = 1f;
+		channelsAS[_channel].fadingOUT = false;
 	}
 
 	
@@ -740,16 +740,16 @@ public class EvilAudioManager : MonoBehaviour
 		{
 			goMusic = new GameObject();
 			goMusic.transform.position = Vector3.zero;
-			AudioSource your = goMusic.AddComponent<AudioSource>();
-			your.name = "MUSIC";
-			your.priority = 0;
-			your.loop = true;
-			your.dopplerLevel = 0f;
-			your.playOnAwake = false;
-			your.bypassReverbZones = true;
+			AudioSource musicSource = goMusic.AddComponent<AudioSource>();
+			musicSource.name = "MUSIC";
+			musicSource.priority = 0;
+			musicSource.loop = true;
+			musicSource.dopplerLevel = 0f;
+			musicSource.playOnAwake = false;
+			musicSource.bypassReverbZones = true;
 			
-			musicAudioSource = your;
-			your.outputAudioMixerGroup = musicMixerGroup;
+			musicAudioSource = musicSource;
+			musicSource.outputAudioMixerGroup = musicMixerGroup;
 		}
 		else if (musicAudioSource == null)
 		{
@@ -765,13 +765,13 @@ public class EvilAudioManager : MonoBehaviour
 		{
 			GameObject goSfx = new GameObject();
 			goSfx.transform.position = Vector3.zero;
-			AudioSource your = goSfx.AddComponent<AudioSource>();
-			your.outputAudioMixerGroup = sfxMixerGroup;
-			your.playOnAwake = false;
-			your.loop = false;
-			your.rolloffMode = AudioRolloffMode.Linear;
-			your.dopplerLevel = 0;
-			your.priority = 128;
+			AudioSource sfxSource = goSfx.AddComponent<AudioSource>();
+			sfxSource.outputAudioMixerGroup = sfxMixerGroup;
+			sfxSource.playOnAwake = false;
+			sfxSource.loop = false;
+			sfxSource.rolloffMode = AudioRolloffMode.Linear;
+			sfxSource.dopplerLevel = 0;
+			sfxSource.priority = 128;
 			goSfx.name = "SFXch" + i;
 			
 			channelsAS[i].audioSource = goSfx.GetComponent<AudioSource>();

@@ -61,18 +61,18 @@ using System.IO;
 	    public void loadStats ()
 	    {
 	         
-			var structs = new List<PoolInfo>();
+			var poolInfos = new List<PoolInfo>();
 	        // Open the file
 	        string readText = System.IO.File.ReadAllText("poolerstats.txt");
 	 
 	        // Read the file line by line, skipping the header.
 	        int count = 0;
-			foreach (string xx in readText.Split('\n'))
+			foreach (string rawLine in readText.Split('\n'))
 			{
 				System.Text.RegularExpressions.RegexOptions options = 0;
 				System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("[ ]{2,}", options);
 			               				
-				string  line = regex.Replace( xx,  " " ) ;
+				string  line = regex.Replace( rawLine,  " " ) ;
 			   
 		        if (count == 0)
 		        {
@@ -90,11 +90,11 @@ using System.IO;
 		                    node.id = line.Split(' ')[0];
 		                    node.number = int.Parse(line.Split(' ')[3]);
 		
-		                    structs.Add(node);
+		                    poolInfos.Add(node);
 		        count++;
 		    }
 		    
-		    infos = structs.ToArray();
+		    infos = poolInfos.ToArray();
 	    }
 	    
 	    [ContextMenu("setup prefab lists")]
@@ -193,11 +193,11 @@ using System.IO;
             }
 	    	
 	    	foreach(PrefabLists pl  in objectsLists){
-	    		foreach(string platformID in pl.standardObjects){
-	    			poolObject("Objects/Objects/" + pl.objectsDirectory +"/"+ platformID, genericPrePool);
+	    		foreach(string objectName in pl.standardObjects){
+	    			poolObject("Objects/Objects/" + pl.objectsDirectory +"/"+ objectName, genericPrePool);
 	    		}
-	    		foreach(string platformID in pl.protectedObjects){
-	    			poolObject("Objects/Objects/" + pl.objectsDirectory +"/Protected/"+ platformID, genericPrePool);
+	    		foreach(string objectName in pl.protectedObjects){
+	    			poolObject("Objects/Objects/" + pl.objectsDirectory +"/Protected/"+ objectName, genericPrePool);
 	    		}
 	    	}
 	    	

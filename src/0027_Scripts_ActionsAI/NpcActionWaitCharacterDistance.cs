@@ -8,34 +8,34 @@ public class NpcActionWaitCharacterDistance :NpcActionWait
 
 	protected override void _waitAction()
 	{
-		int temp_int = Physics.OverlapSphereNonAlloc(controller.transform.position,triggetDistance, GameOptions.detectedColliders,1<< GameOptions.characterLayer);
+		int hitCount = Physics.OverlapSphereNonAlloc(controller.transform.position,triggetDistance, GameOptions.detectedColliders,1<< GameOptions.characterLayer);
 		
-		for (int i=0;i<temp_int;i++)
+		for (int i=0;i<hitCount;i++)
 		{
-			CharacterController temp_character = SceneManager.Self.GetRootGameObject(GameOptions.detectedColliders[i].transform).GetComponent<CharacterController>();
+			CharacterController character = SceneManager.Self.GetRootGameObject(GameOptions.detectedColliders[i].transform).GetComponent<CharacterController>();
 			
-			if (temp_character == null)
+			if (character == null)
 				continue;
 			
-			bool temp_valid = false;
+			bool tagMatched = false;
 			
 			if (hitTags!=null)
 			{
 				for (int o=0;o<hitTags.Length;o++)
 				{
-					if (temp_character.connector.gameUnit.isTagged(hitTags[o]))
+					if (character.connector.gameUnit.isTagged(hitTags[o]))
 					{
-						temp_valid = true;
+						tagMatched = true;
 						
 						break;
 					}
 				}
 			}
 			
-			if (temp_valid)
+			if (tagMatched)
 			{
 				if (setAggro>0)
-					npcController.targetingBehaviour.addAggro(setAggro,temp_character);
+					npcController.targetingBehaviour.addAggro(setAggro,character);
 				
 				animStateBusy = false;
 				actionIsActive = false;

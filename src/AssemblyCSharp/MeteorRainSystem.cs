@@ -45,20 +45,20 @@ public class MeteorRainSystem
 
   private bool fireMeteor()
   {
-    int num = 1;
+    int attempts = 1;
     Vector3 target;
     do
     {
-      if (num > 20)
+      if (attempts > 20)
         return false;
       target = CameraController.getRandomVisiblePoint(0.05f, 0.1f);
-      ++num;
+      ++attempts;
     }
     while (!CameraController.isTargetOnCamera(target));
-    int level = 0;
+    int impactPower = 0;
     if (this.vectorBulletName != "FallingRainbowMeteorBullet")
-      level = GameOptions.Self.rainPerTierDamage * BelsalorGameplay.Self.activeLevel.levelConfiguration.levelTier;
-    BulletBehaviour bulletBehaviour = DroppedBulletBehaviour.create(this.vectorBulletName, null, target + Vector3.up * GameOptions.Self.rainStartHeight, level);
+      impactPower = GameOptions.Self.rainPerTierDamage * BelsalorGameplay.Self.activeLevel.levelConfiguration.levelTier;
+    BulletBehaviour bulletBehaviour = DroppedBulletBehaviour.create(this.vectorBulletName, null, target + Vector3.up * GameOptions.Self.rainStartHeight, impactPower);
     bulletBehaviour.onDeathLootTable = this.dropPresetPayload;
     return true;
   }

@@ -64,10 +64,10 @@ public class SetMotorBehaviour : MonoBehaviour
 			this.root.parent = this.playerController.transform;
 			this.root.localPosition = Vector3.up * 0.25f;
 			this.root.localRotation = Quaternion.identity;
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Motor"));
-			gameObject.transform.parent = this.root;
-			gameObject.transform.localPosition = Vector3.zero;
-			this.model = gameObject.transform;
+			GameObject motorModel = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Motor"));
+			motorModel.transform.parent = this.root;
+			motorModel.transform.localPosition = Vector3.zero;
+			this.model = motorModel.transform;
 			for (int i = 0; i < 4; i++)
 			{
 				this.dropPoints[i] = this.model.FindChild(i.ToString());
@@ -106,8 +106,8 @@ public class SetMotorBehaviour : MonoBehaviour
 			}
 			else
 			{
-				float num = Mathf.Clamp01(this.turnTime - 0.5f) / 0.75f * 45f * Mathf.Sin(-input.x);
-				this.modelDirection = Quaternion.Euler(0f, num, 0f) * this.direction;
+				float driftAngle = Mathf.Clamp01(this.turnTime - 0.5f) / 0.75f * 45f * Mathf.Sin(-input.x);
+				this.modelDirection = Quaternion.Euler(0f, driftAngle, 0f) * this.direction;
 				if (EvilTimer.timers[0].time - this.lastDrop > 0.07f)
 				{
 					this.lastDrop = EvilTimer.timers[0].time;
@@ -131,8 +131,8 @@ public class SetMotorBehaviour : MonoBehaviour
 					this.direction = this.modelDirection;
 				}
 			}
-			Vector3 vector = this.direction * this.speed;
-			this.playerController.move(vector.x, vector.z, false, true);
+			Vector3 velocity = this.direction * this.speed;
+			this.playerController.move(velocity.x, velocity.z, false, true);
 			this.model.forward = this.modelDirection;
 		}
 

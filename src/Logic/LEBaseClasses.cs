@@ -21,7 +21,7 @@ public class LEVGlobal : LEVariable
 
 	LEBProperty getGlobalProp()
 	{
-		return GlobalVariablesManager.Self.getProperty ((string)getPropertyString ("Group"), (string)getPropertyString ("Name"));
+		return GlobalVariablesManager.Self.getProperty (getPropertyString ("Group"), getPropertyString ("Name"));
 	}
 
 	public override bool compatibleReturnValue (LEBlockPropertyType returnType)
@@ -497,7 +497,7 @@ public class LEVSavegameData : LEVariable
 
 	public override bool compatibleReturnValue (LEBlockPropertyType returnType)
 	{
-		if(TorletraProfileSavegame.containsDataVariable((string)getPropertyString("Id")))
+		if(TorletraProfileSavegame.containsDataVariable(getPropertyString("Id")))
 		{
 			return true;
 		}
@@ -510,16 +510,16 @@ public class LEVSavegameData : LEVariable
 		switch(returnType)
 		{
 		case LEBlockPropertyType.PTBool:
-			return TorletraProfileSavegame.GetBool((string)getPropertyString("Id"));
+			return TorletraProfileSavegame.GetBool(getPropertyString("Id"));
 
 		case LEBlockPropertyType.PTString:
-			return TorletraProfileSavegame.GetString((string)getPropertyString("Id"));
+			return TorletraProfileSavegame.GetString(getPropertyString("Id"));
 
 		case LEBlockPropertyType.PTFloat:
-			return TorletraProfileSavegame.GetFloat((string)getPropertyString("Id"));
+			return TorletraProfileSavegame.GetFloat(getPropertyString("Id"));
 
 		case LEBlockPropertyType.PTInt:
-			return TorletraProfileSavegame.GetInt((string)getPropertyString("Id"));
+			return TorletraProfileSavegame.GetInt(getPropertyString("Id"));
 
 
 		}

@@ -109,9 +109,9 @@ public class TorletraProfileSavegame : ISerializable{
 			beliefUnlockStatuses = (bool[])info.GetValue("beliefUnlockStatuses", typeof(bool[]));
 			initBeliefUnlockStatuses();
 			savedBeliefTrees = (BeliefTree[])info.GetValue("savedBeliefTrees", typeof(BeliefTree[]));
-			int v2 = info.GetInt32("beliefsVersion");
+			int savedBeliefsVersion = info.GetInt32("beliefsVersion");
 			int beliefVersionFromCSV = int.Parse(GameOptions.beliefsVersion);
-			if(beliefVersionFromCSV != v2 )
+			if(beliefVersionFromCSV != savedBeliefsVersion )
 			{
 				savedBeliefTrees = BeliefTreeManager.initBeliefs(beliefUnlockStatuses);
 				unspentDogPoints = experienceLevel * GameOptions.Self.dogPointsPerLevel + dogPointsFromQuests + dogPointsFromFlasks;

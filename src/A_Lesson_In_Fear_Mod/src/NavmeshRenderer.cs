@@ -27,18 +27,18 @@ namespace BelnoTec.Pathfind.NavMesh {
             if (material == null)
                 material = new Material(Shader.Find("JALVAVO/lineAlwaysTop"));
 
-            Lines3D tmp = new Lines3D();
+            Lines3D batch = new Lines3D();
             List<Vector3> linesToDraw = new List<Vector3>();
             List<Color32> color = new List<Color32>();
             foreach (Navmesh.Key k in navMesh.cells.Keys) {
                 if (linesToDraw.Count > 1500) {
-                    if (tmp != null) {
-                        tmp.colors = color.ToArray();
-                        tmp.drawSingleLines(linesToDraw.ToArray());
-                        tmp.meshRenderer.material = material;
+                    if (batch != null) {
+                        batch.colors = color.ToArray();
+                        batch.drawSingleLines(linesToDraw.ToArray());
+                        batch.meshRenderer.material = material;
                     }
-                    lines.Add(tmp);
-                    tmp = new Lines3D();
+                    lines.Add(batch);
+                    batch = new Lines3D();
                     linesToDraw = new List<Vector3>();
                     color = new List<Color32>();
                 }
@@ -57,12 +57,12 @@ namespace BelnoTec.Pathfind.NavMesh {
                 }
             }
 
-            if (tmp != null) {
-                tmp.colors = color.ToArray();
-                tmp.drawSingleLines(linesToDraw.ToArray());
-                if (tmp.meshRenderer != null) tmp.meshRenderer.material = material;
+            if (batch != null) {
+                batch.colors = color.ToArray();
+                batch.drawSingleLines(linesToDraw.ToArray());
+                if (batch.meshRenderer != null) batch.meshRenderer.material = material;
             }
-            lines.Add(tmp);
+            lines.Add(batch);
             foreach (Lines3D l in lines) {
                 l.lineGameObject.layer = GameOptions.splinesLayer;
                 l.lineGameObject.transform.parent = navMesh.transform;

@@ -770,7 +770,7 @@ public class EvilGuiComponent : MonoBehaviour {
         return this;
     }
 
-    private Easing e = null;
+    private Easing fadeEasing = null;
     public Easing appear(float time)
     {
         return this.appear(time, 0);
@@ -778,13 +778,13 @@ public class EvilGuiComponent : MonoBehaviour {
 
     public Easing appear(float time, float delay)
     {
-        if (this.e != null)
-            this.e.clear();
+        if (this.fadeEasing != null)
+            this.fadeEasing.clear();
         if (time == 0)
         {
             time = time + 0.001f;
         }
-        this.e = Easing.easeFloat(this.alphaValue, 1f, time, EasingType.OutCubic, RenderTimerType.UnityUpdate).setDelay(delay).setOnEasingProgressFloat(
+        this.fadeEasing = Easing.easeFloat(this.alphaValue, 1f, time, EasingType.OutCubic, RenderTimerType.UnityUpdate).setDelay(delay).setOnEasingProgressFloat(
             delegate(Easing es, float val)
             {
                 this.setAlpha(val);
@@ -796,7 +796,7 @@ public class EvilGuiComponent : MonoBehaviour {
                     this.setAlpha(1, false);
             }
         );
-        return this.e;
+        return this.fadeEasing;
     }
 
     public Easing disappear(float time)
@@ -806,14 +806,14 @@ public class EvilGuiComponent : MonoBehaviour {
 
     public Easing disappear(float time, float delay)
     {
-        if (this.e != null)
-            this.e.clear();
+        if (this.fadeEasing != null)
+            this.fadeEasing.clear();
         foreach (EvilGuiComponent cmp in this.childs)
         {
             if (cmp != null)
                 cmp.disappear(time, delay);
         }
-        this.e = Easing.easeFloat(this.alphaValue, 0f, time, EasingType.OutCubic, RenderTimerType.UnityUpdate).setDelay(delay).setOnEasingProgressFloat(
+        this.fadeEasing = Easing.easeFloat(this.alphaValue, 0f, time, EasingType.OutCubic, RenderTimerType.UnityUpdate).setDelay(delay).setOnEasingProgressFloat(
             delegate(Easing es, float val)
             {
                 if (this != null)
@@ -826,7 +826,7 @@ public class EvilGuiComponent : MonoBehaviour {
                     this.setAlpha(0, false);
             }
         );
-        return this.e;
+        return this.fadeEasing;
     }
 
     public Easing slideFrom(Vector2 fromPos, float time, EasingType type)

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-public class mds
+public class MessageDelivery
 {
-	public  IMessageReceiver rec;
-	public  MDMessage mes;
+	public  IMessageReceiver receiver;
+	public  MDMessage message;
 }
 
 public class MessageDispatcher
@@ -153,9 +153,9 @@ public class MessageDispatcher
 			return;
 		}
 
-		mds reqCmd = new mds();
-		reqCmd.rec = units[to];
-		reqCmd.mes = new MDMessage (from, messageType, messageData);
+		MessageDelivery delivery = new MessageDelivery();
+		delivery.receiver = units[to];
+		delivery.message = new MDMessage (from, messageType, messageData);
 
 		units[to].onMessageReceived (new MDMessage (from, messageType, messageData));
 	}
@@ -167,9 +167,9 @@ public class MessageDispatcher
 
 		foreach(KeyValuePair<int, IMessageReceiver> item in units)
 		{
-			mds reqCmd = new mds();
-			reqCmd.rec  = item.Value;
-			reqCmd.mes  = new MDMessage (from, messageType, messageData);
+			MessageDelivery delivery = new MessageDelivery();
+			delivery.receiver  = item.Value;
+			delivery.message  = new MDMessage (from, messageType, messageData);
 			
 
 			item.Value.onMessageReceived(new MDMessage (from, messageType, messageData));
@@ -206,9 +206,9 @@ public class MessageDispatcher
 					continue;
 				}
 				
-				mds reqCmd = new mds();
-				reqCmd.rec  = item.Value;
-				reqCmd.mes  = new MDMessage (from, messageType, messageData);
+				MessageDelivery delivery = new MessageDelivery();
+				delivery.receiver  = item.Value;
+				delivery.message  = new MDMessage (from, messageType, messageData);
 
 				item.Value.onMessageReceived(new MDMessage (from, messageType, messageData));
 				

@@ -259,10 +259,10 @@ public class LogicEngineGraph
 			}
 		}
 
-		foreach (string actiona in activationQueue) {
-			if (graphElements.ContainsKey (actiona)) {
-				activeElements [actiona] = graphElements [actiona];
-				activeElements [actiona]._onActivate();
+		foreach (string elementName in activationQueue) {
+			if (graphElements.ContainsKey (elementName)) {
+				activeElements [elementName] = graphElements [elementName];
+				activeElements [elementName]._onActivate();
 			}
 		}
 		activationQueue.Clear ();

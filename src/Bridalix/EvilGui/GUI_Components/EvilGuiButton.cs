@@ -17,7 +17,7 @@ public class EvilGuiButton : EvilGuiComponent {
     public static EvilGuiButton create(string name, string btntext, float x, float y, float w, float h, EvilGuiComponent parentComponent, EvilGuiComponent.Align verticalAlign, EvilGuiComponent.Align horizontalAlign) {
         GameObject newcmp = new GameObject();
         EvilGui gui = EvilGui.instance();
-        EvilGuiButton cmp = (EvilGuiButton) newcmp.AddComponent<EvilGuiButton>();
+        EvilGuiButton cmp = newcmp.AddComponent<EvilGuiButton>();
         cmp.setName(name);
         cmp.attachTransform = cmp.transform;
 

@@ -456,21 +456,21 @@ public class EditorGui : MonoBehaviour {
         if (!Directory.Exists(currentSceneLogicsPath)) {
             Directory.CreateDirectory(currentSceneLogicsPath);
         }
-        GameUnit tmpDummy = SceneManager.Self.AddGameUnit(
+        GameUnit logicDummy = SceneManager.Self.AddGameUnit(
             "LogicEngineDummy", Vector3.zero, Quaternion.identity, null, true);
-        Stat statstat = tmpDummy.rpgUnit.objectStats["Generics"]["ID"];
-        statstat.asString = statstat.asString + "." + name;
+        Stat idStat = logicDummy.rpgUnit.objectStats["Generics"]["ID"];
+        idStat.asString = idStat.asString + "." + name;
 
         if (logicFile != null) {
-            tmpDummy.setLogic(logicFile, true);
+            logicDummy.setLogic(logicFile, true);
         }
 
-        tmpDummy.connector._loadAI();
+        logicDummy.connector._loadAI();
         
         string logicPath = currentSceneLogicsPath + "/" + name + ".logic";
         
-        LogicEngineGraph.saveToFile(logicPath, tmpDummy.connector.logicGraph);
-        tmpDummy.setLogic(currentRelativeSceneLogicsPath + "/" + name + ".logic", true);
+        LogicEngineGraph.saveToFile(logicPath, logicDummy.connector.logicGraph);
+        logicDummy.setLogic(currentRelativeSceneLogicsPath + "/" + name + ".logic", true);
     }
 
     public void DeleteSceneLogic(GameUnit logicObject) {
@@ -1010,22 +1010,22 @@ public class EditorGui : MonoBehaviour {
 	//gizmo
 	public void showGizmo(bool show) {
 		showGizmos = show;
-		int gizmoLayer = 1 << GameOptions.triggersLayer;
-		int splineslayer = 1 << GameOptions.splinesLayer;
+		int triggersMask = 1 << GameOptions.triggersLayer;
+		int splinesMask = 1 << GameOptions.splinesLayer;
 		if (showGizmos) {
 			if (gameCamera != null) {
-				gameCamera.cullingMask |= gizmoLayer;
-                gameCamera.cullingMask |= splineslayer;
+				gameCamera.cullingMask |= triggersMask;
+                gameCamera.cullingMask |= splinesMask;
             }
-            editorCamera.GetComponent<Camera>().cullingMask |= gizmoLayer;
-            editorCamera.GetComponent<Camera>().cullingMask |= splineslayer;
+            editorCamera.GetComponent<Camera>().cullingMask |= triggersMask;
+            editorCamera.GetComponent<Camera>().cullingMask |= splinesMask;
         }  else {
 			if (gameCamera != null) {
-				gameCamera.cullingMask &= ~gizmoLayer;
-                gameCamera.cullingMask &= ~splineslayer;
+				gameCamera.cullingMask &= ~triggersMask;
+                gameCamera.cullingMask &= ~splinesMask;
             }
-            editorCamera.GetComponent<Camera>().cullingMask &= ~gizmoLayer;
-            editorCamera.GetComponent<Camera>().cullingMask &= ~splineslayer;
+            editorCamera.GetComponent<Camera>().cullingMask &= ~triggersMask;
+            editorCamera.GetComponent<Camera>().cullingMask &= ~splinesMask;
         }
 	}
 
@@ -1551,10 +1551,10 @@ public class EditorGui : MonoBehaviour {
 		RaycastHit hit;
 
 
-        int gizmoLayer = 1 << GameOptions.triggersLayer;
+        int triggersMask = 1 << GameOptions.triggersLayer;
         int axisGizmoLayer = 1 << GameOptions.gizmoLayer;
-        int spLine = 1 << GameOptions.splinesLayer;
-        int layerMask = gizmoLayer | axisGizmoLayer | spLine;
+        int splinesMask = 1 << GameOptions.splinesLayer;
+        int layerMask = triggersMask | axisGizmoLayer | splinesMask;
         if (Physics.Raycast(mouseRay, out hit, 10000f, ~layerMask)) {
 			return hit.point;
 		}
@@ -1581,13 +1581,13 @@ public class EditorGui : MonoBehaviour {
         RaycastHit hit;
 
         int defaultLayer = 1 << GameOptions.defaultLayer;
-        int gizmoLayer = 1 << GameOptions.triggersLayer;
-        int spLine = 1 << GameOptions.splinesLayer;
+        int triggersMask = 1 << GameOptions.triggersLayer;
+        int splinesMask = 1 << GameOptions.splinesLayer;
 
         //Gizmos
         int layerMask = defaultLayer;
         if (showGizmos) {
-            layerMask |= gizmoLayer | spLine;
+            layerMask |= triggersMask | splinesMask;
         }
 
         if (Physics.Raycast(mouseRay, out hit, 10000f, layerMask | (int)GameOptions.Self.editorRaycastMask)) {
@@ -1615,13 +1615,13 @@ public class EditorGui : MonoBehaviour {
 
 
         int defaultLayer = 1 << GameOptions.defaultLayer;
-        int gizmoLayer = 1 << GameOptions.triggersLayer;
-        int spLine = 1 << GameOptions.splinesLayer;
+        int triggersMask = 1 << GameOptions.triggersLayer;
+        int splinesMask = 1 << GameOptions.splinesLayer;
 
         //Gizmos
         int layerMask = defaultLayer;
         if (showGizmos) {
-            layerMask |= gizmoLayer | spLine;
+            layerMask |= triggersMask | splinesMask;
         }
 
         if (Physics.Raycast(mouseRay, out hit, 10000f, layerMask | (int)GameOptions.Self.editorRaycastMask)) {

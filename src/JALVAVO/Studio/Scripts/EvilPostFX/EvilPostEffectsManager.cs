@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class EvilPostEffectsManager : MonoBehaviour {
 	protected static EvilPostEffectsManager _self;
-	public static EvilPostEffectsManager s {
+	public static EvilPostEffectsManager Self {
 		get {
 			if(_self == null){
 				_self = GameObject.FindObjectOfType(typeof(EvilPostEffectsManager)) as EvilPostEffectsManager;
