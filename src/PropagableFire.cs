@@ -8,7 +8,7 @@ public class PropagableFire : MonoBehaviour
         var newGroundFlame = (GameObject)Instantiate(Resources.Load("Effects/ground_flame_aura"));
         newGroundFlame.name = "_" + newGroundFlame.name;
         newGroundFlame.transform.parent = transform;
-        newGroundFlame.transform.localPosition = new Vector3(0, transform.InverseTransformPoint(transform.gameObject.CalculateBounds().min).y, 0);
+        newGroundFlame.transform.localPosition = new Vector3(0, transform.InverseTransformPoint(gameObject.CalculateBounds().min).y, 0);
         newGroundFlame.transform.localRotation = Quaternion.identity;
     }
     

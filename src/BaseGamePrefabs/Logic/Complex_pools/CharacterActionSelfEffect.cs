@@ -13,6 +13,9 @@ public class CharacterActionSelfEffect : CharacterActionAnimated
 		base._initAction();
 		if (itemConnector != null)
 		{
+			impactPower = itemBaseDamage;
+			stunPower = itemBaseStun;
+			onHitPerks = itemOnHitPerks;
 			element = itemBaseElement;
 		}
 
@@ -52,14 +55,6 @@ public class CharacterActionSelfEffect : CharacterActionAnimated
 					sfxElement = null;
 				}
 				break;
-		}
-
-		if (itemConnector != null)
-		{
-			impactPower = itemBaseDamage;
-			stunPower = itemBaseStun;
-			onHitPerks = itemOnHitPerks;
-			element = itemBaseElement;
 		}
 	}
 

@@ -18,7 +18,13 @@ public class CharacterActionSphereEffect : CharacterActionAnimated {
 
     protected override void _initAction() {
         base._initAction();
+        // Item based overrides
         if (itemConnector != null) {
+            radius = itemBaseAreaOfEffect;
+            impactPower = itemBaseDamage;
+            stunPower = itemBaseStun;
+            onHitPerks = itemOnHitPerks;
+            hitTags = itemHitTags;
             element = itemBaseElement;
         }
         switch (element) {
@@ -42,16 +48,6 @@ public class CharacterActionSphereEffect : CharacterActionAnimated {
                 gfxElement = "Air";
                 sfxElement = null;
                 break;
-        }
-
-        // Item based overrides
-        if (itemConnector != null) {
-            radius = itemBaseAreaOfEffect;
-            impactPower = itemBaseDamage;
-            stunPower = itemBaseStun;
-            onHitPerks = itemOnHitPerks;
-            hitTags = itemHitTags;
-            element = itemBaseElement;
         }
     }
 

@@ -22,7 +22,6 @@ public class Belief_SupportMeteorsScript : PerkScript {
 
 	void OnDestroy () {
 		if (!ownsRain) { return; }
-		ownsRain = false;
 		_isRainActive = false;
 		if (BelsalorGameplay.Self != null) { BelsalorGameplay.Self.removeMeteorSystem("SupportMeteors"); }
 	}

@@ -384,18 +384,10 @@ public class LEGUIHelper
         GUILayout.BeginHorizontal();
         GUILayout.Label(label, GUI.skin.GetStyle(LABELS_STYLE), GUILayout.MinWidth(FIELD_WIDTH));
         Vector3 vec = val;
-        try
-        {
-            string sx = GUILayout.TextField(val.x.ToString("0.0000"));
-            string sy = GUILayout.TextField(val.y.ToString("0.0000"));
-            string sz = GUILayout.TextField(val.z.ToString("0.0000"));
-            float f;
-            if (float.TryParse(sx, out f)) vec.x = f;
-            if (float.TryParse(sy, out f)) vec.y = f;
-            if (float.TryParse(sz, out f)) vec.z = f;
-        }
-        catch
-        { }
+        float f;
+        if (float.TryParse(GUILayout.TextField(val.x.ToString("0.0000")), out f)) vec.x = f;
+        if (float.TryParse(GUILayout.TextField(val.y.ToString("0.0000")), out f)) vec.y = f;
+        if (float.TryParse(GUILayout.TextField(val.z.ToString("0.0000")), out f)) vec.z = f;
         GUILayout.EndHorizontal();
 
         return vec;
