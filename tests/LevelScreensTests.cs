@@ -224,6 +224,31 @@ public class LevelScreensTests
 		NoException(log);
 	}
 
+	// A logic sound block whose Loop is on keeps its sound playing past the sound's end.
+	[Fact]
+	public void ALogicSoundBlockLoopsItsSoundWhenLoopIsOn()
+	{
+		InLevel(() => new ChallengeGameplay(), "CH_VOLCANO", "Coso");
+		GameUnit box = SceneManager.Self.AddGameUnit("placeholder", new Vector3(2, 0, 0), Quaternion.identity);
+		LEState play = new LEState("InitState");
+		LEBEvilSound sound = new LEBEvilSound();
+		sound.properties["Group"].stringValue = "GLOBAL";
+		sound.properties["Sound"].stringValue = "blip";
+		sound.properties["Loop"].boolValue = true;
+		play.addBlock(sound);
+		LogicEngineGraph logic = new LogicEngineGraph();
+		logic.addGraphElement(play);
+		logic.myEngine = box.connector;
+		box.connector.logicGraph = logic;
+		logic.init();
+		box.connector.startEngine();
+		Host.RunFrames(5);
+		AudioSource source = UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(s => s.clip != null && s.clip.name == "blip");
+		Host.RunFrames((int)(source.clip.length * 60) + 30);
+		Assert.True(source.isPlaying);
+		NoException(log);
+	}
+
 	// An interface opens on its key (the game paused, the hud's place taken) and closes on it again.
 	static void OpensAndCloses<T>(string key, Func<T> interfaceOf, Action whileOpen) where T : GameInterface
 	{

@@ -9,6 +9,10 @@ public class ParticleEffect : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
+		myRecycler = GetComponent<EffectRecycler>();
+		if ( particleSystemComp == null )
+			particleSystemComp = GetComponent<ParticleSystem>();
+		
 		PooledObjectControllerBehaviour pooledObjectController = GetComponent<PooledObjectControllerBehaviour>();
 		if ( pooledObjectController == null && transform.parent != null )
 			pooledObjectController = transform.parent.GetComponent<PooledObjectControllerBehaviour>();
@@ -18,10 +22,6 @@ public class ParticleEffect : MonoBehaviour {
 		
 		pooledObjectController.onActivation += onObjectActivated;
 		pooledObjectController.onDeactivation += onObjectDeactivated;
-		
-		myRecycler = GetComponent<EffectRecycler>();
-		if ( particleSystemComp == null )
-			particleSystemComp = GetComponent<ParticleSystem>();
 	}
 	
 	void onObjectActivated( PooledObjectControllerBehaviour myself ) {

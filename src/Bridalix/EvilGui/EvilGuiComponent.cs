@@ -193,7 +193,7 @@ public class EvilGuiComponent : MonoBehaviour {
             this._gatherClicks = value;
             if (value)
                 EvilGui.instance().addScannable(this);
-            else
+            else if (!this._gatherMoves)
                 EvilGui.instance().removeScannable(this);
         }
     }
@@ -208,7 +208,7 @@ public class EvilGuiComponent : MonoBehaviour {
             this._gatherMoves = value;
             if (value)
                 EvilGui.instance().addScannable(this);
-            else 
+            else if (!this._gatherClicks)
                 EvilGui.instance().removeScannable(this);
         }
     }
@@ -404,19 +404,25 @@ public class EvilGuiComponent : MonoBehaviour {
         this.delegates[eventName] = null;
         if (eventName == "onMouseUp" || eventName == "onMouseDown")
         {
-            this.gatherClicks = false;
+            this.gatherClicks = this.hasDelegate("onMouseUp") || this.hasDelegate("onMouseDown");
         }
 
         if (eventName == "onDragMove" || eventName == "onDragStart" || eventName == "onDragEnd")
         {
-            this.gatherMoves = false;
+            this.gatherMoves = this.hasDelegate("onDragMove") || this.hasDelegate("onDragStart") || this.hasDelegate("onDragEnd");
         }
-        this.evilgui.removeScannable(this);
+        if (!this.gatherClicks && !this.gatherMoves)
+            this.evilgui.removeScannable(this);
+    }
+
+    private bool hasDelegate(string eventName)
+    {
+        return this.delegates.ContainsKey(eventName) && this.delegates[eventName] != null;
     }
 
     public void dispatchEvent(string eventName, Vector3 coords, EvilGuiComponent cmp)
     {
-        if (this.delegates.ContainsKey(eventName) && this.delegates[eventName] != null)
+        if (this.hasDelegate(eventName))
         {
             EvilGuiEvent cb = this.delegates[eventName];
             cb(coords, cmp);

@@ -430,6 +430,7 @@ public class LogicEngineGraph
 		FileStream fs;
 		
 		BinaryFormatter formatter = new BinaryFormatter();
+		formatter.Binder = new VersionDeserializationBinder();
 
 
 		if(!_filename.EndsWith(".logic"))

@@ -109,10 +109,10 @@ public class NameReaderPanel : MonoBehaviour {
                     float x = ownerPlayerController.inputPlayer.GetAxis("Menu Horizontal");
                     if (Mathf.Abs(x) > 0.1f) {
                         if (Mathf.Sign(x) > 0f) {
-                            setSelection(selectedX - 1, selectedY);
+                            setSelection(selectedX + 1, selectedY);
                             lastInput = Time.time;
                         } else {
-                            setSelection(selectedX + 1, selectedY);
+                            setSelection(selectedX - 1, selectedY);
                             lastInput = Time.time;
                         }
                     } else {

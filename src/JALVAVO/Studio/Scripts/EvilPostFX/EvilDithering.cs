@@ -92,6 +92,7 @@ public class EvilDithering : ImageEffectBase {
 		}
 	
 	public void setType(DitherTypeEnum _type){
+		ditherType = _type;
 		string path = string.Empty;
 		
 		switch(_type){

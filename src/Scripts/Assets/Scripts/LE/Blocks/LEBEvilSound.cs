@@ -16,7 +16,7 @@ public class LEBEvilSound : LEBlock
 	
     public override bool onActivate()
     {
-		EvilAudioManager.Self.PlaySFX(getPropertyString("Group"), getPropertyString("Sound"), EvilAudioManager.LoopType.NoLoop);
+		EvilAudioManager.Self.PlaySFX(getPropertyString("Group"), getPropertyString("Sound"), getPropertyBool("Loop") ? EvilAudioManager.LoopType.LoopSameSound : EvilAudioManager.LoopType.NoLoop);
         return false;
     }
 
