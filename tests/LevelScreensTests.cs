@@ -84,6 +84,20 @@ public class LevelScreensTests
 		return made;
 	}
 
+	// The unit's logic: a graph of the elements given, started as the unit's engine.
+	static void StartLogic(GameUnit unit, params LEGraphElement[] elements)
+	{
+		LogicEngineGraph logic = new LogicEngineGraph();
+		foreach (LEGraphElement element in elements)
+		{
+			logic.addGraphElement(element);
+		}
+		logic.myEngine = unit.connector;
+		unit.connector.logicGraph = logic;
+		logic.init();
+		unit.connector.startEngine();
+	}
+
 	// Esc pauses the level (its timer stops) and opens the in-game menu; Esc again resumes. QUIT asks first; NO keeps
 	// the menu, YES leaves for the world map.
 	[Fact]
@@ -197,14 +211,8 @@ public class LevelScreensTests
 		say.properties["TalkToPlayerLead"].boolValue = true;
 		talk.addBlock(say);
 		LEState after = new LEState("Done");
-		LogicEngineGraph logic = new LogicEngineGraph();
-		logic.addGraphElement(talk);
-		logic.addGraphElement(after);
 		new LEConnector().connect(say.sockets["end"], after.inSocket);
-		logic.myEngine = sign.connector;
-		sign.connector.logicGraph = logic;
-		logic.init();
-		sign.connector.startEngine();
+		StartLogic(sign, talk, after);
 		Host.RunFrames(5);
 
 		Assert.NotNull(GameDialog.currentDialog);
@@ -236,12 +244,7 @@ public class LevelScreensTests
 		sound.properties["Sound"].stringValue = "blip";
 		sound.properties["Loop"].boolValue = true;
 		play.addBlock(sound);
-		LogicEngineGraph logic = new LogicEngineGraph();
-		logic.addGraphElement(play);
-		logic.myEngine = box.connector;
-		box.connector.logicGraph = logic;
-		logic.init();
-		box.connector.startEngine();
+		StartLogic(box, play);
 		Host.RunFrames(5);
 		AudioSource source = UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(s => s.clip != null && s.clip.name == "blip");
 		Host.RunFrames((int)(source.clip.length * 60) + 30);
